@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Inherits all behaviour unchanged.
+/// </summary>
+public class CollapseObjectSlave : CollapseObject {
+
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// A single member returning a string; it takes no arguments.
+/// </summary>
+public interface IDebuggable {
+    string DoDebugInfo();
+}

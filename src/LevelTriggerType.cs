@@ -1,0 +1,4 @@
+public enum LevelTriggerType : int {
+    Exploration = 0,
+    Completion = 1,
+}

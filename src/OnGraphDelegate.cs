@@ -1,0 +1,4 @@
+/// <summary>
+/// Receives a Pathfinding.NavGraph and returns nothing, so handlers cannot report a result.
+/// </summary>
+public delegate void OnGraphDelegate(Pathfinding.NavGraph graph);

@@ -1,0 +1,25 @@
+using System;
+
+/// <summary>
+/// A wrapper for a templated pair of things, in case you need to use this in a dictionary key or something
+/// </summary>
+[Serializable]
+public class Pair<T, U> where T : IComparable where U : IComparable
+{
+    public T m_first;
+    public U m_second;
+
+    public Pair(T first, U second)
+    {
+        m_first = first;
+        m_second = second;
+    }
+
+    /// <summary>
+    /// Both members must match by value. A null m_first or a null otherPair throws.
+    /// </summary>
+    public bool Equals(Pair<T, U> otherPair)
+    {
+        return m_first.Equals(otherPair.m_first) && m_second.Equals(otherPair.m_second);
+    }
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Internal, so implementers must live in this same assembly.
+/// </summary>
+internal interface TMCBindingsScreenInterface {
+    void OnBindingClick(TMCBoundUIBinding clickedBinding);
+}

@@ -1,0 +1,31 @@
+/// <summary>
+/// None is 0; movement actions hold 16 to 19 and menu actions 20 to 25.
+/// </summary>
+public enum TMCInputAction : int {
+    None = 0,
+    Frob = 1,
+    ThrowPickup = 2,
+    Fill = 3,
+    Drain = 4,
+    Charge = 5,
+    Jump = 6,
+    Inspect = 7,
+    Zoom = 8,
+    Menu = 9,
+    Inventory = 10,
+    Map = 11,
+    CycleEquipment = 12,
+    CycleAlly = 13,
+    EquipTrap = 14,
+    EquipWaypoint = 15,
+    MoveForward = 16,
+    MoveLeft = 17,
+    MoveBackwards = 18,
+    MoveRight = 19,
+    MenuUp = 20,
+    MenuDown = 21,
+    MenuLeft = 22,
+    MenuRight = 23,
+    MenuSelect = 24,
+    MenuExit = 25,
+}

@@ -100,7 +100,7 @@ public class ActionAbilityRailgun : ActionAbility
 
         m_railgunState = RailgunState.Seek;
 
-        CALRERAConfigAudio audioConfig = GlobalManagers.GetInstance().m_globalInfoComponent.m_audioConfigPrefab;
+        TMCConfigAudio audioConfig = GlobalManagers.GetInstance().m_globalInfoComponent.m_audioConfigPrefab;
         m_audioAcquireLoop = SECTR_AudioSystem.Play(audioConfig.m_railgunAcquireLoopCue, m_owningBody.transform, Vector3.zero, true);
 
         // Zero width hides the beam until the first seek update sets its real width and colour.
@@ -315,7 +315,7 @@ public class ActionAbilityRailgun : ActionAbility
                     // Idle ends the action and stops further seek or lockon updates.
                     m_railgunState = RailgunState.Idle;
                     m_audioAcquireLoop.Stop(immediate: true);
-                    CALRERAConfigAudio audioConfig = GlobalManagers.GetInstance().m_globalInfoComponent.m_audioConfigPrefab;
+                    TMCConfigAudio audioConfig = GlobalManagers.GetInstance().m_globalInfoComponent.m_audioConfigPrefab;
 
                     SECTR_AudioSystem.Play(audioConfig.m_railgunFireCue, m_owningBody.transform, Vector3.zero, false);
                 }

@@ -75,7 +75,7 @@ public class ActionAbilityRepulsor : ActionAbility
             m_CurFX = FXManager.PlayEffect(m_owningBody.gameObject, m_repulsorEffectInstance);
         }
 
-        CALRERAConfigAudio audioConfig = GlobalManagers.GetInstance().m_globalInfoComponent.m_audioConfigPrefab;
+        TMCConfigAudio audioConfig = GlobalManagers.GetInstance().m_globalInfoComponent.m_audioConfigPrefab;
 
         SECTR_AudioSystem.Play(audioConfig.m_repulsorFireCue, m_owningBody.transform, Vector3.zero, false);
 

@@ -499,7 +499,7 @@ public class BehaviorComCreature : BehaviorComponent, MC_GUIGenericButtonListene
         return (enemiesListSize > 0);
     }
 
-    public bool AddEnemy( GroupID enemyID, bool triggerEvents )
+    public bool AddEnemy( GroupID enemyID, bool triggerEvents = false )
     {
         // The cache is cleared before the capacity check, so even a refused add drops cached
         // lookups.
@@ -532,7 +532,7 @@ public class BehaviorComCreature : BehaviorComponent, MC_GUIGenericButtonListene
         return added;
     }
 
-    public void RemoveEnemy(GroupID enemyID, bool triggerEvents)
+    public void RemoveEnemy(GroupID enemyID, bool triggerEvents = false)
     {
         // okay to hand a null case along, since that's potentially a valid remove attempt
 

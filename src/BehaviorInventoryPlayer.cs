@@ -322,7 +322,7 @@ public class BehaviorInventoryPlayer : MonoBehaviour
     }
 	
 	// Used when receiving whitelists
-	public void AddGroupIDToInventory(GroupID gd, bool triggerEvents)
+	public void AddGroupIDToInventory(GroupID gd, bool triggerEvents = false)
 	{
         if (null == gd)
         {
@@ -347,7 +347,7 @@ public class BehaviorInventoryPlayer : MonoBehaviour
         }
 	}
 
-    public void AddMovementToInventory(MovementData md, bool triggerEvents)
+    public void AddMovementToInventory(MovementData md, bool triggerEvents = false)
     {
         if (null == md)
         {
@@ -426,7 +426,7 @@ public class BehaviorInventoryPlayer : MonoBehaviour
         }
     }
 
-    public void AddActionToInventory(ActionData ad, bool triggerEvents)
+    public void AddActionToInventory(ActionData ad, bool triggerEvents = false)
     {
         if (null == ad)
         {
@@ -495,7 +495,7 @@ public class BehaviorInventoryPlayer : MonoBehaviour
         }
     }
 
-    public void AddSpecialToInventory(SpecialData sd, bool triggerEvents)
+    public void AddSpecialToInventory(SpecialData sd, bool triggerEvents = false)
     {
         if (null == sd)
         {

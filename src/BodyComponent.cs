@@ -54,7 +54,7 @@ public abstract class BodyComponent : MonoBehaviour, IDebuggable, TMCComponentIn
     protected GameObject m_HighlightObject;
     [NonSerialized]
     protected bool bCurrentlyHighlighted;
-    public float kInspectDistance = 8.0f;
+    public const float kInspectDistance = 8.0f;
     [NonSerialized]
     protected Material[] SelectedMaterials;
     [HideInInspector]
@@ -1268,7 +1268,7 @@ public abstract class BodyComponent : MonoBehaviour, IDebuggable, TMCComponentIn
 
     }
 
-    public void TakeDamage(int damageAmount, BodyComponentNPC perpetrator, DamageType damageType, Vector3 impulse, float impulseDuration)
+    public void TakeDamage(int damageAmount, BodyComponentNPC perpetrator, DamageType damageType, Vector3 impulse = default(Vector3), float impulseDuration = 0f)
     {
         // Damage to a body that is not alive and well is dropped entirely, so listeners and the
         // attacker record never see it.
@@ -1534,7 +1534,8 @@ public abstract class BodyComponent : MonoBehaviour, IDebuggable, TMCComponentIn
 
 
     // SaveLoadComponentInterface
-    public string CreateSaveTag(string savedInstanceID, string propertyName)
+    string SaveLoadComponentInterface.CreateSaveTag(string savedInstanceID, string propertyName) => CreateSaveTag(savedInstanceID, propertyName);
+    public static string CreateSaveTag(string savedInstanceID, string propertyName)
     {
         string createdTag = savedInstanceID + ".Body." + propertyName;
         return createdTag;

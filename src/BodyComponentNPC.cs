@@ -709,7 +709,7 @@ public class BodyComponentNPC : BodyComponent
     private void EnsureGroupthinkPropagation()
     {
         GlobalManagers instance = GlobalManagers.GetInstance();
-        BehaviorComCreature aliveAndWellGroupThinkOwner = instance.m_NPCManager.GetAliveAndWellGroupThinkOwner(this.m_selfBehaviorComCreature.GetSelfIdentifierFromBehavior());
+        BehaviorComCreature aliveAndWellGroupThinkOwner = instance.m_NPCManager.GetAliveAndWellGroupThinkOwner(this.m_selfBehaviorComCreature.GetSelfIdentifierFromBehavior() as GroupIDCreature);
         if (this.m_selfBehaviorComCreature == aliveAndWellGroupThinkOwner)
         {
             instance.m_NPCManager.RefreshGroupThinkSubjects(this);
@@ -1853,7 +1853,7 @@ public class BodyComponentNPC : BodyComponent
     {
         GlobalManagers instance = GlobalManagers.GetInstance();
         BehaviorComCreature result = this.m_selfBehaviorComCreature;
-        BehaviorComCreature aliveAndWellGroupThinkOwner = instance.m_NPCManager.GetAliveAndWellGroupThinkOwner(this.m_selfBehaviorComCreature.GetSelfIdentifierFromBehavior());
+        BehaviorComCreature aliveAndWellGroupThinkOwner = instance.m_NPCManager.GetAliveAndWellGroupThinkOwner(this.m_selfBehaviorComCreature.GetSelfIdentifierFromBehavior() as GroupIDCreature);
         if (null != aliveAndWellGroupThinkOwner && this.m_selfBehaviorComCreature != aliveAndWellGroupThinkOwner)
         {
             BodyComponentPlayer bodyComponentPlayer = WorldManager.s_PlayerBody;
@@ -1893,7 +1893,7 @@ public class BodyComponentNPC : BodyComponent
         return this.m_cachedBehaviorCapabilities != this.m_selfBehaviorComCreature;
     }
 
-    public override BehaviorComponent GetBehaviorCapabilities(bool bUseGroupThink)
+    public override BehaviorComponent GetBehaviorCapabilities(bool bUseGroupThink = true)
     {
         return bUseGroupThink ? this.m_cachedBehaviorCapabilities : this.m_selfBehaviorComCreature;
     }

@@ -1003,7 +1003,7 @@ public class BodyComponentPlayer : BodyComponent
 
 
 
-    public bool ThrowCreature(float throwVelocity, float movementPotentialForHover)
+    public bool ThrowCreature(float throwVelocity, float movementPotentialForHover = 0f)
     {
         bool didThrow = ((null) != m_npcBeingCarried);
         if (didThrow)

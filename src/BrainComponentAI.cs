@@ -736,7 +736,7 @@ public class BrainComponentAI : BrainComponent
         return m_bCanSeeCurrentTarget;
     }
 
-    public override bool CanSeeBody(BodyComponent targetBody, bool bIsAlly)
+    public override bool CanSeeBody(BodyComponent targetBody, bool bIsAlly = false)
     {
         Vector3 sightOrigin = m_body.GetColliderCenter();
         Vector3 targetPosition = targetBody.GetPositionForSight(transform);

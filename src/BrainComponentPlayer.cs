@@ -1639,7 +1639,7 @@ public class BrainComponentPlayer : BrainComponent
 		}
 	}
 
-	public override bool CanSeeBody(BodyComponent targetBody, bool bIsAlly)
+	public override bool CanSeeBody(BodyComponent targetBody, bool bIsAlly = false)
 	{
 		Transform cameraTransform = WorldManager.s_worldCamera.transform;
 		Vector3 targetPosition = targetBody.GetPositionForSight(cameraTransform);

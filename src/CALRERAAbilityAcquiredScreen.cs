@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 [System.Serializable ]
-internal class CALRERAAbilityAcquiredScreen : CALRERAScreen {
+internal class CALRERAAbilityAcquiredScreen : TMCScreen {
 	/// <summary>
 	/// Seconds each queued message stays up before the next one is dequeued.
 	/// </summary>
@@ -32,7 +32,7 @@ internal class CALRERAAbilityAcquiredScreen : CALRERAScreen {
 	private Queue<string>           m_queuedAbility = new Queue<string>(3);
 	[System.NonSerialized]
 	private Queue<Color>			m_queuedColor = new Queue<Color>(3);
-	public CALRERAAbilityAcquiredScreen() : base( CALRERAScreenPriority.AbilityAcquired ) {
+	public CALRERAAbilityAcquiredScreen() : base( TMCScreenPriority.AbilityAcquired ) {
 	}
 
 	private static Button BindButton( Transform parent , string name , UnityEngine.Events.UnityAction method ) {
@@ -82,7 +82,7 @@ internal class CALRERAAbilityAcquiredScreen : CALRERAScreen {
 		m_timer = 0;
 	}
 
-	protected override void ResumeScreenDerived (CALRERAScreen previousScreen) {
+	protected override void ResumeScreenDerived (TMCScreen previousScreen) {
 		m_abilityCanvasInstance.enabled = true;
 		m_animator.speed = 1; // unpause
 	}

@@ -16,4 +16,5 @@ public enum DamageType : int {
     MindSwapFinish = 11,
     Suicide = 12,
     Fear = 13,
+    Spawn = 14,
 }

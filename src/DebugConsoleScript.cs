@@ -1150,7 +1150,7 @@ public class DebugConsoleScript : MonoBehaviour
             // Otherwise the command does nothing.
             if (null == bcTarget)
             {
-                FrobbableInterface FIPlayerTarget = WorldManager.s_PlayerBrain.GetFillDrainTarget();
+                FrobbableInterface FIPlayerTarget = WorldManager.s_PlayerBrain.GetFrobTarget();
                 bcTarget = (FIPlayerTarget as BodyComponent);
             }
 

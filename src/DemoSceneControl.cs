@@ -1007,7 +1007,7 @@ public class DemoSceneControl : MonoBehaviour , TMCBodyEventListener{
         return completeTimeString;
     }
 
-    public void DoEditLockdown( bool wantLockdown, SECTR_AudioCue lockdownMusic, bool setGoalUI ) {        
+    public void DoEditLockdown( bool wantLockdown, SECTR_AudioCue lockdownMusic = null, bool setGoalUI = false ) {        
         // Edit lockdown means inspection is off. The audio listener follows the player while
         // inspection is allowed, and follows the demo hero while the show is live.
         s_inspectionIsAllowed = !wantLockdown;

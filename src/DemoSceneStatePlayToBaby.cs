@@ -10,7 +10,7 @@ public class DemoSceneStatePlayToBaby : DemoSceneState
         public readonly bool m_afterTechnicalDifficulties;
 
 
-        public Request( bool afterTechnicalDifficulties )
+        public Request( bool afterTechnicalDifficulties = true )
             : base( typeof( DemoSceneStatePlayToBaby ) )
         {
             m_afterTechnicalDifficulties = afterTechnicalDifficulties;

@@ -29,7 +29,7 @@ public struct FSMUniqueStateID
 	/// <summary>
 	/// IDs are made only by explicit cast from a System.Type, so one type always maps to one ID.
 	/// </summary>
-	public static explicit operator FSMUniqueStateID (System.Type uniqueType)
+	public static implicit operator FSMUniqueStateID (System.Type uniqueType)
 	{
 		return new FSMUniqueStateID (uniqueType);
 	}

@@ -123,7 +123,7 @@ public class GlobalManagers : IDebuggable
     }
 
     // This is how you switch levels. You feed it a name, that name must match a scene in the build
-    public void LoadLevelWithPROgress(string loadedLevelName, bool loadPROgressUponStart, bool loadSceneUponStart)
+    public void LoadLevelWithPROgress(string loadedLevelName, bool loadPROgressUponStart = true, bool loadSceneUponStart = false)
     {
         bool mindSpaceActive;
 
@@ -357,7 +357,7 @@ public class GlobalManagers : IDebuggable
         m_FXManager.AwakenFXManager();
 
         // Don't let any input through this frame.
-        TMCInputManager.InhibitInput(duration:0.25F, uiOnly:false);
+        TMCInputManager.InhibitInput(duration:0.25F, allowLookAndMovement:false);
     }
 
     /// <summary>

@@ -11,10 +11,10 @@ public class GroupID : MonoBehaviour, IComparable<GroupID>
 	public bool m_canBeUsedInE4Demo = false;
 
 	[Tooltip("Narrative thread to access when player acquires this")]
-	public CALRERANarrativeThread m_narrativeThreadUponAcquisition;
+	public TMCNarrativeThread m_narrativeThreadUponAcquisition;
 
 	[Tooltip("If empty, then play the next action in the thread. Otherwise, play this specific action")]
-	public CALRERANarrativeAction m_specificNarrativeActionUponAcquisition;
+	public TMCNarrativeAction m_specificNarrativeActionUponAcquisition;
 
 	[HideInInspector]
 	public static GroupID ThePlayerID = null;

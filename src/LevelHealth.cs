@@ -24,12 +24,12 @@ public class LevelHealth : PlaceableLevelObject
         return m_HealthValue;
     }
 
-    protected override GameObject PlayLayerSelectedFX(CALRERAUserContentPalette cp)
+    protected override GameObject PlayLayerSelectedFX(TMCUserContentPalette cp)
     {
         return FXManager.PlayEffect(gameObject, cp.m_healthLayerSelect.gameObject);
     }
 
-    protected override GameObject PlayLayerUnSelectedFX(CALRERAUserContentPalette cp)
+    protected override GameObject PlayLayerUnSelectedFX(TMCUserContentPalette cp)
     {
         return FXManager.PlayEffect(gameObject, cp.m_healthLayerUnselect.gameObject);
     }
@@ -44,15 +44,15 @@ public class LevelHealth : PlaceableLevelObject
 
         // Each consumption feeds the game's excitement value, whether or not the heal changed the
         // frobber's health.
-        CALRERAFinalShippingGame finalShippingGame = GlobalManagers.GetInstance().GetFinalShippingGame();
+        TMCFinalShippingGame finalShippingGame = GlobalManagers.GetInstance().GetFinalShippingGame();
         finalShippingGame.PassInExcitement(finalShippingGame.m_ExcitementValues.m_healthConsumed);
     }
 
-    protected override void OnGameStartDerived(CALRERAFinalShippingGame finalShippingGame)
+    protected override void OnGameStartDerived(TMCFinalShippingGame finalShippingGame)
     {    
     }
 
-    protected override void OnGameEndDerived(CALRERAFinalShippingGame finalShippingGame)
+    protected override void OnGameEndDerived(TMCFinalShippingGame finalShippingGame)
     {
     }
 

@@ -28,12 +28,12 @@ public class LevelMusicTrigger : PlaceableLevelObject
 	{
     }
 
-    protected override GameObject PlayLayerSelectedFX(CALRERAUserContentPalette cp)
+    protected override GameObject PlayLayerSelectedFX(TMCUserContentPalette cp)
     {
         return FXManager.PlayEffect(gameObject, cp.m_musicLayerSelect.gameObject);
     }
 
-    protected override GameObject PlayLayerUnSelectedFX(CALRERAUserContentPalette cp)
+    protected override GameObject PlayLayerUnSelectedFX(TMCUserContentPalette cp)
     {
         return FXManager.PlayEffect(gameObject, cp.m_musicLayerUnselect.gameObject);
     }
@@ -87,7 +87,7 @@ public class LevelMusicTrigger : PlaceableLevelObject
             // the music.
             if (m_gameInProgress)
             {
-                CALRERAFinalShippingGame game = managers.GetFinalShippingGame();
+                TMCFinalShippingGame game = managers.GetFinalShippingGame();
                 game.PassInExcitement(game.m_ExcitementValues.m_musicChanged);
             }
         }
@@ -112,14 +112,14 @@ public class LevelMusicTrigger : PlaceableLevelObject
         }
     }
 
-    protected override void OnGameStartDerived(CALRERAFinalShippingGame finalShippingGame)
+    protected override void OnGameStartDerived(TMCFinalShippingGame finalShippingGame)
     {
         m_gameInProgress = true;
         // Hidden during play so the trigger is invisible while still detecting touches.
         renderer.enabled = false;
     }
 
-    protected override void OnGameEndDerived(CALRERAFinalShippingGame finalShippingGame)
+    protected override void OnGameEndDerived(TMCFinalShippingGame finalShippingGame)
     {
         m_gameInProgress = false;
         renderer.enabled = true;

@@ -193,12 +193,12 @@ public class LevelSpawner : PlaceableLevelObject
         
     }    
 
-    protected override GameObject PlayLayerSelectedFX(CALRERAUserContentPalette cp)
+    protected override GameObject PlayLayerSelectedFX(TMCUserContentPalette cp)
     {
         return FXManager.PlayEffect(gameObject, cp.m_spawnerLayerSelect.gameObject);
     }
 
-    protected override GameObject PlayLayerUnSelectedFX(CALRERAUserContentPalette cp)
+    protected override GameObject PlayLayerUnSelectedFX(TMCUserContentPalette cp)
     {
         return FXManager.PlayEffect(gameObject, cp.m_spawnerLayerUnselect.gameObject);
     }
@@ -235,7 +235,7 @@ public class LevelSpawner : PlaceableLevelObject
     }
 
     // patrol functionality
-    protected override void OnGameStartDerived(CALRERAFinalShippingGame finalShippingGame)
+    protected override void OnGameStartDerived(TMCFinalShippingGame finalShippingGame)
     {        
 		// The snapshot must be taken before play changes the behaviors; OnGameEndDerived restores
 		// it.
@@ -248,7 +248,7 @@ public class LevelSpawner : PlaceableLevelObject
         m_associatedPatrol.HideReduxConnections();        
     }
 
-    protected override void OnGameEndDerived(CALRERAFinalShippingGame finalShippingGame)
+    protected override void OnGameEndDerived(TMCFinalShippingGame finalShippingGame)
     {
         // Abilities are cancelled before the teleport and brain reset so nothing in flight acts on
         // the restored state.
@@ -360,7 +360,7 @@ public class LevelSpawner : PlaceableLevelObject
 
         // Removal steps back one waypoint on an open loop; on a closed loop it only reopens the
         // loop.
-        if (CALRERAInputManager.IsAttemptingTileRemoval())
+        if (TMCInputManager.IsAttemptingTileRemoval())
         {
             // go back one, if we can            
             if (m_associatedPatrol.IsPatrolLoopOpen())
@@ -373,7 +373,7 @@ public class LevelSpawner : PlaceableLevelObject
                 OpenPatrolLoop();
             }
         }
-        else if (CALRERAInputManager.IsAttemptingTilePlacement())
+        else if (TMCInputManager.IsAttemptingTilePlacement())
         {
             // close the loop on this spawner, or add a new waypoint if far enough from the previous one
             if (this == targetedSpawner)
@@ -417,7 +417,7 @@ public class LevelSpawner : PlaceableLevelObject
                     // More than 2 waypoints are needed before the close-loop hint is shown.
                     if (m_associatedPatrol.m_waypoints.Count > 2)
                     {
-                        attemptLeftString = CALRERAStrings.REDUX_CLOSELOOP;
+                        attemptLeftString = TMCStrings.REDUX_CLOSELOOP;
                     }
                 }
                 else
@@ -425,7 +425,7 @@ public class LevelSpawner : PlaceableLevelObject
                     if (null != targetedSpawner)
                     {                        
                         m_selectedWaypoint.HideBeam();
-                        attemptLeftString = CALRERAStrings.REDUX_CHANGE + ' ' + CALRERAStrings.REDUX_PATROL;
+                        attemptLeftString = TMCStrings.REDUX_CHANGE + ' ' + TMCStrings.REDUX_PATROL;
                     }
                     else if (m_owningLayoutControl.TerrainCastForPlacement(out terrainCast))
                     {                        
@@ -435,7 +435,7 @@ public class LevelSpawner : PlaceableLevelObject
                         if (showConfirmAttempt)
                         {                            
                             m_selectedWaypoint.UpdateVisibleBeam(terrainCast.point);
-                            attemptLeftString = CALRERAStrings.REDUX_PLACE + ' ' + CALRERAStrings.REDUX_WAYPOINT;
+                            attemptLeftString = TMCStrings.REDUX_PLACE + ' ' + TMCStrings.REDUX_WAYPOINT;
                         }
                         else
                         {                            
@@ -452,11 +452,11 @@ public class LevelSpawner : PlaceableLevelObject
             {
                 if (this != targetedSpawner && null != targetedSpawner)
                 {                    
-                    attemptLeftString = CALRERAStrings.REDUX_CHANGE + ' ' + CALRERAStrings.REDUX_PATROL;
+                    attemptLeftString = TMCStrings.REDUX_CHANGE + ' ' + TMCStrings.REDUX_PATROL;
                 }
                 else if (m_owningLayoutControl.TerrainCastForPlacement(out terrainCast))
                 {                    
-                    attemptLeftString = CALRERAStrings.REDUX_PLACE + ' ' + CALRERAStrings.REDUX_WAYPOINT;
+                    attemptLeftString = TMCStrings.REDUX_PLACE + ' ' + TMCStrings.REDUX_WAYPOINT;
                 }
             }            
         }
@@ -465,11 +465,11 @@ public class LevelSpawner : PlaceableLevelObject
         // starting waypoint exists.
         if (!m_associatedPatrol.IsPatrolLoopOpen())
         {            
-            reticleText = CALRERAStrings.REDUX_OPENLOOP;
+            reticleText = TMCStrings.REDUX_OPENLOOP;
         }
         else if (m_associatedPatrol.m_waypoints.Count > 1)
         {            
-            reticleText = CALRERAStrings.REDUX_REMOVE + ' ' + CALRERAStrings.REDUX_LASTWAYPOINT;
+            reticleText = TMCStrings.REDUX_REMOVE + ' ' + TMCStrings.REDUX_LASTWAYPOINT;
         }
         m_owningLayoutControl.SetReticleHelpText(attemptLeftString, reticleText, string.Empty);        
     }

@@ -43,7 +43,7 @@ public class LevelTile : MonoBehaviour, SaveLoadComponentInterface
     public GameObject m_PreviewEffect = null;
 	GameObject m_curFX = null;
 	
-	public TileTheme m_tileTheme = null;
+	public TileTheme m_tileTheme;
 	public bool m_endCap = false;
 
 	void Awake()

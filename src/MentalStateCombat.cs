@@ -89,7 +89,7 @@ class MentalStateCombat : MentalState
     {
         BrainStimActionEnd actionEndStim = stim as BrainStimActionEnd;
 
-        AIActionInterval actionInterval = actionEndStim.m_actionData.m_actionInterval;
+        RangedFloat actionInterval = actionEndStim.m_actionData.m_actionInterval;
 
         m_timeUntilNextAttack = actionInterval.GetRandomValue();
         m_timeSinceLastAttack = 0f;

@@ -171,7 +171,7 @@ public class MentalSubProcessTrackMovingTarget : MentalSubProcess
 	{
 		// Sneaking is used while searching for ground near an unreachable target; flying bodies
 		// always run.
-		return ( m_targetIsPossiblyOffNavmesh && !m_canFly ? MovementSpeed.Sneaking : MovementSpeed.Running );
+		return ( m_targetIsPossiblyOffNavmesh && !m_canFly ? MovementSpeed.Walk : MovementSpeed.Run );
 	}
 	
 	public bool AllowTargetLockOn( Vector3 focusPoint )

@@ -9,10 +9,10 @@ public abstract class MovementData : MonoBehaviour, IComparable<MovementData>
 {
 
 	[Tooltip("Narrative thread to access when player acquires this")]
-	public CALRERANarrativeThread m_narrativeThreadUponAcquisition;
+	public TMCNarrativeThread m_narrativeThreadUponAcquisition;
 
 	[Tooltip("If empty, then play the next action in the thread. Otherwise, play this specific action")]
-	public CALRERANarrativeAction m_specificNarrativeActionUponAcquisition;
+	public TMCNarrativeAction m_specificNarrativeActionUponAcquisition;
 
 	[SerializeField] protected string m_movementName = "Movement Name";
 

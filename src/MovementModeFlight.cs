@@ -48,7 +48,7 @@ public class MovementModeFlight : MovementMode
 		{
 			if (!m_audioLoopInstance)
 			{
-				CALRERAConfigAudio config_audio = GlobalManagers.GetInstance().m_globalInfoComponent.m_audioConfigPrefab;
+				TMCConfigAudio config_audio = GlobalManagers.GetInstance().m_globalInfoComponent.m_audioConfigPrefab;
 				m_audioLoopInstance = SECTR_AudioSystem.Play(config_audio.m_flightLoopCue, m_owningBody.transform, Vector3.zero, true);
 			}
 		}

@@ -71,7 +71,7 @@ public class MovementModeHover : MovementMode
 		{
 			if (!m_audioLoopInstance)
 			{
-				CALRERAConfigAudio config_audio = GlobalManagers.GetInstance().m_globalInfoComponent.m_audioConfigPrefab;
+				TMCConfigAudio config_audio = GlobalManagers.GetInstance().m_globalInfoComponent.m_audioConfigPrefab;
 				m_audioLoopInstance = SECTR_AudioSystem.Play(config_audio.m_hoverLoopCue, m_owningBody.transform, Vector3.zero, true);
 			}
 		}

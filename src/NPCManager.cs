@@ -286,7 +286,7 @@ public class NPCManager
     /// less means no range limit. Range and line of sight are measured from broadcastCenter to each
     /// listener's head.
     /// </summary>
-    public void            BroadcastBrainStimToAllNPCs(BodyComponentNPC speakingCreatureBody, BrainStim stim, Vector3 broadcastCenter, float broadcastDistance, bool requireLineOfSight)
+    public void            BroadcastBrainStimToAllNPCs(BodyComponentNPC speakingCreatureBody, BrainStim stim, Vector3 broadcastCenter, float broadcastDistance = -1f, bool requireLineOfSight = false)
     {
         BehaviorComCreature rSelfBehavior = null;
         // The speaker's behavior counts as a group-think source only if the speaker is not itself

@@ -11,7 +11,7 @@ public class PlayerInput : MonoBehaviour
     PlayerGUI PlayerGuiVar;
     bool ViewingMap = false;
     public PlayerMap MapScript;
-    public PlayerInputMode m_PlayerInputType = PlayerInputMode.KeyboardMouse;
+    public PlayerInputMode m_PlayerInputType = PlayerInputMode.Player;
 
     // Use this for initialization
     void Start()
@@ -29,7 +29,7 @@ public class PlayerInput : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        if (CALRERAInputManager.IsButtonInputInhibited(null))
+        if (TMCInputManager.IsButtonInputInhibited(null))
         {
             return;
         }
@@ -53,8 +53,8 @@ public class PlayerInput : MonoBehaviour
         if (!InputEnabled || MindSpaceUIManager.IsInsideMindSpace(out mindSpaceFound) || MindSpaceUIManager.IsPresentingModalDialog())
             return;
 
-        bool menuEscape = CALRERAInputManager.IsAttemptingMenuExit();
-        bool menuMap = CALRERAInputManager.IsAttemptingMap();
+        bool menuEscape = TMCInputManager.IsAttemptingMenuExit();
+        bool menuMap = TMCInputManager.IsAttemptingMap();
    
         // While the map is open, map and exit inputs close it, and other inputs only matter if
         // they are a select.
@@ -65,7 +65,7 @@ public class PlayerInput : MonoBehaviour
                 this.MapScript.HideMap();
                 this.ViewingMap = false;
             }
-            else if (CALRERAInputManager.IsAttemptingMenuSelect())
+            else if (TMCInputManager.IsAttemptingMenuSelect())
             {
                 // The map stays open when the jump reports failure, so the player can pick another
                 // spot.

@@ -148,7 +148,7 @@ public class QuestionNote : MonoBehaviour
         }
 
         // NOTE: In the shipping game, only render text while placement is in progress
-        CALRERAFinalShippingGame designerGame = GlobalManagers.GetInstance().GetFinalShippingGame();
+        TMCFinalShippingGame designerGame = GlobalManagers.GetInstance().GetFinalShippingGame();
         if ((null != designerGame) && !designerGame.IsPlacementInProgress())
         {
             return;

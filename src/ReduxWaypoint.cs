@@ -112,7 +112,7 @@ public class ReduxWaypoint : MonoBehaviour {
         m_directionalLine.SetColors(kActivePatrolColor, kActivePatrolColor);
 
         const float beamWidth = 5.0f;
-        CALRERA_UtilityFX.UpdateVerticalArc(ref m_directionalLine, beamWidth, transform.position, endPoint, kLineVertexCount);
+        TMC_UtilityFX.UpdateVerticalArc(ref m_directionalLine, beamWidth, transform.position, endPoint, kLineVertexCount);
         m_directionalLine.enabled = true;
     }
 

@@ -921,7 +921,7 @@ public class SaveLoadManager
 
 	public delegate void SaveCompleteDelegate();
 
-	public bool InitiateSave( bool doSceneSave, bool optionalSave, SaveCompleteDelegate saveCompleteDelegate )
+	public bool InitiateSave( bool doSceneSave = true, bool optionalSave = false, SaveCompleteDelegate saveCompleteDelegate = null )
 	{
 		float ignore;
 		// An optional save is refused while anything is queued, pending or running. A non-optional

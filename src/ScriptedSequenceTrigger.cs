@@ -397,7 +397,7 @@ public class ScriptedSequenceTrigger : MonoBehaviour, SaveLoadComponentInterface
         }
     }
 
-    public void RunSequence(bool useRealtime)
+    public void RunSequence(bool useRealtime = false)
     {
         // The realtime flag is stored even when triggering is refused.
         m_useRealtime = useRealtime;

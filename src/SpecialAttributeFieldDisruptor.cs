@@ -134,7 +134,7 @@ public class SpecialAttributeFieldDisruptor : SpecialAttribute
 			m_disruptorLoopAudioInstance.Stop(false);
 		}
 
-		CALRERAConfigAudio config_audio = GlobalManagers.GetInstance().m_globalInfoComponent.m_audioConfigPrefab;
+		TMCConfigAudio config_audio = GlobalManagers.GetInstance().m_globalInfoComponent.m_audioConfigPrefab;
 		SECTR_AudioSystem.Play(config_audio.m_fieldDisruptorStartCue, m_owningBodyNPC.transform, Vector3.zero, false);
 		m_disruptorLoopAudioInstance = SECTR_AudioSystem.Play(config_audio.m_fieldDisruptorLoopCue, m_owningBodyNPC.transform, Vector3.zero, true);
 	}
@@ -171,7 +171,7 @@ public class SpecialAttributeFieldDisruptor : SpecialAttribute
 			m_disruptorLoopAudioInstance.Stop(false);
 		}
 
-		CALRERAConfigAudio config_audio = GlobalManagers.GetInstance().m_globalInfoComponent.m_audioConfigPrefab;
+		TMCConfigAudio config_audio = GlobalManagers.GetInstance().m_globalInfoComponent.m_audioConfigPrefab;
 		SECTR_AudioSystem.Play(config_audio.m_fieldDisruptorStopCue, m_owningBodyNPC.transform, Vector3.zero, false);
 	}
 

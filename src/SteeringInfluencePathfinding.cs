@@ -51,7 +51,7 @@ public class SteeringInfluencePathfinding : SteeringInfluence
 	private float m_stuckTimer;
 	private bool m_stuckOnGeo;
 
-	private CALRERANavGridQuery m_navGridQuery;
+	private TMCNavGridQuery m_navGridQuery;
 
 	private Vector3 m_movementIntentionWorldSpace = Vector3.zero;
 
@@ -77,7 +77,7 @@ public class SteeringInfluencePathfinding : SteeringInfluence
 
 	protected override void InitSteeringInfluenceDerived()
 	{
-		m_navGridQuery = new CALRERANavGridQuery(NavGridCompletionCallback);
+		m_navGridQuery = new TMCNavGridQuery(NavGridCompletionCallback);
 
 		//grab references
 		m_rAStarSeeker = UtilityMethods.EnsureComponent<Seeker>(m_owningBrain.gameObject);
@@ -801,7 +801,7 @@ public class SteeringInfluencePathfinding : SteeringInfluence
 		}
 	}
 
-	private void NavGridCompletionCallback(CALRERANavGridQuery.PathfindQueryState queryState, List<Vector3> pathResult)
+	private void NavGridCompletionCallback(TMCNavGridQuery.PathfindQueryState queryState, List<Vector3> pathResult)
 	{
 		// A grid answer replaces any A* path still held, so that claim is released here too.
 		if(m_calculatedPath != null)

@@ -245,7 +245,7 @@ internal class TMCBoundUIComboBox<T> : TMCBoundUIInterface<T>, TMCNavigationEate
         }
 
         TMCUINavigationDirection navDirection;
-        if (!TMCInputManager.IsAttemptingAnyMenuDirection(out navDirection, loop:false, curObject:m_owningScreen))
+        if (!TMCInputManager.IsAttemptingAnyMenuDirection(out navDirection, allowAnalogStickInput:false, queryingInputEater:m_owningScreen))
         {
             // No direction this frame still counts as handled so default navigation does not move
             // focus away.

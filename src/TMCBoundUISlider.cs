@@ -120,7 +120,7 @@ internal class TMCBoundUISlider : TMCBoundUIInterface<float>, TMCNavigationEater
         }
 
         TMCUINavigationDirection navDirection;
-        if (!TMCInputManager.IsAttemptingAnyMenuDirection(out navDirection, loop:false, curObject:m_owningScreen))
+        if (!TMCInputManager.IsAttemptingAnyMenuDirection(out navDirection, allowAnalogStickInput:false, queryingInputEater:m_owningScreen))
         {
             return true;
         }

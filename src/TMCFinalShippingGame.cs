@@ -585,7 +585,7 @@ public class TMCFinalShippingGame : MonoBehaviour, TMCBrainEventListener
 
         // An interest level of exactly 0 is Numb, any value above 0 up to 0.5 is Old, and anything
         // above 0.5 is Normal. Each level picks the colour and suffix of the feedback text.
-        ProInterestLevel proInterest = (interestLevel <= .5f) ? (interestLevel == 0 ? ProInterestLevel.Numb : ProInterestLevel.Old) : ProInterestLevel.Normal;
+        ProInterestLevel proInterest = (interestLevel <= .5f) ? (interestLevel == 0 ? ProInterestLevel.Numb : ProInterestLevel.Old) : ProInterestLevel.Excited;
 
         string message = excitement.m_localizedLabel;
         string displayMessage = proInterest == ProInterestLevel.Numb ? "<color=red>" + message + m_numb + "</color>" :

@@ -171,7 +171,7 @@ public class TMCInputManager {
 	// A time in seconds that input is inhibited for some standard delay
 	// necessary when we don't want to accept input during some transition, but
 	// want to be prepared to accept it quickly after.
-	public static void InhibitInput( float duration, bool allowLookAndMovement ) {		
+	public static void InhibitInput( float duration = 0.25f, bool allowLookAndMovement = false ) {		
 		// This overwrites any remaining time rather than extending it, so a shorter call can cut a
 		// longer pending delay.
 		s_inputInhibitionTimer = duration;
@@ -400,7 +400,7 @@ public class TMCInputManager {
 	/// so check the return value before using it. Stick and d-pad are scanned in enum order before
 	/// the arrow keys, so the lowest direction index wins when several are active.
 	/// </summary>
-	public static bool IsAttemptingAnyMenuDirection( out TMCUINavigationDirection inputDirection, bool allowAnalogStickInput, TMCInputEaterInterface queryingInputEater = null ) {
+	public static bool IsAttemptingAnyMenuDirection( out TMCUINavigationDirection inputDirection, bool allowAnalogStickInput = false, TMCInputEaterInterface queryingInputEater = null ) {
 		if ( IsButtonInputInhibited( queryingInputEater ) ) {
 			inputDirection = TMCUINavigationDirection.Down;
 			return false;
@@ -768,7 +768,7 @@ public class TMCInputManager {
 	private static Stack< TMCInputEaterInterface > s_inputStack = new Stack< TMCInputEaterInterface >( );
 
 	public static bool UpdateNavigationInputForUI( Selectable defaultNavigatedButton,
-												   TMCInputEaterInterface queryingInputEater ) {
+												   TMCInputEaterInterface queryingInputEater = null ) {
 		// Check for most recent intention to jump up, down, left, right, and if so, look at how
 		// the gameobject the EventSystem says is currently selected expresses its up, down,
 		// left, and right jump intentions.  Actual navigation can be inhibited due to special

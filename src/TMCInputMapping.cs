@@ -296,7 +296,7 @@ public class TMCInputMapping
 		return b.ToString();
 	}
 	
-	public string GetInputName(bool usingMouseAndKeyboard, bool useButtonSymbol)
+	public string GetInputName(bool usingMouseAndKeyboard, bool useButtonSymbol = false)
 	{
 		if(usingMouseAndKeyboard)
 		{

@@ -123,9 +123,9 @@ public class TMCNarrativeThreadManager
 	public bool PlayNarrativeAction(
 		TMCNarrativeThread narrativeThreadPrefab,
 		TMCNarrativeAction narrativeAction,
-		GameObject sourceObject,
-		EffectiveStartDelegate effectiveStartDelegate,
-		TMCNarrativeAction.CompletionDelegate completionDelegate)
+		GameObject sourceObject = null,
+		EffectiveStartDelegate effectiveStartDelegate = null,
+		TMCNarrativeAction.CompletionDelegate completionDelegate = null)
 	{
 		// A null action still fires the completion delegate, passing null, so callers waiting on
 		// completion are not left hanging.

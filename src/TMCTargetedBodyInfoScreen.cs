@@ -115,9 +115,9 @@ class TMCTargetedBodyInfoScreen : TMCScreen
         BodyComponentNPC bodyComponentNPC = targetedBody as BodyComponentNPC;
         if (null != bodyComponentNPC)
         {
-            behaviorThing = bodyComponentNPC.GetBehaviorCapabilities(bodyAlreadyInitted: true) as BehaviorComCreature;
+            behaviorThing = bodyComponentNPC.GetBehaviorCapabilities(bUseGroupThink: true) as BehaviorComCreature;
             TMCAllegiance draggableAllegiance = behaviorThing.DetermineAllegianceToHero();
-            Options options = GlobalManagers.GetInstance().m_options;
+            TMCOptions options = GlobalManagers.GetInstance().m_options;
             bool colorBlindMode = options.m_colorBlindMode;
 
             switch (draggableAllegiance)

@@ -433,7 +433,7 @@ public class TMCVOManager
     /// <param name="parentTransform">Transform to attach the audio to (for positional and animationary concerns)</param>
     /// <param name="startDelay">Play audio after a supplied <typeparamref name="float"/> value has elapsed</param>
     /// <param name="GlowType">Controls the condition for a supplied <see cref="SECTR_AudioCue"/>glowing Old Pro's eyes in time with the playback.</param>
-    public static void PlayAudioCueImmediate(SECTR_AudioCue PassedCue, Transform parentTransform, float startDelay, GlowAudio GlowType, List<TMCSubtitleEntry> subtitleEntries, EffectiveStartDelegate onPlayDelegate)
+    public static void PlayAudioCueImmediate(SECTR_AudioCue PassedCue, Transform parentTransform, float startDelay, GlowAudio GlowType, List<TMCSubtitleEntry> subtitleEntries = null, EffectiveStartDelegate onPlayDelegate = null)
     {
         // verify the inputs
         if (null == PassedCue)
@@ -486,7 +486,7 @@ public class TMCVOManager
     /// <param name="parentTransform">Transform to attach the audio to (for positional and animationary concerns)</param>
     /// <param name="startDelay">Play audio after a supplied <typeparamref name="float"/> value has elapsed</param>
     /// <param name="GlowType">Controls the condition for a supplied <see cref="SECTR_AudioCue"/>glowing Old Pro's eyes in time with the playback.</param>
-    public static void PlayAudioCue(SECTR_AudioCue passedCue, Transform parentTransform, float startDelay, GlowAudio GlowType, List<TMCSubtitleEntry> subtitleEntries, EffectiveStartDelegate onPlayDelegate)
+    public static void PlayAudioCue(SECTR_AudioCue passedCue, Transform parentTransform, float startDelay, GlowAudio GlowType, List<TMCSubtitleEntry> subtitleEntries = null, EffectiveStartDelegate onPlayDelegate = null)
     {
         // verify the inputs
         if (null == passedCue)
@@ -532,7 +532,7 @@ public class TMCVOManager
     /// </summary>
     /// <returns><c>true</c> if any of the <see cref="TMCManagedVOChannel"/> objects contain inprogress vo; otherwise, <c>false</c>.</returns>
     /// <param name="pausedCountsAsInprogress">If set to <c>true</c>, paused counts as inprogress.</param>
-    public bool IsAnyVOInProgress(bool pausedCountsAsInprogress)
+    public bool IsAnyVOInProgress(bool pausedCountsAsInprogress = true)
     {
         // While the app is paused, this reports VO in progress so waiting callers don't go on
         // during the pause.

@@ -365,7 +365,7 @@ public class TutorialManager
 	/// Returns true when the tutorial was presented, whether by voice, popup or dialog, and false
 	/// when it was refused, unknown, unlock-only, or when the final shipping game object exists.
 	/// </summary>
-	public bool AttemptTutorialPresentation(TutorialEnum tutorialID, EffectiveStartDelegate effectiveStartDelegate, TMCNarrativeAction.CompletionDelegate completionDelegate)
+	public bool AttemptTutorialPresentation(TutorialEnum tutorialID, EffectiveStartDelegate effectiveStartDelegate = null, TMCNarrativeAction.CompletionDelegate completionDelegate = null)
 	{
 		GlobalManagers globalManagers = GlobalManagers.GetInstance();
 		if (null != globalManagers.GetFinalShippingGame())

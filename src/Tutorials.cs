@@ -51,7 +51,7 @@ public class TMCTutorial : MC_GUIGenericButtonListenerInterface
 		return UtilityMethods.GetOptionallyLocalizedString(m_tutorialTitle);
 	}
 
-	public string GetTutorialText(bool forReference)
+	public string GetTutorialText(bool forReference = false)
 	{
 		string text = string.Empty;
 		if (forReference && m_altReferenceText.Length > 0)

@@ -4,7 +4,7 @@ using UnityEngine;
 
 using Pathfinding;
 
-public class UtilityMethods
+public static class UtilityMethods
 {
 	private static RaycastHit s_dummyRaycastHit = new RaycastHit();
 
@@ -644,7 +644,7 @@ public class UtilityMethods
 
 
 	//---------------------------------------------------------------------------
-	public static T EnsureComponent<T>(GameObject rOwningObject) where T : Component
+	public static T EnsureComponent<T>(this GameObject rOwningObject) where T : Component
 	{
 		// Because of the null check, an existing component is reused and a second one is never
 		// added.
@@ -1431,7 +1431,7 @@ public class UtilityMethods
 
 
 	//---------------------------------------------------------------------------
-	public static void Log(string logMsg, GameObject contextObject)
+	public static void Log(string logMsg, GameObject contextObject = null)
 	{
 		// All of these log helpers do nothing unless debugging is enabled, including Assert and
 		// Error, so they must never carry behaviour.
@@ -1459,7 +1459,7 @@ public class UtilityMethods
 
 
 	//---------------------------------------------------------------------------
-	public static void Warn(bool bTest, string warnMsg, GameObject contextObject)
+	public static void Warn(bool bTest, string warnMsg, GameObject contextObject = null)
 	{
 		if(!DebugConsoleScript.IsDebuggingEnabled())
 			return;
@@ -1475,7 +1475,7 @@ public class UtilityMethods
 
 
 	//---------------------------------------------------------------------------
-	public static void Assert(bool bTest, string assertMsg, GameObject contextObject)
+	public static void Assert(bool bTest, string assertMsg, GameObject contextObject = null)
 	{
 		if(!DebugConsoleScript.IsDebuggingEnabled())
 			return;
@@ -1491,7 +1491,7 @@ public class UtilityMethods
 
 
 	//---------------------------------------------------------------------------
-	public static void Error(string errorMsg, GameObject contextObject)
+	public static void Error(string errorMsg, GameObject contextObject = null)
 	{
 		if(!DebugConsoleScript.IsDebuggingEnabled())
 			return;
@@ -1630,7 +1630,7 @@ public class UtilityMethods
 
 
 	//---------------------------------------------------------------------------
-	public static T GetComponentAmongstFirstLevelChildren<T>(Transform root) where T : Behaviour // Used for searching the instantiated children of a spawn point.
+	public static T GetComponentAmongstFirstLevelChildren<T>(this Transform root) where T : Behaviour // Used for searching the instantiated children of a spawn point.
 	{
 		int childCount = root.childCount;
 		for(int i = 0; i < childCount; i ++)
@@ -1651,7 +1651,7 @@ public class UtilityMethods
 
 
 	//---------------------------------------------------------------------------
-	public static Transform FindInChildren(Transform parent, string name) 
+	public static Transform FindInChildren(this Transform parent, string name) 
 	{		
 		int num = parent.childCount;
 		

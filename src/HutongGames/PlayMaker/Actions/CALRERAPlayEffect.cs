@@ -4,7 +4,7 @@ namespace HutongGames.PlayMaker.Actions
 {
     [ActionCategory( "CALRERAGameplay" )]
     [Tooltip( "Play Effect on a target object" )]
-    public class CALRERAPlayEffect : CALRERASingleShotPlaymakerAction
+    public class CALRERAPlayEffect : TMCSingleShotPlaymakerAction
     {
         [RequiredField]
         [Tooltip( "Who to play effect on" )]

@@ -4,7 +4,7 @@ namespace HutongGames.PlayMaker.Actions
 {
     [Tooltip( "Place an AI in a scripted Animation" )]
     [ActionCategory( "CALRERAGameplay" )]
-    public class CALRERAScriptedAnim : CALRERASingleShotPlaymakerAction
+    public class CALRERAScriptedAnim : TMCSingleShotPlaymakerAction
     {
         [CheckForComponent( typeof( BodyComponent ) )]
         [RequiredField]

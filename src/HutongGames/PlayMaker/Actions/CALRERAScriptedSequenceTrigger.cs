@@ -4,7 +4,7 @@ namespace HutongGames.PlayMaker.Actions
 {
     [ActionCategory( "CALRERAGameplay" )]
     [Tooltip( "Play a scripted sequence" )]
-    public class CALRERAScriptedSequenceTrigger : CALRERASingleShotPlaymakerAction
+    public class CALRERAScriptedSequenceTrigger : TMCSingleShotPlaymakerAction
     {
         [RequiredField]
         public global::ScriptedSequenceTrigger      ScriptedSequence    =   null;

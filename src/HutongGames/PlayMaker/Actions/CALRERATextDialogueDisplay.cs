@@ -4,7 +4,7 @@ namespace HutongGames.PlayMaker.Actions
 {
     [Tooltip( "Show dialogue in text box" )]
     [ActionCategory( "CALRERAGameplay" )]
-    public class CALRERATextDialogueDisplay : CALRERASingleShotPlaymakerAction
+    public class CALRERATextDialogueDisplay : TMCSingleShotPlaymakerAction
     {
         [RequiredField]
         [Tooltip( "text to write" )]

@@ -4,7 +4,7 @@ namespace HutongGames.PlayMaker.Actions
 {
     [ActionCategory("CALRERAGameplay")]
     [Tooltip( "Disable/Enable Mindspace Input" )]
-    public class CALRERAToggleMindspaceInput : CALRERASingleShotPlaymakerAction
+    public class CALRERAToggleMindspaceInput : TMCSingleShotPlaymakerAction
     {
         [Tooltip( "Enables if set to false" )]
         public bool DisableMindspaceInput;

@@ -4,16 +4,16 @@ namespace HutongGames.PlayMaker.Actions
 {
     [Tooltip( "Trigger an action within a narrative thread" )]
     [ActionCategory( "CALRERAGameplay" )]
-    public class CALRERATriggerNarrativeThread : CALRERASingleShotPlaymakerAction
+    public class CALRERATriggerNarrativeThread : TMCSingleShotPlaymakerAction
     {
         [RequiredField]
         [SerializeField]
         [Tooltip( "Narrative thread to trigger" )]
-        public CALRERANarrativeThread   m_narrativeThreadReference;
+        public TMCNarrativeThread   m_narrativeThreadReference;
 
         [SerializeField]
         [Tooltip( "If empty, then play the next action in the thread. Otherwise, play this specific action" )]
-        public CALRERANarrativeAction   m_specificNarrativeAction;
+        public TMCNarrativeAction   m_specificNarrativeAction;
 
         protected override void DoSingleShotResetDerived()
         {
@@ -29,7 +29,7 @@ namespace HutongGames.PlayMaker.Actions
             GlobalManagers globalManagers = GlobalManagers.GetInstance();
             // A specific action takes priority over the thread's next unplayed one. The thread
             // reference is passed on in both cases.
-            CALRERANarrativeAction actionToPlay = m_specificNarrativeAction;
+            TMCNarrativeAction actionToPlay = m_specificNarrativeAction;
 
             // Load the next track whose flag is not set if an action is not specified.
             if ( null == actionToPlay ) { actionToPlay = globalManagers.m_narrativeThreadManager.GetNextUnplayedActionPrefab( m_narrativeThreadReference ); }

@@ -4,7 +4,7 @@ namespace HutongGames.PlayMaker.Actions
 {
     [ActionCategory( "CALRERAGameplay" )]
     [Tooltip( "Trigger a tutorial" )]
-    public class CALRERATriggerTutorial : CALRERASingleShotPlaymakerAction
+    public class CALRERATriggerTutorial : TMCSingleShotPlaymakerAction
     {
         [RequiredField]
         [Tooltip( "Tutorial to Trigger" )]

@@ -4,7 +4,7 @@ namespace HutongGames.PlayMaker.Actions
 {
     [ActionCategory( "CALRERAGameplay" )]
     [Tooltip( "Set the player's current goal" )]
-    public class CALRERAUpdateGoal : CALRERASingleShotPlaymakerAction
+    public class CALRERAUpdateGoal : TMCSingleShotPlaymakerAction
     {
         [RequiredField]
         [Tooltip( "new Player Goal" )]

@@ -43,7 +43,7 @@ namespace HutongGames.PlayMaker.Actions
 		/// <summary>
 		/// Called from outside the FSM; it only starts the countdown, and OnUpdate sends the event.
 		/// </summary>
-		public void TriggerBodyEvent(PlaymakerBodyEventType bodyEventType, BodyComponent body)
+		public void TriggerBodyEvent(PlaymakerBodyEventType bodyEventType, BodyComponent body = null)
 		{
 			if(m_TriggerOnce && m_hasBeenTriggered)
 			{

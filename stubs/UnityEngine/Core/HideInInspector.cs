@@ -1,0 +1,10 @@
+// Stand-in for the Unity engine: the HideInInspector attribute (an editor hint).
+using System;
+
+namespace UnityEngine
+{
+    [AttributeUsage(AttributeTargets.Field)]
+    public sealed class HideInInspector : Attribute
+    {
+    }
+}

@@ -1,0 +1,10 @@
+// Stand-in for the Unity engine: PointerEventData, the data of a pointer event.
+namespace UnityEngine.EventSystems
+{
+    public class PointerEventData : BaseEventData
+    {
+        public PointerEventData(EventSystem eventSystem) : base(eventSystem)
+        {
+        }
+    }
+}

@@ -1,0 +1,15 @@
+// Stand-in for the Unity engine: PhysicMaterial, known by its name.
+namespace UnityEngine
+{
+    public class PhysicMaterial : Object
+    {
+        public PhysicMaterial()
+        {
+        }
+
+        public PhysicMaterial(string name)
+        {
+            this.name = name;
+        }
+    }
+}

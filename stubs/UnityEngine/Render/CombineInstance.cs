@@ -1,0 +1,12 @@
+// Stand-in for the Unity engine: CombineInstance (one mesh and its matrix for Mesh.CombineMeshes).
+namespace UnityEngine
+{
+    public struct CombineInstance
+    {
+        public Mesh mesh { get; set; }
+
+        public int subMeshIndex { get; set; }
+
+        public Matrix4x4 transform { get; set; }
+    }
+}

@@ -29,16 +29,59 @@ namespace InControl
             return control;
         }
 
-        public InputControl Action1 { get { return GetControl(InputControlType.Action1); } }
-        public InputControl Action2 { get { return GetControl(InputControlType.Action2); } }
-        public InputControl LeftTrigger { get { return GetControl(InputControlType.LeftTrigger); } }
-        public InputControl RightTrigger { get { return GetControl(InputControlType.RightTrigger); } }
-        public InputControl RightBumper { get { return GetControl(InputControlType.RightBumper); } }
-        public InputControl LeftStickX { get { return GetControl(InputControlType.LeftStickX); } }
-        public InputControl LeftStickY { get { return GetControl(InputControlType.LeftStickY); } }
-        public InputControl RightStickX { get { return GetControl(InputControlType.RightStickX); } }
-        public InputControl RightStickY { get { return GetControl(InputControlType.RightStickY); } }
-        public InputControl DPadX { get { return GetControl(InputControlType.DPadX); } }
-        public InputControl DPadY { get { return GetControl(InputControlType.DPadY); } }
+        public InputControl Action1
+        {
+            get { return GetControl(InputControlType.Action1); }
+        }
+
+        public InputControl Action2
+        {
+            get { return GetControl(InputControlType.Action2); }
+        }
+
+        public InputControl LeftTrigger
+        {
+            get { return GetControl(InputControlType.LeftTrigger); }
+        }
+
+        public InputControl RightTrigger
+        {
+            get { return GetControl(InputControlType.RightTrigger); }
+        }
+
+        public InputControl RightBumper
+        {
+            get { return GetControl(InputControlType.RightBumper); }
+        }
+
+        public InputControl LeftStickX
+        {
+            get { return GetControl(InputControlType.LeftStickX); }
+        }
+
+        public InputControl LeftStickY
+        {
+            get { return GetControl(InputControlType.LeftStickY); }
+        }
+
+        public InputControl RightStickX
+        {
+            get { return GetControl(InputControlType.RightStickX); }
+        }
+
+        public InputControl RightStickY
+        {
+            get { return GetControl(InputControlType.RightStickY); }
+        }
+
+        public InputControl DPadX
+        {
+            get { return GetControl(InputControlType.DPadX); }
+        }
+
+        public InputControl DPadY
+        {
+            get { return GetControl(InputControlType.DPadY); }
+        }
     }
 }

@@ -59,6 +59,13 @@ namespace UnityEngine
         /// <summary>Makes template an asset (never active, no script calls) that Resources.Load(path) returns.</summary>
         public static void RegisterResource(string path, Object template)
         {
+            MakeAsset(template);
+            s_resources[path] = template;
+        }
+
+        /// <summary>Makes template a prefab asset (never active, no script calls), as scene fields reference them.</summary>
+        public static T MakeAsset<T>(T template) where T : Object
+        {
             GameObject go = template as GameObject ?? (template as Component)?.m_gameObject;
             if (go != null)
             {
@@ -73,7 +80,7 @@ namespace UnityEngine
                 }
                 s_objects.RemoveAll(o => o.m_asset);
             }
-            s_resources[path] = template;
+            return template;
         }
 
         /// <summary>Sends OnApplicationFocus(focused) and OnApplicationPause(!focused) to all scripts.</summary>
@@ -123,6 +130,8 @@ namespace UnityEngine
             Time.frameCount = 0;
             Time.timeScale = 1f;
             Application.loadedLevelName = "";
+            InputFeed.Reset();
+            Physics.Reset();
         }
 
         public static void RunFrame()

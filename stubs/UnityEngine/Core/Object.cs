@@ -191,7 +191,11 @@ namespace UnityEngine
             }
             if (t.IsSerializable && !(v is Delegate) && t.Namespace != "System" && t.Namespace?.StartsWith("System.") != true)
             {
-                object copy = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(v, null);
+                // A fresh instance as the serialiser makes it (its initialisers run), so fields that are
+                // not copied get their own values instead of sharing the original's.
+                object copy = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                    ? Activator.CreateInstance(t, true)
+                    : typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(v, null);
                 CopyFields(v, copy, map, depth + 1);
                 return copy;
             }

@@ -1,0 +1,239 @@
+using System;
+using System.Reflection;
+using UnityEngine;
+
+/// <summary>
+/// What Unity would load from the game's scenes and Resources, as plain objects with blank
+/// placeholders for art: only the objects, components, children and field values that the
+/// scripts look up. Tests place each job's own content on top of these.
+/// </summary>
+public static partial class GameScenes
+{
+    public const string kFirstScene = "Utility-EntryMap";
+
+    public static readonly string[] kScenes =
+    {
+        "Utility-EntryMap", "0-TitleScreen", "1-IntroScene", "2-OverWorld", "3-DemoScene", "4-TheVoid",
+        "5-MenuScreenRedux", "Utility-ContinueHoldingPen", "Utility-PlayerHoldingPen",
+    };
+
+    /// <summary>The audio bus tree, an asset shared by every scene's audio system.</summary>
+    static SECTR_AudioBus s_masterBus;
+
+    public static void Register()
+    {
+        s_masterBus = Bus("Master", null);
+        Bus("FX", s_masterBus);
+        Bus("Ambience", s_masterBus);
+        Bus("TMCMusic", s_masterBus);
+        Bus("ScriptedAudio", s_masterBus);
+        SECTR_AudioBus voParent = Bus("VO_Parent", s_masterBus);
+        Bus("VO", voParent);
+        Bus("OldPro", voParent);
+        EngineHost.RegisterResource("GlobalInfo", MakeGlobalInfo());
+        foreach (string path in new[] { "Materials/CodeSnipsCorrupt", "Materials/TeleportBeam", "Materials/LowRes" })
+        {
+            EngineHost.RegisterResource(path, new Material(Shader.Find("Placeholder")));
+        }
+        foreach (string path in new[] { "Textures/DigitalMask_MASK", "Textures/TeleportDissolve_MASK" })
+        {
+            EngineHost.RegisterResource(path, new Texture2D(1, 1));
+        }
+        EngineHost.RegisterResource("Fonts/dlxfont", new Font());
+        foreach (string path in new[] { "Prefabs/FX/TeleportCreatureWarmUp", "Prefabs/FX/TeleportCreatureTeleport", "Prefabs/FX/TeleportCreatureCoolDown",
+            "Prefabs/FX/BloodHit", "Prefabs/FX/ParasiteSplat", "Prefabs/FX/Mindspace_Switch", "Prefabs/FX/Mindspace_Switch_Minor",
+            "Prefabs/FX/Mindspace_BehaviorReward", "Prefabs/MindSpace/MoreArrow_UI" })
+        {
+            EngineHost.RegisterResource(path, new GameObject(path.Substring(path.LastIndexOf('/') + 1)));
+        }
+        foreach (string scene in kScenes)
+        {
+            string name = scene;
+            EngineHost.RegisterScene(name, () => BuildScene(name));
+        }
+    }
+
+    static void BuildScene(string name)
+    {
+        BuildPlayerRig();
+        if (name == "Utility-EntryMap")
+        {
+            new GameObject("EntryMap").AddComponent<EntryMap>();
+        }
+    }
+
+    /// <summary>The objects every scene holds for the player: body, brain, camera, hands, listener.</summary>
+    public static GameObject BuildPlayerRig()
+    {
+        GameObject player = Placeholder(new GameObject("Player"));
+        player.tag = "Player";
+        player.layer = LayerMask.NameToLayer("Player");
+        player.AddComponent<CharacterController>();
+        BodyComponentPlayer body = player.AddComponent<BodyComponentPlayer>();
+        object throwing = GetField(body, "m_playerBodyStateThrowing");
+        SetField(throwing, "m_throwGuideBeam", Prefab<LineRenderer>("ThrowGuideBeam"));
+        SetField(throwing, "m_throwGuideTarget", Prefab<MeshRenderer>("ThrowGuideTarget").gameObject);
+        player.AddComponent<BrainComponentPlayer>();
+        player.AddComponent<PlayerObjectScript>();
+        FillArt(body);
+
+        GameObject camera = Child(player, "MainCamera");
+        camera.tag = "MainCamera";
+        camera.AddComponent<Camera>();
+        PlayerFunctions functions = camera.AddComponent<PlayerFunctions>();
+        functions.m_RingSprayPrevisPrefab = Prefab<Transform>("RingSprayPrevis").gameObject;
+        functions.m_ApplePlacementPrevisPrefab = Prefab<Transform>("ApplePlacementPrevis").gameObject;
+        camera.AddComponent<PlayerInput>();
+        camera.AddComponent<MC_GUIInput>();
+        foreach (string name in new[] { "GhostCam", "DepthCam", "TransGhostCam", "BloodCam" })
+        {
+            Child(camera, name).AddComponent<Camera>();
+        }
+        camera.transform.FindChild("GhostCam").gameObject.AddComponent<EdgeDetectWhiteC>();
+        camera.AddComponent<GhostScriptC>();
+        camera.AddComponent<BloodLineC>();
+        camera.AddComponent<Vignetting>();
+        camera.AddComponent<TeleportMotionBlur>();
+        GameObject hands = Child(camera, "HandsBase");
+        hands.tag = "Hands";
+        Child(hands, "Line04").AddComponent<SkinnedMeshRenderer>().sharedMaterial = new Material(Shader.Find("Hands"));
+
+        new GameObject("Player_Listener");
+        FillArt(new GameObject("OldProGlowObject").AddComponent<OldProEyeGlowScript>());
+        GameObject mindSpace = new GameObject("MindSpaceScene");
+        foreach (string name in new[] { "WaveForm", "MindSpaceTextMark", "MindSpaceRightWall", "MindSpaceStatsMark", "Cursor",
+            "Corrupted_LogElements", "Corrupted_StatElements", "CodeParent", "CorruptedCodeParent", "MindSpacePlayer" })
+        {
+            Child(mindSpace, name);
+        }
+        Child(mindSpace, "RenderScreen").AddComponent<MeshRenderer>();
+        Child(mindSpace, "BlackRoom").AddComponent<MeshRenderer>();
+        new GameObject("SECTR Audio").AddComponent<SECTR_AudioSystem>().MasterBus = s_masterBus;
+        new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
+        return player;
+    }
+
+    static SECTR_AudioBus Bus(string name, SECTR_AudioBus parent)
+    {
+        SECTR_AudioBus bus = new SECTR_AudioBus();
+        bus.name = name;
+        bus.Parent = parent;
+        return bus;
+    }
+
+    public static GameObject Child(GameObject parent, string name)
+    {
+        GameObject go = new GameObject(name);
+        go.transform.parent = parent.transform;
+        go.transform.localPosition = Vector3.zero;
+        return go;
+    }
+
+    /// <summary>Blank art: a unit cube mesh with a plain material.</summary>
+    public static GameObject Placeholder(GameObject go)
+    {
+        Mesh mesh = new Mesh();
+        Vector3[] v = new Vector3[8];
+        for (int i = 0; i < 8; i++)
+        {
+            v[i] = new Vector3((i & 1) - 0.5f, ((i >> 1) & 1) - 0.5f, ((i >> 2) & 1) - 0.5f);
+        }
+        mesh.vertices = v;
+        mesh.triangles = new[] { 0, 2, 1, 1, 2, 3, 4, 5, 6, 5, 7, 6, 0, 1, 4, 1, 5, 4, 2, 6, 3, 3, 6, 7, 0, 4, 2, 2, 4, 6, 1, 3, 5, 3, 7, 5 };
+        go.AddComponent<MeshFilter>().sharedMesh = mesh;
+        go.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Placeholder"));
+        return go;
+    }
+
+    static GameObject MakeGlobalInfo()
+    {
+        GameObject go = new GameObject("GlobalInfo");
+        GlobalInfoComponent info = go.AddComponent<GlobalInfoComponent>();
+        info.m_audioConfigPrefab = Prefab<TMCConfigAudio>("ConfigAudio");
+        info.m_abilitiesConfigPrefab = Prefab<TMCConfigAbilities>("ConfigAbilities");
+        info.m_worldConfigPrefab = Prefab<TMCConfigWorld>("ConfigWorld");
+        SetField(info, "m_localizationPrefab", Prefab<I2.Loc.LanguageSource>("Localization"));
+        info.m_abilitiesConfigPrefab.m_parasiteProjectilePrefab = Prefab<TMCProjectileParasiteSpore>("ParasiteSpore");
+        info.m_playerID = Prefab<GroupID>("PlayerID");
+        SetField(info.m_playerID, "m_groupName", "Player");
+        FillArt(info);
+        FillArt(info.m_worldConfigPrefab);
+        GlobalManagers managers = (GlobalManagers)GetField(info, "m_globalManagers");
+        Canvas reticle = Prefab<Canvas>("ReticleCanvas");
+        foreach (string name in new[] { "Use", "UseGamePad", "Edit", "EditGamePad", "CycleAlly", "CycleAllyGamePad", "Fill", "FillGamePad",
+            "TakeLife", "TakeLifeGamePad", "Throw", "ThrowGamePad", "TrapCircle", "WaypointReticle", "Pickup", "PickupGamePad" })
+        {
+            GameObject hud = Child(reticle.gameObject, name);
+            hud.AddComponent<UnityEngine.UI.Text>();
+            Child(hud, "Button").AddComponent<UnityEngine.UI.Text>();
+        }
+        Child(reticle.gameObject, "Dot").AddComponent<UnityEngine.UI.Image>();
+        foreach (string name in new[] { "TrapCircle", "WaypointReticle" })
+        {
+            reticle.transform.FindChild(name).gameObject.AddComponent<Animator>();
+            reticle.transform.FindChild(name).gameObject.AddComponent<UnityEngine.UI.Image>();
+        }
+        SetField(managers.m_screenManager, "m_reticleCanvasPrefab", reticle);
+        AddScreenPrefabs(managers.m_screenManager);
+        GameObject trapSelf = EngineHost.MakeAsset(new GameObject("TrapSelfSequence"));
+        Child(trapSelf, "SceneMarker").AddComponent<ScriptedSequenceTrigger>();
+        managers.m_TutorialManager.m_trapSelfPrefab = trapSelf;
+        return go;
+    }
+
+    /// <summary>A prefab asset: a new object holding T, never live itself.</summary>
+    public static T Prefab<T>(string name) where T : Component
+    {
+        return EngineHost.MakeAsset(new GameObject(name).AddComponent<T>());
+    }
+
+    /// <summary>
+    /// Blank art for the serialized fields a scene or prefab would have filled: materials, fonts,
+    /// textures, meshes and "...Prefab" objects left null, through the plain serialized classes.
+    /// </summary>
+    public static void FillArt(object target)
+    {
+        for (Type type = target.GetType(); type != null && type.Assembly != typeof(UnityEngine.Object).Assembly; type = type.BaseType)
+        {
+            foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                if (f.IsNotSerialized || f.IsInitOnly || (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null))
+                {
+                    continue;
+                }
+                object value = f.GetValue(target);
+                Type t = f.FieldType;
+                if (value == null && t == typeof(Material)) f.SetValue(target, new Material(Shader.Find("Placeholder")));
+                else if (value == null && t == typeof(Font)) f.SetValue(target, new Font());
+                else if (value == null && (t == typeof(Texture2D) || t == typeof(Texture))) f.SetValue(target, new Texture2D(1, 1));
+                else if (value == null && t == typeof(Mesh)) f.SetValue(target, new Mesh());
+                else if (value == null && t == typeof(PhysicMaterial)) f.SetValue(target, new PhysicMaterial(f.Name));
+                else if (value == null && t == typeof(GUIStyle)) f.SetValue(target, new GUIStyle());
+                else if (value == null && t.IsArray) f.SetValue(target, Array.CreateInstance(t.GetElementType(), 0));
+                else if (value == null && t == typeof(GameObject) && f.Name.EndsWith("Prefab")) f.SetValue(target, EngineHost.MakeAsset(new GameObject(f.Name)));
+                else if (value != null && !t.IsValueType && t != typeof(string) && !typeof(UnityEngine.Object).IsAssignableFrom(t) && t.IsSerializable && !t.IsArray && !t.IsGenericType) FillArt(value);
+            }
+        }
+    }
+
+    public static object GetField(object target, string field)
+    {
+        return Field(target, field).GetValue(target);
+    }
+
+    /// <summary>Sets a serialized field as the scene file would, private ones included.</summary>
+    public static void SetField(object target, string field, object value)
+    {
+        Field(target, field).SetValue(target, value);
+    }
+
+    static FieldInfo Field(object target, string field)
+    {
+        FieldInfo info = null;
+        for (Type type = target.GetType(); info == null && type != null; type = type.BaseType)
+        {
+            info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+        }
+        return info;
+    }
+}

@@ -53,7 +53,7 @@ public static partial class GameScenes
         }
     }
 
-    static void BuildScene(string name)
+    public static void BuildScene(string name)
     {
         BuildPlayerRig();
         if (name == "Utility-EntryMap")

@@ -69,6 +69,7 @@ public static partial class GameScenes
         player.tag = "Player";
         player.layer = LayerMask.NameToLayer("Player");
         player.AddComponent<CharacterController>();
+        Placeholder(Child(player, "ColorMesh"));
         BodyComponentPlayer body = player.AddComponent<BodyComponentPlayer>();
         object throwing = GetField(body, "m_playerBodyStateThrowing");
         SetField(throwing, "m_throwGuideBeam", Prefab<LineRenderer>("ThrowGuideBeam"));
@@ -173,11 +174,11 @@ public static partial class GameScenes
             reticle.transform.FindChild(name).gameObject.AddComponent<Animator>();
             reticle.transform.FindChild(name).gameObject.AddComponent<UnityEngine.UI.Image>();
         }
-        SetField(managers.m_screenManager, "m_reticleCanvasPrefab", reticle);
+        SetField(managers.m_screenManager, "m_reticleCanvasPrefab", EngineHost.MakeAsset(reticle));
         AddScreenPrefabs(managers.m_screenManager);
-        GameObject trapSelf = EngineHost.MakeAsset(new GameObject("TrapSelfSequence"));
+        GameObject trapSelf = new GameObject("TrapSelfSequence");
         Child(trapSelf, "SceneMarker").AddComponent<ScriptedSequenceTrigger>();
-        managers.m_TutorialManager.m_trapSelfPrefab = trapSelf;
+        managers.m_TutorialManager.m_trapSelfPrefab = EngineHost.MakeAsset(trapSelf);
         return go;
     }
 

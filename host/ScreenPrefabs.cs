@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -66,7 +67,7 @@ public static partial class GameScenes
         Canvas canvas = NewCanvas("BindingsCanvas");
         Labelled<Button>(canvas, "BackButton/Text", "DefaultButton/Text");
         Add<Text>(canvas, "BindingsPanel/BindingsHelp");
-        foreach (string row in extraRows.Length > 0 ? Concat(extraRows, kBindingRows) : kBindingRows)
+        foreach (string row in extraRows.Concat(kBindingRows))
         {
             Add<Text>(canvas, "BindingsPanel/" + row);
             Labelled<Button>(canvas, "BindingsPanel/" + row + "/Button/Text");
@@ -137,14 +138,6 @@ public static partial class GameScenes
         Add<Text>(c, advanced + "LightingQualityText", advanced + "ShadowDistanceText", advanced + "ShaderQuality", advanced + "TextureQuality",
             advanced + "ShadowQuality");
         return c;
-    }
-
-    static string[] Concat(string[] a, string[] b)
-    {
-        string[] all = new string[a.Length + b.Length];
-        a.CopyTo(all, 0);
-        b.CopyTo(all, a.Length);
-        return all;
     }
 
     /// <summary>A canvas root for a UI prefab; SetPrefab or RegisterResource makes it an asset once built.</summary>

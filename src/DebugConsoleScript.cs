@@ -222,6 +222,8 @@ public class DebugConsoleScript : MonoBehaviour
     //Update is called once per frame
 	void Update ()
     {
+        UpdateDevBuild();
+        UpdateDemoBuild();
         CheckFahrenheitSequence();
     }
 
@@ -298,6 +300,8 @@ public class DebugConsoleScript : MonoBehaviour
             // not sampled at all.
             m_trackedFramerate = Mathf.Lerp(m_trackedFramerate, 1.0f / Time.unscaledDeltaTime, 0.01f);
         }
+
+        HandleKeyInput();
     }
 
     [Conditional("TMC_DEV_BUILD")]
@@ -354,6 +358,7 @@ public class DebugConsoleScript : MonoBehaviour
 
             if (Input.GetKeyUp(kKeyCodeConsole))
             {
+                SetConsole(!s_ConsoleOn);
                 return;
             }
         }
@@ -442,6 +447,8 @@ public class DebugConsoleScript : MonoBehaviour
 
             GUILayout.BeginArea(debugScreenRect);
             float colorRatio = 1.0f - Mathf.Clamp01(Input.mousePosition.y / Screen.height);
+            PresentButtonOptions(colorRatio);
+            PresentConsole();
 
             GUI.color = Color.white;
             GUILayout.EndArea();

@@ -152,8 +152,9 @@ namespace UnityEngine
             if (Time.deltaTime > 0f)
             {
                 ForLive("FixedUpdate");
+                // Trigger messages come from the physics step, which runs with the fixed updates.
+                Physics.UpdateTriggers();
             }
-            Physics.UpdateTriggers();
             ForLive("Update");
             RunInvokes();
             StepCoroutines(false);

@@ -103,6 +103,7 @@ namespace UnityEngine
                 m_components[0] = m_transform = t;
                 return t;
             }
+            Object.InitSerialized(c, 0);
             m_components.Add(c);
             EngineHost.Changed(this, false);
             return c;

@@ -139,6 +139,37 @@ namespace UnityEngine
             }
         }
 
+        // As Unity's serialiser leaves a new script: serialized lists, arrays and [Serializable] classes are never null.
+        internal static void InitSerialized(object o, int depth)
+        {
+            for (Type t = o.GetType(); t != null && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
+            {
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    Type ft = f.FieldType;
+                    if (f.IsNotSerialized || f.IsInitOnly || (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) || f.GetValue(o) != null)
+                    {
+                        continue;
+                    }
+                    if (ft.IsArray)
+                    {
+                        f.SetValue(o, Array.CreateInstance(ft.GetElementType(), 0));
+                    }
+                    else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
+                    {
+                        f.SetValue(o, Activator.CreateInstance(ft));
+                    }
+                    else if (depth < 4 && ft.IsClass && ft.IsSerializable && !typeof(Object).IsAssignableFrom(ft) && ft != typeof(string)
+                        && !typeof(Delegate).IsAssignableFrom(ft) && ft.Assembly != typeof(object).Assembly && ft.GetConstructor(Type.EmptyTypes) != null)
+                    {
+                        object value = Activator.CreateInstance(ft);
+                        f.SetValue(o, value);
+                        InitSerialized(value, depth + 1);
+                    }
+                }
+            }
+        }
+
         // Copies one value as Unity's serialisation would: Object references remapped into the copy,
         // arrays and lists copied, [Serializable] classes deep-copied; other classes (and containers
         // of them) are not copied: s_keepFresh leaves the copy's own initial value.

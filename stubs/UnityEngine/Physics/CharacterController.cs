@@ -128,7 +128,8 @@ namespace UnityEngine
                     Vector3 origin = Vector3.Lerp(self.a, self.b, s / (float)steps);
                     float d;
                     Vector3 point, normal;
-                    if (shape.Cast(origin, dir, self.radius, distance, out d, out point, out normal) && (!found || d < nearest.distance))
+                    // A surface the capsule only touches while moving along or away from it does not block.
+                    if (shape.Cast(origin, dir, self.radius, distance, out d, out point, out normal) && Vector3.Dot(normal, dir) < 0f && (!found || d < nearest.distance))
                     {
                         found = true;
                         nearest.distance = d;

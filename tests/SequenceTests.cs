@@ -1,0 +1,253 @@
+using UnityEngine;
+using Xunit;
+
+/// <summary>J20 scripted sequences and cutscenes.</summary>
+public class SequenceTests
+{
+    /// <summary>The player rig's camera animator, which the player prefab carries with its hands' root bone.</summary>
+    public static void AddCameraAnimator()
+    {
+        GameObject player = GameObject.Find("Player");
+        player.AddComponent<PlayerCameraAnimator>();
+        GameScenes.Child(player.transform.FindChild("MainCamera").FindChild("HandsBase").gameObject, "Bone01");
+    }
+
+    /// <summary>A cutscene volume as a scene holds it: a trigger box with the sequence and its custom scripts.</summary>
+    public static ScriptedSequenceTrigger Sequence(string name, Vector3 at, float length)
+    {
+        GameObject go = new GameObject(name);
+        go.transform.position = at;
+        go.AddComponent<BoxCollider>().isTrigger = true;
+        ScriptedSequenceTrigger sequence = go.AddComponent<ScriptedSequenceTrigger>();
+        GameScenes.FillArt(sequence);
+        sequence.SceneLength = length;
+        sequence.EaseInandOut = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.1f, 2f), new Keyframe(length, 2f));
+        return sequence;
+    }
+
+    /// <summary>Saves progress and scene as the game does, running frames until the save completes.</summary>
+    public static void Save()
+    {
+        bool saved = false;
+        Game.Managers.m_SaveLoadManager.InitiateSave(true, false, () => saved = true);
+        Game.RunUntil(() => saved);
+    }
+
+    /// <summary>Restarts the scene from its save file, as Continue does.</summary>
+    public static void Reload(string scene)
+    {
+        // GlobalInfo's list of known group IDs holds the player's, which the saved inventory names.
+        GlobalInfoComponent info = ((GameObject)Resources.Load("GlobalInfo")).GetComponent<GlobalInfoComponent>();
+        SaveLoadManager saveLoad = ((GlobalManagers)GameScenes.GetField(info, "m_globalManagers")).m_SaveLoadManager;
+        if (!saveLoad.m_knownGroupIDs.Contains(info.m_playerID.gameObject))
+        {
+            saveLoad.m_knownGroupIDs.Add(info.m_playerID.gameObject);
+        }
+        SaveLoadManager.RestorePROgressUponStart(true, true);
+        Application.LoadLevel(scene);
+        Game.Run(1);
+        Game.RunUntil(() => SaveLoadManager.s_hasTriggeredLoadCompletionEvent && Game.Managers.IsFinishedLoading());
+    }
+
+    [Fact]
+    public void EnteringTheVolumeRunsTheCutsceneOnceAndSavesThatItRan()
+    {
+        ScriptedSequenceTrigger sequence = null;
+        GameObject shown = null, hidden = null;
+        Game.Boot("2-OverWorld", frames: 10, content: () =>
+        {
+            AddCameraAnimator();
+            sequence = Sequence("Cutscene", new Vector3(20f, 0f, 0f), 1f);
+            sequence.gameObject.AddComponent<FogDownScript>();
+            sequence.PlayerInputDisabled = true;
+            sequence.AutoDisable = true;
+            shown = new GameObject("ShownDuring");
+            shown.SetActive(false);
+            hidden = new GameObject("HiddenDuring");
+            sequence.ActiveDuringSequence = new[] { shown };
+            sequence.HiddenDuringSequence = new[] { hidden };
+        });
+        RenderSettings.fogDensity = 0.5f;
+        Assert.Empty(Game.Exceptions());
+
+        WorldManager.s_PlayerObject.transform.position = sequence.transform.position;
+        Game.Run(10);
+        Assert.True(sequence.IsSceneActive(), string.Join("\n", Game.Log));
+        Assert.True(shown.activeSelf);
+        Assert.False(hidden.activeSelf);
+        Assert.Equal(0f, RenderSettings.fogDensity);
+        Assert.False(PlayerInput.InputEnabled);
+        Assert.True(WorldManager.s_PlayerBody.m_InCutscene);
+
+        Game.RunUntil(() => !sequence.IsSceneActive(), 120);
+        Assert.True(PlayerInput.InputEnabled);
+        Assert.False(WorldManager.s_PlayerBody.m_InCutscene);
+        Assert.False(shown.activeSelf);
+        Assert.True(hidden.activeSelf);
+
+        Save();
+        ScriptedSequenceTrigger first = sequence;
+        Reload("2-OverWorld");
+        Assert.NotSame(first, sequence);
+        Assert.False(sequence.m_canBeenTriggered, string.Join("\n", Game.Log));
+        WorldManager.s_PlayerObject.transform.position = sequence.transform.position;
+        Game.Run(10);
+        Assert.False(sequence.IsSceneActive());
+        Assert.False(shown.activeSelf);
+        Assert.Empty(Game.Exceptions());
+    }
+
+    [Fact]
+    public void OutsideTriggerWaitsForItsSequenceAndDelayAndAnEndWithoutInputKeepsInputOff()
+    {
+        ScriptedSequenceTrigger first = null, second = null;
+        ScriptedSequenceOutsideTrigger outside = null;
+        Game.Boot("2-OverWorld", frames: 10, content: () =>
+        {
+            AddCameraAnimator();
+            first = Sequence("First", new Vector3(-30f, 0f, 0f), 0.5f);
+            second = Sequence("Second", new Vector3(-60f, 0f, 0f), 0.5f);
+            second.PlayerInputDisabled = true;
+            second.m_endCondition = ScriptedSequenceEndCondition.NoInput;
+            outside = new GameObject("Outside").AddComponent<ScriptedSequenceOutsideTrigger>();
+            outside.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+            outside.transform.position = new Vector3(30f, 0f, 0f);
+            outside.m_sequenceToRun = second;
+            outside.m_requiredSequence = first;
+            outside.m_delay = 0.25f;
+        });
+        // Something else than the player entering a sequence's volume does not start it.
+        GameObject crate = new GameObject("Crate");
+        crate.AddComponent<CharacterController>();
+        crate.transform.position = first.transform.position;
+        WorldManager.s_PlayerObject.transform.position = outside.transform.position;
+        Game.Run(10);
+        Assert.False(first.IsSceneActive());
+        Assert.False(second.IsSceneActive());
+
+        first.RunSequence();
+        Game.RunUntil(() => !first.IsSceneActive(), 60);
+        Game.Run(5);
+        Assert.False(second.IsSceneActive());
+        Game.RunUntil(() => second.IsSceneActive(), 30);
+        Assert.False(outside.gameObject.activeSelf);
+        Assert.False(outside.m_canBeTriggered);
+
+        Game.RunUntil(() => !second.IsSceneActive(), 60);
+        Assert.False(PlayerInput.InputEnabled);
+        Assert.True(WorldManager.s_PlayerBody.m_InCutscene);
+        Assert.Empty(Game.Exceptions());
+    }
+
+    [Fact]
+    public void InterruptingOrDisablingASceneRestoresTheWorldAndReleasesInput()
+    {
+        ScriptedSequenceTrigger sequence = null;
+        GameObject shown = null;
+        Game.Boot("2-OverWorld", frames: 10, content: () =>
+        {
+            AddCameraAnimator();
+            sequence = Sequence("Cutscene", new Vector3(20f, 0f, 0f), 5f);
+            sequence.PlayerInputDisabled = true;
+            sequence.m_sceneInterruptTime = 0.5f;
+            shown = new GameObject("ShownDuring");
+            shown.SetActive(false);
+            sequence.ActiveDuringSequence = new[] { shown };
+        });
+        int finished = 0;
+        sequence.RegisterDelegateSequenceFinished(() => finished++);
+
+        sequence.RunSequence();
+        Game.Run(20);
+        Assert.False(PlayerInput.InputEnabled);
+        sequence.InterruptScene();
+        sequence.InterruptScene();
+        Game.Run(15);
+        Assert.True(shown.activeSelf);
+        Assert.Equal(0, finished);
+        Game.Run(30);
+        Assert.False(shown.activeSelf);
+        Assert.Equal(1, finished);
+        Assert.False(sequence.IsSceneActive());
+
+        // Turned off halfway, a running scene gives control back itself.
+        Game.Boot("2-OverWorld", frames: 10, content: () =>
+        {
+            AddCameraAnimator();
+            sequence = Sequence("Cutscene", new Vector3(20f, 0f, 0f), 5f);
+            sequence.PlayerInputDisabled = true;
+        });
+        sequence.RunSequence();
+        Game.Run(20);
+        Assert.False(PlayerInput.InputEnabled);
+        sequence.gameObject.SetActive(false);
+        Game.Run(1);
+        Assert.True(PlayerInput.InputEnabled);
+        Assert.False(WorldManager.s_PlayerBody.m_InCutscene);
+        Assert.Empty(Game.Exceptions());
+    }
+
+    [Fact]
+    public void PlayerAnimationTriggerShowsItsObjectsAndFlysTheCameraForTheSceneLength()
+    {
+        PlayerAnimationTrigger trigger = null;
+        MeshRenderer shown = null;
+        Game.Boot("2-OverWorld", frames: 10, content: () =>
+        {
+            AddCameraAnimator();
+            GameObject go = new GameObject("Flyby");
+            go.transform.position = new Vector3(20f, 0f, 0f);
+            go.AddComponent<BoxCollider>().isTrigger = true;
+            go.AddComponent<Animation>();
+            GameScenes.Child(GameScenes.Child(go, "RootCam"), "OffsetCam").transform.localPosition = new Vector3(0f, 5f, 0f);
+            trigger = go.AddComponent<PlayerAnimationTrigger>();
+            GameScenes.FillArt(trigger);
+            trigger.MyAnim = new AnimationClip { name = "Flyby", length = 1f };
+            trigger.SceneLength = 1f;
+            trigger.EaseInandOut = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.2f, 1f), new Keyframe(0.8f, 1f), new Keyframe(1f, 0f));
+            shown = GameScenes.Placeholder(new GameObject("Shown")).GetComponent<MeshRenderer>();
+            shown.enabled = false;
+            trigger.Show = new[] { shown.gameObject };
+        });
+        Transform camera = WorldManager.s_worldCamera.transform;
+
+        WorldManager.s_PlayerObject.transform.position = trigger.transform.position;
+        Game.Run(30);
+        Assert.True(shown.enabled);
+        Assert.Equal(trigger.transform.FindChild("RootCam").FindChild("OffsetCam"), camera.parent);
+        Game.Run(60);
+        Assert.False(shown.enabled);
+        Assert.Equal(WorldManager.s_PlayerObject.transform, camera.parent);
+        Assert.Empty(Game.Exceptions());
+    }
+
+    [Fact]
+    public void TrapSelfScriptGivesControlBackAfterItsSceneAndSavesThatItRan()
+    {
+        ScriptedSequenceTrigger sequence = null;
+        TrapSelfSequence trap = null;
+        Game.Boot("2-OverWorld", frames: 10, content: () =>
+        {
+            AddCameraAnimator();
+            GameScenes.Child(GameObject.Find("HandsBase"), "LowResHand").AddComponent<SkinnedMeshRenderer>().enabled = false;
+            sequence = Sequence("TrapSelf", new Vector3(20f, 0f, 0f), 0.5f);
+            sequence.PlayerInputDisabled = true;
+            sequence.m_endCondition = ScriptedSequenceEndCondition.NoInput;
+            trap = sequence.gameObject.AddComponent<TrapSelfSequence>();
+            trap.sceneLength = 1f;
+        });
+
+        WorldManager.s_PlayerObject.transform.position = sequence.transform.position;
+        Game.RunUntil(() => !PlayerInput.InputEnabled, 30);
+        Assert.True(WorldManager.s_worldCamera.transform.FindChild("HandsBase").FindChild("LowResHand").renderer.enabled);
+        Game.Run(45);
+        Assert.False(PlayerInput.InputEnabled);
+        Game.RunUntil(() => PlayerInput.InputEnabled, 30);
+        Assert.False(WorldManager.s_PlayerBody.m_InCutscene);
+
+        Save();
+        Reload("2-OverWorld");
+        Assert.True((bool)GameScenes.GetField(trap, "m_hasBeenTriggered"));
+        Assert.Empty(Game.Exceptions());
+    }
+}

@@ -210,7 +210,6 @@ public static partial class GameScenes
                 else if (value == null && t == typeof(Mesh)) f.SetValue(target, new Mesh());
                 else if (value == null && t == typeof(PhysicMaterial)) f.SetValue(target, new PhysicMaterial(f.Name));
                 else if (value == null && t == typeof(GUIStyle)) f.SetValue(target, new GUIStyle());
-                else if (value == null && t.IsArray) f.SetValue(target, Array.CreateInstance(t.GetElementType(), 0));
                 else if (value == null && t == typeof(GameObject) && f.Name.EndsWith("Prefab")) f.SetValue(target, EngineHost.MakeAsset(new GameObject(f.Name)));
                 else if (value != null && !t.IsValueType && t != typeof(string) && !typeof(UnityEngine.Object).IsAssignableFrom(t) && t.IsSerializable && !t.IsArray && !t.IsGenericType) FillArt(value);
             }

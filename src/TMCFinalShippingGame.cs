@@ -818,7 +818,7 @@ public class TMCFinalShippingGame : MonoBehaviour, TMCBrainEventListener
     public bool IsPlacementInProgress()
     {
         TMCShippingGameState currentGameState = m_shippingGameFSM.GetCurrentGameState();
-        return ((m_gameStatePlacingCreature == currentGameState) || (m_gameStatePlacingCreature == currentGameState) || (m_gameStatePlacingPatrols == currentGameState) || (m_gameStatePlacingHealth == currentGameState) ||
+        return ((m_gameStatePlacingCreature == currentGameState) || (m_gameStatePlacingTile == currentGameState) || (m_gameStatePlacingPatrols == currentGameState) || (m_gameStatePlacingHealth == currentGameState) ||
             (m_gameStatePlacingTreasure == currentGameState) || (m_gameStatePlacingStory == currentGameState) || (m_gameStatePlacingMusicTrigger == currentGameState));
     }
 

@@ -90,7 +90,7 @@ public static class AIScene
     /// the given content. The world config's name-stolen effect (art, missing from the boot
     /// content) gets a blank prefab, as the player's targeting instantiates it.
     /// </summary>
-    public static void Boot(System.Action content, int frames = 3)
+    public static void Boot(System.Action content, int frames = 10)
     {
         Game.Boot(kScene, frames: frames, content: () =>
         {
@@ -122,5 +122,21 @@ public static class AIScene
             text += body.DoDebugInfo() + body.GetBrain().GetBrainDebugInfo() + "\tPathing: " + body.GetBrain().GetPathingInfluence().GetCurrentSteeringStatus() + "\n";
         }
         return text + string.Join("\n", Game.Log);
+    }
+
+    /// <summary>A patrol route with its waypoints, in forward order.</summary>
+    public static PatrolRoute Route(string name, params Vector3[] waypoints)
+    {
+        GameObject go = new GameObject(name);
+        go.transform.position = waypoints[0];
+        PatrolRoute route = go.AddComponent<PatrolRoute>();
+        for (int i = 0; i < waypoints.Length; i++)
+        {
+            GameObject waypoint = GameScenes.Child(go, name + "Waypoint" + i);
+            waypoint.transform.position = waypoints[i];
+            waypoint.AddComponent<PatrolWaypoint>();
+            route.m_waypoints.Add(waypoint);
+        }
+        return route;
     }
 }

@@ -19,8 +19,10 @@ public class AbilityTests
             GroupIDCreature redID = AIScene.Group("Red"), blueID = AIScene.Group("Blue");
             ActionDataMelee claws = AIScene.Data<ActionDataMelee>();
             claws.m_MeleeDamageAmount = 10;
-            red = AIScene.Creature("Red", AIScene.At(0, 0), redID, AIScene.Data<MovementDataGround>(), claws, enemies: new GroupID[] { blueID });
-            blue = AIScene.Creature("Blue", AIScene.At(5, 0), blueID, AIScene.Data<MovementDataGround>(), AIScene.Data<ActionDataMelee>(), health: 100);
+            ActionDataMelee nip = AIScene.Data<ActionDataMelee>();
+            nip.m_MeleeDamageAmount = 1;
+            red = AIScene.Creature("Red", AIScene.At(0, 0), redID, AIScene.Data<MovementDataGround>(), claws, enemies: new GroupID[] { blueID }, health: 100);
+            blue = AIScene.Creature("Blue", AIScene.At(5, 0), blueID, AIScene.Data<MovementDataGround>(), nip, health: 100);
         });
 
         bool swung = false;
@@ -30,7 +32,7 @@ public class AbilityTests
             swung |= red.IsPerformingMeleeAction();
         }
         Assert.True(swung, AIScene.Describe(red, blue));
-        Assert.Equal(90, blue.GetCurrentHealth());
+        Assert.True(90 == blue.GetCurrentHealth(), AIScene.Describe(red, blue));
         Assert.True(Vector3.Distance(red.transform.position, blue.transform.position) < 3.5f);
         Game.RunUntil(() => AIScene.Mind(blue) == "MentalStateCombat", 300);
         Assert.Same(red, blue.GetBrain().GetEnemyBody());
@@ -41,10 +43,12 @@ public class AbilityTests
     public void DamageVolumeHurtsByTypeMultiplierAndSparesTheFireProof()
     {
         BodyComponentNPC plain = null, fireProof = null, halfFire = null, immortal = null;
+        GameObject fire = null;
         AIScene.Boot(() =>
         {
             GroupIDCreature id = AIScene.Group("Grey");
-            GameObject fire = new GameObject("Fire");
+            fire = new GameObject("Fire");
+            fire.SetActive(false);
             fire.transform.position = AIScene.At(0, 0) + new Vector3(0f, 1f, 0f);
             BoxCollider box = fire.AddComponent<BoxCollider>();
             box.isTrigger = true;
@@ -59,8 +63,10 @@ public class AbilityTests
                 configure: b => GameScenes.SetField(b, "m_damageMultipliers", new List<DamageMultiplier> { new DamageMultiplier { m_damageType = DamageType.Fire, m_multiplier = 0.5f } }));
             immortal = AIScene.Creature("Immortal", AIScene.At(4.5f, 0), id, AIScene.Data<MovementDataGround>(), AIScene.Data<ActionDataMelee>(), health: 100,
                 configure: b => b.m_immortal = true);
-        }, frames: 1);
+        });
 
+        // The creatures stand where the fire springs up.
+        fire.SetActive(true);
         Game.RunUntil(() => plain.GetCurrentHealth() < 100, 10);
         Assert.Equal(93, plain.GetCurrentHealth());
         Assert.Equal(96, halfFire.GetCurrentHealth());
@@ -71,6 +77,47 @@ public class AbilityTests
         Assert.Equal(86, plain.GetCurrentHealth());
         Assert.Equal(92, halfFire.GetCurrentHealth());
         Assert.Equal(100, fireProof.GetCurrentHealth());
+        Assert.Empty(Game.Exceptions());
+    }
+
+    static ZapWall Zapper(string name, Vector3 centre)
+    {
+        GameObject go = GameScenes.Placeholder(new GameObject(name));
+        go.layer = LayerMask.NameToLayer("ZapWall");
+        go.transform.position = centre + new Vector3(0f, 1f, 0f);
+        BoxCollider box = go.AddComponent<BoxCollider>();
+        box.isTrigger = true;
+        box.size = new Vector3(2f, 2f, 2f);
+        ZapWall wall = go.AddComponent<ZapWall>();
+        wall.localDamageType = DamageType.Electric;
+        GameScenes.SetField(wall, "DamageAmount", 10);
+        return wall;
+    }
+
+    [Fact]
+    public void FieldDisruptorSwitchesOffTheZapWallsInItsRadiusOnly()
+    {
+        BodyComponentNPC disruptor = null, plain = null;
+        AIScene.Boot(() =>
+        {
+            Zapper("NearZapWall", AIScene.At(-6, 0));
+            Zapper("FarZapWall", AIScene.At(10, 0));
+            SpecialDataFieldDisruptor field = AIScene.Data<SpecialDataFieldDisruptor>();
+            field.m_lightingRodLinePrefab = GameScenes.Prefab<LineRenderer>("LightningRod");
+            GroupIDCreature id = AIScene.Group("Grey");
+            disruptor = AIScene.Creature("Disruptor", AIScene.At(-6, 3), id, AIScene.Data<MovementDataGround>(), AIScene.Data<ActionDataMelee>(), health: 100,
+                specials: new SpecialData[] { field });
+            plain = AIScene.Creature("Plain", AIScene.At(10, 3), id, AIScene.Data<MovementDataGround>(), AIScene.Data<ActionDataMelee>(), health: 100);
+        });
+
+        // Both step into a zap wall: only the one out of the disruptor's 10 m is hurt.
+        disruptor.transform.position = AIScene.At(-6, 0);
+        plain.transform.position = AIScene.At(10, 0);
+        Game.RunUntil(() => plain.GetCurrentHealth() < 100, 10);
+        Assert.Equal(90, plain.GetCurrentHealth());
+        Game.Run(20);
+        Assert.Equal(100, disruptor.GetCurrentHealth());
+        Assert.True(plain.GetCurrentHealth() < 90);
         Assert.Empty(Game.Exceptions());
     }
 }

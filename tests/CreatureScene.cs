@@ -19,12 +19,54 @@ public static class CreatureScene
         return floor;
     }
 
+    /// <summary>The player camera's screen effects for life moving in and out (its PostProcessFX and BloodLineC's effects).</summary>
+    public static void CameraFX()
+    {
+        GameObject camera = GameObject.FindWithTag("MainCamera");
+        camera.AddComponent<PostProcessFX>().FX = new System.Collections.Generic.List<PostAnimationFX>();
+        BloodLineC bloodLine = camera.GetComponent<BloodLineC>();
+        bloodLine.m_getLifeEffect = ScreenEffect(camera, "GetLife");
+        bloodLine.m_summonEffect = ScreenEffect(camera, "Summon");
+        bloodLine.m_sendLifeOut = ScreenEffect(camera, "SendLifeOut");
+    }
+
+    static PostAnimationFX ScreenEffect(GameObject camera, string name)
+    {
+        PostAnimationFX fx = GameScenes.Child(camera, name).AddComponent<PostAnimationFX>();
+        fx.ScreenMat = new Material(Shader.Find("Placeholder"));
+        fx.IntensityCurve = new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(1f, 0f));
+        return fx;
+    }
+
     /// <summary>The GlobalInfo prefab's world effects these jobs spawn (blank placeholders).</summary>
     public static void WorldArt()
     {
         GlobalInfoComponent info = ((GameObject)Resources.Load("GlobalInfo")).GetComponent<GlobalInfoComponent>();
         GlobalManagers managers = (GlobalManagers)GameScenes.GetField(info, "m_globalManagers");
         managers.m_WorldManager.m_stolenEffect = EngineHost.MakeAsset(GameScenes.Placeholder(new GameObject("StolenEffect")));
+        TrapArt(managers.m_LifePoolManager);
+    }
+
+    /// <summary>The life pool's trap prefabs: the trap grid (grid mesh, blood decal), the life decal and the path blocker.</summary>
+    static void TrapArt(LifePoolManager lifePool)
+    {
+        GameObject grid = new GameObject("TrapGrid");
+        DynamicGridMesh mesh = grid.AddComponent<DynamicGridMesh>();
+        mesh.GridSpacing = 2f;
+        mesh.GridWidth = 0.2f;
+        GameScenes.FillArt(mesh);
+        BloodPlaced blood = grid.AddComponent<BloodPlaced>();
+        blood.DecalGen = grid.AddComponent<BloodDecals>();
+        blood.DecalRenderer = GameScenes.Placeholder(GameScenes.Child(grid, "Decal")).GetComponent<MeshRenderer>();
+        GameScenes.FillArt(blood);
+        GameScenes.FillArt(blood.DecalGen);
+        GameScenes.SetField(lifePool, "m_gridPrefab", EngineHost.MakeAsset(grid));
+        GameObject decal = new GameObject("LifeDecal");
+        GameScenes.Child(decal, "Decals").AddComponent<DS_Decals>();
+        GameScenes.SetField(lifePool, "m_lifeDecalPrefab", EngineHost.MakeAsset(decal));
+        GameObject blocker = new GameObject("LifeBlocker");
+        blocker.AddComponent<Pathfinding.NavmeshCut>();
+        GameScenes.SetField(lifePool, "m_lifeBlockerPrefab", EngineHost.MakeAsset(blocker));
     }
 
     /// <summary>A data asset (group ID, movement, action, special) as the creature prefabs reference them.</summary>
@@ -45,7 +87,6 @@ public static class CreatureScene
         BodyComponentNPC body = go.AddComponent<BodyComponentNPC>();
         GameScenes.SetField(body, "m_HealthCurrent", health);
         body.m_HealthMax = 25;
-        body.m_Frobbable = true;
         body.m_BodyCenter = GameScenes.Child(go, "BodyCenter").transform;
         body.m_BodyCenter.localPosition = new Vector3(0f, 0.75f, 0f);
         BehaviorComCreature behavior = go.AddComponent<BehaviorComCreature>();
@@ -57,5 +98,39 @@ public static class CreatureScene
         GameScenes.FillArt(body);
         GameScenes.FillArt(behavior);
         return body;
+    }
+
+    /// <summary>
+    /// A life well at position: its solid body, the blood pool with its BloodShrink clip, the crack
+    /// (HoleVis), the BloodCenter marker, the DeathTeleport point 2 ahead (+z) and the WellTrigger
+    /// child whose trigger box (6 wide) reaches past the body.
+    /// </summary>
+    public static WellObjectScript Well(string name, Vector3 position, bool visibleOnMap = true)
+    {
+        GameObject go = GameScenes.Placeholder(new GameObject(name));
+        go.transform.position = position;
+        go.AddComponent<BoxCollider>();
+        WellObjectScript well = go.AddComponent<WellObjectScript>();
+        well.m_VisibleOnMap = visibleOnMap;
+        well.m_areaDescription = name + " area";
+        well.WellBlood = GameScenes.Child(go, "WellBlood");
+        well.WellBlood.AddComponent<Animation>().AddClip(new AnimationClip { length = 1f }, "BloodShrink");
+        GameScenes.Placeholder(GameScenes.Child(go, "HoleVis"));
+        GameScenes.Child(go, "BloodCenter").transform.localPosition = new Vector3(0f, 0.5f, 0f);
+        well.DeathTeleport = GameScenes.Child(go, "DeathTeleport");
+        well.DeathTeleport.transform.localPosition = new Vector3(0f, 0f, 2f);
+        GameObject trigger = GameScenes.Child(go, "WellTrigger");
+        BoxCollider box = trigger.AddComponent<BoxCollider>();
+        box.isTrigger = true;
+        box.size = new Vector3(6f, 3f, 6f);
+        trigger.AddComponent<WellTrigger>();
+        GameScenes.FillArt(well);
+        return well;
+    }
+
+    /// <summary>Fails with the scripts' exceptions, if they threw any.</summary>
+    public static void AssertNoExceptions()
+    {
+        Xunit.Assert.True(Game.Exceptions().Count == 0, string.Join("\n", Game.Exceptions()));
     }
 }

@@ -43,6 +43,7 @@ public class DebugConsoleTests
         Press(KeyCode.Alpha0, KeyCode.Alpha4, KeyCode.Alpha5, KeyCode.Alpha1);
         Game.Run(2);
         Assert.True(Unlocked(), string.Join("\n", Game.Log));
+        Assert.Empty(Game.Exceptions());
         Assert.Contains("Log: Achievement 'TMC_ACHIEVEMENT_0451' unlocked!", Game.Log);
     }
 

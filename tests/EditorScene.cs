@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
+using Xunit;
 
 /// <summary>
 /// The level editor's content of 5-MenuScreenRedux (J18, J19), as the scene file holds it: the
@@ -19,6 +20,8 @@ public static class EditorScene
     /// <summary>Boots the redux scene with the editor content and runs until the editor is ready.</summary>
     public static void Boot(bool hasFinishedGame = false)
     {
+        // a static the game sets once per process; a fresh Steam stand-in needs the request again
+        TMCSteamManager.s_statsRequested = false;
         global::Game.Boot(kScene, frames: 5, content: Build);
         if (hasFinishedGame)
         {
@@ -67,9 +70,61 @@ public static class EditorScene
         }
     }
 
+    /// <summary>Moves the mouse down until the view looks down at the ground ahead, where the reticle places content.</summary>
+    public static void LookDown()
+    {
+        for (int i = 0; i < 300 && WorldManager.s_worldCamera.transform.forward.y > -0.6f; i++)
+        {
+            InputFeed.SetAxis("Mouse Y", -1f);
+            global::Game.Run(1);
+        }
+        InputFeed.SetAxis("Mouse Y", 0f);
+        global::Game.Run(2);
+    }
+
+    /// <summary>Boots, gives the player's overworld progress, builds a layout of tiles and reaches creature placement.</summary>
+    public static void BootAndBuildTiles()
+    {
+        Boot();
+        BehaviorInventoryPlayer inventory = WorldManager.s_playerInventory;
+        inventory.m_numAreasDiscovered = 2;
+        inventory.m_numAreasTotal = 2;
+        inventory.m_numAudioLogsAcquired = 1;
+        inventory.m_numAudioLogsTotal = 2;
+        StartEditing();
+        PlaceAllTiles();
+        global::Game.RunUntil(() => State() == "TMCShippingGameStatePlacingCreatures", 3000);
+        Answer(true);
+    }
+
+    /// <summary>Moves the hero into the completion volume at the layout's end.</summary>
+    public static void HeroReachesTheEnd()
+    {
+        LevelTileTrigger end = GameObject.FindObjectOfType<LevelTileTrigger>();
+        Game.m_demoHero.TeleportBody(end.transform.position, Quaternion.identity, false, true);
+        global::Game.Run(2);
+    }
+
+    public static void ClickOK(TMCModalTextInputScreen screen)
+    {
+        global::Game.Run(20);
+        ((Button)GameScenes.GetField(screen, "m_okButton")).onClick.Invoke();
+        global::Game.Run(2);
+    }
+
     public static int Placed(string list)
     {
         return ((System.Collections.ICollection)GameScenes.GetField(Layout, list)).Count;
+    }
+
+    /// <summary>
+    /// No script threw, but for one throw seen and left as the game has it: a removed spawner's
+    /// creature, destroyed after its emptied patrol route and before that route, looks up that route.
+    /// </summary>
+    public static void AssertNoExceptions()
+    {
+        List<string> thrown = global::Game.Exceptions().FindAll(e => !e.Contains("PatrolRoute.IsCompatibleWithThisRoute"));
+        Assert.True(thrown.Count == 0, string.Join("\n", global::Game.Log));
     }
 
     public static string State()
@@ -80,9 +135,8 @@ public static class EditorScene
 
     public static void Build()
     {
-        // the camera looks down 45 degrees at the ground ahead, where the reticle places content
-        GameObject player = GameObject.FindWithTag("Player");
-        player.transform.position = new Vector3(0f, 10f, -10f);
+                GameObject player = GameObject.FindWithTag("Player");
+        player.transform.position = new Vector3(0f, 1f, -10f);
 
         GameObject ground = new GameObject("Ground");
         ground.layer = LayerMask.NameToLayer("ReduxPlacement");
@@ -93,10 +147,16 @@ public static class EditorScene
         new GameObject("MenuInput").AddComponent<MenuInput>();
         new GameObject("Astar").AddComponent<AstarPath>();
 
-        TMCUserContentPalette palette = BuildPalette();
-        // the editor's text input dialogs use the screen manager's text input canvas
+        // the editor's text input dialogs use the screen manager's text input canvas; the GlobalInfo
+        // prefab knows every group ID by name, the editor's creatures' too
         GlobalInfoComponent info = ((GameObject)Resources.Load("GlobalInfo")).GetComponent<GlobalInfoComponent>();
         GlobalManagers managers = (GlobalManagers)GameScenes.GetField(info, "m_globalManagers");
+        s_knownGroupIDs = managers.m_SaveLoadManager.m_knownGroupIDs;
+        if (!s_knownGroupIDs.Contains(info.m_playerID.gameObject))
+        {
+            s_knownGroupIDs.Add(info.m_playerID.gameObject);
+        }
+        TMCUserContentPalette palette = BuildPalette();
         object textInputCanvas = GameScenes.GetField(managers.m_screenManager.m_editCreatureNameScreen, "m_modalCanvasPrefab");
 
         GameObject layoutObject = new GameObject("LayoutControl");
@@ -113,7 +173,10 @@ public static class EditorScene
         GameScenes.SetField(layout, "m_goal", new GameObject("Goal"));
         GameScenes.SetField(layout, "m_StartTransform", new GameObject("TileStart").transform);
         GameScenes.SetField(layout, "m_demoHumanID", hero.GetComponent<BehaviorComCreature>().m_selfIDCreature);
-        GameScenes.SetField(layout, "m_reduxWaypointPrefab", EngineHost.MakeAsset(new GameObject("ReduxWaypoint")));
+        GameObject waypoint = GameScenes.Placeholder(new GameObject("ReduxWaypoint"));
+        waypoint.AddComponent<ReduxWaypoint>();
+        GameScenes.Child(waypoint, "Arrow");
+        GameScenes.SetField(layout, "m_reduxWaypointPrefab", EngineHost.MakeAsset(waypoint));
         layout.m_reduxWaypointBeamPrefab = GameScenes.Prefab<LineRenderer>("ReduxWaypointBeam");
         Fill(layout, layoutObject);
         GameScenes.SetField(layout.m_nameLayoutScreen, "m_modalCanvasPrefab", textInputCanvas);
@@ -149,7 +212,10 @@ public static class EditorScene
         Child<Text>(cancel.gameObject, "Text");
         cancel.onClick.AddListener(() => layout.CancelSpectatorMode());
         GameScenes.SetField(spectating, "m_cancelSpectatorModeButton", cancel);
-        GameScenes.SetField(spectating, "m_audioListener", GameObject.FindObjectOfType<SECTR_AudioSystem>());
+        // in this scene the audio system (the listener) rides on the player's camera
+        SECTR_AudioSystem listener = GameObject.FindObjectOfType<SECTR_AudioSystem>();
+        listener.transform.parent = GameObject.FindWithTag("MainCamera").transform;
+        GameScenes.SetField(spectating, "m_audioListener", listener);
         object success = GameScenes.GetField(game, "m_gameStateSuccess");
         Button shipIt = Child<Button>(gameObject, "ShipIt");
         shipIt.onClick.AddListener(game.OnShipItButtonPressed);
@@ -202,7 +268,13 @@ public static class EditorScene
         TMCUserContentPalette palette = new GameObject("UserContentPalette").AddComponent<TMCUserContentPalette>();
         palette.m_LevelTilePrefabs = new[] { Tile("TileA", false), Tile("TileB", false) };
         palette.m_LevelDeadEndPrefabs = new[] { Tile("DeadEnd", true) };
-        palette.m_exitHighlightPrefab = EngineHost.MakeAsset(new GameObject("ExitHighlight"));
+        // the exit marker at the layout's end holds the completion volume
+        GameObject exit = new GameObject("ExitHighlight");
+        BoxCollider exitVolume = exit.AddComponent<BoxCollider>();
+        exitVolume.isTrigger = true;
+        exitVolume.size = new Vector3(4f, 4f, 4f);
+        exit.AddComponent<LevelTileTrigger>().m_triggerType = LevelTriggerType.Completion;
+        palette.m_exitHighlightPrefab = EngineHost.MakeAsset(exit);
         palette.m_startHighlightPrefab = EngineHost.MakeAsset(new GameObject("StartHighlight"));
 
         GameObject creature = Creature("Grunt", "Grunt");
@@ -228,6 +300,8 @@ public static class EditorScene
 
         palette.m_previewEffect = GameScenes.Prefab<FXOverlay>("PreviewEffect");
         palette.m_removalEffect = GameScenes.Prefab<FXOverlay>("RemovalEffect");
+        GameScenes.FillArt(palette.m_previewEffect);
+        GameScenes.FillArt(palette.m_removalEffect);
         foreach (FieldInfo f in typeof(TMCUserContentPalette).GetFields())
         {
             if (f.FieldType == typeof(ParticleSystem))
@@ -251,6 +325,8 @@ public static class EditorScene
         return EngineHost.MakeAsset(tile);
     }
 
+    static List<GameObject> s_knownGroupIDs;
+
     /// <summary>A creature as its prefab holds it: body, brain and behaviours, with its own group ID.</summary>
     public static GameObject Creature(string name, string groupName)
     {
@@ -263,8 +339,11 @@ public static class EditorScene
         BehaviorComCreature behaviors = go.AddComponent<BehaviorComCreature>();
         behaviors.m_selfIDCreature = GameScenes.Prefab<GroupIDCreature>(groupName + "ID");
         GameScenes.SetField(behaviors.m_selfIDCreature, "m_groupName", groupName);
+        s_knownGroupIDs.Add(behaviors.m_selfIDCreature.gameObject);
         BodyComponentNPC body = go.AddComponent<BodyComponentNPC>();
         body.m_HealthMax = 100;
+        body.m_BodyCenter = GameScenes.Child(go, "BodyCenter").transform;
+        body.m_BodyCenter.localPosition = new Vector3(0f, 1f, 0f);
         go.AddComponent<BrainComponentAI>();
         GameScenes.FillArt(body);
         GameScenes.FillArt(behaviors);

@@ -1,4 +1,3 @@
-using System.IO;
 using HutongGames.PlayMaker;
 using HutongGames.PlayMaker.Actions;
 using UnityEngine;
@@ -49,6 +48,7 @@ public class PlayMakerBridgeTests
         Assert.Equal("Hurt", fsm.ActiveStateName);
         Assert.Equal(WorldManager.s_PlayerBody.GetMaxHealth() - 5, WorldManager.s_PlayerBody.GetCurrentHealth());
         Assert.Equal("Find the well", WorldManager.m_CurrentGoalText);
+        WorldManager.m_CurrentGoalText = string.Empty;
     }
 
     static SECTR_AudioCue Cue(float length)
@@ -62,17 +62,25 @@ public class PlayMakerBridgeTests
     public void AStateRunsTheGamesActionsAndModalHelpLeadsOn()
     {
         PlayMakerFSM fsm = null;
-        TMCNarrativeThread thread = new TMCNarrativeThread();
+        TMCNarrativeThread thread = new TMCNarrativeThread { name = "Thread" };
         TMCNarrativeActionVO line = new TMCNarrativeActionVO { m_audioCue = Cue(2f) };
         thread.m_actionSequence.Add(line);
         GameObject shownBySequence = null;
         AudioSource source = null;
         Game.Boot("0-TitleScreen", frames: 10, content: () =>
         {
+            // GlobalInfo tracks the thread; the player prefab carries the camera animator and its hands' root bone.
+            GlobalInfoComponent info = ((GameObject)Resources.Load("GlobalInfo")).GetComponent<GlobalInfoComponent>();
+            GlobalManagers managers = (GlobalManagers)GameScenes.GetField(info, "m_globalManagers");
+            GameScenes.SetField(managers.m_narrativeThreadManager, "m_trackedNarrativeThreads", new System.Collections.Generic.List<TMCNarrativeThread> { thread });
+            GameObject player = GameObject.Find("Player");
+            player.AddComponent<PlayerCameraAnimator>();
+            GameScenes.Child(player.transform.FindChild("MainCamera").FindChild("HandsBase").gameObject, "Bone01");
             shownBySequence = new GameObject("ShownBySequence");
             shownBySequence.SetActive(false);
             ScriptedSequenceTrigger sequence = new GameObject("Sequence").AddComponent<ScriptedSequenceTrigger>();
             GameScenes.FillArt(sequence);
+            sequence.EaseInandOut = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
             sequence.ActiveDuringSequence = new[] { shownBySequence };
             sequence.AutoDisable = true;
             source = new GameObject("Speaker").AddComponent<AudioSource>();
@@ -86,7 +94,7 @@ public class PlayMakerBridgeTests
                     new CALRERAToggleMindspaceInput { DisableMindspaceInput = true },
                     new TMCModalHelp { HelpText = "Press E", HelpText_GamePad = "", m_postModalDialogEvent = new FsmEvent("HELPED") }),
                     "HELPED>Helped"),
-                State("Helped", Do(new CALRERAToggleMindspaceInput { DisableMindspaceInput = false })));
+                State("Helped", Do(new CALRERAToggleMindspaceInput { DisableMindspaceInput = false }, new TMCPlayAudioCue { AudioCue = Cue(5f) })));
         });
         Game.Run(2);
 
@@ -96,7 +104,6 @@ public class PlayMakerBridgeTests
         Assert.True(gm.m_narrativeThreadManager.HasActionBeenPlayed(thread, line), log);
         Assert.True(((TMCTutorial)GameScenes.GetField(gm.m_TutorialManager, "m_recallLifeTutorial")).m_hasBeenPresented);
         Assert.True(shownBySequence.activeSelf);
-        Assert.True(source.isPlaying);
         Assert.True(MC_GUIInput.bLockMindspaceInput);
         Assert.Equal("Press E", ScreenTests.TextAt("ModalCanvas", "ModalBackground/ModalText").text);
         Assert.Equal("Act", fsm.ActiveStateName);
@@ -105,6 +112,110 @@ public class PlayMakerBridgeTests
         Game.Run(2);
         Assert.Equal("Helped", fsm.ActiveStateName);
         Assert.False(MC_GUIInput.bLockMindspaceInput);
+        // The source is queued on the VO channel behind the narrative line.
+        Game.RunUntil(() => source.isPlaying);
+        // The cue follows it there.
+        Game.RunUntil(() => !source.isPlaying);
+        Assert.True(gm.m_VOManager.IsAnyVOInProgress(false));
+    }
+
+    [Fact]
+    public void ListenersPassOnlyTheirEventsFromTheActiveState()
+    {
+        PlayMakerFSM body = null, inventory = null;
+        FsmBool hasMap = new FsmBool { Value = true };
+        Game.Boot("0-TitleScreen", frames: 10, content: () =>
+        {
+            body = Fsm(GameObject.Find("Player"),
+                State("Idle", Do(
+                    new TMCListenForBodyEvents { m_bodyEventType = PlaymakerBodyEventType.Revive, m_bodyEvent = new FsmEvent("REVIVED") },
+                    new TMCListenForBodyEvents { m_bodyEventType = PlaymakerBodyEventType.Damage, m_bodyEvent = new FsmEvent("HURT"), m_TriggerDelay = 1f }),
+                    "REVIVED>Revived", "HURT>Hurt"),
+                State("Hurt", Do(new TMCCheckPlayerAbilities { abilityToCheck = PlayerAbilitiesEnum.PlayerHasMap, BoolToSet = hasMap,
+                    m_inventoryContainsEvent = new FsmEvent("MAP"), m_inventoryLackingEvent = new FsmEvent("NOMAP") }), "MAP>Revived", "NOMAP>NoMap"),
+                State("Revived", Do()),
+                State("NoMap", Do()));
+            inventory = Fsm(GameObject.Find("Player_Listener"),
+                State("Watch", Do(
+                    new TMCListenForInventoryEvents { m_InventoryType = PlaymakerInventoryType.Movement, m_inventoryPrefab = new FsmGameObject(), m_inventoryRemoveEvent = new FsmEvent("LOST") },
+                    new TMCListenForInventoryEvents { m_InventoryType = PlaymakerInventoryType.EnemyID, m_inventoryPrefab = new FsmGameObject(), m_inventoryAddEvent = new FsmEvent("JOINED") }),
+                    "LOST>Lost", "JOINED>Joined"),
+                State("Lost", Do()),
+                State("Joined", Do()));
+        });
+        MapManager.s_CanAccessMap = false;
+
+        // A damage event waits out the listener's one-second delay in real time; the revive listener ignores it.
+        WorldManager.s_PlayerBody.TakeDamage(3, null, DamageType.Scripted);
+        Game.Run(30);
+        Assert.Equal("Idle", body.ActiveStateName);
+        Game.Run(40);
+        // The ability check sends the lacking event for a player without the map.
+        Assert.Equal("NoMap", body.ActiveStateName);
+        Assert.False(hasMap.Value);
+        // A state without listeners passes nothing on.
+        Assert.False(WorldManager.s_PlayerBody.TriggerPlaymakerBodyEvent(PlaymakerBodyEventType.Revive));
+
+        // The player's new group is an ally ID, which an enemy-ID listener of the player also takes;
+        // the movement listener, waiting for a removal, lets it pass.
+        WorldManager.s_playerInventory.AddGroupIDToInventory(GameScenes.Prefab<GroupID>("Friends"), true);
+        Game.Run(2);
+        Assert.True(Game.Exceptions().Count == 0, LogText());
+        Assert.Equal("Joined", inventory.ActiveStateName);
+    }
+
+    [Fact]
+    public void ARestoredSceneTellsItsGameEventListeners()
+    {
+        PlayMakerFSM fsm = null;
+        Game.Boot("2-OverWorld", frames: 10, content: () =>
+        {
+            // GlobalInfo's list of known group IDs holds the player's, which the saved inventory names.
+            GlobalInfoComponent info = ((GameObject)Resources.Load("GlobalInfo")).GetComponent<GlobalInfoComponent>();
+            SaveLoadManager saveLoad = ((GlobalManagers)GameScenes.GetField(info, "m_globalManagers")).m_SaveLoadManager;
+            if (!saveLoad.m_knownGroupIDs.Contains(info.m_playerID.gameObject))
+            {
+                saveLoad.m_knownGroupIDs.Add(info.m_playerID.gameObject);
+            }
+            GameObject go = new GameObject("Restorable");
+            go.AddComponent<TMCSaveLoadGuaranteeComponent>().m_uniqueID = 12;
+            fsm = Fsm(go,
+                State("Waiting", Do(new TMCListenForGameEvents { m_gameEventType = PlaymakerGameEventType.RestoredFromSaveFile, m_eventToTrigger = new FsmEvent("RESTORED") }),
+                    "RESTORED>Restored"),
+                State("Restored", Do()));
+        });
+        Game.RunUntil(() => SaveLoadManager.s_hasTriggeredLoadCompletionEvent);
+        GlobalManagers gm = Game.Managers;
+        bool saved = false;
+        gm.m_SaveLoadManager.InitiateSave(true, false, () => saved = true);
+        Game.RunUntil(() => saved);
+        Assert.Equal("Waiting", fsm.ActiveStateName);
+
+        gm.m_SaveLoadManager.InitiateLoad(true);
+        Game.Run(2);
+        Game.RunUntil(() => !gm.m_SaveLoadManager.IsSaveLoadInProgress(out _));
+        Game.Run(2);
+        Assert.True(Game.Exceptions().Count == 0, LogText());
+        Assert.Equal("Restored", fsm.ActiveStateName);
+    }
+
+    [Fact]
+    public void ASingleShotActionFiresOnExitAndATriggerOnceActionOnlyOnce()
+    {
+        PlayMakerFSM fsm = null;
+        Game.Boot("0-TitleScreen", frames: 10, content: () => fsm = Fsm(new GameObject("Director"),
+            State("Wait", Do(), "GO>Goal"),
+            State("Goal", Do(new CALRERAUpdateGoal { Goal = "Reach the top", m_TriggerOnce = true }), "BACK>Wait")));
+
+        // Left before any update, the state still runs its queued action.
+        fsm.SendEvent("GO");
+        fsm.SendEvent("BACK");
+        Assert.Equal("Reach the top", WorldManager.m_CurrentGoalText);
+
         WorldManager.m_CurrentGoalText = string.Empty;
+        fsm.SendEvent("GO");
+        Game.Run(2);
+        Assert.Equal("Goal", fsm.ActiveStateName);
+        Assert.Equal(string.Empty, WorldManager.m_CurrentGoalText);
     }
 }

@@ -33,9 +33,15 @@ public class ScreenTests
         Game.Run(1);
     }
 
+    /// <summary>The first live copy of a canvas prefab, shown or not.</summary>
+    public static GameObject Canvas(string prefab)
+    {
+        return System.Array.Find(Resources.FindObjectsOfTypeAll(typeof(Canvas)), c => c.name == prefab + "(Clone)") is Canvas c ? c.gameObject : null;
+    }
+
     public static Text TextAt(string canvas, string path)
     {
-        return GameObject.Find(canvas + "(Clone)").transform.Find(path).GetComponent<Text>();
+        return Canvas(canvas).transform.Find(path).GetComponent<Text>();
     }
 
     [Fact]
@@ -48,14 +54,16 @@ public class ScreenTests
 
         Assert.IsType<TMCModalDialogueScreen>(Top("main"));
         Assert.Equal("Overwrite the save?", TextAt("ModalCanvas", "ModalBackground/ModalText").text);
-        Assert.True(GameObject.Find("ModalCanvas(Clone)").activeSelf);
+        Assert.True(Canvas("ModalCanvas").activeSelf);
         Assert.Equal(0f, Time.timeScale);
+        Assert.True(WorldManager.s_isWorldSimulationPaused);
         Assert.Equal("TMCStackBlockerScreen", Top("secondary").GetType().Name);
 
         Game.Run(20);
         Press(KeyCode.Return);
         Assert.Equal(new[] { false }, answers);
         Assert.Equal(1f, Time.timeScale);
+        Assert.False(WorldManager.s_isWorldSimulationPaused);
         Assert.Equal("TMCOutsideHUDScreen", Top("main").GetType().Name);
         Assert.Null(Top("secondary"));
         Assert.True(Game.Exceptions().Count == 0, string.Join("\n", Game.Log));
@@ -79,7 +87,7 @@ public class ScreenTests
         Assert.Equal("TMCStackBlockerScreen", Top("secondary").GetType().Name);
 
         Game.Run(20);
-        InputField field = GameObject.Find("TextInputCanvas(Clone)").transform.Find("TextInputField").GetComponent<InputField>();
+        InputField field = Canvas("TextInputCanvas").transform.Find("TextInputField").GetComponent<InputField>();
         field.text = "   ";
         Game.Run(1);
         Press(KeyCode.Return);

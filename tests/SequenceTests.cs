@@ -4,12 +4,23 @@ using Xunit;
 /// <summary>J20 scripted sequences and cutscenes.</summary>
 public class SequenceTests
 {
-    /// <summary>The player rig's camera animator, which the player prefab carries with its hands' root bone.</summary>
+    /// <summary>The player rig's camera animator, which the player prefab carries with its hands' animation and root bone.</summary>
     public static void AddCameraAnimator()
     {
+        PlayerInput.InputEnabled = true; // as a fresh start of the game has it
         GameObject player = GameObject.Find("Player");
         player.AddComponent<PlayerCameraAnimator>();
-        GameScenes.Child(player.transform.FindChild("MainCamera").FindChild("HandsBase").gameObject, "Bone01");
+        GameObject hands = player.transform.FindChild("MainCamera").FindChild("HandsBase").gameObject;
+        hands.AddComponent<Animation>().AddClip(new AnimationClip { name = "Idlebase", length = 1f }, "Idlebase");
+        GameScenes.Child(hands, "Bone01");
+    }
+
+    /// <summary>Ground under the scene's volumes, so the player stands where the test puts them.</summary>
+    public static void Floor()
+    {
+        GameObject floor = new GameObject("Floor");
+        floor.transform.position = new Vector3(0f, -1.5f, 0f);
+        floor.AddComponent<BoxCollider>().size = new Vector3(400f, 1f, 400f);
     }
 
     /// <summary>A cutscene volume as a scene holds it: a trigger box with the sequence and its custom scripts.</summary>
@@ -33,16 +44,21 @@ public class SequenceTests
         Game.RunUntil(() => saved);
     }
 
-    /// <summary>Restarts the scene from its save file, as Continue does.</summary>
-    public static void Reload(string scene)
+    /// <summary>GlobalInfo's known group IDs hold the player's, which a saved inventory names on load.</summary>
+    public static void KnownPlayerGroup()
     {
-        // GlobalInfo's list of known group IDs holds the player's, which the saved inventory names.
         GlobalInfoComponent info = ((GameObject)Resources.Load("GlobalInfo")).GetComponent<GlobalInfoComponent>();
         SaveLoadManager saveLoad = ((GlobalManagers)GameScenes.GetField(info, "m_globalManagers")).m_SaveLoadManager;
         if (!saveLoad.m_knownGroupIDs.Contains(info.m_playerID.gameObject))
         {
             saveLoad.m_knownGroupIDs.Add(info.m_playerID.gameObject);
         }
+    }
+
+    /// <summary>Restarts the scene from its save file, as Continue does.</summary>
+    public static void Reload(string scene)
+    {
+        KnownPlayerGroup();
         SaveLoadManager.RestorePROgressUponStart(true, true);
         Application.LoadLevel(scene);
         Game.Run(1);
@@ -105,6 +121,7 @@ public class SequenceTests
         Game.Boot("2-OverWorld", frames: 10, content: () =>
         {
             AddCameraAnimator();
+            Floor();
             first = Sequence("First", new Vector3(-30f, 0f, 0f), 0.5f);
             second = Sequence("Second", new Vector3(-60f, 0f, 0f), 0.5f);
             second.PlayerInputDisabled = true;
@@ -218,7 +235,7 @@ public class SequenceTests
         Game.Run(60);
         Assert.False(shown.enabled);
         Assert.Equal(WorldManager.s_PlayerObject.transform, camera.parent);
-        Assert.Empty(Game.Exceptions());
+        Assert.True(Game.Exceptions().Count == 0, string.Join("\n", Game.Exceptions()));
     }
 
     [Fact]
@@ -232,6 +249,7 @@ public class SequenceTests
             GameScenes.Child(GameObject.Find("HandsBase"), "LowResHand").AddComponent<SkinnedMeshRenderer>().enabled = false;
             sequence = Sequence("TrapSelf", new Vector3(20f, 0f, 0f), 0.5f);
             sequence.PlayerInputDisabled = true;
+            sequence.m_disablebodyImmediate = true;
             sequence.m_endCondition = ScriptedSequenceEndCondition.NoInput;
             trap = sequence.gameObject.AddComponent<TrapSelfSequence>();
             trap.sceneLength = 1f;

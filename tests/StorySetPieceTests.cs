@@ -1,3 +1,108 @@
+using Steamworks;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>J21 story set pieces: the IT call into the demo, the void's finale.</summary>
 public class StorySetPieceTests
 {
+    /// <summary>Boots as a fresh process would: the Steam manager's request flags are statics that outlive a quit.</summary>
+    static void Boot(string scene, System.Action content)
+    {
+        TMCSteamManager.s_statsRequested = false;
+        TMCSteamManager.s_statStoragePending = false;
+        Game.Boot(scene, frames: 20, content: content);
+    }
+
+    static bool Achieved(TMCAchievementEnum id)
+    {
+        bool achieved;
+        return SteamUserStats.GetAchievement(id.ToString(), out achieved) && achieved;
+    }
+
+    static Text Label(GameObject parent, string name)
+    {
+        return GameScenes.Child(parent, name).AddComponent<Text>();
+    }
+
+    [Fact]
+    public void TheITCallLocksInputSavesAndLoadsTheDemoWithProgress()
+    {
+        CodaBastardITCallScript call = null;
+        GameObject bastard = null;
+        Boot("2-OverWorld", () =>
+        {
+            SequenceTests.KnownPlayerGroup();
+            SequenceTests.AddCameraAnimator();
+            call = new GameObject("ITChat").AddComponent<CodaBastardITCallScript>();
+            GameScenes.FillArt(call);
+            call.m_colorTargets = new[] { Color.white, Color.red };
+            call.m_contactText = Label(call.gameObject, "Contact");
+            GameScenes.SetField(call, "m_BastardHeaderText", Label(call.gameObject, "Header"));
+            call.m_textFields = new[] { Label(call.gameObject, "Line0") };
+            bastard = new GameObject("SkyBastard");
+        });
+        Assert.True(Game.Exceptions().Count == 0, string.Join("\n", Game.Exceptions()));
+
+        call.LevelTranstionToDemo(bastard);
+        Assert.False(PlayerInput.InputEnabled);
+        Assert.False(bastard.activeSelf);
+        Game.RunUntil(() => Application.loadedLevelName == "3-DemoScene", 300);
+        Assert.True(PlayerInput.InputEnabled);
+        Assert.True(System.IO.File.Exists(SaveLoadManager.GetSceneFileName("2-OverWorld")));
+        Game.RunUntil(() => SaveLoadManager.s_hasTriggeredLoadCompletionEvent && Game.Managers.IsFinishedLoading(), 300);
+        Assert.True(Achieved(TMCAchievementEnum.TMC_ACHIEVEMENT_SKYBASTARD));
+        Assert.True(Game.Exceptions().Count == 0, string.Join("\n", Game.Exceptions()));
+    }
+
+    [Fact]
+    public void TheVoidPlaysItsIntoThenSavesTheInvitationAndLoadsTheMenuAfterTheLastLine()
+    {
+        VoidControlScript voidControl = null;
+        ScriptedSequenceTrigger internetIn = null;
+        TMCNarrativeThread toTitle = null;
+        Boot("4-TheVoid", () =>
+        {
+            SequenceTests.KnownPlayerGroup();
+            SequenceTests.AddCameraAnimator();
+            GameObject go = new GameObject("VoidControl");
+            voidControl = go.AddComponent<VoidControlScript>();
+            GameScenes.FillArt(voidControl);
+            foreach (string name in new[] { "m_adminUsernameText", "m_codaSkyBastardCanvasHeader", "m_UIControlHelpUp", "m_UIControlHelpUpGamepad", "m_UIControlHelpDown", "m_UIControlHelpDownGamepad" })
+            {
+                GameScenes.SetField(voidControl, name, Label(go, name));
+            }
+            foreach (string name in new[] { "m_codaSkyBastardCanvasObject", "m_playerVoidReticle", "m_UIControls", "m_UIControlsGamepad" })
+            {
+                GameScenes.SetField(voidControl, name, GameScenes.Child(go, name));
+            }
+            voidControl.m_FPSCounter = GameScenes.Child(go, "FPS");
+            Label(voidControl.m_FPSCounter, "Text");
+            voidControl.m_proIntroRoom = new GameObject("ProIntroRoom");
+            voidControl.m_voidThread = NarrativeTests.Thread("Void", voidControl.m_proIshQuit = NarrativeTests.Line("IshQuit", NarrativeTests.Cue("IshQuit", 0.5f, "VO")));
+            toTitle = NarrativeTests.Thread("GoToTitle", NarrativeTests.Line("Title1", NarrativeTests.Cue("Title1", 0.5f, "VO")),
+                NarrativeTests.Line("Title2", NarrativeTests.Cue("Title2", 0.5f, "VO")));
+            voidControl.m_ProGoToTitleVOThread = toTitle;
+            internetIn = SequenceTests.Sequence("InternetIn", new Vector3(0f, 0f, -50f), 1f);
+            voidControl.m_InternetInSequence = internetIn;
+        });
+
+        // The intro: the old pro's line, then the pro room goes and the internet comes in.
+        Game.RunUntil(() => !voidControl.m_proIntroRoom.activeSelf, 300);
+        Game.RunUntil(() => internetIn.IsSceneActive(), 200);
+        Assert.True(voidControl.m_bastardsConnecting);
+        Game.RunUntil(() => !internetIn.IsSceneActive(), 200);
+
+        voidControl.ProInvitesYouToTitle();
+        Assert.True(MC_GUIButton_TitleScreen.s_invitationFromOldProBackToWhereWeMet);
+        Game.Run(60);
+        Assert.Equal("4-TheVoid", Application.loadedLevelName);
+        Game.RunUntil(() => Application.loadedLevelName == "5-MenuScreenRedux", 900);
+        ES2Reader progress = ES2Reader.Create(SaveLoadManager.GetProgressFileName());
+        Assert.Equal("4-TheVoid", progress.Read<string>("loadedLevelName"));
+        Game.RunUntil(() => SaveLoadManager.s_hasTriggeredLoadCompletionEvent && Game.Managers.IsFinishedLoading(), 300);
+        Assert.True(WorldManager.s_playerInventory.m_playerHasEZBakeAccess);
+        Assert.True(Achieved(TMCAchievementEnum.TMC_ACHIEVEMENT_PASSENGER), string.Join("\n", Game.Log));
+        Assert.True(Game.Exceptions().Count == 0, string.Join("\n", Game.Exceptions()));
+    }
 }

@@ -72,6 +72,19 @@ namespace UnityEngine
 
         public bool CompareTag(string tag) { return this.tag == tag; }
 
+        // A script without a parameterless constructor is still created, its field initializers run
+        // (through its first constructor, given default arguments); the scene or prefab sets its fields.
+        internal static Component NewComponent(Type componentType)
+        {
+            System.Reflection.ConstructorInfo[] ctors = componentType.GetConstructors(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+            if (ctors.Length == 0 || Array.Exists(ctors, c => c.GetParameters().Length == 0))
+            {
+                return (Component)Activator.CreateInstance(componentType, true);
+            }
+            System.Reflection.ParameterInfo[] ps = ctors[0].GetParameters();
+            return (Component)ctors[0].Invoke(Array.ConvertAll(ps, p => p.ParameterType.IsValueType ? Activator.CreateInstance(p.ParameterType) : null));
+        }
+
         public T AddComponent<T>() where T : Component
         {
             return (T)AddComponent(typeof(T));
@@ -86,7 +99,7 @@ namespace UnityEngine
                     AddComponent(r.m_Type0);
                 }
             }
-            Component c = (Component)Activator.CreateInstance(componentType, true);
+            Component c = NewComponent(componentType);
             c.m_gameObject = this;
             if (c is Transform t)
             {

@@ -98,7 +98,7 @@ namespace UnityEngine
                 {
                     continue;
                 }
-                Component n = (Component)Activator.CreateInstance(c.GetType(), true);
+                Component n = GameObject.NewComponent(c.GetType());
                 n.m_gameObject = go;
                 n.hideFlags = go.hideFlags;
                 if (n is Behaviour b)
@@ -147,11 +147,19 @@ namespace UnityEngine
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     Type ft = f.FieldType;
-                    if (f.IsNotSerialized || f.IsInitOnly || (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) || f.GetValue(o) != null)
+                    if (f.IsNotSerialized || f.IsInitOnly || (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null))
                     {
                         continue;
                     }
-                    if (ft.IsArray)
+                    object current = f.GetValue(o);
+                    if (current != null)
+                    {
+                        if (depth < 4 && ft.IsClass && ft.IsSerializable && !(current is Object) && ft.Assembly != typeof(object).Assembly)
+                        {
+                            InitSerialized(current, depth + 1);
+                        }
+                    }
+                    else if (ft.IsArray)
                     {
                         f.SetValue(o, Array.CreateInstance(ft.GetElementType(), 0));
                     }

@@ -1,0 +1,65 @@
+using System;
+using System.IO;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>Shared steps of the save/load, options and input-mapping tests (J4, J5, J6).</summary>
+static class J456Scene
+{
+    /// <summary>
+    /// Game.Boot; the player's input switch is static and starts on in a fresh process, so a
+    /// screen that a previous test left open must not carry it over.
+    /// </summary>
+    public static void Boot(string scene, Action content = null)
+    {
+        PlayerInput.InputEnabled = true;
+        Game.Boot(scene, frames: 30, content: content);
+    }
+
+    /// <summary>A file in the player's save folder (persistentDataPath/profile ID).</summary>
+    public static string SaveFile(string name)
+    {
+        return Path.Combine(Application.persistentDataPath, "76561190000000001", name);
+    }
+
+    public static void Press(KeyCode key)
+    {
+        InputFeed.KeyDown(key);
+        Game.Run(1);
+        InputFeed.KeyUp(key);
+        Game.Run(1);
+    }
+
+    /// <summary>The active instance of a screen's canvas, such as "OptionsCanvas(Clone)".</summary>
+    public static Transform Canvas(string name)
+    {
+        foreach (Canvas canvas in UnityEngine.Object.FindObjectsOfType<Canvas>())
+        {
+            if (canvas.name == name && canvas.transform.parent == null)
+            {
+                return canvas.transform;
+            }
+        }
+        Assert.Fail(name + " not shown:\n" + string.Join("\n", Game.Log));
+        return null;
+    }
+
+    public static bool Shown(string name)
+    {
+        return Array.Exists(UnityEngine.Object.FindObjectsOfType<Canvas>(), c => c.name == name && c.transform.parent == null);
+    }
+
+    /// <summary>Esc on the title: the options screen, once its opening inhibition is over.</summary>
+    public static Transform OpenOptions()
+    {
+        Press(KeyCode.Escape);
+        Game.Run(30);
+        return Canvas("OptionsCanvas(Clone)");
+    }
+
+    public static void Click(Transform canvas, string button)
+    {
+        canvas.Find(button).GetComponent<Button>().onClick.Invoke();
+    }
+}

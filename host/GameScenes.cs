@@ -55,6 +55,12 @@ public static partial class GameScenes
 
     public static void BuildScene(string name)
     {
+        if (name == "Utility-ContinueHoldingPen")
+        {
+            // Only the loader: it continues with the managers of the scene the player left.
+            new GameObject("ContinueLoad").AddComponent<ContinueLoadScript>();
+            return;
+        }
         BuildPlayerRig();
         if (name == "Utility-EntryMap")
         {
@@ -160,6 +166,7 @@ public static partial class GameScenes
         FillArt(info);
         FillArt(info.m_worldConfigPrefab);
         GlobalManagers managers = (GlobalManagers)GetField(info, "m_globalManagers");
+        managers.m_SaveLoadManager.m_knownGroupIDs.Add(info.m_playerID.gameObject);
         Canvas reticle = Prefab<Canvas>("ReticleCanvas");
         foreach (string name in new[] { "Use", "UseGamePad", "Edit", "EditGamePad", "CycleAlly", "CycleAllyGamePad", "Fill", "FillGamePad",
             "TakeLife", "TakeLifeGamePad", "Throw", "ThrowGamePad", "TrapCircle", "WaypointReticle", "Pickup", "PickupGamePad" })

@@ -131,12 +131,12 @@ public class MC_GUIButton_Movement : MC_GUIButton
 	
 	public override void SwapData(MC_GUIButton creatureButton)
 	{
-		// if we're a view-only button, we want to make the buttons "swap", but in reverse
+		// if we're a player-owned tray button, we want to make the buttons "swap", but in reverse
 		// so we calculate the calling button....
 		MC_GUIButton thisButton = this;
 		
 		// ...and override the logic of the swapper
-		if (MC_GUIButton.ButtonContext.ViewOnly == this.m_buttonContext)
+		if (MC_GUIButton.ButtonContext.PlayerOwned == this.m_buttonContext)
 		{
 			// make the "hidden" button be the caller (which also means that if
 			// this needs to do anything special depending on our calling button type,

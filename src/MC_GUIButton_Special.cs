@@ -126,10 +126,10 @@ public class MC_GUIButton_Special : MC_GUIButton
 		MC_GUIButton playerButton = this;
 		BehaviorComCreature creature = MindSpaceUIManager.m_InspectedBehaviors as BehaviorComCreature;
 		
-		// In ViewOnly the roles flip: the passed-in button is the creature slot and this button
-		// holds the incoming special. The creature's current special goes back to the inventory
-		// before the new one comes out, so it is never held twice.
-		if( m_buttonContext == ButtonContext.ViewOnly )
+		// For a player-owned tray button the roles flip: the passed-in button is the creature slot
+		// and this button holds the incoming special. The creature's current special goes back to
+		// the inventory before the new one comes out, so it is never held twice.
+		if( m_buttonContext == ButtonContext.PlayerOwned )
 		{
 			playerButton = creatureButton;
 			SpecialData latestSpecial = creatureButton.m_Data as SpecialData;

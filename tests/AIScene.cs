@@ -100,7 +100,7 @@ public static class AIScene
             {
                 if (Game.Managers.m_WorldManager.m_stolenEffect == null)
                 {
-                    Game.Managers.m_WorldManager.m_stolenEffect = EngineHost.MakeAsset(new GameObject("StolenEffect"));
+                    Game.Managers.m_WorldManager.m_stolenEffect = EngineHost.MakeAsset(GameScenes.Placeholder(new GameObject("StolenEffect")));
                 }
             });
             content();

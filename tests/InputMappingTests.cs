@@ -2,6 +2,7 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using InControl;
 using static J456Scene;
 
 /// <summary>J6 input mapping and rebinding.</summary>
@@ -75,6 +76,91 @@ public class InputMappingTests : IDisposable
         Game.Run(40);
         Assert.Equal(KeyCode.J, TMCInputManager.s_inputMappingJump.GetCurrentKeyCode());
         Assert.True(Held(KeyCode.J, () => TMCInputManager.IsAttemptingJump(true)));
+        Assert.True(Game.Exceptions().Count == 0, string.Join("\n", Game.Log));
+    }
+
+    [Fact]
+    public void EscCancelsHomeRestoresDeleteUnbindsAndCancelDropsTheChanges()
+    {
+        Boot("0-TitleScreen");
+        Transform bindings = OpenBindings("PanelControlsOptions/PanelKeyboardOptions/KeyBindingsButton");
+        Rebind(bindings, "UseLabel", KeyCode.Escape);
+        Assert.Equal("F", Row(bindings, "UseLabel").text);
+        Rebind(bindings, "UseLabel", KeyCode.K);
+        Assert.Equal("K", Row(bindings, "UseLabel").text);
+        Rebind(bindings, "UseLabel", KeyCode.Home);
+        Assert.Equal("F", Row(bindings, "UseLabel").text);
+        Rebind(bindings, "MapLabel", KeyCode.Delete);
+        Assert.Equal("None", Row(bindings, "MapLabel").text);
+        // Esc cancelled the capture, not the screen.
+        Assert.True(Shown("BindingsCanvas(Clone)"));
+        Click(bindings, "BackButton");
+        Game.Run(30);
+        Click(Canvas("OptionsCanvas(Clone)"), "OKButton");
+        Game.Run(30);
+        Assert.False(Held(KeyCode.M, TMCInputManager.IsAttemptingMap));
+        Assert.True(Held(KeyCode.F, TMCInputManager.IsAttemptingFrob));
+
+        // Rebound, then the options cancelled: the mapping stays, and the screen shows it again.
+        bindings = OpenBindings("PanelControlsOptions/PanelKeyboardOptions/KeyBindingsButton");
+        Rebind(bindings, "UseLabel", KeyCode.K);
+        Click(bindings, "BackButton");
+        Game.Run(30);
+        Click(Canvas("OptionsCanvas(Clone)"), "CancelButton");
+        Game.Run(30);
+        Press(KeyCode.Return);
+        Game.Run(30);
+        Assert.Equal(KeyCode.F, TMCInputManager.s_inputMappingFrob.GetCurrentKeyCode());
+        bindings = OpenBindings("PanelControlsOptions/PanelKeyboardOptions/KeyBindingsButton");
+        Assert.Equal("F", Row(bindings, "UseLabel").text);
+        Click(bindings, "BackButton");
+        Game.Run(30);
+        Click(Canvas("OptionsCanvas(Clone)"), "OKButton");
+        Game.Run(30);
+        Assert.True(Game.Exceptions().Count == 0, string.Join("\n", Game.Log));
+    }
+
+    static void PadPress(string control)
+    {
+        InputFeed.SetGamepadControl(control, 1f);
+        Game.Run(1);
+        InputFeed.SetGamepadControl(control, 0f);
+        Game.Run(1);
+    }
+
+    [Fact]
+    public void TheGamepadScreenCapturesTheActiveDevicesButton()
+    {
+        Boot("0-TitleScreen");
+        Transform bindings = OpenBindings("PanelControlsOptions/PanelGamepadOptions/GamepadBindingsButton");
+        Click(bindings, "BindingsPanel/JumpLabel/Button");
+        Game.Run(30);
+        PadPress("Action2");
+        Game.Run(30);
+        Assert.Equal("B", Row(bindings, "JumpLabel").text);
+        // A menu button cancels the capture.
+        Click(bindings, "BindingsPanel/UseLabel/Button");
+        Game.Run(30);
+        PadPress("Back");
+        Game.Run(30);
+        Assert.Equal("A", Row(bindings, "UseLabel").text);
+        Click(bindings, "BackButton");
+        Game.Run(30);
+        Click(Canvas("OptionsCanvas(Clone)"), "OKButton");
+        Game.Run(30);
+
+        Assert.Equal(InputControlType.Action2, TMCInputManager.s_inputMappingJump.GetCurrentButton());
+        Assert.Equal(InputControlType.Action1, TMCInputManager.s_inputMappingFrob.GetCurrentButton());
+        // The keyboard half of the mapping is untouched.
+        Assert.Equal(KeyCode.Space, TMCInputManager.s_inputMappingJump.GetCurrentKeyCode());
+        InputFeed.SetGamepadControl("Action2", 1f);
+        Game.Run(1);
+        Assert.True(TMCInputManager.IsAttemptingJump(false));
+        InputFeed.SetGamepadControl("Action2", 0f);
+        Game.Run(1);
+        // The keyboard key still answers too, and its use switches the prompts back to the keyboard.
+        Assert.True(Held(KeyCode.Space, () => TMCInputManager.IsAttemptingJump(true)));
+        Assert.True(TMCInputManager.IsUsingMouseAndKeyboard());
         Assert.True(Game.Exceptions().Count == 0, string.Join("\n", Game.Log));
     }
 }

@@ -7,13 +7,9 @@ using Xunit;
 /// <summary>Shared steps of the save/load, options and input-mapping tests (J4, J5, J6).</summary>
 static class J456Scene
 {
-    /// <summary>
-    /// Game.Boot; the player's input switch is static and starts on in a fresh process, so a
-    /// screen that a previous test left open must not carry it over.
-    /// </summary>
+    /// <summary>Game.Boot, running the scene's first 30 frames.</summary>
     public static void Boot(string scene, Action content = null)
     {
-        PlayerInput.InputEnabled = true;
         Game.Boot(scene, frames: 30, content: content);
     }
 

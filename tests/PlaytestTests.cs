@@ -30,7 +30,7 @@ public class PlaytestTests
 
         EditorScene.Game.m_desktopButtonArray[1].onClick.Invoke();          // the overworld
         EditorScene.Answer(true);
-        Game.RunUntil(() => Application.loadedLevelName == "Utility-ContinueHoldingPen");
+        Game.RunUntil(() => Application.loadedLevelName == "2-OverWorld");
         EditorScene.AssertNoExceptions();
     }
 
@@ -74,27 +74,15 @@ public class PlaytestTests
     }
 
     [Fact]
-    public void ExcitementTheHeroMeetsRaisesTheScore()
+    public void ADullPlaythroughEmptiesThePacingMeterAndScoresLow()
     {
         EditorScene.BootAndBuildTiles();
-        // an exploration volume on the way, worth much excitement in this scene's tuning
-        EditorScene.Game.m_ExcitementValues.m_exploration.m_excitementAmount = 200f;
-        EditorScene.Game.m_ExcitementValues.m_exploration.m_excitementType = ExcitementStimType.Exploration;
-        GameObject volume = new GameObject("ExplorationVolume");
-        volume.transform.position = new Vector3(0f, 1f, 15f);
-        BoxCollider box = volume.AddComponent<BoxCollider>();
-        box.isTrigger = true;
-        box.size = new Vector3(4f, 4f, 4f);
-        volume.AddComponent<LevelTileTrigger>().m_triggerType = LevelTriggerType.Exploration;
         Finalize();
-        Game.Run(10);
-        EditorScene.Game.m_demoHero.TeleportBody(volume.transform.position, Quaternion.identity, false, true);
-        Game.Run(60);
-        Assert.Equal(1, EditorScene.Game.m_ExploredAreas);
-
+        // with nothing exciting the meter falls from 50 to empty in about 5 s; the rest counts against
+        Game.Run(720);
         EditorScene.HeroReachesTheEnd();
-        // the pacing meter stayed full nearly all the time the hero played: score 9
-        Assert.Equal(UtilityMethods.GetLocalizedString("SCORE") + ": 9/10", EditorScene.Layout.m_reviewScoreText.text);
+        Assert.Equal("TMCShippingGameStateSuccess", EditorScene.State());
+        Assert.Equal(UtilityMethods.GetLocalizedString("SCORE") + ": 1/10", EditorScene.Layout.m_reviewScoreText.text);
         EditorScene.AssertNoExceptions();
     }
 }

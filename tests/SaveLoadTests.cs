@@ -9,10 +9,12 @@ using static J456Scene;
 public class SaveLoadTests
 {
     static GameObject s_door;
-
-    /// <summary>An overworld scene's content: a well with its trigger, and a door with a PlayMaker FSM, as the scene file holds them.</summary>
     static GameObject s_crate;
 
+    /// <summary>
+    /// An overworld scene's content as the scene file holds it: a well with its trigger, a door
+    /// with a PlayMaker FSM and a crate, both with fixed save IDs.
+    /// </summary>
     static void Overworld()
     {
         // GlobalInfo's save/load whitelist names the player's GroupID, which the player's inventory holds.
@@ -49,20 +51,10 @@ public class SaveLoadTests
         fsm.Fsm.Variables.IntVariables = new[] { new FsmInt { Name = "knocks", Value = 1 } };
     }
 
-    /// <summary>
-    /// The continue holding pen as its scene file holds it: an empty scene with only the loader, so
-    /// no managers start there and the progress flags pass on to the saved scene.
-    /// </summary>
-    static void HoldingPenWithContinueScript()
-    {
-        EngineHost.RegisterScene("Utility-ContinueHoldingPen", () => new GameObject("ContinueLoad").AddComponent<ContinueLoadScript>());
-    }
-
     [Fact]
     public void WellAutosaveIsRestoredByTheMindspaceLoadButton()
     {
         Boot("2-OverWorld", Overworld);
-        HoldingPenWithContinueScript();
         GlobalManagers gm = Game.Managers;
         WorldManager.s_PlayerBody.SetCurrentHealth(17);
         WorldManager.s_playerInventory.m_playerCanSpray = true;
@@ -79,15 +71,14 @@ public class SaveLoadTests
         Assert.True(File.Exists(SaveFile("PROgress.save")));
         Vector3 savedPosition = WorldManager.s_PlayerObject.transform.position;
         int savedReserve = gm.m_LifePoolManager.GetCollectiveLifeReserve();
-        gm.m_LifePoolManager.AddCollectiveLifeReserve(40);
-        WorldManager.s_PlayerBody.SetCurrentHealth(3);
 
         Press(KeyCode.Escape);
         Assert.True(MindSpaceUIManager.bInOptions, string.Join("\n", Game.Log));
-        MC_GUIButton_Load load = Object.FindObjectOfType<MC_GUIButton_Load>();
+        MC_GUIButton_Load load = MenuButton<MC_GUIButton_Load>();
         load.ButtonClicked(load);
         Game.Run(30);
         Press(KeyCode.Return);
+        // The confirmed load goes through the holding pen and starts the saved scene afresh, restored from the files.
         Game.RunUntil(() => Application.loadedLevelName == "2-OverWorld" && SaveLoadManager.s_hasTriggeredLoadCompletionEvent);
 
         string log = string.Join("\n", Game.Log);

@@ -89,7 +89,6 @@ public class SceneFlowTests
         Assert.True(File.Exists(progress) && File.Exists(overworld));
 
         Scene("0-TitleScreen", TitleMenu);
-        Scene("Utility-ContinueHoldingPen", () => new GameObject("Loader").AddComponent<ContinueLoadScript>());
         Scene("1-IntroScene", Opening);
         Application.LoadLevel("0-TitleScreen");
         Game.Run(30);

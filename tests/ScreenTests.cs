@@ -50,7 +50,7 @@ public class ScreenTests
         BootInWorld();
         List<bool> answers = new List<bool>();
         Screens.ShowModalDialogue("Overwrite the save?", TMCModalDialogueScreen.Purpose.Query, (dialog, canceled) => answers.Add(canceled));
-        Game.Run(1);
+        Game.Run(2);
 
         Assert.IsType<TMCModalDialogueScreen>(Top("main"));
         Assert.Equal("Overwrite the save?", TextAt("ModalCanvas", "ModalBackground/ModalText").text);

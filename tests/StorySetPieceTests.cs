@@ -7,7 +7,7 @@ using Xunit;
 public class StorySetPieceTests
 {
     /// <summary>Boots as a fresh process would: the Steam manager's request flags are statics that outlive a quit.</summary>
-    static void Boot(string scene, System.Action content)
+    internal static void Boot(string scene, System.Action content)
     {
         TMCSteamManager.s_statsRequested = false;
         TMCSteamManager.s_statStoragePending = false;
@@ -103,6 +103,56 @@ public class StorySetPieceTests
         Game.RunUntil(() => SaveLoadManager.s_hasTriggeredLoadCompletionEvent && Game.Managers.IsFinishedLoading(), 300);
         Assert.True(WorldManager.s_playerInventory.m_playerHasEZBakeAccess);
         Assert.True(Achieved(TMCAchievementEnum.TMC_ACHIEVEMENT_PASSENGER), string.Join("\n", Game.Log));
+        Assert.True(Game.Exceptions().Count == 0, string.Join("\n", Game.Exceptions()));
+    }
+
+    [Fact]
+    public void TheDemoRunsFromTheRebootThroughBothEditWindowsToTheBabysFailureAndLoadsTheVoid()
+    {
+        DemoScene.Boot();
+        DemoSceneControl demo = DemoScene.Demo;
+        Assert.Equal("DemoSceneStateOpeningSequences", DemoScene.State());
+        Game.RunUntil(() => DemoScene.Assemble.IsSceneActive(), 3000);
+        demo.StartHackSequence(); // the assemble sequence's "StartHacking" notify
+        Game.RunUntil(() => demo.m_BastardHeaderText.text.Contains("Tester"), 600);
+        Assert.Equal("DemoSceneStateOpeningSequences", DemoScene.State());
+        WorldManager.s_PlayerObject.transform.position += new Vector3(0f, 0f, 1f); // the player's first move
+        DemoScene.RunTo("FirstEditWindow", 600);
+        Assert.Equal(0f, Time.timeScale);
+        Assert.True(DemoSceneControl.s_inspectionIsAllowed);
+
+        // The player's edit: the stage guard now hates Maze. After Ish's vamp the show goes live.
+        ((BehaviorComCreature)DemoScene.Guard.GetBehaviorCapabilities()).AddEnemy(DemoScene.MazeID);
+        DemoScene.RunTo("PlayToChamber", 600);
+        Assert.False(DemoSceneControl.s_inspectionIsAllowed);
+        DemoScene.RunTo("FixDemo", 600);
+        Assert.Equal(1f, Time.timeScale);
+        DemoScene.RunTo("SecondEditWindow", 3000);
+        Assert.False(DemoScene.Guard.WasAliveAndWellLastFrame());
+        Game.RunUntil(() => DemoSceneControl.s_inspectionIsAllowed, 600);
+
+        // The second edit: the baby now hates Maze. Maze walks to the chamber, the doors open and
+        // the baby, woken by her entering its room, breaks the demo.
+        ((BehaviorComCreature)DemoScene.Baby.GetBehaviorCapabilities()).AddEnemy(DemoScene.MazeID);
+        DemoScene.RunTo("PlayToBaby", 600);
+        DemoScene.RunTo("Conclusion", 3000);
+        Assert.True(demo.m_hasReachedTheChamber);
+        Assert.Equal(90f, demo.m_door1.transform.eulerAngles.y, 1);
+        Assert.True(DemoScene.BabyGuard.gameObject.activeSelf);
+        Assert.Same(DemoScene.Baby, DemoScene.Maze.GetBrain().GetEnemyBody());
+
+        // Pro laughs, seizes the feed and Ish gives his whole speech; then the player kills the feed.
+        Game.RunUntil(() => demo.m_killFeedActive, 1200);
+        Assert.True(demo.m_starfatherHasCompletedHisEntireSpeech);
+        Assert.True(Game.Managers.IsSimPaused());
+        InputFeed.KeyDown(KeyCode.Escape);
+        Game.Run(1);
+        InputFeed.KeyUp(KeyCode.Escape);
+        Game.RunUntil(() => Application.loadedLevelName == "4-TheVoid", 300);
+        Assert.True(Achieved(TMCAchievementEnum.TMC_ACHIEVEMENT_STARFATHER));
+        Game.RunUntil(() => SaveLoadManager.s_hasTriggeredLoadCompletionEvent && Game.Managers.IsFinishedLoading(), 300);
+        Assert.True(WorldManager.s_playerInventory.HasGroupIDInInventory(DemoScene.MazeID));
+        Assert.False(WorldManager.s_PlayerBody.m_InCutscene);
         Assert.True(Game.Exceptions().Count == 0, string.Join("\n", Game.Exceptions()));
     }
 }

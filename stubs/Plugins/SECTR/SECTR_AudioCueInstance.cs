@@ -42,9 +42,9 @@ public struct SECTR_AudioCueInstance
     }
 
     /// <summary>
-    /// One play of a clip: active until the clip's length has run by Time.time (time while its bus
-    /// or a parent bus is paused does not count), looped ones until stopped; it also ends when the
-    /// transform it was played on is destroyed.
+    /// One play of a clip: active until the clip's length has run by Time.unscaledTime (audio ignores
+    /// the time scale; time while its bus or a parent bus is paused does not count), looped ones until
+    /// stopped; it also ends when the transform it was played on is destroyed.
     /// </summary>
     public sealed class Playback
     {
@@ -67,12 +67,12 @@ public struct SECTR_AudioCueInstance
             m_hasParent = parent != null;
             m_localPosition = localPosition;
             m_loop = loop;
-            m_lastSync = Time.time;
+            m_lastSync = Time.unscaledTime;
         }
 
         internal void Sync()
         {
-            float now = Time.time;
+            float now = Time.unscaledTime;
             bool paused = false;
             for (SECTR_AudioBus bus = m_bus; bus != null && !paused; bus = bus.Parent)
             {

@@ -118,6 +118,13 @@ namespace UnityEngine
             }
             Object.InitSerialized(c, 0);
             m_components.Add(c);
+            // As in Unity, a box collider added next to a renderer fits the renderer's own bounds.
+            Renderer renderer = c is BoxCollider ? GetComponent<Renderer>() : null;
+            if (renderer != null)
+            {
+                ((BoxCollider)c).center = renderer.LocalBounds.center;
+                ((BoxCollider)c).size = renderer.LocalBounds.size;
+            }
             EngineHost.Changed(this, false);
             return c;
         }

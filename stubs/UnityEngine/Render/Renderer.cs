@@ -72,13 +72,23 @@ namespace UnityEngine
             get { MeshFilter f = GetComponent<MeshFilter>(); return f != null ? f.sharedMesh : null; }
         }
 
-        // The world box around the mesh's bounds (a unit box without a mesh) moved by the transform.
-        public Bounds bounds
+        // The box in the object's own space: the mesh's bounds, else its TextMesh's, else a unit box.
+        internal Bounds LocalBounds
         {
             get
             {
                 Mesh mesh = BoundsMesh;
-                Bounds local = mesh != null ? mesh.bounds : new Bounds(Vector3.zero, Vector3.one);
+                TextMesh text = mesh != null ? null : GetComponent<TextMesh>();
+                return mesh != null ? mesh.bounds : text != null ? text.LocalBounds : new Bounds(Vector3.zero, Vector3.one);
+            }
+        }
+
+        // The world box around LocalBounds moved by the transform.
+        public Bounds bounds
+        {
+            get
+            {
+                Bounds local = LocalBounds;
                 Vector3 c = local.center, e = local.extents;
                 Bounds b = new Bounds(transform.TransformPoint(c - e), Vector3.zero);
                 for (int i = 1; i < 8; i++)

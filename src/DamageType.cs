@@ -1,5 +1,5 @@
 /// <summary>
-/// Fourteen kinds numbered 0 to 13 without gaps; the default is Scripted.
+/// Fifteen kinds numbered 0 to 14 without gaps; the default is Scripted.
 /// </summary>
 public enum DamageType : int {
     Scripted = 0,

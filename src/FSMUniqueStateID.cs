@@ -27,7 +27,7 @@ public struct FSMUniqueStateID
 
 
 	/// <summary>
-	/// IDs are made only by explicit cast from a System.Type, so one type always maps to one ID.
+	/// IDs are made only by conversion from a System.Type, so one type always maps to one ID.
 	/// </summary>
 	public static implicit operator FSMUniqueStateID (System.Type uniqueType)
 	{

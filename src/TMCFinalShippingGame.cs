@@ -584,7 +584,7 @@ public class TMCFinalShippingGame : MonoBehaviour, TMCBrainEventListener
         Text stimText = m_StimText[m_stimTextCount];
 
         // An interest level of exactly 0 is Numb, any value above 0 up to 0.5 is Old, and anything
-        // above 0.5 is Normal. Each level picks the colour and suffix of the feedback text.
+        // above 0.5 is Excited. Each level picks the colour and suffix of the feedback text.
         ProInterestLevel proInterest = (interestLevel <= .5f) ? (interestLevel == 0 ? ProInterestLevel.Numb : ProInterestLevel.Old) : ProInterestLevel.Excited;
 
         string message = excitement.m_localizedLabel;

@@ -106,7 +106,10 @@ namespace UnityEngine
 
         public static RaycastHit[] SphereCastAll(Vector3 origin, float radius, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
         {
-            return Cast(origin, radius, direction, maxDistance, layerMask).ToArray();
+            // Unity leaves the order unspecified; here the nearest comes first.
+            List<RaycastHit> hits = Cast(origin, radius, direction, maxDistance, layerMask);
+            hits.Sort((a, b) => a.distance.CompareTo(b.distance));
+            return hits.ToArray();
         }
 
         // Every live collider in layerMask that the sphere (radius 0: the ray) meets, triggers included (Unity 5's default).

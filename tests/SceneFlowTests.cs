@@ -110,4 +110,28 @@ public class SceneFlowTests
         // The opening removes the saved progress, so the new game starts without it.
         Game.RunUntil(() => !File.Exists(progress) && !File.Exists(overworld));
     }
+
+    [Fact]
+    public void TheDisclaimerClickRemovesTheProgressAndGoesToTheTitle()
+    {
+        ShowDisclaimer disclaimer = null;
+        Game.Boot("2-OverWorld", frames: 30, content: () =>
+        {
+            disclaimer = new GameObject("Disclaimer").AddComponent<ShowDisclaimer>();
+            disclaimer.m_ClickThrough = new GameObject("ClickThrough");
+        });
+        Assert.True(Game.Managers.m_SaveLoadManager.InitiateSave(true));
+        float ratio;
+        Game.RunUntil(() => !Game.Managers.m_SaveLoadManager.IsSaveLoadInProgress(out ratio));
+        string progress = SaveLoadManager.GetProgressFileName();
+        Assert.True(File.Exists(progress));
+
+        // Clicks count only once the click-through prompt shows, four seconds in.
+        Game.RunUntil(() => disclaimer.m_ClickThrough.activeSelf);
+        InputFeed.MouseButton(0, true);
+        Game.Run(1);
+        InputFeed.MouseButton(0, false);
+        Game.RunUntil(() => Application.loadedLevelName == "0-TitleScreen");
+        Assert.False(File.Exists(progress) || File.Exists(SaveLoadManager.GetSceneFileName("2-OverWorld")));
+    }
 }

@@ -257,6 +257,26 @@ public static class EditorScene
         ((Button)GameScenes.GetField(layout, "m_openButton")).onClick.AddListener(layout.DoOpenLayout);
     }
 
+    /// <summary>
+    /// The desktop's stream icon, the stream's screen cover (canvas, animator, texts) and the pro face
+    /// canvas's group as the scene holds them; the cover's clips call back into it by animation
+    /// events, which the caller plays.
+    /// </summary>
+    public static GameStream_ScreenCover StreamCover(out Button streamIcon)
+    {
+        GameObject holder = new GameObject("GameStreamCover");
+        GameStream_ScreenCover cover = holder.AddComponent<GameStream_ScreenCover>();
+        cover.m_shippingGame = Game;
+        Fill(cover, holder);
+        cover.m_canvas.enabled = false;
+        GameScenes.SetField(Game, "m_streamingScript", cover);
+        streamIcon = Child<Button>((GameObject)GameScenes.GetField(Game, "m_desktopCanvas"), "CodaStreamIcon");
+        streamIcon.onClick.AddListener(Game.OnDesktopClickCodaStreaming);
+        // the stream's windowed mode hides the pro face canvas's own group, not the editor's canvases
+        Layout.m_proFalseFaceCanvas.transform.parent = GameScenes.Child(Layout.gameObject, "ProFalseFaceGroup").transform;
+        return cover;
+    }
+
     static void Wire(LayoutControl layout, string field, Action<bool> toggled)
     {
         ((Toggle)GameScenes.GetField(layout, field)).onValueChanged.AddListener(on => toggled(on));

@@ -165,6 +165,33 @@ public class PlayMakerBridgeTests
     }
 
     [Fact]
+    public void ACreatureBehaviourCheckSendsTheEventForWhatTheCreatureHolds()
+    {
+        PlayMakerFSM fsm = null;
+        FsmBool armed = new FsmBool(), flies = new FsmBool { Value = true };
+        Game.Boot("2-OverWorld", frames: 10, content: () =>
+        {
+            CreatureScene.Floor();
+            GameObject bug = CreatureScene.Creature("Bug", new Vector3(5f, 0f, 5f)).gameObject;
+            fsm = Fsm(new GameObject("Director"),
+                // An empty prefab asks for any action: the bug holds its melee.
+                State("Check", Do(new TMCCheckCreatureBehaviors { Creature = bug, m_InventoryType = PlaymakerInventoryType.Action, m_inventoryPrefab = new FsmGameObject(),
+                    BoolToSet = armed, m_inventoryContainsEvent = new FsmEvent("HAS"), m_inventoryLackingEvent = new FsmEvent("LACKS") }), "HAS>Armed", "LACKS>Unarmed"),
+                // A named movement is matched itself: the bug walks, it does not fly.
+                State("Armed", Do(new TMCCheckCreatureBehaviors { Creature = bug, m_InventoryType = PlaymakerInventoryType.Movement,
+                    m_inventoryPrefab = new FsmGameObject { Value = CreatureScene.Data<MovementDataGround>("Flyer").gameObject },
+                    BoolToSet = flies, m_inventoryContainsEvent = new FsmEvent("HAS"), m_inventoryLackingEvent = new FsmEvent("LACKS") }), "HAS>Flies", "LACKS>Walks"),
+                State("Unarmed", Do()), State("Flies", Do()), State("Walks", Do()));
+        });
+        Game.Run(3);
+
+        Assert.True(Game.Exceptions().Count == 0, LogText());
+        Assert.Equal("Walks", fsm.ActiveStateName);
+        Assert.True(armed.Value);
+        Assert.False(flies.Value);
+    }
+
+    [Fact]
     public void ARestoredSceneTellsItsGameEventListeners()
     {
         PlayMakerFSM fsm = null;

@@ -74,6 +74,53 @@ public class PlaytestTests
     }
 
     [Fact]
+    public void InCodaModeTheHerosDeathEndsTheStreamAndLeadsToTheDesktopNotGameOver()
+    {
+        EditorScene.BootAndBuildTiles();
+        WorldManager.s_playerInventory.m_playerHasFinishedGame = true;
+        Button streamIcon;
+        GameStream_ScreenCover cover = EditorScene.StreamCover(out streamIcon);
+        object spectating = GameScenes.GetField(EditorScene.Game, "m_gameStateSpectating");
+        TMCNarrativeThread codaDeath = new TMCNarrativeThread { name = "CodaDeath" };
+        codaDeath.m_actionSequence.Add(EditorScene.VO("CodaDeath", 2f));
+        GameScenes.SetField(spectating, "m_codaDeathVO", codaDeath);
+        // shipping the layout saves it and leads to the desktop, where the stream icon waits
+        Finalize();
+        EditorScene.HeroReachesTheEnd();
+        Click("m_gameStateSuccess", "m_shipItButton");
+        EditorScene.ClickOK(EditorScene.Layout.m_nameLayoutScreen);
+        Game.RunUntil(() => ((GameObject)GameScenes.GetField(EditorScene.Game, "m_desktopCanvas")).activeSelf, 1200);
+
+        streamIcon.onClick.Invoke();
+        Game.Run(10);
+        Assert.True(EditorScene.Game.m_codaIsPlayingGame);
+        Assert.Equal(3, EditorScene.Placed("m_PlacedTiles"));        // the stream plays the saved layout, without the editor's canvas
+        Assert.False(EditorScene.Layout.m_PlacementCanvas.activeSelf);
+        Assert.True(cover.m_canvas.enabled && cover.m_anim.GetCurrentAnimatorStateInfo(0).IsName("CodaStream_Open"));
+        // the open clip's events, then the fade clip's: the stream starts the playthrough
+        cover.TextOn();
+        cover.CoverActive();
+        Assert.Equal(EditorScene.Layout.m_layoutGameTitle + "\n" + UtilityMethods.GetLocalizedString("EPISODE_1"), cover.m_gameTitleText.text);
+        Assert.True(cover.m_anim.GetCurrentAnimatorStateInfo(0).IsName("CodaStream_Fade"));
+        cover.EndFade();
+        Game.RunUntil(() => EditorScene.State() == "TMCShippingGameStateSpectating");
+        Game.Run(200);
+        Assert.False(EditorScene.Game.m_pacingUI.gameObject.activeSelf);
+
+        BodyComponentNPC hero = EditorScene.Game.m_demoHero;
+        hero.TakeDamage(hero.GetMaxHealth(), null, DamageType.Melee);
+        Game.Run(90);                                   // the stay lasts Coda's death line (2 s), not the usual 3 s
+        Assert.Equal("TMCShippingGameStateSpectating", EditorScene.State());
+        Game.Run(60);
+        Assert.Equal("TMCShippingGameStateDesktop", EditorScene.State());   // straight on, no GameOver between
+        Assert.False(EditorScene.Game.m_codaIsPlayingGame);
+        Assert.True(cover.m_canvas.enabled && cover.m_streamEndedText.enabled && cover.m_anim.GetCurrentAnimatorStateInfo(0).IsName("CodaStream_Close"));
+        Assert.Equal(UtilityMethods.GetLocalizedString("STREAM_ENDED"), cover.m_streamEndedText.text);
+        Game.RunUntil(() => ((GameObject)GameScenes.GetField(EditorScene.Game, "m_desktopCanvas")).activeSelf, 1200);
+        EditorScene.AssertNoExceptions();
+    }
+
+    [Fact]
     public void ADullPlaythroughEmptiesThePacingMeterAndScoresLow()
     {
         EditorScene.BootAndBuildTiles();

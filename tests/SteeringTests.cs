@@ -44,6 +44,37 @@ public class SteeringTests
     }
 
     [Fact]
+    public void PatrollerSteersAroundACreatureStandingInItsPathAndReachesItsWaypoint()
+    {
+        BodyComponentNPC walker = null, blocker = null;
+        PatrolRoute route = null;
+        AIScene.Boot(() =>
+        {
+            route = AIScene.Route("Route", AIScene.At(0, -8), AIScene.At(0, 8));
+            walker = AIScene.Creature("Walker", AIScene.At(0, -7), AIScene.Group("Grey"), AIScene.Data<MovementDataGround>(), AIScene.Data<ActionDataMelee>());
+            blocker = AIScene.Creature("Blocker", AIScene.At(0, 0), AIScene.Group("Blue"), AIScene.Data<MovementDataGround>(), AIScene.Data<ActionDataMelee>());
+            // The route is the walker's alone, so the blocker stands where it was placed, on the straight line.
+            ((List<GameObject>)GameScenes.GetField(route, "m_NPCFilters")).Add(walker.gameObject);
+        });
+
+        // Creatures leave the A* grid open, so the path runs straight through the blocker; only the
+        // avoidance whiskers (HasClearLineFromSelf) can see it.
+        Vector3 goal = route.m_waypoints[1].transform.position;
+        List<Vector3> offsets = new List<Vector3>();
+        for (int i = 0; i < 1800 && Vector3.Distance(walker.transform.position, goal) >= 1.7f; i++)
+        {
+            Game.Run(1);
+            offsets.Add(walker.transform.position - blocker.transform.position);
+        }
+        Assert.True(Vector3.Distance(walker.transform.position, goal) < 1.7f, AIScene.Describe(walker, blocker));
+        // Level with the blocker it is well clear of it (two touching bodies are 0.8 m apart), not pushed along it.
+        List<Vector3> level = offsets.FindAll(d => Mathf.Abs(d.z) < 0.3f);
+        Assert.NotEmpty(level);
+        Assert.All(level, d => Assert.True(Mathf.Abs(d.x) > 1.5f, d.ToString()));
+        Assert.Empty(Game.Exceptions());
+    }
+
+    [Fact]
     public void PlayerEnteringAPatrolRouteControllerMovesThePatrollerOntoTheRouteItTurnsOn()
     {
         BodyComponentNPC walker = null;

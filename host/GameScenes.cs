@@ -201,24 +201,32 @@ public static partial class GameScenes
     /// </summary>
     public static void FillArt(object target)
     {
+        foreach (FieldInfo f in SerializedFields(target))
+        {
+            object value = f.GetValue(target);
+            Type t = f.FieldType;
+            if (value == null && t == typeof(Material)) f.SetValue(target, new Material(Shader.Find("Placeholder")));
+            else if (value == null && t == typeof(Font)) f.SetValue(target, new Font());
+            else if (value == null && (t == typeof(Texture2D) || t == typeof(Texture))) f.SetValue(target, new Texture2D(1, 1));
+            else if (value == null && t == typeof(Mesh)) f.SetValue(target, new Mesh());
+            else if (value == null && t == typeof(PhysicMaterial)) f.SetValue(target, new PhysicMaterial(f.Name));
+            else if (value == null && t == typeof(GUIStyle)) f.SetValue(target, new GUIStyle());
+            else if (value == null && t == typeof(GameObject) && f.Name.EndsWith("Prefab")) f.SetValue(target, EngineHost.MakeAsset(new GameObject(f.Name)));
+            else if (value != null && !t.IsValueType && t != typeof(string) && !typeof(UnityEngine.Object).IsAssignableFrom(t) && t.IsSerializable && !t.IsArray && !t.IsGenericType) FillArt(value);
+        }
+    }
+
+    /// <summary>The fields a scene file holds for target: public or [SerializeField], through its script classes.</summary>
+    public static System.Collections.Generic.IEnumerable<FieldInfo> SerializedFields(object target)
+    {
         for (Type type = target.GetType(); type != null && type.Assembly != typeof(UnityEngine.Object).Assembly; type = type.BaseType)
         {
             foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
             {
-                if (f.IsNotSerialized || f.IsInitOnly || (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null))
+                if (!f.IsNotSerialized && !f.IsInitOnly && (f.IsPublic || f.GetCustomAttribute<SerializeField>() != null))
                 {
-                    continue;
+                    yield return f;
                 }
-                object value = f.GetValue(target);
-                Type t = f.FieldType;
-                if (value == null && t == typeof(Material)) f.SetValue(target, new Material(Shader.Find("Placeholder")));
-                else if (value == null && t == typeof(Font)) f.SetValue(target, new Font());
-                else if (value == null && (t == typeof(Texture2D) || t == typeof(Texture))) f.SetValue(target, new Texture2D(1, 1));
-                else if (value == null && t == typeof(Mesh)) f.SetValue(target, new Mesh());
-                else if (value == null && t == typeof(PhysicMaterial)) f.SetValue(target, new PhysicMaterial(f.Name));
-                else if (value == null && t == typeof(GUIStyle)) f.SetValue(target, new GUIStyle());
-                else if (value == null && t == typeof(GameObject) && f.Name.EndsWith("Prefab")) f.SetValue(target, EngineHost.MakeAsset(new GameObject(f.Name)));
-                else if (value != null && !t.IsValueType && t != typeof(string) && !typeof(UnityEngine.Object).IsAssignableFrom(t) && t.IsSerializable && !t.IsArray && !t.IsGenericType) FillArt(value);
             }
         }
     }

@@ -157,13 +157,13 @@ public class CollectibleTests
         WorldManager.s_playerInventory.m_playerHasFinishedGame = true;
 
         // Esc, Title, and yes to saving first: a finished game goes on to the editor.
-        J456Scene.Press(KeyCode.Escape);
+        Game.Press(KeyCode.Escape);
         Game.Run(30);
         Assert.True(MindSpaceUIManager.bInOptions, string.Join("\n", Game.Log));
         MC_GUIButton_TitleScreen title = Object.FindObjectOfType<MC_GUIButton_TitleScreen>();
         title.ButtonClicked(title);
         Game.Run(30);
-        J456Scene.Press(KeyCode.Return);
+        Game.Press(KeyCode.Return);
         Game.RunUntil(() => Application.loadedLevelName == EditorScene.kScene && SaveLoadManager.s_hasTriggeredLoadCompletionEvent, 600);
         Game.Run(10);
         BehaviorInventoryPlayer inventory = WorldManager.s_playerInventory;

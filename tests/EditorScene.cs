@@ -412,50 +412,43 @@ public static class EditorScene
     /// </summary>
     public static void Fill(object target, GameObject holder)
     {
-        for (Type type = target.GetType(); type != null && type.Assembly != typeof(UnityEngine.Object).Assembly; type = type.BaseType)
+        foreach (FieldInfo f in GameScenes.SerializedFields(target))
         {
-            foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            object value = f.GetValue(target);
+            Type t = f.FieldType;
+            if (value != null && !(value is UnityEngine.Object && (UnityEngine.Object)value == null))
             {
-                if (f.IsNotSerialized || f.IsInitOnly || (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null))
+                if (!t.IsValueType && t != typeof(string) && !typeof(UnityEngine.Object).IsAssignableFrom(t) && t.IsSerializable
+                    && !t.IsArray && !t.IsGenericType && t.Assembly == typeof(LayoutControl).Assembly)
                 {
-                    continue;
+                    Fill(value, holder);
                 }
-                object value = f.GetValue(target);
-                Type t = f.FieldType;
-                if (value != null && !(value is UnityEngine.Object && (UnityEngine.Object)value == null))
-                {
-                    if (!t.IsValueType && t != typeof(string) && !typeof(UnityEngine.Object).IsAssignableFrom(t) && t.IsSerializable
-                        && !t.IsArray && !t.IsGenericType && t.Assembly == typeof(LayoutControl).Assembly)
-                    {
-                        Fill(value, holder);
-                    }
-                    continue;
-                }
-                if (t == typeof(GameObject) && !f.Name.EndsWith("Prefab"))
-                {
-                    f.SetValue(target, GameScenes.Child(holder, f.Name));
-                }
-                else if (t == typeof(Renderer))
-                {
-                    MeshRenderer renderer = Child<MeshRenderer>(holder, f.Name);
-                    renderer.sharedMaterial = new Material(Shader.Find("Placeholder"));
-                    f.SetValue(target, renderer);
-                }
-                else if (Array.IndexOf(kWidgets, t) >= 0)
-                {
-                    GameObject child = GameScenes.Child(holder, f.Name);
-                    f.SetValue(target, t == typeof(Transform) ? (object)child.transform : child.AddComponent(t));
-                }
-                else if (t == typeof(SECTR_AudioCue))
-                {
-                    f.SetValue(target, Cue(f.Name, 5f));
-                }
-                else if (t == typeof(TMCNarrativeThread))
-                {
-                    TMCNarrativeThread thread = new TMCNarrativeThread();
-                    thread.name = f.Name;
-                    f.SetValue(target, thread);
-                }
+                continue;
+            }
+            if (t == typeof(GameObject) && !f.Name.EndsWith("Prefab"))
+            {
+                f.SetValue(target, GameScenes.Child(holder, f.Name));
+            }
+            else if (t == typeof(Renderer))
+            {
+                MeshRenderer renderer = Child<MeshRenderer>(holder, f.Name);
+                renderer.sharedMaterial = new Material(Shader.Find("Placeholder"));
+                f.SetValue(target, renderer);
+            }
+            else if (Array.IndexOf(kWidgets, t) >= 0)
+            {
+                GameObject child = GameScenes.Child(holder, f.Name);
+                f.SetValue(target, t == typeof(Transform) ? (object)child.transform : child.AddComponent(t));
+            }
+            else if (t == typeof(SECTR_AudioCue))
+            {
+                f.SetValue(target, Cue(f.Name, 5f));
+            }
+            else if (t == typeof(TMCNarrativeThread))
+            {
+                TMCNarrativeThread thread = new TMCNarrativeThread();
+                thread.name = f.Name;
+                f.SetValue(target, thread);
             }
         }
     }

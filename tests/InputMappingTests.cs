@@ -39,7 +39,7 @@ public class InputMappingTests : IDisposable
         Click(bindings, "BindingsPanel/" + row + "/Button");
         Assert.Equal("???", Row(bindings, row).text);
         Game.Run(30);
-        Press(key);
+        Game.Press(key);
         Game.Run(30);
     }
 
@@ -108,7 +108,7 @@ public class InputMappingTests : IDisposable
         Game.Run(30);
         Click(Canvas("OptionsCanvas(Clone)"), "CancelButton");
         Game.Run(30);
-        Press(KeyCode.Return);
+        Game.Press(KeyCode.Return);
         Game.Run(30);
         Assert.Equal(KeyCode.F, TMCInputManager.s_inputMappingFrob.GetCurrentKeyCode());
         bindings = OpenBindings("PanelControlsOptions/PanelKeyboardOptions/KeyBindingsButton");

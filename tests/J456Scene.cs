@@ -19,14 +19,6 @@ static class J456Scene
         return Path.Combine(Application.persistentDataPath, "76561190000000001", name);
     }
 
-    public static void Press(KeyCode key)
-    {
-        InputFeed.KeyDown(key);
-        Game.Run(1);
-        InputFeed.KeyUp(key);
-        Game.Run(1);
-    }
-
     /// <summary>The active instance of a screen's canvas, such as "OptionsCanvas(Clone)".</summary>
     public static Transform Canvas(string name)
     {
@@ -49,7 +41,7 @@ static class J456Scene
     /// <summary>Esc on the title: the options screen, once its opening inhibition is over.</summary>
     public static Transform OpenOptions()
     {
-        Press(KeyCode.Escape);
+        Game.Press(KeyCode.Escape);
         Game.Run(30);
         return Canvas("OptionsCanvas(Clone)");
     }

@@ -181,7 +181,7 @@ public class NarrativeTests
         Game.Run(90);
         Assert.True(TMCVOManager.IsCueInProgress(cue2));
         Game.Run(20);
-        ScreenTests.Press(KeyCode.Return);
+        Game.Press(KeyCode.Return);
         Game.RunUntil(() => !TMCVOManager.IsCueInProgress(cue2), 40);
     }
 
@@ -230,7 +230,7 @@ public class NarrativeTests
         Assert.Same(note.m_usedMat, note.Children[0].GetComponent<MeshRenderer>().material);
         Assert.True(note.CanBeFrobbed(WorldManager.s_PlayerBody));
         Game.Run(20);
-        ScreenTests.Press(KeyCode.Escape);
+        Game.Press(KeyCode.Escape);
         Game.RunUntil(() => ScreenTests.Top("main").GetType().Name == "TMCOutsideHUDScreen", 60);
         Assert.Equal(1f, Time.timeScale);
 

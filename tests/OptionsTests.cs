@@ -54,7 +54,7 @@ public class OptionsTests
 
         // Unchanged, Esc just leaves.
         Transform canvas = OpenOptions();
-        Press(KeyCode.Escape);
+        Game.Press(KeyCode.Escape);
         Game.Run(2);
         Assert.False(ModalShown());
         Assert.False(Shown("OptionsCanvas(Clone)"));
@@ -63,10 +63,10 @@ public class OptionsTests
         Game.Run(30);
         canvas = OpenOptions();
         MasterVolume(canvas).value = 0.2f;
-        Press(KeyCode.Escape);
+        Game.Press(KeyCode.Escape);
         Game.Run(30);
         Assert.True(ModalShown());
-        Press(KeyCode.Escape);
+        Game.Press(KeyCode.Escape);
         Game.Run(2);
         Assert.False(Shown("OptionsCanvas(Clone)"));
         Assert.Equal(1f, options.m_masterVolume);
@@ -77,9 +77,9 @@ public class OptionsTests
         canvas = OpenOptions();
         Assert.Equal(1f, MasterVolume(canvas).value);
         MasterVolume(canvas).value = 0.2f;
-        Press(KeyCode.Escape);
+        Game.Press(KeyCode.Escape);
         Game.Run(30);
-        Press(KeyCode.Return);
+        Game.Press(KeyCode.Return);
         Game.Run(5);
         Assert.Equal(0.2f, options.m_masterVolume);
         Assert.True(File.Exists(OptionsFile));
@@ -91,7 +91,7 @@ public class OptionsTests
         Click(canvas, "CancelButton");
         Game.Run(30);
         Assert.True(ModalShown());
-        Press(KeyCode.Return);
+        Game.Press(KeyCode.Return);
         Game.Run(5);
         Assert.False(Shown("OptionsCanvas(Clone)"));
         Assert.Equal(0.2f, options.m_masterVolume);

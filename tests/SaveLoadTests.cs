@@ -72,12 +72,12 @@ public class SaveLoadTests
         Vector3 savedPosition = WorldManager.s_PlayerObject.transform.position;
         int savedReserve = gm.m_LifePoolManager.GetCollectiveLifeReserve();
 
-        Press(KeyCode.Escape);
+        Game.Press(KeyCode.Escape);
         Assert.True(MindSpaceUIManager.bInOptions, string.Join("\n", Game.Log));
         MC_GUIButton_Load load = MenuButton<MC_GUIButton_Load>();
         load.ButtonClicked(load);
         Game.Run(30);
-        Press(KeyCode.Return);
+        Game.Press(KeyCode.Return);
         // The confirmed load goes through the holding pen and starts the saved scene afresh, restored from the files.
         Game.RunUntil(() => Application.loadedLevelName == "2-OverWorld" && SaveLoadManager.s_hasTriggeredLoadCompletionEvent);
 
@@ -115,7 +115,7 @@ public class SaveLoadTests
     {
         Boot("2-OverWorld");
         WorldManager.s_PlayerObject.transform.position = new Vector3(4f, 0f, 9f);
-        Press(KeyCode.Escape);
+        Game.Press(KeyCode.Escape);
         MC_GUIButton_Save save = MenuButton<MC_GUIButton_Save>();
         // No file yet, so there is nothing to load.
         Assert.Null(MenuButton<MC_GUIButton_Load>());
@@ -131,7 +131,7 @@ public class SaveLoadTests
         // A save inhibitor takes the manual save away.
         Game.Managers.m_SaveLoadManager.AddSaveInhibitor(WorldManager.s_PlayerBody);
         Game.Run(30);
-        Press(KeyCode.Escape);
+        Game.Press(KeyCode.Escape);
         Assert.True(MindSpaceUIManager.bInOptions);
         Assert.Null(MenuButton<MC_GUIButton_Save>());
         Assert.Null(MenuButton<MC_GUIButton_Load>());
@@ -139,7 +139,7 @@ public class SaveLoadTests
 
         // Outside the overworld the escape menu offers neither save nor load.
         Boot("3-DemoScene");
-        Press(KeyCode.Escape);
+        Game.Press(KeyCode.Escape);
         Assert.True(MindSpaceUIManager.bInOptions);
         Assert.Null(MenuButton<MC_GUIButton_Save>());
         ReturnToGame();

@@ -103,9 +103,7 @@ public class SceneFlowTests
         Click(Object.FindObjectOfType<NewGameButton>());
         // A saved game exists, so the new game is confirmed first.
         Game.Run(60);
-        InputFeed.KeyDown(KeyCode.Return);
-        Game.Run(2);
-        InputFeed.KeyUp(KeyCode.Return);
+        Game.Press(KeyCode.Return);
         Game.RunUntil(() => Application.loadedLevelName == "1-IntroScene");
         // The opening removes the saved progress, so the new game starts without it.
         Game.RunUntil(() => !File.Exists(progress) && !File.Exists(overworld));

@@ -25,14 +25,6 @@ public class ScreenTests
         return GameScenes.GetField(Screens, "m_" + stack + "ActiveScreen");
     }
 
-    public static void Press(KeyCode key)
-    {
-        InputFeed.KeyDown(key);
-        Game.Run(1);
-        InputFeed.KeyUp(key);
-        Game.Run(1);
-    }
-
     /// <summary>The first live copy of a canvas prefab, shown or not.</summary>
     public static GameObject Canvas(string prefab)
     {
@@ -60,7 +52,7 @@ public class ScreenTests
         Assert.Equal("TMCStackBlockerScreen", Top("secondary").GetType().Name);
 
         Game.Run(20);
-        Press(KeyCode.Return);
+        Game.Press(KeyCode.Return);
         Assert.Equal(new[] { false }, answers);
         Assert.Equal(1f, Time.timeScale);
         Assert.False(WorldManager.s_isWorldSimulationPaused);
@@ -90,11 +82,11 @@ public class ScreenTests
         InputField field = Canvas("TextInputCanvas").transform.Find("TextInputField").GetComponent<InputField>();
         field.text = "   ";
         Game.Run(1);
-        Press(KeyCode.Return);
+        Game.Press(KeyCode.Return);
         Assert.Single(calls);
         field.text = "Rex";
         Game.Run(1);
-        Press(KeyCode.Return);
+        Game.Press(KeyCode.Return);
         Assert.Equal("input False Rex", calls[1]);
 
         Game.Run(2);

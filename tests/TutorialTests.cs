@@ -141,7 +141,7 @@ public class TutorialTests
         Game.RunUntil(() => ScreenTests.Top("main") is TMCModalDialogueScreen, 30);
         Assert.Equal("Trap yourself", ScreenTests.TextAt("ModalCanvas", "ModalBackground/ModalText").text);
         Game.Run(20);
-        ScreenTests.Press(KeyCode.Return);
+        Game.Press(KeyCode.Return);
         // Again before its reminder time: refused; after it: a pop-up, not the dialogue.
         Assert.False(tutorials.AttemptTutorialPresentation(TutorialEnum.TrapSelf));
         Game.Run(120);

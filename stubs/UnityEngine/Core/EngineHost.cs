@@ -36,7 +36,6 @@ namespace UnityEngine
         public static Action<string, string> Log = WriteToConsole;
         public static string PersistentDataPath = Path.Combine(Path.GetTempPath(), "UnityEngineStandIn");
         public static bool QuitRequested { get; private set; }
-        public static int FrameCount { get { return Time.frameCount; } }
 
         static void WriteToConsole(string kind, string text)
         {

@@ -51,11 +51,6 @@ namespace UnityEngine
             Event.Queue(new Event { type = down ? EventType.MouseDown : EventType.MouseUp, button = button, mousePosition = ToGuiPosition(Input.s_fedMousePosition) });
         }
 
-        public static void QueueEvent(Event e)
-        {
-            Event.Queue(e);
-        }
-
         // Gamepad controls by InControl InputControlType name ("Action1", "LeftStickX"...); taken at the next frame start.
         public static void SetGamepadControl(string controlName, float value)
         {

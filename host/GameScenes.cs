@@ -20,6 +20,9 @@ public static partial class GameScenes
     /// <summary>The audio bus tree, an asset shared by every scene's audio system.</summary>
     static SECTR_AudioBus s_masterBus;
 
+    /// <summary>The bus of Old Pro's lines.</summary>
+    static SECTR_AudioBus s_oldProBus;
+
     public static void Register()
     {
         s_masterBus = Bus("Master", null);
@@ -29,7 +32,7 @@ public static partial class GameScenes
         Bus("ScriptedAudio", s_masterBus);
         SECTR_AudioBus voParent = Bus("VO_Parent", s_masterBus);
         Bus("VO", voParent);
-        Bus("OldPro", voParent);
+        s_oldProBus = Bus("OldPro", voParent);
         EngineHost.RegisterResource("GlobalInfo", MakeGlobalInfo());
         foreach (string path in new[] { "Materials/CodeSnipsCorrupt", "Materials/TeleportBeam", "Materials/LowRes" })
         {
@@ -82,6 +85,7 @@ public static partial class GameScenes
         SetField(throwing, "m_throwGuideTarget", Prefab<MeshRenderer>("ThrowGuideTarget").gameObject);
         player.AddComponent<BrainComponentPlayer>();
         player.AddComponent<PlayerObjectScript>();
+        player.AddComponent<PlayerCameraAnimator>();
         FillArt(body);
 
         GameObject camera = Child(player, "MainCamera");
@@ -98,26 +102,50 @@ public static partial class GameScenes
         }
         camera.transform.FindChild("GhostCam").gameObject.AddComponent<EdgeDetectWhiteC>();
         camera.AddComponent<GhostScriptC>();
-        camera.AddComponent<BloodLineC>();
+        camera.AddComponent<PostProcessFX>();
+        BloodLineC bloodLine = camera.AddComponent<BloodLineC>();
+        bloodLine.m_getLifeEffect = ScreenEffect(camera, "GetLife");
+        bloodLine.m_summonEffect = ScreenEffect(camera, "Summon");
+        bloodLine.m_sendLifeOut = ScreenEffect(camera, "SendLifeOut");
         camera.AddComponent<Vignetting>();
         camera.AddComponent<TeleportMotionBlur>();
         GameObject hands = Child(camera, "HandsBase");
         hands.tag = "Hands";
+        hands.AddComponent<Animation>().AddClip(new AnimationClip { name = "Idlebase", length = 1f }, "Idlebase");
+        Child(hands, "Bone01");
         Child(hands, "Line04").AddComponent<SkinnedMeshRenderer>().sharedMaterial = new Material(Shader.Find("Hands"));
+        Child(hands, "LowResHand").AddComponent<SkinnedMeshRenderer>().sharedMaterial = new Material(Shader.Find("Hands"));
 
         new GameObject("Player_Listener");
         FillArt(new GameObject("OldProGlowObject").AddComponent<OldProEyeGlowScript>());
+        // The mind-space room, 1000 up: the player's spot, the text mark ahead and to the left, the
+        // stats mark ahead and to the right, the right wall.
         GameObject mindSpace = new GameObject("MindSpaceScene");
-        foreach (string name in new[] { "WaveForm", "MindSpaceTextMark", "MindSpaceRightWall", "MindSpaceStatsMark", "Cursor",
-            "Corrupted_LogElements", "Corrupted_StatElements", "CodeParent", "CorruptedCodeParent", "MindSpacePlayer" })
+        mindSpace.transform.position = new Vector3(0f, 1000f, 0f);
+        foreach (string name in new[] { "WaveForm", "Cursor", "Corrupted_LogElements", "CodeParent", "CorruptedCodeParent", "MindSpacePlayer" })
         {
             Child(mindSpace, name);
         }
+        Child(mindSpace, "MindSpaceTextMark").transform.localPosition = new Vector3(-2f, 1f, 5f);
+        Child(mindSpace, "MindSpaceStatsMark").transform.localPosition = new Vector3(2f, 1f, 5f);
+        Child(mindSpace, "MindSpaceRightWall").transform.localPosition = new Vector3(5f, 0f, 5f);
+        GameObject corruptedStat = Child(mindSpace, "Corrupted_StatElements");
+        Child(corruptedStat, "statButtonTransform");
+        Placeholder(Child(corruptedStat, "CorruptedStatBacking"));
         Child(mindSpace, "RenderScreen").AddComponent<MeshRenderer>();
         Child(mindSpace, "BlackRoom").AddComponent<MeshRenderer>();
         new GameObject("SECTR Audio").AddComponent<SECTR_AudioSystem>().MasterBus = s_masterBus;
         new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
         return player;
+    }
+
+    /// <summary>A full-screen effect of the player camera: a blank material whose intensity falls from 1 to 0 in a second.</summary>
+    static PostAnimationFX ScreenEffect(GameObject camera, string name)
+    {
+        PostAnimationFX fx = Child(camera, name).AddComponent<PostAnimationFX>();
+        fx.ScreenMat = new Material(Shader.Find("Placeholder"));
+        fx.IntensityCurve = new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(1f, 0f));
+        return fx;
     }
 
     static SECTR_AudioBus Bus(string name, SECTR_AudioBus parent)
@@ -186,7 +214,105 @@ public static partial class GameScenes
         GameObject trapSelf = new GameObject("TrapSelfSequence");
         Child(trapSelf, "SceneMarker").AddComponent<ScriptedSequenceTrigger>();
         managers.m_TutorialManager.m_trapSelfPrefab = EngineHost.MakeAsset(trapSelf);
+        info.m_abilitiesConfigPrefab.m_mindSwapTreasureGlowPrefab = EngineHost.MakeAsset(Placeholder(new GameObject("TreasureGlow")));
+        managers.m_WorldManager.m_stolenEffect = EngineHost.MakeAsset(Placeholder(new GameObject("StolenEffect")));
+        managers.m_narrativeThreadManager.m_glitchSphere = EngineHost.MakeAsset(Placeholder(new GameObject("GlitchSphere")));
+        foreach (string field in new[] { "m_boxLinePrefab", "m_circuitryPrefab" })
+        {
+            SetField(managers.m_MindSpaceUIManager, field, Line(field).gameObject);
+        }
+        OldProMindspaceLines(managers);
+        LifePoolArt(managers.m_LifePoolManager);
+        NPCArt(managers.m_NPCManager);
+        I2.Loc.LanguageSource localization = (I2.Loc.LanguageSource)GetField(info, "m_localizationPrefab");
+        foreach (string[] language in new[] { new[] { "English", "en" }, new[] { "French", "fr" }, new[] { "Italian", "it" }, new[] { "German", "de" }, new[] { "Spanish", "es" } })
+        {
+            localization.mLanguages.Add(new I2.Loc.LanguageData { Name = language[0], Code = language[1] });
+        }
         return go;
+    }
+
+    /// <summary>
+    /// Old Pro's lines for the mind space: the first-inspection tutorial (its thread and voice-over
+    /// action) and the comments played after an inspection, silent cues of half a second.
+    /// </summary>
+    static void OldProMindspaceLines(GlobalManagers managers)
+    {
+        TMCTutorial intro = managers.m_TutorialManager.m_firstLaidEyesOnMindspace;
+        intro.m_narrativeAction = VoiceLine("FirstMindspace");
+        intro.m_narrativeThread = Thread(managers, "OldProTutorials", intro.m_narrativeAction);
+        managers.m_TutorialManager.m_oldProCommentsAfterInspection = Thread(managers, "OldProAfterInspection", VoiceLine("AfterInspection"));
+    }
+
+    static TMCNarrativeActionVO VoiceLine(string name)
+    {
+        SECTR_AudioCue cue = new SECTR_AudioCue { name = name, Bus = s_oldProBus };
+        cue.AudioClips.Add(new AudioClip { name = name, length = 0.5f });
+        return new TMCNarrativeActionVO { name = name, m_audioCue = cue };
+    }
+
+    /// <summary>A narrative thread, listed with the narrative manager's tracked threads.</summary>
+    static TMCNarrativeThread Thread(GlobalManagers managers, string name, TMCNarrativeAction action)
+    {
+        TMCNarrativeThread thread = new TMCNarrativeThread { name = name };
+        thread.m_actionSequence.Add(action);
+        ((System.Collections.Generic.List<TMCNarrativeThread>)GetField(managers.m_narrativeThreadManager, "m_trackedNarrativeThreads")).Add(thread);
+        return thread;
+    }
+
+    /// <summary>The life pool's trap prefabs: the trap grid (grid mesh, blood decal), the life decal and the path blocker.</summary>
+    static void LifePoolArt(LifePoolManager lifePool)
+    {
+        GameObject grid = new GameObject("TrapGrid");
+        DynamicGridMesh mesh = grid.AddComponent<DynamicGridMesh>();
+        mesh.GridSpacing = 2f;
+        mesh.GridWidth = 0.2f;
+        FillArt(mesh);
+        BloodPlaced blood = grid.AddComponent<BloodPlaced>();
+        blood.DecalGen = grid.AddComponent<BloodDecals>();
+        blood.DecalRenderer = Placeholder(Child(grid, "Decal")).GetComponent<MeshRenderer>();
+        FillArt(blood);
+        FillArt(blood.DecalGen);
+        SetField(lifePool, "m_gridPrefab", EngineHost.MakeAsset(grid));
+        GameObject decal = new GameObject("LifeDecal");
+        Child(decal, "Decals").AddComponent<DS_Decals>();
+        SetField(lifePool, "m_lifeDecalPrefab", EngineHost.MakeAsset(decal));
+        SetField(lifePool, "m_lifeBlockerPrefab", Prefab<Pathfinding.NavmeshCut>("LifeBlocker").gameObject);
+    }
+
+    /// <summary>
+    /// The NPC manager's prefabs: the ally waypoint (a blank marker) and its beam, the group-think
+    /// beam, the parasite attachment, and the parasite, a ground creature of its own group.
+    /// </summary>
+    static void NPCArt(NPCManager npc)
+    {
+        GameObject waypoint = Placeholder(new GameObject("AllyWaypoint"));
+        waypoint.AddComponent<AllyWaypoint>();
+        SetField(npc, "m_allyWaypointPrefab", EngineHost.MakeAsset(waypoint));
+        npc.m_allyWaypointBeam = Line("AllyWaypointBeam");
+        npc.m_groupThinkBeam = Line("GroupThinkBeam");
+        npc.m_parasiteAttachment = EngineHost.MakeAsset(Placeholder(new GameObject("ParasiteAttachment")));
+        GameObject parasite = Placeholder(new GameObject("Parasite"));
+        parasite.AddComponent<CharacterController>();
+        BehaviorComCreature behavior = parasite.AddComponent<BehaviorComCreature>();
+        behavior.m_selfIDCreature = Prefab<GroupIDCreature>("ParasiteID");
+        SetField(behavior.m_selfIDCreature, "m_groupName", "Parasite");
+        behavior.m_movementData = Prefab<MovementDataGround>("ParasiteMovement");
+        behavior.m_actionData = Prefab<ActionDataMelee>("ParasiteAction");
+        BodyComponentNPC body = parasite.AddComponent<BodyComponentNPC>();
+        body.m_BodyCenter = Child(parasite, "BodyCenter").transform;
+        parasite.AddComponent<BrainComponentAI>();
+        FillArt(behavior);
+        FillArt(body);
+        SetField(npc, "m_parasitePrefab", EngineHost.MakeAsset(parasite));
+    }
+
+    /// <summary>A line prefab with a blank material.</summary>
+    static LineRenderer Line(string name)
+    {
+        LineRenderer line = new GameObject(name).AddComponent<LineRenderer>();
+        line.sharedMaterial = new Material(Shader.Find("Placeholder"));
+        return EngineHost.MakeAsset(line);
     }
 
     /// <summary>A prefab asset: a new object holding T, never live itself.</summary>

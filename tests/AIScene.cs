@@ -85,24 +85,13 @@ public static class AIScene
         return kCentre + new Vector3(x, 0f, z);
     }
 
-    /// <summary>
-    /// Boots the level with a floor under the player and the creatures, the scene's A* object, and
-    /// the given content. The world config's name-stolen effect (art, missing from the boot
-    /// content) gets a blank prefab, as the player's targeting instantiates it.
-    /// </summary>
+    /// <summary>Boots the level with a floor under the player and the creatures, the scene's A* object, and the given content.</summary>
     public static void Boot(System.Action content, int frames = 10)
     {
         Game.Boot(kScene, frames: frames, content: () =>
         {
             Box("Floor", new Vector3(0f, -0.5f, 30f), new Vector3(40f, 1f, 80f));
             new GameObject("A*").AddComponent<AstarPath>();
-            Game.AtStart(() =>
-            {
-                if (Game.Managers.m_WorldManager.m_stolenEffect == null)
-                {
-                    Game.Managers.m_WorldManager.m_stolenEffect = EngineHost.MakeAsset(GameScenes.Placeholder(new GameObject("StolenEffect")));
-                }
-            });
             content();
         });
     }

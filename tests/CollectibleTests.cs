@@ -41,20 +41,9 @@ public class CollectibleTests
         return body;
     }
 
-    /// <summary>
-    /// A tampered body holding a stat upgrade (a blank device with its body centre), and the art
-    /// it needs: the narrative manager's glitch sphere (GlobalInfo prefab) and the mind space's
-    /// corrupted stat elements with their named children.
-    /// </summary>
+    /// <summary>A tampered body holding a stat upgrade: a blank device with its body centre.</summary>
     static BehaviorComTampered Tampered(string name, Vector3 position)
     {
-        NarrativeTests.PrefabManagers().m_narrativeThreadManager.m_glitchSphere = EngineHost.MakeAsset(GameScenes.Placeholder(new GameObject("GlitchSphere")));
-        GameObject stat = GameObject.Find("MindSpaceScene").transform.FindChild("Corrupted_StatElements").gameObject;
-        if (stat.transform.FindChild("statButtonTransform") == null)
-        {
-            GameScenes.Child(stat, "statButtonTransform");
-            GameScenes.Placeholder(GameScenes.Child(stat, "CorruptedStatBacking"));
-        }
         GameObject go = GameScenes.Placeholder(new GameObject(name));
         go.transform.position = position;
         go.AddComponent<BoxCollider>();
@@ -139,13 +128,6 @@ public class CollectibleTests
         MaxBloodPickup upgrade = null;
         PlayerTests.BootWith(() =>
         {
-            // The save whitelist names the player's GroupID, which the player's inventory holds.
-            SaveLoadManager saveLoad = NarrativeTests.PrefabManagers().m_SaveLoadManager;
-            GameObject playerID = ((GameObject)Resources.Load("GlobalInfo")).GetComponent<GlobalInfoComponent>().m_playerID.gameObject;
-            if (!saveLoad.m_knownGroupIDs.Contains(playerID))
-            {
-                saveLoad.m_knownGroupIDs.Add(playerID);
-            }
             tape = Tape("Tape", new Vector3(-2f, 1f, 2f));
             Tape("OtherTape", new Vector3(-4f, 1f, 2f));
             upgrade = LifeUpgrade(new Vector3(2f, 1f, 2f));

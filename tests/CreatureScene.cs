@@ -15,58 +15,7 @@ public static class CreatureScene
         floor.transform.position = new Vector3(0f, -0.5f, 0f);
         floor.AddComponent<BoxCollider>().size = new Vector3(100f, 1f, 100f);
         new GameObject("A*").AddComponent<AstarPath>();
-        WorldArt();
         return floor;
-    }
-
-    /// <summary>The player camera's screen effects for life moving in and out (its PostProcessFX and BloodLineC's effects).</summary>
-    public static void CameraFX()
-    {
-        GameObject camera = GameObject.FindWithTag("MainCamera");
-        camera.AddComponent<PostProcessFX>().FX = new System.Collections.Generic.List<PostAnimationFX>();
-        BloodLineC bloodLine = camera.GetComponent<BloodLineC>();
-        bloodLine.m_getLifeEffect = ScreenEffect(camera, "GetLife");
-        bloodLine.m_summonEffect = ScreenEffect(camera, "Summon");
-        bloodLine.m_sendLifeOut = ScreenEffect(camera, "SendLifeOut");
-    }
-
-    static PostAnimationFX ScreenEffect(GameObject camera, string name)
-    {
-        PostAnimationFX fx = GameScenes.Child(camera, name).AddComponent<PostAnimationFX>();
-        fx.ScreenMat = new Material(Shader.Find("Placeholder"));
-        fx.IntensityCurve = new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(1f, 0f));
-        return fx;
-    }
-
-    /// <summary>The GlobalInfo prefab's world effects these jobs spawn (blank placeholders).</summary>
-    public static void WorldArt()
-    {
-        GlobalInfoComponent info = ((GameObject)Resources.Load("GlobalInfo")).GetComponent<GlobalInfoComponent>();
-        GlobalManagers managers = (GlobalManagers)GameScenes.GetField(info, "m_globalManagers");
-        managers.m_WorldManager.m_stolenEffect = EngineHost.MakeAsset(GameScenes.Placeholder(new GameObject("StolenEffect")));
-        TrapArt(managers.m_LifePoolManager);
-    }
-
-    /// <summary>The life pool's trap prefabs: the trap grid (grid mesh, blood decal), the life decal and the path blocker.</summary>
-    static void TrapArt(LifePoolManager lifePool)
-    {
-        GameObject grid = new GameObject("TrapGrid");
-        DynamicGridMesh mesh = grid.AddComponent<DynamicGridMesh>();
-        mesh.GridSpacing = 2f;
-        mesh.GridWidth = 0.2f;
-        GameScenes.FillArt(mesh);
-        BloodPlaced blood = grid.AddComponent<BloodPlaced>();
-        blood.DecalGen = grid.AddComponent<BloodDecals>();
-        blood.DecalRenderer = GameScenes.Placeholder(GameScenes.Child(grid, "Decal")).GetComponent<MeshRenderer>();
-        GameScenes.FillArt(blood);
-        GameScenes.FillArt(blood.DecalGen);
-        GameScenes.SetField(lifePool, "m_gridPrefab", EngineHost.MakeAsset(grid));
-        GameObject decal = new GameObject("LifeDecal");
-        GameScenes.Child(decal, "Decals").AddComponent<DS_Decals>();
-        GameScenes.SetField(lifePool, "m_lifeDecalPrefab", EngineHost.MakeAsset(decal));
-        GameObject blocker = new GameObject("LifeBlocker");
-        blocker.AddComponent<Pathfinding.NavmeshCut>();
-        GameScenes.SetField(lifePool, "m_lifeBlockerPrefab", EngineHost.MakeAsset(blocker));
     }
 
     /// <summary>A data asset (group ID, movement, action, special) as the creature prefabs reference them.</summary>

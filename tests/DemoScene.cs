@@ -69,11 +69,8 @@ public static class DemoScene
 
     static void Build()
     {
-        SequenceTests.KnownPlayerGroup();
-        SequenceTests.AddCameraAnimator();
         AIScene.Box("Floor", new Vector3(0f, -0.5f, 30f), new Vector3(40f, 1f, 80f));
         new GameObject("A*").AddComponent<AstarPath>();
-        CreatureScene.WorldArt();
 
         MazeID = AIScene.Group("Maze");
         GuardID = AIScene.Group("Guard");

@@ -11,21 +11,10 @@ public class LifePoolTests
         get { return Game.Managers.m_LifePoolManager; }
     }
 
-    /// <summary>The GlobalInfo prefab's ally waypoint (a blank marker) and its beam, which the NPC manager pools.</summary>
-    static void WaypointArt()
-    {
-        NPCManager npc = NarrativeTests.PrefabManagers().m_NPCManager;
-        GameObject waypoint = GameScenes.Placeholder(new GameObject("AllyWaypoint"));
-        waypoint.AddComponent<AllyWaypoint>();
-        GameScenes.SetField(npc, "m_allyWaypointPrefab", EngineHost.MakeAsset(waypoint));
-        npc.m_allyWaypointBeam = GameScenes.Prefab<LineRenderer>("AllyWaypointBeam");
-        npc.m_allyWaypointBeam.sharedMaterial = new Material(Shader.Find("Placeholder"));
-    }
-
     /// <summary>Boots with the waypoint tool given and selected (key 2).</summary>
     static void BootWithWaypointTool(System.Action content)
     {
-        PlayerTests.BootWith(() => { WaypointArt(); content(); });
+        PlayerTests.BootWith(content);
         WorldManager.s_playerInventory.m_playerHasWaypointTool = true;
         PlayerTests.Press(KeyCode.Alpha2);
         Assert.Equal(SpraySelection.AllyWaypoint, WorldManager.s_PlayerFunctionsScript.m_EquippedSpray);

@@ -15,7 +15,6 @@ public class LocalizationTests
     {
         GlobalInfoComponent info = ((GameObject)Resources.Load("GlobalInfo")).GetComponent<GlobalInfoComponent>();
         LanguageSource source = (LanguageSource)GameScenes.GetField(info, "m_localizationPrefab");
-        source.mLanguages = new List<LanguageData> { new LanguageData { Name = "English", Code = "en" }, new LanguageData { Name = "French", Code = "fr" } };
         for (int i = 0; i + 2 < termEnglishFrench.Length; i += 3)
         {
             source.AddTerm(termEnglishFrench[i]).Languages = new[] { termEnglishFrench[i + 1], termEnglishFrench[i + 2] };

@@ -7,52 +7,7 @@ using Xunit;
 /// <summary>J13 mind space: inspect, the player's inventory and the escape menu, and clicks on its buttons.</summary>
 public class MindSpaceTests
 {
-    /// <summary>
-    /// The MindSpaceScene room as the scene holds it, 1000 up: the player's spot, the text mark ahead
-    /// and to the left, the stats mark ahead and to the right, the right wall.
-    /// </summary>
-    public static void Room()
-    {
-        GameObject room = GameObject.Find("MindSpaceScene");
-        room.transform.position = new Vector3(0f, 1000f, 0f);
-        Place(room, "MindSpacePlayer", new Vector3(0f, 0f, 0f));
-        Place(room, "MindSpaceTextMark", new Vector3(-2f, 1f, 5f));
-        Place(room, "MindSpaceStatsMark", new Vector3(2f, 1f, 5f));
-        Place(room, "MindSpaceRightWall", new Vector3(5f, 0f, 5f));
-    }
-
-    static void Place(GameObject room, string child, Vector3 localPosition)
-    {
-        room.transform.FindChild(child).localPosition = localPosition;
-    }
-
-    /// <summary>The GlobalInfo prefab's mind-space line prefabs (box lines and circuitry), each a LineRenderer.</summary>
-    public static void MindspaceArt()
-    {
-        MindSpaceUIManager mindSpace = NarrativeTests.PrefabManagers().m_MindSpaceUIManager;
-        foreach (string field in new[] { "m_boxLinePrefab", "m_circuitryPrefab" })
-        {
-            GameObject line = new GameObject(field);
-            line.AddComponent<LineRenderer>().sharedMaterial = new Material(Shader.Find("Placeholder"));
-            GameScenes.SetField(mindSpace, field, EngineHost.MakeAsset(line));
-        }
-    }
-
-    /// <summary>
-    /// The GlobalInfo prefab's Old Pro lines for the mind space: the first-inspection tutorial (its
-    /// thread and VO action with a 0.5 s cue) and the comments thread played after an inspection.
-    /// </summary>
-    public static void OldProMindspaceLines()
-    {
-        TutorialManager tutorials = NarrativeTests.PrefabManagers().m_TutorialManager;
-        TMCTutorial intro = tutorials.m_firstLaidEyesOnMindspace;
-        intro.m_narrativeAction = NarrativeTests.Line("FirstMindspace", NarrativeTests.Cue("FirstMindspace", 0.5f, "OldPro"));
-        intro.m_narrativeThread = NarrativeTests.Thread("OldProTutorials", intro.m_narrativeAction);
-        tutorials.m_oldProCommentsAfterInspection = NarrativeTests.Thread("OldProAfterInspection",
-            NarrativeTests.Line("AfterInspection", NarrativeTests.Cue("AfterInspection", 0.5f, "OldPro")));
-    }
-
-    /// <summary>Boots the overworld with the room and a ghosted bug 3 ahead (inspectable without being marked); the player can inspect.</summary>
+    /// <summary>Boots the overworld with a ghosted bug 3 ahead (inspectable without being marked); the player can inspect.</summary>
     static BodyComponentNPC BootWithBug()
     {
         // A test that failed inside the mind space leaves its static state behind (a new process starts clear).
@@ -63,19 +18,12 @@ public class MindSpaceTests
         BodyComponentNPC bug = null;
         PlayerTests.BootWith(() =>
         {
-            Room();
-            MindspaceArt();
-            OldProMindspaceLines();
             bug = CreatureScene.Creature("Bug", new Vector3(0f, 0f, 3f), health: 0);
-            // GlobalInfo's list of known group IDs holds every ID a saved inventory can name: the player's and the bug's.
-            GlobalInfoComponent info = ((GameObject)Resources.Load("GlobalInfo")).GetComponent<GlobalInfoComponent>();
+            // GlobalInfo's list of known group IDs holds every ID a saved inventory can name: the bug's too.
             List<GameObject> known = NarrativeTests.PrefabManagers().m_SaveLoadManager.m_knownGroupIDs;
-            foreach (GroupID id in new GroupID[] { info.m_playerID, bug.GetComponent<BehaviorComCreature>().m_selfIDCreature })
+            if (!known.Exists(g => g.name == "BugID"))
             {
-                if (!known.Exists(g => g.name == id.name))
-                {
-                    known.Add(id.gameObject);
-                }
+                known.Add(bug.GetComponent<BehaviorComCreature>().m_selfIDCreature.gameObject);
             }
         });
         WorldManager.s_playerInventory.m_playerCanInspect = true;
@@ -241,6 +189,18 @@ public class MindSpaceTests
         Click(shown);
         Assert.Equal(1, Count("m_actions", fire));
         Leave();
+        CreatureScene.AssertNoExceptions();
+    }
+
+    [Fact]
+    public void WithoutItsInventoryThePlayerGetsTheSelfTrapIntroInstead()
+    {
+        BootWithBug();
+        Assert.False(WorldManager.s_playerInventory.m_playerInventoryEnabled);
+        WorldManager.s_PlayerFunctionsScript.EnterInventory();
+        Game.Run(60);
+        Assert.True(MindSpaceUIManager.bInspectingPlayerInventory);
+        Assert.NotNull(GameObject.Find("TrapSelfSequence(Clone)"));
         CreatureScene.AssertNoExceptions();
     }
 

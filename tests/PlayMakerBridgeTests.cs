@@ -197,13 +197,6 @@ public class PlayMakerBridgeTests
         PlayMakerFSM fsm = null;
         Game.Boot("2-OverWorld", frames: 10, content: () =>
         {
-            // GlobalInfo's list of known group IDs holds the player's, which the saved inventory names.
-            GlobalInfoComponent info = ((GameObject)Resources.Load("GlobalInfo")).GetComponent<GlobalInfoComponent>();
-            SaveLoadManager saveLoad = ((GlobalManagers)GameScenes.GetField(info, "m_globalManagers")).m_SaveLoadManager;
-            if (!saveLoad.m_knownGroupIDs.Contains(info.m_playerID.gameObject))
-            {
-                saveLoad.m_knownGroupIDs.Add(info.m_playerID.gameObject);
-            }
             GameObject go = new GameObject("Restorable");
             go.AddComponent<TMCSaveLoadGuaranteeComponent>().m_uniqueID = 12;
             fsm = Fsm(go,

@@ -12,7 +12,6 @@ public class PlayerTests
         {
             CreatureScene.Floor();
             GameObject.Find("Player").transform.position = new Vector3(0f, 1f, 0f);
-            CreatureScene.CameraFX();
             content();
         });
         WorldManager.s_playerInventory.m_playerCanSpray = true;

@@ -217,7 +217,6 @@ public class PropTests
         ScriptedSequenceTrigger waterfall = null;
         Boot(() =>
         {
-            SequenceTests.AddCameraAnimator();
             socket = Block("Spout", new Vector3(10f, 0f, 0f)).gameObject.AddComponent<SpoutPuzzleScript>();
             socket.gameObject.AddComponent<BoxCollider>().isTrigger = true;
             GameScenes.FillArt(socket);

@@ -136,9 +136,6 @@ public class RangedAbilityTests
             swap.m_victimOverlayFX = EngineHost.MakeAsset(GameScenes.Placeholder(new GameObject("SwapOverlay")));
             GameScenes.FillArt(swap.m_victimOverlayFX.AddComponent<FXOverlay>());
             swap.m_swapLockDuration = 1f;
-            // The abilities config's glow for a swapped-away body that held knowledge the player lacks.
-            ((GameObject)Resources.Load("GlobalInfo")).GetComponent<GlobalInfoComponent>().m_abilitiesConfigPrefab.m_mindSwapTreasureGlowPrefab =
-                EngineHost.MakeAsset(GameScenes.Placeholder(new GameObject("TreasureGlow")));
             swap.m_mindSwapDamage = 40;
             swapper = AIScene.Creature("Swapper", AIScene.At(-8, 0), redID, AIScene.Data<MovementDataGround>(), swap, enemies: new GroupID[] { blueID }, health: 100);
             victim = Plain("Victim", AIScene.At(-8, 2.5f), blueID);
@@ -190,14 +187,12 @@ public class RangedAbilityTests
     }
 
     [Fact]
-    public void KillingAParasiteCarrierSendsASporeThatInfectsTheKillerWhileGlowLightsItsBearerWhileAlive()
+    public void KillingAParasiteCarrierInfectsTheKillerWhoseDeathFreesAParasiteWhileGlowLightsItsBearerWhileAlive()
     {
         BodyComponentNPC carrier = null, killer = null, glower = null;
         AIScene.Boot(() =>
         {
             GroupIDCreature carrierID = AIScene.Group("Carrier");
-            GameObject attachment = EngineHost.MakeAsset(GameScenes.Placeholder(new GameObject("ParasiteAttachment")));
-            Game.AtStart(() => Game.Managers.m_NPCManager.m_parasiteAttachment = attachment);
             SpecialDataParasite parasite = AIScene.Data<SpecialDataParasite>();
             parasite.m_sporeFX = EngineHost.MakeAsset(new GameObject("SporeFX"));
             GameScenes.FillArt(parasite.m_carrierOverlayPrefab.AddComponent<FXOverlay>());
@@ -224,6 +219,17 @@ public class RangedAbilityTests
         glower.TakeDamage(100, null, DamageType.Scripted);
         Game.Run(2);
         Assert.False(light.enabled);
+
+        // Dying infected, the killer frees a parasite, paid for from the life reserve and kept by a save.
+        Game.Managers.m_LifePoolManager.AddCollectiveLifeReserve(25);
+        int reserve = Game.Managers.m_LifePoolManager.GetCollectiveLifeReserve();
+        killer.TakeDamage(1000, null, DamageType.Scripted);
+        Game.Run(2);
+        Assert.NotNull(GameObject.Find("Parasite(Clone)"));
+        Assert.Equal(reserve - 25, Game.Managers.m_LifePoolManager.GetCollectiveLifeReserve());
+        SequenceTests.Save();
+        SequenceTests.Reload(AIScene.kScene);
+        Assert.NotNull(GameObject.Find("Parasite(Clone)"));
         NoExceptions();
     }
 
@@ -234,8 +240,6 @@ public class RangedAbilityTests
         AIScene.Boot(() =>
         {
             GroupIDCreature blueID = AIScene.Group("Blue"), redID = AIScene.Group("Red"), padID = AIScene.Group("Pad");
-            LineRenderer groupThinkBeam = Beam("GroupThinkBeam");
-            Game.AtStart(() => Game.Managers.m_NPCManager.m_groupThinkBeam = groupThinkBeam);
             owner = AIScene.Creature("Owner", AIScene.At(12, -6), blueID, AIScene.Data<MovementDataGround>(), AIScene.Data<ActionDataMelee>(), enemies: new GroupID[] { redID }, health: 100,
                 specials: new SpecialData[] { AIScene.Data<SpecialDataGroupThink>() });
             member = Plain("Member", AIScene.At(12, 0), blueID);

@@ -17,13 +17,6 @@ public class SaveLoadTests
     /// </summary>
     static void Overworld()
     {
-        // GlobalInfo's save/load whitelist names the player's GroupID, which the player's inventory holds.
-        GlobalInfoComponent info = ((GameObject)Resources.Load("GlobalInfo")).GetComponent<GlobalInfoComponent>();
-        SaveLoadManager slm = ((GlobalManagers)GameScenes.GetField(info, "m_globalManagers")).m_SaveLoadManager;
-        if (!slm.m_knownGroupIDs.Contains(info.m_playerID.gameObject))
-        {
-            slm.m_knownGroupIDs.Add(info.m_playerID.gameObject);
-        }
         GameObject well = GameScenes.Placeholder(new GameObject("Well"));
         well.transform.position = new Vector3(20f, 0f, 0f);
         GameObject blood = GameScenes.Child(well, "WellBlood");

@@ -15,7 +15,6 @@ public class SceneFlowTests
         PostAnimationFX fade = new GameObject("Fade").AddComponent<PostAnimationFX>();
         fade.ScreenMat = new Material(Shader.Find("Fade"));
         fade.IntensityCurve = new AnimationCurve();
-        Camera.main.gameObject.AddComponent<PostProcessFX>();
 
         NewGameButton newGame = Button<NewGameButton>("NewGame", -1f);
         newGame.LevelLoad = "1-IntroScene";

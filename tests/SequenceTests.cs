@@ -4,17 +4,6 @@ using Xunit;
 /// <summary>J20 scripted sequences and cutscenes.</summary>
 public class SequenceTests
 {
-    /// <summary>The player rig's camera animator, which the player prefab carries with its hands' animation and root bone.</summary>
-    public static void AddCameraAnimator()
-    {
-        PlayerInput.InputEnabled = true; // as a fresh start of the game has it
-        GameObject player = GameObject.Find("Player");
-        player.AddComponent<PlayerCameraAnimator>();
-        GameObject hands = player.transform.FindChild("MainCamera").FindChild("HandsBase").gameObject;
-        hands.AddComponent<Animation>().AddClip(new AnimationClip { name = "Idlebase", length = 1f }, "Idlebase");
-        GameScenes.Child(hands, "Bone01");
-    }
-
     /// <summary>Ground under the scene's volumes, so the player stands where the test puts them.</summary>
     public static void Floor()
     {
@@ -44,21 +33,9 @@ public class SequenceTests
         Game.RunUntil(() => saved);
     }
 
-    /// <summary>GlobalInfo's known group IDs hold the player's, which a saved inventory names on load.</summary>
-    public static void KnownPlayerGroup()
-    {
-        GlobalInfoComponent info = ((GameObject)Resources.Load("GlobalInfo")).GetComponent<GlobalInfoComponent>();
-        SaveLoadManager saveLoad = ((GlobalManagers)GameScenes.GetField(info, "m_globalManagers")).m_SaveLoadManager;
-        if (!saveLoad.m_knownGroupIDs.Contains(info.m_playerID.gameObject))
-        {
-            saveLoad.m_knownGroupIDs.Add(info.m_playerID.gameObject);
-        }
-    }
-
     /// <summary>Restarts the scene from its save file, as Continue does.</summary>
     public static void Reload(string scene)
     {
-        KnownPlayerGroup();
         SaveLoadManager.RestorePROgressUponStart(true, true);
         Application.LoadLevel(scene);
         Game.Run(1);
@@ -72,7 +49,6 @@ public class SequenceTests
         GameObject shown = null, hidden = null;
         Game.Boot("2-OverWorld", frames: 10, content: () =>
         {
-            AddCameraAnimator();
             sequence = Sequence("Cutscene", new Vector3(20f, 0f, 0f), 1f);
             sequence.gameObject.AddComponent<FogDownScript>();
             sequence.PlayerInputDisabled = true;
@@ -120,7 +96,6 @@ public class SequenceTests
         ScriptedSequenceOutsideTrigger outside = null;
         Game.Boot("2-OverWorld", frames: 10, content: () =>
         {
-            AddCameraAnimator();
             Floor();
             first = Sequence("First", new Vector3(-30f, 0f, 0f), 0.5f);
             second = Sequence("Second", new Vector3(-60f, 0f, 0f), 0.5f);
@@ -163,7 +138,6 @@ public class SequenceTests
         GameObject shown = null;
         Game.Boot("2-OverWorld", frames: 10, content: () =>
         {
-            AddCameraAnimator();
             sequence = Sequence("Cutscene", new Vector3(20f, 0f, 0f), 5f);
             sequence.PlayerInputDisabled = true;
             sequence.m_sceneInterruptTime = 0.5f;
@@ -190,7 +164,6 @@ public class SequenceTests
         // Turned off halfway, a running scene gives control back itself.
         Game.Boot("2-OverWorld", frames: 10, content: () =>
         {
-            AddCameraAnimator();
             sequence = Sequence("Cutscene", new Vector3(20f, 0f, 0f), 5f);
             sequence.PlayerInputDisabled = true;
         });
@@ -211,7 +184,6 @@ public class SequenceTests
         MeshRenderer shown = null;
         Game.Boot("2-OverWorld", frames: 10, content: () =>
         {
-            AddCameraAnimator();
             GameObject go = new GameObject("Flyby");
             go.transform.position = new Vector3(20f, 0f, 0f);
             go.AddComponent<BoxCollider>().isTrigger = true;
@@ -245,8 +217,6 @@ public class SequenceTests
         TrapSelfSequence trap = null;
         Game.Boot("2-OverWorld", frames: 10, content: () =>
         {
-            AddCameraAnimator();
-            GameScenes.Child(GameObject.Find("HandsBase"), "LowResHand").AddComponent<SkinnedMeshRenderer>().enabled = false;
             sequence = Sequence("TrapSelf", new Vector3(20f, 0f, 0f), 0.5f);
             sequence.PlayerInputDisabled = true;
             sequence.m_disablebodyImmediate = true;

@@ -32,8 +32,6 @@ public class StorySetPieceTests
         GameObject bastard = null;
         Boot("2-OverWorld", () =>
         {
-            SequenceTests.KnownPlayerGroup();
-            SequenceTests.AddCameraAnimator();
             call = new GameObject("ITChat").AddComponent<CodaBastardITCallScript>();
             GameScenes.FillArt(call);
             call.m_colorTargets = new[] { Color.white, Color.red };
@@ -63,8 +61,6 @@ public class StorySetPieceTests
         TMCNarrativeThread toTitle = null;
         Boot("4-TheVoid", () =>
         {
-            SequenceTests.KnownPlayerGroup();
-            SequenceTests.AddCameraAnimator();
             GameObject go = new GameObject("VoidControl");
             voidControl = go.AddComponent<VoidControlScript>();
             GameScenes.FillArt(voidControl);

@@ -1534,7 +1534,10 @@ public abstract class BodyComponent : MonoBehaviour, IDebuggable, TMCComponentIn
 
 
     // SaveLoadComponentInterface
-    string SaveLoadComponentInterface.CreateSaveTag(string savedInstanceID, string propertyName) => CreateSaveTag(savedInstanceID, propertyName);
+    string SaveLoadComponentInterface.CreateSaveTag(string savedInstanceID, string propertyName)
+    {
+        return CreateSaveTag(savedInstanceID, propertyName);
+    }
     public static string CreateSaveTag(string savedInstanceID, string propertyName)
     {
         string createdTag = savedInstanceID + ".Body." + propertyName;

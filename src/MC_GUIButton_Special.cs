@@ -6,7 +6,7 @@ using UnityEngine;
 
 /// <summary>
 /// Button for one special ability slot, either on the inspected creature (CreatureEdit) or in the
-/// player's inventory tray (ViewOnly). Moving specials between the two always goes through the
+/// player's inventory tray (PlayerOwned). Moving specials between the two always goes through the
 /// inspected creature.
 /// </summary>
 public class MC_GUIButton_Special : MC_GUIButton
@@ -109,7 +109,7 @@ public class MC_GUIButton_Special : MC_GUIButton
 	
 	override public void ButtonClicked(MC_GUIButton currentlyEditedButton)
 	{
-		// Inventory-view buttons ignore clicks; swapping from that side goes through SwapData.
+		// Inventory-view buttons ignore clicks.
 		if( m_buttonContext == ButtonContext.ViewOnly ) 
 		{
 			return;

@@ -169,7 +169,7 @@ public class MentalSubProcessTrackMovingTarget : MentalSubProcess
 	
 	public MovementSpeed GetRecommendedMovementSpeed()
 	{
-		// Sneaking is used while searching for ground near an unreachable target; flying bodies
+		// Walking is used while searching for ground near an unreachable target; flying bodies
 		// always run.
 		return ( m_targetIsPossiblyOffNavmesh && !m_canFly ? MovementSpeed.Walk : MovementSpeed.Run );
 	}

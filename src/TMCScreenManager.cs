@@ -400,7 +400,7 @@ public class TMCScreenManager
     ProcessPendingScreens(ref m_mainActiveScreen, ref m_mainPendingScreenQueue, ref m_mainScreenStack);
     UpdateActiveScreen(ref m_mainActiveScreen, ref m_lastScreenToFinishMain, ref m_mainScreenStack, deltaSeconds);
 
-    // With no main screen the priority reads as Low, which never raises the blocker.
+    // With no main screen the priority reads as Ambient, which never raises the blocker.
     TMCScreenPriority highestActivePriority = ((m_mainActiveScreen == null) ? TMCScreenPriority.Ambient : m_mainActiveScreen.GetScreenPriority());
     // Strictly above Map: the map itself does not take focus from the secondary stack.
     bool shouldShowSecondaryBlocker = (highestActivePriority > kPriorityAboveWhichSecondaryBecomesSubmissive);

@@ -68,7 +68,7 @@ public class FXTests
         Game.Boot("2-OverWorld", frames: 5, content: () =>
         {
             near = Lamp("Near", new Vector3(0f, 0f, 20f), LightType.Point);
-            far = Lamp("Far", new Vector3(0f, 0f, 1000f), LightType.Spot);
+            far = Lamp("Far", new Vector3(0f, 0f, 1000f), LightType.Point);
             sun = Lamp("Sun", new Vector3(0f, 0f, 5000f), LightType.Directional);
         });
         Game.Run(5);

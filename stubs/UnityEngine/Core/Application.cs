@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Application (level loading through EngineHost's scene builders, Quit, paths).
+// Stand-in for the Unity engine: Application (level loading through EngineHost's scene builders, Quit, paths, the UI culture's language).
 namespace UnityEngine
 {
     public static class Application
@@ -11,7 +11,20 @@ namespace UnityEngine
         {
             get { System.IO.Directory.CreateDirectory(EngineHost.PersistentDataPath); return EngineHost.PersistentDataPath; }
         }
-        public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
+        public static SystemLanguage systemLanguage
+        {
+            get
+            {
+                switch (System.Globalization.CultureInfo.CurrentUICulture.TwoLetterISOLanguageName)
+                {
+                    case "fr": return SystemLanguage.French;
+                    case "it": return SystemLanguage.Italian;
+                    case "de": return SystemLanguage.German;
+                    case "es": return SystemLanguage.Spanish;
+                    default: return SystemLanguage.English;
+                }
+            }
+        }
 
         public static void LoadLevel(string name)
         {

@@ -1,6 +1,4 @@
-// Stand-in for the Unity engine: Component with its GameObject, the Unity 4 shortcut properties and GetComponent/SendMessage forwarding.
-using System;
-
+// Stand-in for the Unity engine: Component with its GameObject, the Unity 4 shortcut properties and GetComponent forwarding.
 namespace UnityEngine
 {
     public partial class Component : Object
@@ -18,26 +16,12 @@ namespace UnityEngine
         public Animation animation { get { return GetComponent<Animation>(); } }
         public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
         public AudioSource audio { get { return GetComponent<AudioSource>(); } }
-        public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
         public GUIText guiText { get { return GetComponent<GUIText>(); } }
 
-        public bool CompareTag(string tag) { return m_gameObject.tag == tag; }
         public T GetComponent<T>() { return m_gameObject.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return m_gameObject.GetComponent(type); }
         public Component GetComponent(string type) { return m_gameObject.GetComponent(type); }
         public T[] GetComponents<T>() { return m_gameObject.GetComponents<T>(); }
-        public Component[] GetComponents(Type type) { return m_gameObject.GetComponents(type); }
         public T GetComponentInChildren<T>() { return m_gameObject.GetComponentInChildren<T>(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return m_gameObject.GetComponentsInChildren<T>(includeInactive); }
-
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            m_gameObject.SendMessage(methodName, value, options);
-        }
-
-        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            m_gameObject.BroadcastMessage(methodName, parameter, options);
-        }
     }
 }

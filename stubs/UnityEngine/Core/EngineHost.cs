@@ -9,18 +9,9 @@ namespace UnityEngine
 {
     public static class EngineHost
     {
-        internal class Invocation
-        {
-            public MonoBehaviour owner;
-            public string method;
-            public float due;
-            public float rate;
-        }
-
         internal static List<GameObject> s_objects = new List<GameObject>();
         internal static List<Object> s_toDestroy = new List<Object>();
         internal static List<Coroutine> s_coroutines = new List<Coroutine>();
-        internal static List<Invocation> s_invokes = new List<Invocation>();
         internal static List<AsyncOperation> s_loadOps = new List<AsyncOperation>();
         internal static Dictionary<string, Object> s_resources = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
         internal static string s_loadName;
@@ -115,7 +106,6 @@ namespace UnityEngine
             s_objects.Clear();
             s_toDestroy.Clear();
             s_coroutines.Clear();
-            s_invokes.Clear();
             s_loadOps.Clear();
             s_resources.Clear();
             s_pending.Clear();
@@ -155,7 +145,6 @@ namespace UnityEngine
                 Physics.UpdateTriggers();
             }
             ForLive("Update");
-            RunInvokes();
             StepCoroutines(false);
             ForLive("LateUpdate");
             foreach (Event e in Event.TakeFrameEvents())
@@ -216,29 +205,6 @@ namespace UnityEngine
                 if (!co.m_done && co.Ready(endOfFrame))
                 {
                     co.Step();
-                }
-            }
-        }
-
-        static void RunInvokes()
-        {
-            foreach (Invocation i in s_invokes.ToArray())
-            {
-                if (i.owner.m_destroyed)
-                {
-                    s_invokes.Remove(i);
-                }
-                else if (Time.time >= i.due && i.owner.m_gameObject.activeInHierarchy && s_invokes.Contains(i))
-                {
-                    if (i.rate > 0f)
-                    {
-                        i.due += i.rate;
-                    }
-                    else
-                    {
-                        s_invokes.Remove(i);
-                    }
-                    Call(i.owner, i.method, null);
                 }
             }
         }

@@ -50,7 +50,6 @@ namespace UnityEngine
         public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
         public AudioSource audio { get { return GetComponent<AudioSource>(); } }
         public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
-        public GUIText guiText { get { return GetComponent<GUIText>(); } }
 
         public void SetActive(bool value)
         {
@@ -216,20 +215,6 @@ namespace UnityEngine
             if (!EngineHost.Send(this, methodName, value) && options == SendMessageOptions.RequireReceiver)
             {
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
-            }
-        }
-
-
-        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            bool any = false;
-            foreach (Component t in GetComponentsInChildren(typeof(Transform)))
-            {
-                any |= EngineHost.Send(t.m_gameObject, methodName, parameter);
-            }
-            if (!any && options == SendMessageOptions.RequireReceiver)
-            {
-                Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
             }
         }
 

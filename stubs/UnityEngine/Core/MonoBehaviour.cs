@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: MonoBehaviour with lifecycle state, coroutines and Invoke timers (run by EngineHost's frame loop).
+// Stand-in for the Unity engine: MonoBehaviour with lifecycle state and coroutines (run by EngineHost's frame loop).
 using System.Collections;
 using System.Reflection;
 
@@ -62,19 +62,8 @@ namespace UnityEngine
             EngineHost.s_coroutines.ForEach(co => { if (co.m_owner == this) co.m_done = true; });
         }
 
-        public void Invoke(string methodName, float time)
-        {
-            InvokeRepeating(methodName, time, 0f);
-        }
-
-        public void InvokeRepeating(string methodName, float time, float repeatRate)
-        {
-            EngineHost.s_invokes.Add(new EngineHost.Invocation { owner = this, method = methodName, due = Time.time + time, rate = repeatRate });
-        }
-
         public void CancelInvoke()
         {
-            EngineHost.s_invokes.RemoveAll(i => i.owner == this);
         }
     }
 }

@@ -1,13 +1,13 @@
-// Stand-in for the Unity engine: text anchoring and alignment enums.
+// Stand-in for the Unity engine: text anchoring and alignment enums (Unity's values).
 namespace UnityEngine
 {
     public enum TextAnchor
     {
-        UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight
+        UpperLeft = 0, MiddleLeft = 3, MiddleCenter = 4, LowerLeft = 6, LowerRight = 8
     }
 
     public enum TextAlignment
     {
-        Left, Center, Right
+        Left, Center
     }
 }

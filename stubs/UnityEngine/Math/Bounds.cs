@@ -60,37 +60,6 @@ namespace UnityEngine
             return new Vector3(Mathf.Clamp(point.x, lo.x, hi.x), Mathf.Clamp(point.y, lo.y, hi.y), Mathf.Clamp(point.z, lo.z, hi.z));
         }
 
-        // Slab test; distance along the ray to the entry point (0 when the origin is inside).
-        internal bool IntersectRay(Ray ray, out float distance)
-        {
-            float tMin = 0f;
-            float tMax = float.PositiveInfinity;
-            Vector3 lo = min;
-            Vector3 hi = max;
-            for (int i = 0; i < 3; i++)
-            {
-                float o = i == 0 ? ray.origin.x : i == 1 ? ray.origin.y : ray.origin.z;
-                float d = i == 0 ? ray.direction.x : i == 1 ? ray.direction.y : ray.direction.z;
-                float l = i == 0 ? lo.x : i == 1 ? lo.y : lo.z;
-                float h = i == 0 ? hi.x : i == 1 ? hi.y : hi.z;
-                if (Math.Abs(d) < 1e-12f)
-                {
-                    if (o < l || o > h)
-                    {
-                        distance = 0f;
-                        return false;
-                    }
-                    continue;
-                }
-                float t1 = (l - o) / d;
-                float t2 = (h - o) / d;
-                tMin = Math.Max(tMin, Math.Min(t1, t2));
-                tMax = Math.Min(tMax, Math.Max(t1, t2));
-            }
-            distance = tMin;
-            return tMin <= tMax;
-        }
-
         public override string ToString()
         {
             return "Center: " + m_center + ", Extents: " + m_extents;

@@ -7,8 +7,6 @@ namespace UnityEngine
 
         private int m_mask;
 
-        public int value { get { return m_mask; } set { m_mask = value; } }
-
         private static string[] BuildLayerNames()
         {
             string[] names = new string[32];

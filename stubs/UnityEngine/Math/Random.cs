@@ -37,10 +37,5 @@ namespace UnityEngine
         {
             return Range(min, max);
         }
-
-        public static int RandomRange(int min, int max)
-        {
-            return Range(min, max);
-        }
     }
 }

@@ -3,10 +3,6 @@ namespace UnityEngine
 {
     public class PhysicMaterial : Object
     {
-        public PhysicMaterial()
-        {
-        }
-
         public PhysicMaterial(string name)
         {
             this.name = name;

@@ -20,10 +20,6 @@ namespace UnityEngine
         {
         }
 
-        public void Clear()
-        {
-        }
-
         public void Emit(int count)
         {
         }

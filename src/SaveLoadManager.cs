@@ -921,7 +921,7 @@ public class SaveLoadManager
 
 	public delegate void SaveCompleteDelegate();
 
-	public bool InitiateSave( bool doSceneSave = true, bool optionalSave = false, SaveCompleteDelegate saveCompleteDelegate = null )
+	public bool InitiateSave( bool doSceneSave = false, bool optionalSave = false, SaveCompleteDelegate saveCompleteDelegate = null )
 	{
 		float ignore;
 		// An optional save is refused while anything is queued, pending or running. A non-optional

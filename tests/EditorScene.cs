@@ -30,9 +30,10 @@ public static class EditorScene
         global::Game.Run(10);
     }
 
-    /// <summary>Clicks the content button (the main menu's "play" button) and runs until tile placement.</summary>
+    /// <summary>Waits for the content button (the main menu's "play" button), clicks it and runs until tile placement.</summary>
     public static void StartEditing()
     {
+        global::Game.RunUntil(() => Game.m_UserContentButton.activeSelf);
         GameObject.FindObjectOfType<UserContentButton>().Clicked();
         global::Game.RunUntil(() => Game.m_shippingGameFSM.GetCurrentGameState() is TMCShippingGameStatePlacingTiles);
         global::Game.Run(60);
@@ -198,6 +199,8 @@ public static class EditorScene
         }
         game.m_boredText = TextWithAnimation(gameObject, "BoredText");
         game.m_proShippingVO = VO("ProShipping", 2f);
+        game.m_proWelcomeVO = VO("ProWelcome", 2f);
+        game.m_teamCallVO = VO("TeamCall", 1f);
         GameScenes.SetField(game, "m_astar", GameObject.FindObjectOfType<AstarPath>());
 
         GameObject contentButton = new GameObject("UserContentButton");
@@ -237,6 +240,11 @@ public static class EditorScene
             game.m_desktopButtonArray[i].onClick.AddListener(() => click());
         }
         Fill(game, gameObject);
+        // the welcome line and the team call play in the redux thread; the desktop and its incoming
+        // call stay hidden until the game shows them
+        game.m_scriptedReduxThread.m_actionSequence.AddRange(new TMCNarrativeAction[] { game.m_proWelcomeVO, game.m_teamCallVO });
+        ((GameObject)GameScenes.GetField(game, "m_desktopCanvas")).SetActive(false);
+        ((GameObject)GameScenes.GetField(game, "m_incomingCall")).SetActive(false);
         GameScenes.SetField(game.m_editCreatureNameScreen, "m_modalCanvasPrefab", textInputCanvas);
         game.m_desktopTransition.gameObject.AddComponent<Animator>();
         GameObject tunnelParent = new GameObject("ExitTunnelParent");

@@ -20,6 +20,7 @@ public class LevelEditorTests
     public void TilesAndContentArePlacedWithinTheLifeBudgetAndTheLayoutFileIsWrittenAndReadBack()
     {
         EditorScene.Boot();
+        Assert.False(EditorScene.Game.m_UserContentButton.activeSelf);      // until the welcome line ends
         GiveOverworldProgress();
         EditorScene.StartEditing();
         EditorScene.PlaceAllTiles();

@@ -240,9 +240,9 @@ public static class EditorScene
             game.m_desktopButtonArray[i].onClick.AddListener(() => click());
         }
         Fill(game, gameObject);
-        // the welcome line and the team call play in the redux thread; the desktop and its incoming
-        // call stay hidden until the game shows them
-        game.m_scriptedReduxThread.m_actionSequence.AddRange(new TMCNarrativeAction[] { game.m_proWelcomeVO, game.m_teamCallVO });
+        // The welcome line and the team call play in the redux thread, which GlobalInfo lists; the
+        // desktop and its incoming call stay hidden until the game shows them.
+        game.m_scriptedReduxThread = NarrativeTests.Thread("ReduxThread", game.m_proWelcomeVO, game.m_teamCallVO);
         ((GameObject)GameScenes.GetField(game, "m_desktopCanvas")).SetActive(false);
         ((GameObject)GameScenes.GetField(game, "m_incomingCall")).SetActive(false);
         GameScenes.SetField(game.m_editCreatureNameScreen, "m_modalCanvasPrefab", textInputCanvas);

@@ -27,7 +27,7 @@ public class PlaytestTests
         Assert.Equal("TMCShippingGameStateDesktop", EditorScene.State());
         Game.RunUntil(() => ((GameObject)GameScenes.GetField(EditorScene.Game, "m_desktopCanvas")).activeSelf, 1200);
         Assert.True(WorldManager.s_playerInventory.m_playerHasFinishedGame);
-        // answering the incoming call plays the voicemail and the team call, then the credits roll
+        // Answering the incoming call plays the voicemail and the team call, then the credits roll.
         Game.RunUntil(() => ((GameObject)GameScenes.GetField(EditorScene.Game, "m_incomingCall")).activeSelf);
         Game.Press(KeyCode.Return);
         Game.RunUntil(() => EditorScene.Game.m_playerNameCredits.text == "Tester");

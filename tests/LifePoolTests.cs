@@ -72,7 +72,7 @@ public class LifePoolTests
     }
 
     [Fact]
-    public void ATrapTakesTheLifeItCostsAndGivesItBackWhenRecalled()
+    public void ATrapTakesTheLifeItCostsIsSavedAndGivesItBackWhenRecalled()
     {
         PlayerTests.BootWith(() => { });
         BodyComponentPlayer player = WorldManager.s_PlayerBody;
@@ -94,6 +94,13 @@ public class LifePoolTests
         Assert.InRange(trap.m_TrapHealth, 6, 24);
         Assert.Equal(25 - trap.m_TrapHealth, player.GetCurrentHealth());
         Assert.Equal(0f, trap.m_TrapLocation.y, 2);
+
+        // A save keeps it, recallable once the load has settled.
+        SequenceTests.Save();
+        SequenceTests.Reload("2-OverWorld");
+        player = WorldManager.s_PlayerBody;
+        Assert.True(LifePool.HasRecallableTraps());
+        Game.Run(60);
 
         // Drain with no target recalls it: its life back to the player.
         PlayerTests.Press(KeyCode.Mouse1);

@@ -64,7 +64,17 @@ public static partial class GameScenes
             new GameObject("ContinueLoad").AddComponent<ContinueLoadScript>();
             return;
         }
-        BuildPlayerRig();
+        GameObject player = BuildPlayerRig();
+        if (name == "3-DemoScene" || name == "5-MenuScreenRedux")
+        {
+            // In these scenes the audio system (the listener) follows the player's camera.
+            GameObject.Find("SECTR Audio").transform.parent = player.transform.FindChild("MainCamera");
+        }
+        if (name == "5-MenuScreenRedux")
+        {
+            // The menu scene's player walks in from the title.
+            player.AddComponent<MainMenuSequence>();
+        }
         if (name == "Utility-EntryMap")
         {
             new GameObject("EntryMap").AddComponent<EntryMap>();

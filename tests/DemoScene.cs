@@ -82,9 +82,6 @@ public static class DemoScene
         AIScene.Box("ChamberWall", AIScene.At(0f, 16f), new Vector3(40f, 4f, 1f));
         BabyGuard = Creature("BabyGuard", new Vector3(4f, 0f, 20f), GuardID);
 
-        // The demo's sound follows the player until the show goes live.
-        GameObject.Find("SECTR Audio").transform.parent = GameObject.FindWithTag("MainCamera").transform;
-
         GameObject go = new GameObject("DemoSceneControl");
         go.SetActive(false);
         Demo = go.AddComponent<DemoSceneControl>();

@@ -136,7 +136,7 @@ public static class EditorScene
 
     public static void Build()
     {
-                GameObject player = GameObject.FindWithTag("Player");
+        GameObject player = GameObject.FindWithTag("Player");
         player.transform.position = new Vector3(0f, 1f, -10f);
 
         GameObject ground = new GameObject("Ground");
@@ -153,10 +153,6 @@ public static class EditorScene
         GlobalInfoComponent info = ((GameObject)Resources.Load("GlobalInfo")).GetComponent<GlobalInfoComponent>();
         GlobalManagers managers = (GlobalManagers)GameScenes.GetField(info, "m_globalManagers");
         s_knownGroupIDs = managers.m_SaveLoadManager.m_knownGroupIDs;
-        if (!s_knownGroupIDs.Contains(info.m_playerID.gameObject))
-        {
-            s_knownGroupIDs.Add(info.m_playerID.gameObject);
-        }
         TMCUserContentPalette palette = BuildPalette();
         object textInputCanvas = GameScenes.GetField(managers.m_screenManager.m_editCreatureNameScreen, "m_modalCanvasPrefab");
 
@@ -208,17 +204,13 @@ public static class EditorScene
         button.m_shippingGameScript = game;
         Fill(button, contentButton);
         game.m_UserContentButton = contentButton;
-        player.AddComponent<MainMenuSequence>();
 
         object spectating = GameScenes.GetField(game, "m_gameStateSpectating");
         Button cancel = Child<Button>(gameObject, "CancelSpectatorMode");
         Child<Text>(cancel.gameObject, "Text");
         cancel.onClick.AddListener(() => layout.CancelSpectatorMode());
         GameScenes.SetField(spectating, "m_cancelSpectatorModeButton", cancel);
-        // in this scene the audio system (the listener) rides on the player's camera
-        SECTR_AudioSystem listener = GameObject.FindObjectOfType<SECTR_AudioSystem>();
-        listener.transform.parent = GameObject.FindWithTag("MainCamera").transform;
-        GameScenes.SetField(spectating, "m_audioListener", listener);
+        GameScenes.SetField(spectating, "m_audioListener", GameObject.FindObjectOfType<SECTR_AudioSystem>());
         object success = GameScenes.GetField(game, "m_gameStateSuccess");
         Button shipIt = Child<Button>(gameObject, "ShipIt");
         shipIt.onClick.AddListener(game.OnShipItButtonPressed);

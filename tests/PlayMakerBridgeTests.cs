@@ -69,13 +69,8 @@ public class PlayMakerBridgeTests
         AudioSource source = null;
         Game.Boot("0-TitleScreen", frames: 10, content: () =>
         {
-            // GlobalInfo tracks the thread; the player prefab carries the camera animator and its hands' root bone.
-            GlobalInfoComponent info = ((GameObject)Resources.Load("GlobalInfo")).GetComponent<GlobalInfoComponent>();
-            GlobalManagers managers = (GlobalManagers)GameScenes.GetField(info, "m_globalManagers");
-            GameScenes.SetField(managers.m_narrativeThreadManager, "m_trackedNarrativeThreads", new System.Collections.Generic.List<TMCNarrativeThread> { thread });
-            GameObject player = GameObject.Find("Player");
-            player.AddComponent<PlayerCameraAnimator>();
-            GameScenes.Child(player.transform.FindChild("MainCamera").FindChild("HandsBase").gameObject, "Bone01");
+            // GlobalInfo tracks the thread.
+            ((System.Collections.Generic.List<TMCNarrativeThread>)GameScenes.GetField(NarrativeTests.PrefabManagers().m_narrativeThreadManager, "m_trackedNarrativeThreads")).Add(thread);
             shownBySequence = new GameObject("ShownBySequence");
             shownBySequence.SetActive(false);
             ScriptedSequenceTrigger sequence = new GameObject("Sequence").AddComponent<ScriptedSequenceTrigger>();

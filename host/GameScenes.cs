@@ -261,11 +261,11 @@ public static partial class GameScenes
         return new TMCNarrativeActionVO { name = name, m_audioCue = cue };
     }
 
-    /// <summary>A narrative thread, listed with the narrative manager's tracked threads.</summary>
-    static TMCNarrativeThread Thread(GlobalManagers managers, string name, TMCNarrativeAction action)
+    /// <summary>A narrative thread asset, listed with the narrative manager's tracked threads as GlobalInfo lists it.</summary>
+    public static TMCNarrativeThread Thread(GlobalManagers managers, string name, params TMCNarrativeAction[] actions)
     {
         TMCNarrativeThread thread = new TMCNarrativeThread { name = name };
-        thread.m_actionSequence.Add(action);
+        thread.m_actionSequence.AddRange(actions);
         ((System.Collections.Generic.List<TMCNarrativeThread>)GetField(managers.m_narrativeThreadManager, "m_trackedNarrativeThreads")).Add(thread);
         return thread;
     }
@@ -318,7 +318,7 @@ public static partial class GameScenes
     }
 
     /// <summary>A line prefab with a blank material.</summary>
-    static LineRenderer Line(string name)
+    public static LineRenderer Line(string name)
     {
         LineRenderer line = new GameObject(name).AddComponent<LineRenderer>();
         line.sharedMaterial = new Material(Shader.Find("Placeholder"));

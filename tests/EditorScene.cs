@@ -150,8 +150,7 @@ public static class EditorScene
 
         // the editor's text input dialogs use the screen manager's text input canvas; the GlobalInfo
         // prefab knows every group ID by name, the editor's creatures' too
-        GlobalInfoComponent info = ((GameObject)Resources.Load("GlobalInfo")).GetComponent<GlobalInfoComponent>();
-        GlobalManagers managers = (GlobalManagers)GameScenes.GetField(info, "m_globalManagers");
+        GlobalManagers managers = NarrativeTests.PrefabManagers();
         s_knownGroupIDs = managers.m_SaveLoadManager.m_knownGroupIDs;
         TMCUserContentPalette palette = BuildPalette();
         object textInputCanvas = GameScenes.GetField(managers.m_screenManager.m_editCreatureNameScreen, "m_modalCanvasPrefab");

@@ -42,10 +42,7 @@ public class NarrativeTests
     /// <summary>A narrative thread asset, tracked by GlobalInfo's narrative manager as the prefab lists it.</summary>
     public static TMCNarrativeThread Thread(string name, params TMCNarrativeAction[] actions)
     {
-        TMCNarrativeThread thread = new TMCNarrativeThread { name = name };
-        thread.m_actionSequence.AddRange(actions);
-        ((List<TMCNarrativeThread>)GameScenes.GetField(PrefabManagers().m_narrativeThreadManager, "m_trackedNarrativeThreads")).Add(thread);
-        return thread;
+        return GameScenes.Thread(PrefabManagers(), name, actions);
     }
 
     /// <summary>The managers held by the GlobalInfo prefab, whose serialized data the game copies at boot.</summary>

@@ -62,15 +62,13 @@ public class PlayMakerBridgeTests
     public void AStateRunsTheGamesActionsAndModalHelpLeadsOn()
     {
         PlayMakerFSM fsm = null;
-        TMCNarrativeThread thread = new TMCNarrativeThread { name = "Thread" };
+        TMCNarrativeThread thread = null;
         TMCNarrativeActionVO line = new TMCNarrativeActionVO { m_audioCue = Cue(2f) };
-        thread.m_actionSequence.Add(line);
         GameObject shownBySequence = null;
         AudioSource source = null;
         Game.Boot("0-TitleScreen", frames: 10, content: () =>
         {
-            // GlobalInfo tracks the thread.
-            ((System.Collections.Generic.List<TMCNarrativeThread>)GameScenes.GetField(NarrativeTests.PrefabManagers().m_narrativeThreadManager, "m_trackedNarrativeThreads")).Add(thread);
+            thread = NarrativeTests.Thread("Thread", line);
             shownBySequence = new GameObject("ShownBySequence");
             shownBySequence.SetActive(false);
             ScriptedSequenceTrigger sequence = new GameObject("Sequence").AddComponent<ScriptedSequenceTrigger>();

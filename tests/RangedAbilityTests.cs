@@ -9,14 +9,6 @@ using Xunit;
 /// </summary>
 public class RangedAbilityTests
 {
-    /// <summary>A beam prefab (line renderer with its material), as the action data assets reference them.</summary>
-    public static LineRenderer Beam(string name)
-    {
-        LineRenderer line = GameScenes.Prefab<LineRenderer>(name);
-        line.material = new Material(Shader.Find("Placeholder"));
-        return line;
-    }
-
     static BodyComponentNPC Plain(string name, Vector3 position, GroupIDCreature id, SpecialData[] specials = null, System.Action<BodyComponentNPC> configure = null)
     {
         ActionDataMelee nip = AIScene.Data<ActionDataMelee>();
@@ -77,8 +69,8 @@ public class RangedAbilityTests
         {
             GroupIDCreature b1 = AIScene.Group("Blue1"), b2 = AIScene.Group("Blue2"), b3 = AIScene.Group("Blue3");
             ActionDataRailgun gun = AIScene.Data<ActionDataRailgun>();
-            gun.m_laserSightBeam = Beam("LaserSight");
-            gun.m_firingBeam = Beam("FiringBeam");
+            gun.m_laserSightBeam = GameScenes.Line("LaserSight");
+            gun.m_firingBeam = GameScenes.Line("FiringBeam");
             gun.m_ballisticDamage = 30;
             gun.m_seekDuration = 0.5f;
             gun.m_lockonDuration = 0.5f;
@@ -90,7 +82,7 @@ public class RangedAbilityTests
             pusher = AIScene.Creature("Pusher", AIScene.At(0, 0), AIScene.Group("Red2"), AIScene.Data<MovementDataGround>(), repulsor, enemies: new GroupID[] { b2 }, health: 100);
             pushed = Plain("Pushed", AIScene.At(0, 5), b2);
             ActionDataTractorBeam tractor = AIScene.Data<ActionDataTractorBeam>();
-            tractor.m_tractorBeamLine = Beam("TractorBeam");
+            tractor.m_tractorBeamLine = GameScenes.Line("TractorBeam");
             puller = AIScene.Creature("Puller", AIScene.At(14, 0), AIScene.Group("Red3"), AIScene.Data<MovementDataGround>(), tractor, enemies: new GroupID[] { b3 }, health: 100);
             pulled = Plain("Pulled", AIScene.At(14, 9), b3);
         }, frames: 1);
@@ -131,7 +123,7 @@ public class RangedAbilityTests
             redID = AIScene.Group("Red"); blueID = AIScene.Group("Blue");
             GroupIDCreature greenID = AIScene.Group("Green");
             swap = AIScene.Data<ActionDataMindSwap>();
-            swap.m_swapBeam = Beam("SwapBeam");
+            swap.m_swapBeam = GameScenes.Line("SwapBeam");
             swap.m_swapStasisFX = GameScenes.Prefab<ParticleSystem>("SwapStasis");
             swap.m_victimOverlayFX = EngineHost.MakeAsset(GameScenes.Placeholder(new GameObject("SwapOverlay")));
             GameScenes.FillArt(swap.m_victimOverlayFX.AddComponent<FXOverlay>());
@@ -163,7 +155,7 @@ public class RangedAbilityTests
         {
             GroupIDCreature blueID = AIScene.Group("Blue");
             ActionDataShieldAlly shield = AIScene.Data<ActionDataShieldAlly>();
-            shield.m_shieldBeam = Beam("ShieldBeam");
+            shield.m_shieldBeam = GameScenes.Line("ShieldBeam");
             shield.m_shieldRegenPerSecond = 30f;
             shielder = AIScene.Creature("Shielder", AIScene.At(0, 0), AIScene.Group("Green"), AIScene.Data<MovementDataGround>(), shield, allies: new GroupID[] { blueID }, health: 100);
             ally = Plain("Ally", AIScene.At(0, 4), blueID);

@@ -233,7 +233,7 @@ public static partial class GameScenes
         }
         OldProMindspaceLines(managers);
         LifePoolArt(managers.m_LifePoolManager);
-        NPCArt(managers.m_NPCManager);
+        NPCArt(managers.m_NPCManager, managers.m_SaveLoadManager);
         I2.Loc.LanguageSource localization = (I2.Loc.LanguageSource)GetField(info, "m_localizationPrefab");
         foreach (string[] language in new[] { new[] { "English", "en" }, new[] { "French", "fr" }, new[] { "Italian", "it" }, new[] { "German", "de" }, new[] { "Spanish", "es" } })
         {
@@ -292,9 +292,10 @@ public static partial class GameScenes
 
     /// <summary>
     /// The NPC manager's prefabs: the ally waypoint (a blank marker) and its beam, the group-think
-    /// beam, the parasite attachment, and the parasite, a ground creature of its own group.
+    /// beam, the parasite attachment, and the parasite, a ground creature of its own group whose
+    /// data the save/load lists know, as a saved parasite names them.
     /// </summary>
-    static void NPCArt(NPCManager npc)
+    static void NPCArt(NPCManager npc, SaveLoadManager saveLoad)
     {
         GameObject waypoint = Placeholder(new GameObject("AllyWaypoint"));
         waypoint.AddComponent<AllyWaypoint>();
@@ -315,6 +316,9 @@ public static partial class GameScenes
         FillArt(behavior);
         FillArt(body);
         SetField(npc, "m_parasitePrefab", EngineHost.MakeAsset(parasite));
+        saveLoad.m_knownGroupIDs.Add(behavior.m_selfIDCreature.gameObject);
+        saveLoad.m_knownMovementData.Add(behavior.m_movementData.gameObject);
+        saveLoad.m_knownActionData.Add(behavior.m_actionData.gameObject);
     }
 
     /// <summary>A line prefab with a blank material.</summary>

@@ -221,7 +221,8 @@ public class RangedAbilityTests
         Assert.Equal(reserve - 25, Game.Managers.m_LifePoolManager.GetCollectiveLifeReserve());
         SequenceTests.Save();
         SequenceTests.Reload(AIScene.kScene);
-        Assert.NotNull(GameObject.Find("Parasite(Clone)"));
+        BehaviorComCreature freed = GameObject.Find("Parasite(Clone)").GetComponent<BehaviorComCreature>();
+        Assert.True(freed.m_movementData != null && freed.m_actionData != null);
         NoExceptions();
     }
 

@@ -32,7 +32,7 @@ public class MC_GUIButton_Generic : MC_GUIButton
 	                                                      Transform inTransform, 
 	                                                      Object payload, 
 	                                                      float textSize,
-	                                                      bool flyInOnClick = false)
+	                                                      bool flyInOnClick = true)
 	{
 		GameObject newObject = new GameObject(buttonText);
 		newObject.tag = SaveLoadManager.kExcludeFromSaveLoadTag;

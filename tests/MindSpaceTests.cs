@@ -8,7 +8,7 @@ using Xunit;
 public class MindSpaceTests
 {
     /// <summary>Boots the overworld with a ghosted bug 3 ahead (inspectable without being marked); the player can inspect.</summary>
-    static BodyComponentNPC BootWithBug()
+    static BodyComponentNPC BootWithBug(System.Action content = null)
     {
         // A test that failed inside the mind space leaves its static state behind (a new process starts clear).
         MindSpaceUIManager.bDisplayingBehaviors = MindSpaceUIManager.bInspectingPlayerInventory = MindSpaceUIManager.bInOptions = false;
@@ -24,6 +24,10 @@ public class MindSpaceTests
             if (!known.Exists(g => g.name == "BugID"))
             {
                 known.Add(bug.GetComponent<BehaviorComCreature>().m_selfIDCreature.gameObject);
+            }
+            if (content != null)
+            {
+                content();
             }
         });
         WorldManager.s_playerInventory.m_playerCanInspect = true;
@@ -201,6 +205,38 @@ public class MindSpaceTests
         Game.Run(60);
         Assert.True(MindSpaceUIManager.bInspectingPlayerInventory);
         Assert.NotNull(GameObject.Find("TrapSelfSequence(Clone)"));
+        CreatureScene.AssertNoExceptions();
+    }
+
+    /// <summary>Gives one of the GlobalInfo prefab's tutorials its reference title and tray.</summary>
+    static void Reference(string field, string title, TutorialCategory tray)
+    {
+        TMCTutorial tutorial = TutorialTests.Tutorial(field, title + " text");
+        GameScenes.SetField(tutorial, "m_tutorialTitle", title);
+        tutorial.m_tutorialCategory = tray;
+    }
+
+    [Fact]
+    public void TheReferenceListOpensATrayOfItsPresentedTutorials()
+    {
+        // J10: the inventory's reference list offers a tray for the tutorials presented so far.
+        BootWithBug(() =>
+        {
+            LocalizationTests.Terms("TUTORIALTRAY_CONTROLS", "Controls", "Commandes", "TUTORIALTRAY_TRAPPING", "Trapping", "Piégeage");
+            Reference("m_mapTraining", "Map", TutorialCategory.Controls);
+            Reference("m_summonPets", "Pets", TutorialCategory.Controls);
+            Reference("m_trapSelf", "Self trap", TutorialCategory.Trapping);
+        });
+        WorldManager.s_playerInventory.m_playerInventoryEnabled = true;
+        Game.Managers.m_TutorialManager.AttemptTutorialPresentation(TutorialEnum.MapTraining);
+        Game.Managers.m_TutorialManager.AttemptTutorialPresentation(TutorialEnum.SummonPets);
+        Game.Run(2);
+
+        PlayerTests.Press(KeyCode.I, 60);
+        Assert.DoesNotContain(Buttons<MC_GUIButton_Generic>(), b => b.name == "Trapping");
+        Click(Buttons<MC_GUIButton_Generic>().Single(b => b.name == "Controls"));
+        Assert.Equal(new[] { "Map", "Pets" }, Buttons<MC_GUIButton_Generic>().Select(b => b.name).Where(n => n == "Map" || n == "Pets").OrderBy(n => n));
+        Leave();
         CreatureScene.AssertNoExceptions();
     }
 

@@ -60,13 +60,15 @@ public class ActionAbilityRailgun : ActionAbility
         Vector3 castDelta = (victimLocation - muzzleLocation).normalized;
         bool hit = UtilityMethods.SprayCast(m_owningBody.gameObject, muzzleLocation, castDelta, out raycastHit, m_ActionDataRailgun.m_actionRange.m_max, (int)mask);
 
-        bool hasLOS = false;
+        bool hasLOS = !forStarting;
         if (hit)
         {
+            // While running, terrain hit beyond the victim does not block the line.
+            bool pastVictim = !forStarting && raycastHit.distance > (victimLocation - muzzleLocation).magnitude;
             victimLocation = raycastHit.point;
-            // Line of sight holds only when the first hit belongs to the victim's own hierarchy; a
-            // miss within range counts as blocked.
-            hasLOS = raycastHit.collider.transform.IsChildOf(victimBody.transform);
+            // Line of sight holds when the first hit belongs to the victim's own hierarchy; when
+            // starting, a miss within range counts as blocked, while running a clear ray holds.
+            hasLOS = pastVictim || raycastHit.collider.transform.IsChildOf(victimBody.transform);
         }
 
         return hasLOS;

@@ -85,7 +85,10 @@ public class ActionAbilityRepulsor : ActionAbility
         m_cooldownTimer = m_ActionDataRepulsor.m_actionCooldownTime;
         
         // The idle effect hides while cooling down and returns when the cooldown hits zero.
-        m_CurIdleFX.SetActive(false);
+        if ((bool)(UnityEngine.Object)m_CurIdleFX)
+        {
+            m_CurIdleFX.SetActive(false);
+        }
 
 		int speedId = Shader.PropertyToID("_Speed");
 		if ((bool)(UnityEngine.Object)m_owningBody.m_bodySockets.m_repulsorAttachmentSocket)
@@ -150,8 +153,11 @@ public class ActionAbilityRepulsor : ActionAbility
 
             if (m_cooldownTimer <= 0)
             {
-                m_CurIdleFX.SetActive(true);
-                m_CurIdleFX.GetComponent<Renderer>().material.SetFloat(fadeId, 0);
+                if ((bool)(UnityEngine.Object)m_CurIdleFX)
+                {
+                    m_CurIdleFX.SetActive(true);
+                    m_CurIdleFX.GetComponent<Renderer>().material.SetFloat(fadeId, 0);
+                }
                 int speedId = Shader.PropertyToID("_Speed");
 
                 if ((bool)(UnityEngine.Object)m_owningBody.m_bodySockets.m_repulsorAttachmentSocket)
@@ -172,7 +178,10 @@ public class ActionAbilityRepulsor : ActionAbility
             {
                 // t goes from 1 to 0 over the fade, so _Fade rises from 0 to 1.
                 double t = (double)Mathf.Clamp01(m_fadeInTimer / 0.5f);
-                m_CurIdleFX.GetComponent<Renderer>().material.SetFloat(fadeId, Mathf.Lerp(1, 0, (float)t));
+                if ((bool)(UnityEngine.Object)m_CurIdleFX)
+                {
+                    m_CurIdleFX.GetComponent<Renderer>().material.SetFloat(fadeId, Mathf.Lerp(1, 0, (float)t));
+                }
 
                 if ((bool)(UnityEngine.Object)m_owningBody.m_bodySockets.m_repulsorAttachmentSocket)
                 {
@@ -183,7 +192,10 @@ public class ActionAbilityRepulsor : ActionAbility
             {
                 // Final frame pins _Fade at exactly 1, since the timer usually overshoots below
                 // zero.
-                m_CurIdleFX.GetComponent<Renderer>().material.SetFloat("_Fade", 1);
+                if ((bool)(UnityEngine.Object)m_CurIdleFX)
+                {
+                    m_CurIdleFX.GetComponent<Renderer>().material.SetFloat("_Fade", 1);
+                }
 
                 if ((bool)(UnityEngine.Object)m_owningBody.m_bodySockets.m_repulsorAttachmentSocket)
                 {

@@ -120,9 +120,9 @@ public abstract class ActionData : MonoBehaviour, IComparable<ActionData>
             return 0;
         }
 
-        // Sorts by the cached localized names, so these are only current if
-        // EnsureLocalizedNameAndTooltips has run for both actions.
-        return m_localizedActionName.CompareTo(otherAction.m_localizedActionName);
+        // Sorts by the localized names, which are refreshed for both actions
+        // through GetLocalizedActionName before comparing.
+        return GetLocalizedActionName().CompareTo(otherAction.GetLocalizedActionName());
     }
 
     /// <summary>

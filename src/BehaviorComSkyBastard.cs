@@ -401,8 +401,8 @@ public class BehaviorComSkyBastard : BehaviorComCreature, TMCBodyEventListener
         MC_GUIInput.bLockMindspaceInput = false;
         Screen.lockCursor = false;
         UtilityMethods.LockPlayerCursorToMouseLook(false);
-        // Exit is locked again at the end of the outro.
-        MC_GUIInput.bLockMindspaceExit = true;
+        // Exit is released at the end of the outro.
+        MC_GUIInput.bLockMindspaceExit = false;
         MindSpaceUIManager.ClearMindspaceText(true);
         MindSpaceUIManager.RegistrationReset();
         MindSpaceUIManager.LineReturn(1.5f);

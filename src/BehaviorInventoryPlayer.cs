@@ -109,7 +109,7 @@ public class BehaviorInventoryPlayer : MonoBehaviour
     {
         // A sky-bastard player body only gathers knowledge lists. Every other body keeps counted
         // inventory instead, and the Add/Remove methods below return early for sky-bastard bodies.
-        m_collectingKnowledge = !WorldManager.s_PlayerBody.IsSkyBastard();
+        m_collectingKnowledge = WorldManager.s_PlayerBody.IsSkyBastard();
 
         // Map screen inventory circuit stuff
         if (null == s_selfTrapSequenceAnimObject)
@@ -255,7 +255,7 @@ public class BehaviorInventoryPlayer : MonoBehaviour
         {
             return false;
         }
-        // A sky-bastard body never has knowledge worth extracting. Otherwise the creature checks
+        // Only a sky-bastard body has knowledge worth extracting. For it the creature checks
         // the known lists, which are passed by ref.
         return creatureCom.HasLootToOffer(ref m_knownMovements, ref m_knownActions, ref m_knownSpecials);
     }
@@ -2131,7 +2131,7 @@ public class BehaviorInventoryPlayer : MonoBehaviour
                 continue;
             }
 
-            builder.m_Text.text = steamPersona.Substring(0, curChar).PadRight(numChars, '*');
+            builder.m_Text.text = steamPersona.Substring(0, System.Math.Min(curChar, steamPersona.Length)).PadRight(numChars, '*');
             curChar++;
             timer = timePerLetter;
             yield return null;

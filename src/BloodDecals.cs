@@ -151,10 +151,10 @@ public class BloodDecals : MonoBehaviour
 						DecalProjector DecalProject = new DecalProjector( outLoc, OutQuatSK, decalProjectorScale, cullingAngle, meshOffset, m_UVRectangleIndex, m_UVRectangleIndex );
 						DecalHolder.m_DecalsMesh.AddProjector(DecalProject);
 
-						// This assumes the hit collider has a renderer; the transforms map NewM
-						// between its local space and world space.
-						Matrix4x4 worldToOriginalMeshSpaceSK = hit.collider.renderer.transform.worldToLocalMatrix;
-						Matrix4x4 originalMeshSpaceToWorldSK = hit.collider.renderer.transform.localToWorldMatrix;
+						// NewM was built in hitCol's local space; the transforms map it between
+						// that space and world space.
+						Matrix4x4 worldToOriginalMeshSpaceSK = hitCol.transform.worldToLocalMatrix;
+						Matrix4x4 originalMeshSpaceToWorldSK = hitCol.transform.localToWorldMatrix;
 						DecalHolder.m_DecalsMesh.Add(NewM, worldToOriginalMeshSpaceSK, originalMeshSpaceToWorldSK);
 						// Order required by the decal system: add the projector, add the mesh,
 						// cut, offset, then push the result to the renderer.

@@ -390,14 +390,14 @@ public class BloodLineC : MonoBehaviour
 			!m_SendingLifeSurgeOut)
 		{
 			StopCoroutine("SurgeLifeIn");
-			StartCoroutine(SurgeLifeOut());
+			StartCoroutine("SurgeLifeOut");
 		}
-		else
+		else if(!bSurgingOut)
 		{
 			if(!m_SendingLifeSurgeIn)
 			{
 				StopCoroutine("SurgeLifeOut");
-				StartCoroutine(SurgeLifeIn());
+				StartCoroutine("SurgeLifeIn");
 			}
 		}
 	}

@@ -61,8 +61,11 @@ public class BloodPlaced : MonoBehaviour
 	{
 		if(!AmActivated)
 		{
-			// myColorizer is never assigned here, so it must be set before the first activation.
-			myColorizer.enabled = true;
+			// myColorizer is never assigned here, so it is only enabled when present.
+			if(null != myColorizer)
+			{
+				myColorizer.enabled = true;
+			}
 			AmActivated = true;
 			GrowPlants();
 			DecalRenderer.renderer.material = ActiveMat;

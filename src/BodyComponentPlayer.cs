@@ -1240,7 +1240,7 @@ public class BodyComponentPlayer : BodyComponent
             // Makes the movement direction perpendicular to the last ground normal. The movement
             // is then rebuilt with its original length, so walking on a slope follows the surface
             // at the same speed instead of pushing into it or lifting off.
-            Vector3.OrthoNormalize(ref movementNormal, ref gravityNormal);
+            Vector3.OrthoNormalize(ref gravityNormal, ref movementNormal);
             velocityThisFrame = velocityThisFrame.magnitude * movementNormal;
 
             CalculateConfirmedGroundPosition();

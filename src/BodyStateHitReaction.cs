@@ -129,7 +129,7 @@ class BodyStateHitReaction : BodyState
                     PlayBurnFX(m_damageTaken);
 
                     // The burn death animation is only available if there is a perpetrator
-                    m_doingDeathAnimation = null != m_perpetratorBody;
+                    m_doingDeathAnimation = m_doingDeathAnimation && null != m_perpetratorBody;
                 }
 
                 break;

@@ -106,7 +106,7 @@ class BodyStateIdle : BodyState
                 AnimTreeDriverCreature treeDriver = m_owningBodyNPC.GetAnimDriver();
                 treeDriver.TriggerScripted(false);
                 treeDriver.TriggerLocomotion(true);
-
+                m_lockedInStartingPose = false;
             }
             isFlying = m_owningBodyNPC.CanFly();
             localVelocityIntention = m_owningBodyNPC.transform.worldToLocalMatrix.MultiplyVector(m_velocityIntentionInWorldSpace);

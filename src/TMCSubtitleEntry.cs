@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Globalization;
 
 /// <summary>
 /// A datatype for creating a timeline of subtitles in the Subtitle Editor Menu, and used at runtime to play those subtitles
@@ -76,13 +77,13 @@ public class TMCSubtitleEntry
 	{
 		// Fields are joined without quoting. A comma in the speaker name or loc tag shifts every
 		// later column. Only the comment tolerates commas, because the reader rejoins the tail.
-		string csvLine = m_startTime.ToString() + ",";
+		string csvLine = m_startTime.ToString( CultureInfo.InvariantCulture ) + ",";
         csvLine += m_subtitleFlow.ToString() + ",";
         csvLine += m_speaker.ToString() + ",";
         csvLine += m_customSpeakerName + ",";
-        csvLine += m_customSpeakerColor.r.ToString() + ",";
-        csvLine += m_customSpeakerColor.g.ToString() + ",";
-        csvLine += m_customSpeakerColor.b.ToString() + ",";
+        csvLine += m_customSpeakerColor.r.ToString( CultureInfo.InvariantCulture ) + ",";
+        csvLine += m_customSpeakerColor.g.ToString( CultureInfo.InvariantCulture ) + ",";
+        csvLine += m_customSpeakerColor.b.ToString( CultureInfo.InvariantCulture ) + ",";
         csvLine += m_subtitleLocTag + ",";
         csvLine += m_comment + "\n";
 
@@ -105,7 +106,7 @@ public class TMCSubtitleEntry
 		string[] entrySplit = csvEntry.Split( ',' );
 		int numEntries = entrySplit.Length;
 
-        m_startTime = float.Parse( entrySplit[0] );
+        m_startTime = float.Parse( entrySplit[0], CultureInfo.InvariantCulture );
 
         string flowString = entrySplit[1];
 
@@ -153,9 +154,9 @@ public class TMCSubtitleEntry
         // Each blank channel reads as 0, but the check below then swaps in the whole previous
         // color. Alpha is never read, so it keeps its current value unless that fallback replaces
         // it.
-        m_customSpeakerColor.r = entrySplit[4].Length > 0 ? float.Parse( entrySplit[4] ) : 0.0f;
-        m_customSpeakerColor.g = entrySplit[5].Length > 0 ? float.Parse( entrySplit[5] ) : 0.0f;
-        m_customSpeakerColor.b = entrySplit[6].Length > 0 ? float.Parse( entrySplit[6] ) : 0.0f;
+        m_customSpeakerColor.r = entrySplit[4].Length > 0 ? float.Parse( entrySplit[4], CultureInfo.InvariantCulture ) : 0.0f;
+        m_customSpeakerColor.g = entrySplit[5].Length > 0 ? float.Parse( entrySplit[5], CultureInfo.InvariantCulture ) : 0.0f;
+        m_customSpeakerColor.b = entrySplit[6].Length > 0 ? float.Parse( entrySplit[6], CultureInfo.InvariantCulture ) : 0.0f;
 
         // If this entry doesn't say anything, set the speaker color to the previous entry
         if ( entrySplit[4].Length == 0 || entrySplit[5].Length == 0 || entrySplit[6].Length == 0 )

@@ -149,7 +149,7 @@ public class FXManager
 			AudioClip clip = component2.clip;
 			if (component2.loop)
 			{
-				component2.PlayOneShot(clip);
+				component2.Play();
 				queuedFX.bLooping = true;
 			}
 			else

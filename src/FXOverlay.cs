@@ -47,10 +47,10 @@ public class FXOverlay : FXBase
 			for( int i = 0; i < skinnedMeshes.Length; i++ )
 			{
 				SkinnedMeshRenderer skinnedMesh = skinnedMeshes[ i ];
-				// Meshes named "BloodBlob" or "OverlayMesh" are skipped; the second check keeps an
-				// existing overlay from being cloned again.
+				// Meshes named "BloodBlob" or "OverlayMesh", or prefixed "OverlayMesh_", are skipped;
+				// the second check keeps an existing overlay from being cloned again.
 				m_skinnedMesh = skinnedMesh.name.Equals( "BloodBlob" ) ? null : skinnedMesh;
-				m_skinnedMesh = skinnedMesh.name.Equals( "OverlayMesh" ) ? null : m_skinnedMesh;
+				m_skinnedMesh = ( skinnedMesh.name.Equals( "OverlayMesh" ) || skinnedMesh.name.StartsWith( "OverlayMesh_" ) ) ? null : m_skinnedMesh;
 				if( m_skinnedMesh )
 				{
 					Transform skinnedParent = m_skinnedMesh.transform.parent;

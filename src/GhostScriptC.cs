@@ -123,8 +123,8 @@ public class GhostScriptC : MonoBehaviour {
 
         // Accumulates camera rotation since the last frame, scaled by offsetTweak. The old values
         // update only at the end of OnRenderImage.
-        deltaX += (oldH - h) * offsetTweak;
-        deltaY += (oldV - v) * offsetTweak;     
+        deltaX += Mathf.DeltaAngle(h, oldH) * offsetTweak;
+        deltaY += Mathf.DeltaAngle(v, oldV) * offsetTweak;     
         GhostTex.filterMode = FilterMode.Point;
 
         // Shadows and fog are disabled just for the ghost render and then restored. Fog keeps its
@@ -227,13 +227,15 @@ public class GhostScriptC : MonoBehaviour {
             GhostTransMat.SetTexture("_NoiseTex", noiseTexture);
         
         }
-        Graphics.Blit (source, destination, m_ghostMaterial,0);
+        RenderTexture composite = GhostTransitioning ? RenderTexture.GetTemporary(source.width, source.height, 0, source.format) : destination;
+        Graphics.Blit (source, composite, m_ghostMaterial,0);
 
         if (GhostTransitioning)
         {
             // The transition is layered over the already composited ghost image, so it must come
             // after the main blit.
-            Graphics.Blit( destination, destination, GhostTransMat, 0 );
+            Graphics.Blit( composite, destination, GhostTransMat, 0 );
+            RenderTexture.ReleaseTemporary(composite);
         }
 
         if(GhostTransitioning)

@@ -58,5 +58,16 @@ namespace UnityEngine
         {
             return Math.Abs(target - current) <= maxDelta ? target : current + Math.Sign(target - current) * maxDelta;
         }
+
+        // The shortest signed angle in degrees from current to target, in [-180, 180].
+        public static float DeltaAngle(float current, float target)
+        {
+            float delta = (target - current) % 360f;
+            if (delta < 0f)
+            {
+                delta += 360f;
+            }
+            return delta > 180f ? delta - 360f : delta;
+        }
     }
 }

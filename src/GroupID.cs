@@ -125,17 +125,21 @@ public class GroupID : MonoBehaviour, IComparable<GroupID>
 			return 0;
 		}
 
-		// The player ID sorts before every other group. The check only covers this side, so
-		// comparing another group against the player falls through to the name comparison.
+		// The player ID sorts before every other group, whichever side of the comparison it
+		// is on.
 		if( ThePlayerID == this )
 		{
 			return -1;
 		}
 
-		// This reads the cached localized fields directly without calling
-		// EnsureLocalizedNameAndTooltips. Groups that were never localized compare as empty
-		// strings.
-		return m_localizedGroupName.CompareTo( otherID.m_localizedGroupName);
+		if( ThePlayerID == otherID )
+		{
+			return 1;
+		}
+
+		// This compares the localized names, localizing each group for the current language
+		// first when needed.
+		return GetLocalizedGroupName().CompareTo( otherID.GetLocalizedGroupName() );
 	}
 
 }

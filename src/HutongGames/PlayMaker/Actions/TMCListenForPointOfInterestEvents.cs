@@ -53,6 +53,11 @@ namespace HutongGames.PlayMaker.Actions
 				return;
 			}
 
+			if (m_countdownActive)
+			{
+				return;
+			}
+
             // Any body that is not the player counts as an NPC frob, and that includes a null
             // frobber.
             switch(poiEventType)

@@ -1669,7 +1669,9 @@ public class LayoutControl : MonoBehaviour, SaveLoadComponentInterface
                 continue;
             }
             versioningReader = ES2Reader.Create(existingFile);
-            if (UtilityMethods.SafeRead<string>(ref saveFileVersionText, versioningReader, "kTMCSaveFileVersion"))
+            bool hasVersionInfo = UtilityMethods.SafeRead<string>(ref saveFileVersionText, versioningReader, "kTMCSaveFileVersion");
+            versioningReader.Dispose();
+            if (hasVersionInfo)
             {
                 TMCSaveFileVersion saveFileVersion = new TMCSaveFileVersion(saveFileVersionText);
                 if (saveFileVersion < SaveLoadManager.kOldestAllowedLayoutFileVersion)

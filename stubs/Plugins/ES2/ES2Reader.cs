@@ -33,6 +33,11 @@ public class ES2Reader
         return new ES2Reader(path);
     }
 
+    // The file is read whole and closed by Create, so there is nothing left to release.
+    public void Dispose()
+    {
+    }
+
     public bool TagExists(string tag)
     {
         return m_entries.ContainsKey(tag);

@@ -13,7 +13,8 @@ public class LevelMusicTrigger : PlaceableLevelObject
     [SerializeField] private SECTR_AudioCue m_song;
 
     /// <summary>
-    /// Latch so that music and excitement fire only once between OnGameEnd resets.
+    /// Latch so that music and excitement fire only once between resets; OnGameStart and OnGameEnd
+    /// clear it, so each test play starts unlatched.
     /// </summary>
     [System.NonSerialized] private bool triggered = false;
     [System.NonSerialized] private string m_localizedSongTitle = string.Empty;
@@ -115,6 +116,7 @@ public class LevelMusicTrigger : PlaceableLevelObject
     protected override void OnGameStartDerived(TMCFinalShippingGame finalShippingGame)
     {
         m_gameInProgress = true;
+        triggered = false;
         // Hidden during play so the trigger is invisible while still detecting touches.
         renderer.enabled = false;
     }

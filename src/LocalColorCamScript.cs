@@ -74,4 +74,13 @@ public class LocalColorCamScript : MonoBehaviour {
         Graphics.Blit(source, destination, MaskMat);
     }
 
+    void OnDestroy()
+    {
+        if (colorTex != null)
+        {
+            RenderTexture.ReleaseTemporary(colorTex);
+            colorTex = null;
+        }
+    }
+
 }

@@ -63,8 +63,11 @@ public class MC_GUIScrollableTray : MonoBehaviour
 
     void OnDisable()
     {
-        // Clears the slot even if another tray has since taken it.
-        MC_GUIInput.s_activeScrollableTray = null;
+        // Clears the slot only if this tray still holds it.
+        if (MC_GUIInput.s_activeScrollableTray == this)
+        {
+            MC_GUIInput.s_activeScrollableTray = null;
+        }
     }
 
     /// <summary>

@@ -97,8 +97,8 @@ class MentalStateSearch : MentalState
     }
 
     /// <summary>
-    /// Picks the nearest pathing node within 15 units on X and Z of the creature's current
-    /// position; keeps startingPoint if none is found or it cannot be reached.
+    /// Picks the nearest pathing node within 15 units on X and Z of startingPoint; keeps
+    /// startingPoint if none is found or it cannot be reached.
     /// </summary>
     private Vector3 CalculateRandomOffset(Vector3 startingPoint)
     {
@@ -111,9 +111,8 @@ class MentalStateSearch : MentalState
 
         var randomOffset = new Vector3(randomX, 0.0f, randomZ);
 
-        // The offset is added to the creature's own position, not to startingPoint, which is used
-        // only as the fallback.
-        var node = AstarPath.active.GetNearest(m_owningBrainAI.transform.position + randomOffset, BrainComponentAI.s_defaultPathingConstraint).node;
+        // The offset is added to startingPoint, which is also used as the fallback.
+        var node = AstarPath.active.GetNearest(startingPoint + randomOffset, BrainComponentAI.s_defaultPathingConstraint).node;
         if (node != null)
         {
             var nextSearchPoint = (Vector3)node.position;

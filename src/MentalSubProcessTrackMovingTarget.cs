@@ -74,6 +74,7 @@ public class MentalSubProcessTrackMovingTarget : MentalSubProcess
 		if( m_allowStrafing )
 		{
 			m_targetLockOnIsAllowed = true;
+			return;
 		}
 		
 		m_targetLockOnIsAllowed = m_owningBrainAI.IsSatisfiedWithCurrentPosition();

@@ -42,6 +42,8 @@ public class MocapCameraControl : MonoBehaviour
 			//get more manageable degree scale, clamp the vertical
 			newPitch = newPitch > 180.0 ? newPitch - 360 : newPitch;
 			newYaw = newYaw > 180.0 ? newYaw - 360 : newYaw;
+			newPitch = newPitch < -180.0 ? newPitch + 360 : newPitch;
+			newYaw = newYaw < -180.0 ? newYaw + 360 : newYaw;
 			
 			
 			//find if the pitch or yaw has hit our bounds

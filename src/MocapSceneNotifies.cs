@@ -211,8 +211,8 @@ public class MocapSceneNotifies : MonoBehaviour
 			if( m_previousTag )
 				StartCoroutine( ScaleOut( m_previousTag ) );
 
-			// This assigns the component's tag property, not a local.
-			tag = null;
+			// This clears a local, not the component's tag property.
+			GameObject tag = null;
 			m_previousTag = null;
 		}
 
@@ -223,6 +223,10 @@ public class MocapSceneNotifies : MonoBehaviour
 		if( m_disableOnFinish )	//if the mocap is an interjection
 			gameObject.SetActive( false );	//disable the mocap
 
+		// sanity clean-up
+		m_isPlaying = false;
+		GlobalManagers.GetInstance().m_SaveLoadManager.RemoveSaveInhibitor( this );		// allow saving again now
+
 		if( m_sceneFinishedDelegate != null )
 		{
 			// The copy is taken and the field cleared before the call, so a callback that starts
@@ -231,10 +235,6 @@ public class MocapSceneNotifies : MonoBehaviour
 			m_sceneFinishedDelegate = null;		// clear delegate BEFORE invoking, to keep this method re-entrant which will happen
 			sceneFinisehdDelegateCopy( this, m_skipRequested );
 		}
-
-		// sanity clean-up
-		m_isPlaying = false;
-		GlobalManagers.GetInstance().m_SaveLoadManager.RemoveSaveInhibitor( this );		// allow saving again now
 	}
 
 	//is there another notify action to do?
@@ -343,7 +343,7 @@ public class MocapSceneNotifies : MonoBehaviour
 					StartCoroutine( ScaleIn (tag) );
 					
 					//if there is a previous tag that's active
-					if( m_previousTag )
+					if( m_previousTag && m_previousTag != tag )
 					{
 						//scale it out
 						StartCoroutine( ScaleOut (m_previousTag) );

@@ -767,7 +767,7 @@ public class NPCManager
             
             BehaviorComCreature rCreatureBehavior = currentNPC.GetBehaviorCapabilities(true) as BehaviorComCreature;
 
-            if (rCreatureBehavior.IsAlly(GroupID.ThePlayerID) )
+            if ( (null != rCreatureBehavior) && rCreatureBehavior.IsAlly(GroupID.ThePlayerID) )
             {
                 atLeastOneAllySummoned = true;
                 

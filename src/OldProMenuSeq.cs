@@ -85,6 +85,7 @@ public class OldProMenuSeq : MonoBehaviour {
 		proEyes.SetFloat("_Volume", 0.2f);
 		m_ProButton.SetActive(true);
 		
+		NewGameButton.bNewGameAvailable = true;
 		MenuInput.bTakingInput = true;
 		MenuInput.s_instance.SetupNavigationMap();
 

@@ -192,6 +192,8 @@ public class OutlineCamera : MonoBehaviour {
             } else {
                 LowResWorldPostFX.RenderLowRes(source, ref destination, m_lowResMatReplace, LowResTex, LowResDepth);
             }
+        } else if (m_outlineActive) {
+            Graphics.Blit (source, destination);
         }
         if (m_outlineActive) {
             if (BlurredLine) {

@@ -22,4 +22,19 @@ public class Pair<T, U> where T : IComparable where U : IComparable
     {
         return m_first.Equals(otherPair.m_first) && m_second.Equals(otherPair.m_second);
     }
+
+    public override bool Equals(object obj)
+    {
+        Pair<T, U> otherPair = obj as Pair<T, U>;
+        return otherPair != null && Equals(otherPair);
+    }
+
+    public override int GetHashCode()
+    {
+        unchecked
+        {
+            int hash = (m_first == null) ? 0 : m_first.GetHashCode();
+            return hash * 31 + ((m_second == null) ? 0 : m_second.GetHashCode());
+        }
+    }
 }

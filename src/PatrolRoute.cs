@@ -257,7 +257,7 @@ public class PatrolRoute : MonoBehaviour
         // For flyers we do not need a real "path to your destination"
         if (!npc.CanFly())
         {
-            if (!UtilityMethods.CanPathAlongGround(npc.GetBrain(), m_waypoints[0].transform.position))
+            if (m_waypoints.Count == 0 || !UtilityMethods.CanPathAlongGround(npc.GetBrain(), m_waypoints[0].transform.position))
             {
                 return false;
             }

@@ -45,8 +45,10 @@ public class PlayerAnimationTrigger : MonoBehaviour {
 	void Start () {
         PlayerAnim = GameObject.Find("Player").GetComponent<PlayerCameraAnimator>();
         MyAnimator = gameObject.GetComponent<Animation>();
-        MyAnimator.AddClip(MyAnim, MyAnim.name);
-        MyAnimator.clip = MyAnim;
+        if (MyAnim != null) {
+            MyAnimator.AddClip(MyAnim, MyAnim.name);
+            MyAnimator.clip = MyAnim;
+        }
         MainCam = GameObject.FindGameObjectWithTag("MainCamera");
     }
 	

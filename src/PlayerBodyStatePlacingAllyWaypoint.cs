@@ -68,12 +68,12 @@ class PlayerBodyStatePlacingAllyWaypoint : BodyState
 
                 bool hasMobileLovers;
                 bool hasAnyLovers = playerBrain.HasLovers(out hasMobileLovers);
-                if (!hasAnyLovers)
+                if (newWaypoint && !hasAnyLovers)
                 {
-                    // Uses newWaypoint without the null check made above.
+                    // Uses newWaypoint, so the message is skipped when spawn returned null.
                     m.m_screenManager.SetStatusMsg(TMCStrings.WAYPOINT_NOALLIES, 2.5f, newWaypoint.gameObject);
                 }
-                else if (!hasMobileLovers)
+                else if (newWaypoint && !hasMobileLovers)
                 {
                     m.m_screenManager.SetStatusMsg(TMCStrings.WAYPOINT_NOMOBILEALLIES, 2.5f, newWaypoint.gameObject);
                 }

@@ -25,12 +25,13 @@ public class PostAnimationFX : MonoBehaviour
 
     public void PlayFX( GameObject MainCam )
     {
-        // Each play builds a new material copy, and the effect is added to the camera's list every
-        // time.
+        // Each play builds a new material copy, and the effect is registered once in the given
+        // camera's list.
         replacementMat = new Material(ScreenMat);
         playing = true;
         CurTime = 0;
         CamFX = MainCam.GetComponent<PostProcessFX>();
+        CamFX.FX.Remove( this );
         CamFX.FX.Add( this );
         // Ticked once at zero right away so Intensity is valid before the first render.
         TickFX( 0 );

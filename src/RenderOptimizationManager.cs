@@ -126,12 +126,13 @@ public class RenderOptimizationManager
 				// Stores the index of the light just handled, so the next call evaluates it again
 				// first.
 				m_currentLightIndex = curLightInd;
+				lightsChecked++;
 				break;
 			}
 			else { lightsChecked++; }
 		}
 		//wrap around to beginning of light list
-		if(lightsChecked < kNumLightsToEvaluatePerUpdate)
+		if(lightsChecked <= kNumLightsToEvaluatePerUpdate)
 		{
 			m_currentLightIndex = 0;
 		}

@@ -678,24 +678,6 @@ public class SaveLoadManager
 		// create ID
 		string go_id = CreateUniqueGameObjectSaveLoadID(go);
 
-		// find instances of PlaymakerFSM and generate IDs for those, as well
-		int componentCount = 0;
-		PlayMakerFSM[] pmlist = go.GetComponents<PlayMakerFSM>();
-		{
-			int numFsms = pmlist.Length;
-			for ( int i = 0; i < numFsms; ++i )
-			{
-				// FSM IDs are registered here, before the duplicate-ID check below. They stay
-				// registered even when the game object itself ends up rejected.
-				PlayMakerFSM pmfsm = pmlist[i];
-				string uniquepmfsmID = CreateUniquePlaymakerSaveLoadID(go_id, componentCount);
-				// Dictionary.Add throws if this FSM already has an ID. The ContainsKey check at
-				// the top of the method only guards game objects that were accepted.
-				m_saveLoadPlaymakerIDs.Add(pmfsm, uniquepmfsmID);
-				componentCount++;
-			}
-		}
-
 		// search the object for == myself -> if found, return
 		// search for object with the same uniqueID -> if found, BUT YOU ARE NOT ME, error log/explode/etc.
 		// if neither of those happen, add object to collection
@@ -741,6 +723,9 @@ public class SaveLoadManager
 				UtilityMethods.Error(go.name + " shares the same SaveLoad ID with " + matchingGameObject.name + ": " + go_id + ". We will take the one that has the SaveLoadGuaranteeComponent on it and have SaveLoad ignore the other", go);
 				// we want to remove the previously seen guy and take this new game object instead, because this new object has the TMCSaveLoadGuaranteeComponent and the previous object didn't
 				m_saveLoadGameObjectIDs.Remove(matchingGameObject);
+				PlayMakerFSM[] prevFsms = matchingGameObject.GetComponents<PlayMakerFSM>();
+				for ( int j = 0; j < prevFsms.Length; ++j )
+					m_saveLoadPlaymakerIDs.Remove(prevFsms[j]);
 			}
 			else // neither had the TMCSaveLoadGuaranteeComponent, so the new object is ignored
 			{
@@ -750,6 +735,24 @@ public class SaveLoadManager
 		}
 
 		m_saveLoadGameObjectIDs.Add(go, go_id);
+
+		// find instances of PlaymakerFSM and generate IDs for those, as well
+		int componentCount = 0;
+		PlayMakerFSM[] pmlist = go.GetComponents<PlayMakerFSM>();
+		{
+			int numFsms = pmlist.Length;
+			for ( int i = 0; i < numFsms; ++i )
+			{
+				// FSM IDs are registered here, after the duplicate-ID check above, so a rejected
+				// game object leaves none registered.
+				PlayMakerFSM pmfsm = pmlist[i];
+				string uniquepmfsmID = CreateUniquePlaymakerSaveLoadID(go_id, componentCount);
+				// Dictionary.Add throws if this FSM already has an ID. The ContainsKey check at
+				// the top of the method only guards game objects that were accepted.
+				m_saveLoadPlaymakerIDs.Add(pmfsm, uniquepmfsmID);
+				componentCount++;
+			}
+		}
 
 	}
 
@@ -1471,9 +1474,9 @@ public class SaveLoadManager
 				List<bool> valList = activeReader.ReadList<bool>(tagName);
 				int valCount = valList.Count;
 				UtilityMethods.Assert( valCount == playmakerVariables.BoolVariables.Length, parentTag + " had " + valCount + " bools at time of save but " + playmakerVariables.BoolVariables.Length + " bools at time of load. Something ain't right");
-				// The copy loop walks the saved count, not the current variable count. The assert
-				// is the only warning when the two differ.
-				for ( int i = 0; i < valCount; ++i )
+				// The copy loop walks the smaller of the saved and current counts. The assert
+				// warns when the two differ.
+				for ( int i = 0; i < Mathf.Min(valCount, playmakerVariables.BoolVariables.Length); ++i )
 					playmakerVariables.BoolVariables[i].Value = valList[i];
 			}
 			else
@@ -1490,7 +1493,7 @@ public class SaveLoadManager
 				List<int> valList = activeReader.ReadList<int>(tagName);
 				int valCount = valList.Count;
 				UtilityMethods.Assert( valCount == playmakerVariables.IntVariables.Length, parentTag + " had " + valCount + " ints at time of save but " + playmakerVariables.IntVariables.Length + " ints at time of load. Something ain't right");
-				for ( int i = 0; i < valCount; ++i )
+				for ( int i = 0; i < Mathf.Min(valCount, playmakerVariables.IntVariables.Length); ++i )
 					playmakerVariables.IntVariables[i].Value = valList[i];
 			}
 			else
@@ -1507,7 +1510,7 @@ public class SaveLoadManager
 				List<float> valList = activeReader.ReadList<float>(tagName);
 				int valCount = valList.Count;
 				UtilityMethods.Assert( valCount == playmakerVariables.FloatVariables.Length, parentTag + " had " + valCount + " floats at time of save but " + playmakerVariables.FloatVariables.Length + " floats at time of load. Something ain't right");
-				for ( int i = 0; i < valCount; ++i )
+				for ( int i = 0; i < Mathf.Min(valCount, playmakerVariables.FloatVariables.Length); ++i )
 					playmakerVariables.FloatVariables[i].Value = valList[i];
 			}
 			else

@@ -292,9 +292,9 @@ public class ScriptedSequenceTrigger : MonoBehaviour, SaveLoadComponentInterface
                 FXAnimations[i].TickFX(CurSceneTime);
             }
 
-            // Input is locked only once the ease curve rises above 1 at the current time, so a
-            // curve that stays at or below 1 never locks input.
-            if(PlayerInputDisabled && EaseInandOut.Evaluate(CurSceneTime) > 1.0f)
+            // Input is locked only once the ease curve reaches 1 at the current time, so a
+            // curve that stays below 1 never locks input.
+            if(PlayerInputDisabled && EaseInandOut.Evaluate(CurSceneTime) >= 1.0f)
             {
                 PlayerInput.InputEnabled = false;
                 m_playerBody.m_InCutscene = true;

@@ -31,8 +31,9 @@ public class SkyBastardNameTag : MonoBehaviour
 
         transform.localScale = Vector3.zero;
 
-        // A TagOff still running from an earlier HideTag is not stopped, so both coroutines can
-        // fight over the scale.
+        // A TagOff still running from an earlier HideTag is stopped, so it cannot fight TagOn
+        // over the scale.
+        StopCoroutine("TagOff");
         StartCoroutine("TagOn");
     }
 

@@ -49,9 +49,9 @@ public class SkybastardSequence : CustomTriggerScript, SaveLoadComponentInterfac
 		if(!m_hasBeenTriggered)
 		{
             WellObjectScript.bTeleportingEnabled = false;
-			StartCoroutine(CallNotifies());
             // Read before any cue changes it, so ProOn and the scene end can restore it.
             m_OriginalProEyeBrightness = m_ProMat.GetFloat("_Brightness");
+			StartCoroutine(CallNotifies());
             m_CodaMat.SetFloat("_EyeAperature", 1.0f);
             m_MazeMat.SetFloat("_EyeAperature", 1.0f);
         }
@@ -72,6 +72,7 @@ public class SkybastardSequence : CustomTriggerScript, SaveLoadComponentInterfac
 
         float curTime = 0.0f;
         Notify notifyToRemove = null;
+        List<Notify> notifiesToRemove = new List<Notify>();
         int numAudios = audios.Length;
         while(curTime < sceneLength) 
         {
@@ -88,6 +89,11 @@ public class SkybastardSequence : CustomTriggerScript, SaveLoadComponentInterfac
 					m_NotifiesIterator = m_Notifies.GetEnumerator();
 					while(m_NotifiesIterator.MoveNext()) 
 					{
+						if(notifyToRemove != null)
+						{
+							notifiesToRemove.Add(notifyToRemove);
+							notifyToRemove = null;
+						}
 						Notify not = m_NotifiesIterator.Current;
 						if(curTime >= not.time) 
 						{	
@@ -95,8 +101,8 @@ public class SkybastardSequence : CustomTriggerScript, SaveLoadComponentInterfac
 							{
 								case("GhostBridge"):
                                     GhostOb(not.ob);
-                                    // Only one fired cue is removed per frame; if several are due,
-                                    // the rest fire again on the next frames.
+                                    // Every fired cue is removed once the list has been walked
+                                    // this frame.
                                     notifyToRemove = not;
 								break;
 								case("GhostPlayer"):
@@ -152,9 +158,14 @@ public class SkybastardSequence : CustomTriggerScript, SaveLoadComponentInterfac
 					
 					if(notifyToRemove != null)
 					{
-						m_Notifies.Remove(notifyToRemove);
+						notifiesToRemove.Add(notifyToRemove);
 						notifyToRemove = null;
 					}
+					for (int r = 0; r < notifiesToRemove.Count; ++r)
+					{
+						m_Notifies.Remove(notifiesToRemove[r]);
+					}
+					notifiesToRemove.Clear();
 				}
 						
 				float currentLerp = GridGrowthCurve.Evaluate(curTime);

@@ -60,6 +60,13 @@ public class SpecialAttributeFieldDisruptor : SpecialAttribute
 	{
 		if ( !shouldSpecialsBeActive )
 		{
+			s_zapWallIterator = m_AffectedZappers.GetEnumerator();
+			while( s_zapWallIterator.MoveNext() )
+			{
+				s_zapWallIterator.Current.EnableZapWall( this.m_owningBodyNPC.gameObject );
+			}
+			m_AffectedZappers.Clear();
+
 			StopDisruptorEffect();
 			return;
 		}

@@ -44,8 +44,11 @@ public class SpecialAttributeGlow : SpecialAttribute
 
 	override protected void UpdateSpecialAttributeDerived( float fDeltaSeconds, bool shouldSpecialsBeActive )
 	{
-        // Assumes the light exists; a body named "Main Camera" never gets one.
-        m_glowLight.light.enabled = shouldSpecialsBeActive;
+        // A body named "Main Camera" never gets a light, so there is nothing to update.
+        if( m_glowLight != null )
+        {
+            m_glowLight.light.enabled = shouldSpecialsBeActive;
+        }
     }
 
     override protected void OnSpecialAttributeUnacquiredDerived()

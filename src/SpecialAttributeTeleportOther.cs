@@ -240,7 +240,10 @@ public class SpecialAttributeTeleportOther : SpecialAttribute
             {
                 m_acquiredTeleportTarget.TeleportBody( m_teleportDestination, m_targetRotation, true, true );
 
-                m_teleportingFX = FXManager.PlayEffect( m_linkedTeleporter.m_teleportLinkLine.transform, m_specialDataTeleportOther.m_TeleportCooldownFX, true );
+                if( m_linkedTeleporter != null )
+                {
+                    m_teleportingFX = FXManager.PlayEffect( m_linkedTeleporter.m_teleportLinkLine.transform, m_specialDataTeleportOther.m_TeleportCooldownFX, true );
+                }
                 TMCConfigAbilities abilitiesConfig = GlobalManagers.GetInstance().m_globalInfoComponent.m_abilitiesConfigPrefab;
                 SECTR_AudioSystem.Play( abilitiesConfig.m_teleportEndCue, m_acquiredTeleportTarget.transform, Vector3.zero, false);
             }

@@ -608,10 +608,10 @@ public class SteeringInfluencePathfinding : SteeringInfluence
 		//we override to preserve sanity.
 		if (ABP != null) 
 		{
-			// Both hints are the node nearest the character, so the search does not look up its
-			// own nearest nodes for start and end.
+			// The start hint is the node nearest the character, so the search does not look up
+			// its own nearest node for the start.
 			ABP.startHint = m_owningBrain.GetNearestNodeToSelf();
-			ABP.endHint = ABP.startHint;
+			ABP.endHint = null;
 		}
 	}
 
@@ -656,12 +656,12 @@ public class SteeringInfluencePathfinding : SteeringInfluence
 				Vector3 forward = currentWaypoint - currentFakeWallCrawlingPosition;
 				forward.Normalize();
                 Vector3 wallAvoidance = lifePoolManager.CalculateRepulsionFromTraps(currentWaypoint, kFlightHoverDistance);
-				// Wall and edge repulsion is only computed when trap repulsion is noticeable
-				// (squared length over 0.1). Near no traps, the waypoint moves only by the trap
-				// term, which is then small.
+				// Wall and edge repulsion is only computed when trap repulsion is small
+				// (squared length at most 0.1). Near traps, the waypoint moves only by the trap
+				// term.
 				bool avoidingTraps = wallAvoidance.sqrMagnitude > 0.1f;
 				Vector3 geoRepulsionVec;
-				if(avoidingTraps)
+				if(!avoidingTraps)
 				{
 					geoRepulsionVec = UtilityMethods.CalculateEdgeAndWallAvoidance(currentWaypoint+Vector3.up*0.5f, forward, wallCrawlLayers, kFlightHoverDistance, 0.25f, WorldManager.s_terrainLayerMask);
 				}

@@ -262,7 +262,7 @@ public class TMCAIKnowledge
 			return;
 		}
 		
-		float totalDistance = p.GetTotalLength();
+		float totalDistance = p.error ? float.PositiveInfinity : p.GetTotalLength();
 		
 		if( m_poiDistances.ContainsKey( m_pathQueryPOI ) )
 		{

@@ -98,10 +98,9 @@ public class TMCGenericEventsManager
 	// Trigger Functions
 	public void TriggerMindspaceEntered()
 	{
-		// The enumerator is a stored field, likely so no new one is created per call. If a
-		// listener registers or unregisters while this loop runs, MoveNext throws because the list
-		// has changed.
-		m_mindspaceNotificationDelegatesIterator = m_mindspaceNotificationDelegates.GetEnumerator();
+		// The enumerator is a stored field, likely so no new one is created per call. It walks a
+		// copy of the list, so a listener may register or unregister while this loop runs.
+		m_mindspaceNotificationDelegatesIterator = new List< MindspaceNotificationDelegate >(m_mindspaceNotificationDelegates).GetEnumerator();
 		while(m_mindspaceNotificationDelegatesIterator.MoveNext())
 		{
 			// Listeners are called in the order they registered.
@@ -113,7 +112,7 @@ public class TMCGenericEventsManager
 	/// </summary>
 	public void TriggerMindspaceExited()
 	{
-		m_mindspaceNotificationDelegatesIterator = m_mindspaceNotificationDelegates.GetEnumerator();
+		m_mindspaceNotificationDelegatesIterator = new List< MindspaceNotificationDelegate >(m_mindspaceNotificationDelegates).GetEnumerator();
 		while(m_mindspaceNotificationDelegatesIterator.MoveNext())
 		{
 			m_mindspaceNotificationDelegatesIterator.Current(false);
@@ -124,7 +123,7 @@ public class TMCGenericEventsManager
 	/// </summary>
 	public void TriggerPostLoadEvent(TMCPostLoadEvent notedEvent)
 	{
-		m_postLoadEventsDelegatesIterator = m_postLoadEventsDelegates.GetEnumerator();
+		m_postLoadEventsDelegatesIterator = new List< PostLoadEventsDelegate >(m_postLoadEventsDelegates).GetEnumerator();
 		while(m_postLoadEventsDelegatesIterator.MoveNext())
 		{
 			m_postLoadEventsDelegatesIterator.Current(notedEvent);
@@ -136,7 +135,7 @@ public class TMCGenericEventsManager
 	/// </summary>
 	public void TriggerAppPauseNotification(bool appExecutionPaused)
 	{
-		m_appPauseNotificationDelegatesIterator = m_appPauseNotificationDelegates.GetEnumerator();
+		m_appPauseNotificationDelegatesIterator = new List< AppPauseNotificationDelegate >(m_appPauseNotificationDelegates).GetEnumerator();
 		while(m_appPauseNotificationDelegatesIterator.MoveNext())
 		{
 			m_appPauseNotificationDelegatesIterator.Current(appExecutionPaused);
@@ -144,7 +143,7 @@ public class TMCGenericEventsManager
 	}
 	public void TriggerSimPauseNotification(bool worldSimulationPaused)
 	{
-		m_simPauseNotificationDelegatesIterator = m_simPauseNotificationDelegates.GetEnumerator();
+		m_simPauseNotificationDelegatesIterator = new List< SimPauseNotificationDelegate >(m_simPauseNotificationDelegates).GetEnumerator();
 		while(m_simPauseNotificationDelegatesIterator.MoveNext())
 		{
 			m_simPauseNotificationDelegatesIterator.Current(worldSimulationPaused);
@@ -156,7 +155,7 @@ public class TMCGenericEventsManager
 	/// </summary>
 	public void TriggerLocalizationChanged()
 	{
-		m_localizationChangedDelegatesIterator = m_localizationChangedDelegates.GetEnumerator();
+		m_localizationChangedDelegatesIterator = new List< LocalizationChangedDelegate >(m_localizationChangedDelegates).GetEnumerator();
 		while(m_localizationChangedDelegatesIterator.MoveNext())
 		{
 			m_localizationChangedDelegatesIterator.Current();

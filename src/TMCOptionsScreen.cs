@@ -1437,14 +1437,16 @@ internal class TMCOptionsScreen : TMCScreen, TMCInputEaterInterface
                 if (r.width == targetResolutionWidth)
                 {
                     defaultResolutionIndex = curItemIndex;
+                    foundSavedResolutionAsAnOption = true;
                 }
 
-                // The saved width counts as available only if it is no wider than the last entry.
+                // The saved width counts as available only if an entry matches it and it is no
+                // wider than the last entry.
                 // For example, a saved width of 1920 against a last entry of 1680 is not
                 // available, so the combo falls back to its default item.
                 if (internalItemIterator == curItemIndex)
                 {
-                    foundSavedResolutionAsAnOption = (targetResolutionWidth <= r.width);
+                    foundSavedResolutionAsAnOption &= (targetResolutionWidth <= r.width);
                 }
 
                 ++curItemIndex;
@@ -1469,11 +1471,12 @@ internal class TMCOptionsScreen : TMCScreen, TMCInputEaterInterface
                 if (r.width == targetResolutionWidth)
                 {
                     defaultResolutionIndex = curItemIndex;
+                    foundSavedResolutionAsAnOption = true;
                 }
 
                 if (internalItemIterator == curItemIndex)
                 {
-                    foundSavedResolutionAsAnOption = (targetResolutionWidth <= r.width);
+                    foundSavedResolutionAsAnOption &= (targetResolutionWidth <= r.width);
                 }
 
                 ++curItemIndex;

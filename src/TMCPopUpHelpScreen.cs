@@ -123,7 +123,7 @@ class TMCPopUpHelpScreen : TMCScreen
             Mathf.Lerp(1.0f, 0.0f, Mathf.Clamp01(m_timer / BlurTime));
 
         Color col = m_popUpText.color;
-        col.a = distortionStrength;
+        col.a = 1.0f - distortionStrength;
         m_popUpText.color = col;
         m_popUpText.material.SetFloat("_DistStrength", distortionStrength);
         m_distortionTime -= deltaSeconds;

@@ -91,9 +91,9 @@ public class TMCProExcitementVal
 		switch(interest)
 		{
 		case ProInterestLevel.Excited:
-			// This checks the pro thread even when the coda thread is chosen, so a coda comment
-			// plays only if the pro thread is also set.
-			if(m_proResponseThreadPositive)
+			// This checks the thread chosen for the current moment, so a coda comment
+			// plays only if the coda thread is set.
+			if(ptrThreadPositive)
 			{
 				TMCNarrativeAction nextPositiveAction = narrativeThreadManager.GetNextUnplayedActionPrefab(ptrThreadPositive);
 				if(null != nextPositiveAction)
@@ -107,9 +107,9 @@ public class TMCProExcitementVal
 			}
 			break;
 		case ProInterestLevel.Numb:
-			// Same as the Excited case: the pro numb thread must be set for the coda numb thread
+			// Same as the Excited case: the numb thread chosen for the current moment must be set
 			// to be used.
-			if(m_proResponseThreadNumb)
+			if(ptrThreadNumb)
 			{
 				TMCNarrativeAction nextNumbAction = narrativeThreadManager.GetNextUnplayedActionPrefab(ptrThreadNumb);
 				if(null != nextNumbAction)

@@ -67,7 +67,7 @@ public class TMCProjectileParasiteSpore : TMCProjectile
 		Vector3 targetPos = m_targetBodyParasiteSocket.position;
 		Vector3 dirToTarget = targetPos - currentPos;
 
-		transform.rotation.SetLookRotation(dirToTarget);
+		transform.rotation = Quaternion.LookRotation(dirToTarget);
 
 		// Speed grows every step. For example, a start speed of 2, acceleration of 3 and a step of
 		// 0.5 s give speed 3.5 and travel of 1.75.

@@ -225,6 +225,7 @@ public class TMC_GUIUtilityMethods
 
         // Destroy the combiner object and mesh used to generate these
         GameObject.Destroy(combinerObj);
+        GameObject.Destroy(combinedMesh);
 
         return ret;
     }

@@ -1977,6 +1977,6 @@ public static class UtilityMethods
 		//
 		//
 		//
-		return((x*x + y*y) < (xMax*xMax + yMax*yMax));
+		return((x*x*yMax*yMax + y*y*xMax*xMax) < (xMax*xMax*yMax*yMax));
 	}
 }

@@ -393,11 +393,12 @@ public class WorldManager
 			m_RegisteredStaticBodies.Remove( bodyStatic );
 		}
 
-		// The tampered body was added to the FixedUpdate list at registration but is not removed
+		// The tampered body was added to the FixedUpdate list at registration and is removed
 		// from it here.
 		BodyComponentTampered bodyTampered = body as BodyComponentTampered;
 		if( bodyTampered )
 		{
+			m_RegisteredBodiesForFixedUpdate.Remove( bodyTampered );
 			BehaviorComTampered behaviorTampered = bodyTampered.GetComponent<BehaviorComTampered>();
 			if( behaviorTampered )
 			{

@@ -62,6 +62,30 @@ public class FXTests
     }
 
     [Fact]
+    public void ALoopingSoundEffectKeepsPlayingPastItsClipUntilStopped()
+    {
+        BodyComponentNPC bug = null;
+        GameObject hum = null;
+        Game.Boot("2-OverWorld", frames: 20, content: () =>
+        {
+            CreatureScene.Floor();
+            bug = CreatureScene.Creature("Bug", new Vector3(5f, 0f, 5f));
+            hum = EngineHost.MakeAsset(new GameObject("Hum"));
+            AudioSource source = hum.AddComponent<AudioSource>();
+            source.clip = new AudioClip { name = "Hum", length = 0.2f };
+            source.loop = true;
+        });
+
+        GameObject spawned = FXManager.PlayEffect(bug.gameObject, hum);
+        Game.Run(60);
+        Assert.True(spawned.GetComponent<AudioSource>().isPlaying);
+        FXManager.StopEffect(spawned);
+        Game.Run(1);
+        Assert.True(spawned == null);
+        Assert.Empty(Game.Exceptions());
+    }
+
+    [Fact]
     public void FarLightsAreTurnedOffAndNearOnesOnAsTheCameraMoves()
     {
         Light near = null, far = null, sun = null;

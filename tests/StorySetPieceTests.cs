@@ -103,6 +103,26 @@ public class StorySetPieceTests
     }
 
     [Fact]
+    public void AMocapCameraPannedPastNorthStopsAtItsLimitInsteadOfJumpingBack()
+    {
+        MocapCameraControl cam = null;
+        Boot("3-DemoScene", () =>
+        {
+            cam = new GameObject("PreE4Cam").AddComponent<MocapCameraControl>();
+            cam.transform.localRotation = Quaternion.Euler(0f, 355f, 0f);
+            cam.m_moveIncrements = 60f;
+            cam.m_playerControlled = true;
+        });
+
+        // Held right for a third of a second: 20 degrees asked, clamped at the 15-degree limit.
+        InputFeed.KeyDown(KeyCode.RightArrow);
+        Game.Run(20);
+        InputFeed.KeyUp(KeyCode.RightArrow);
+        Assert.Equal(10f, cam.transform.localRotation.eulerAngles.y, 1);
+        Assert.True(Game.Exceptions().Count == 0, string.Join("\n", Game.Exceptions()));
+    }
+
+    [Fact]
     public void TheDemoRunsFromTheRebootThroughBothEditWindowsToTheBabysFailureAndLoadsTheVoid()
     {
         DemoScene.Boot();

@@ -120,6 +120,19 @@ public class ScreenTests
     }
 
     [Fact]
+    public void PopUpHelpTextIsOpaqueBetweenItsFades()
+    {
+        BootInWorld();
+        Screens.ShowPopUpHelp("Hold E to drain", 3f, Color.green);
+        Game.RunUntil(() => Top("secondary") != null && Top("secondary").GetType().Name == "TMCPopUpHelpScreen", 60);
+        // Half-way through the 3 s message neither the fade-in nor the fade-out is running.
+        Game.Run(90);
+        Text help = TextAt("PopUpHelpCanvas", "HelpText");
+        Assert.Equal("Hold E to drain", help.text);
+        Assert.Equal(1f, help.color.a, 3);
+    }
+
+    [Fact]
     public void HudTextsFollowTheNotificationOption()
     {
         BootInWorld();

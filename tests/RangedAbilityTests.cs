@@ -263,4 +263,34 @@ public class RangedAbilityTests
         Game.RunUntil(() => Vector3.Distance(new Vector3(rider.transform.position.x, 0f, rider.transform.position.z), new Vector3(padBSpot.x, 0f, padBSpot.z)) < 1.5f, 400);
         NoExceptions();
     }
+
+    [Fact]
+    public void ABodyInFlightStillArrivesWhenItsSendingPadDies()
+    {
+        BodyComponentNPC padA = null, padB = null, rider = null;
+        AIScene.Boot(() =>
+        {
+            GroupIDCreature padID = AIScene.Group("Pad");
+            SpecialDataTeleportOther teleport = AIScene.Data<SpecialDataTeleportOther>();
+            teleport.m_cylinderRadius = 1.5f;
+            System.Action<BodyComponentNPC> pad = b =>
+            {
+                b.m_alwaysImmobile = true;
+                b.m_bodySockets.m_teleportSocket = GameScenes.Child(b.gameObject, "TeleportPad").transform;
+                b.m_bodySockets.m_teleportSocket.localPosition = new Vector3(0f, 0f, 2f);
+            };
+            padA = Plain("PadA", AIScene.At(-10, -8), padID, new SpecialData[] { teleport }, pad);
+            padB = Plain("PadB", AIScene.At(-10, 4), padID, new SpecialData[] { teleport }, pad);
+            rider = Plain("Rider", AIScene.At(-10, -6), AIScene.Group("Grey"));
+        });
+
+        // Ramped up, the rider is in flight (its controller off) when pad A is killed.
+        Game.RunUntil(() => !rider.GetCharController().enabled, 400);
+        padA.TakeDamage(1000, null, DamageType.Scripted);
+        Game.Run(5);
+        Vector3 padBSpot = padB.m_bodySockets.m_teleportSocket.position;
+        Assert.True(Vector3.Distance(new Vector3(rider.transform.position.x, 0f, rider.transform.position.z), new Vector3(padBSpot.x, 0f, padBSpot.z)) < 1.5f);
+        Assert.True(rider.GetCharController().enabled);
+        NoExceptions();
+    }
 }

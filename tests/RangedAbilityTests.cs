@@ -113,6 +113,28 @@ public class RangedAbilityTests
     }
 
     [Fact]
+    public void RepulsorWithoutAnIdleEffectBlastsAndCoolsDownCleanly()
+    {
+        BodyComponentNPC pusher = null, pushed = null;
+        AIScene.Boot(() =>
+        {
+            GroupIDCreature blueID = AIScene.Group("Blue");
+            ActionDataRepulsor repulsor = AIScene.Data<ActionDataRepulsor>();
+            repulsor.m_pointBlankImpulseStrength = 20f;
+            repulsor.m_actionCooldownTime = 1f;
+            pusher = AIScene.Creature("Pusher", AIScene.At(0, 0), AIScene.Group("Red"), AIScene.Data<MovementDataGround>(), repulsor, enemies: new GroupID[] { blueID }, health: 100);
+            pushed = Plain("Pushed", AIScene.At(0, 5), blueID);
+        }, frames: 1);
+
+        // The idle effect is optional art: its absence neither stops the blast nor the cooldown's end.
+        float pushedFrom = Apart(pusher, pushed);
+        Game.RunUntil(() => Apart(pusher, pushed) > pushedFrom + 3f, 300);
+        Game.Run(120);
+        Assert.Equal(100, pushed.GetCurrentHealth());
+        NoExceptions();
+    }
+
+    [Fact]
     public void MindSwapTakesOverTheVictimsBodyOrHurtsOneThatCannotBeSwapped()
     {
         BodyComponentNPC swapper = null, victim = null, stubborn = null, swapper2 = null;

@@ -90,6 +90,26 @@ public class SequenceTests
     }
 
     [Fact]
+    public void AnEaseCurveThatRisesToOneLocksInputDuringTheSequence()
+    {
+        ScriptedSequenceTrigger sequence = null;
+        Game.Boot("2-OverWorld", frames: 10, content: () =>
+        {
+            sequence = Sequence("Cutscene", new Vector3(20f, 0f, 0f), 1f);
+            sequence.EaseInandOut = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.1f, 1f));
+            sequence.PlayerInputDisabled = true;
+        });
+
+        sequence.RunSequence();
+        Game.Run(20);
+        Assert.False(PlayerInput.InputEnabled);
+        Assert.True(WorldManager.s_PlayerBody.m_InCutscene);
+        Game.RunUntil(() => !sequence.IsSceneActive(), 120);
+        Assert.True(PlayerInput.InputEnabled);
+        Assert.Empty(Game.Exceptions());
+    }
+
+    [Fact]
     public void OutsideTriggerWaitsForItsSequenceAndDelayAndAnEndWithoutInputKeepsInputOff()
     {
         ScriptedSequenceTrigger first = null, second = null;

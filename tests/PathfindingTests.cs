@@ -35,6 +35,23 @@ public class PathfindingTests
         Assert.Empty(Game.Exceptions());
     }
 
+    [Fact]
+    public void ARouteWithNoWaypointsDoesNotKeepAWalkerOffItsRoute()
+    {
+        BodyComponentNPC walker = null;
+        PatrolRoute route = null;
+        AIScene.Boot(() =>
+        {
+            new GameObject("EmptyRoute").AddComponent<PatrolRoute>().transform.position = AIScene.At(3, -5);
+            route = AIScene.Route("Route", AIScene.At(0, -6), AIScene.At(0, 5));
+            walker = AIScene.Creature("Walker", AIScene.At(0, -5), AIScene.Group("Grey"), AIScene.Data<MovementDataGround>(), AIScene.Data<ActionDataMelee>());
+        });
+
+        GameObject far = route.m_waypoints[1];
+        Game.RunUntil(() => Vector3.Distance(walker.transform.position, far.transform.position) < 1.7f, 900);
+        Assert.Empty(Game.Exceptions());
+    }
+
     /// <summary>Four walls around a square pen centred on the given point, open at the top.</summary>
     static void Pen(Vector3 centre, float half, float height)
     {

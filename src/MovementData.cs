@@ -70,9 +70,8 @@ public abstract class MovementData : MonoBehaviour, IComparable<MovementData>
 			return 0;
 		}
 
-		// This compares the cached localized names, which stay empty until
-		// EnsureLocalizedNameAndTooltips has run on both objects.
-		return m_localizedMovementName.CompareTo( otherMovement.m_localizedMovementName);
+		// This compares the localized names, localizing both movements first when needed.
+		return GetLocalizedMovementName().CompareTo( otherMovement.GetLocalizedMovementName() );
 	}
 
 

@@ -62,9 +62,8 @@ public abstract class SpecialData : MonoBehaviour, System.IComparable<SpecialDat
             return 0;
         }
 
-        // Sorts by localized names as last cached; they are not refreshed here, so call
-        // EnsureLocalizedNameAndTooltips first.
-        return m_localizedSpecialName.CompareTo( otherSpecial.m_localizedSpecialName );
+        // Sorts by the localized names, localizing both specials first when needed.
+        return GetLocalizedSpecialName().CompareTo( otherSpecial.GetLocalizedSpecialName() );
     }
 
     public virtual bool CanBeUsedBySkyBastardPlayer()

@@ -88,7 +88,8 @@ public class LevelStory : PlaceableLevelObject
 	{
 		if(!triggered)
 		{
-			// triggered makes the dialogue show once per play session; OnGameEndDerived clears it.
+			// triggered makes the dialogue show once per play session; OnGameStartDerived and
+			// OnGameEndDerived clear it.
 			GlobalManagers.GetInstance().m_screenManager.DisplayStoryDialogue(m_storyText, 1f);
 			triggered = true;
 		}
@@ -136,6 +137,7 @@ public class LevelStory : PlaceableLevelObject
     protected override void OnGameStartDerived(TMCFinalShippingGame finalShippingGame)
     {
         m_visibleNote.enabled = false;
+        triggered = false;
 	}
 	
 	protected override void OnGameEndDerived(TMCFinalShippingGame finalShippingGame)

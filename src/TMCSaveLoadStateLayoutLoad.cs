@@ -88,6 +88,10 @@ public class TMCSaveLoadStateLayoutLoad : TMCSaveLoadState
 	
 	public override void OnExitState( FSMStateRequest pendingStateRequest )
 	{
+		if( null != m_activeReader )
+		{
+			m_activeReader.Dispose();
+		}
 		m_activeReader = null;
 	}
 

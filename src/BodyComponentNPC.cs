@@ -1162,7 +1162,7 @@ public class BodyComponentNPC : BodyComponent
             Vector3 rhs = intendedVelocityThisFrame;
             // Ground movement is projected onto the ground plane and keeps its original speed, so
             // slopes do not slow it.
-            Vector3.OrthoNormalize(ref rhs, ref lhs);
+            Vector3.OrthoNormalize(ref lhs, ref rhs);
             intendedVelocityThisFrame = intendedVelocityThisFrame.magnitude * rhs;
         }
         bool flag5 = this.IsAffectedByTractorBeam();

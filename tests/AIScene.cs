@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Scene content for the AI jobs (J14-J16), built as a level scene holds it: creatures with body,
+/// Scene content for the AI jobs, built as a level scene holds it: creatures with body,
 /// brain and behaviour components whose ActionData / MovementData / SpecialData and GroupIDs are
 /// prefab assets, a floor and walls for the A* grid, and the scene's AstarPath object.
 /// </summary>

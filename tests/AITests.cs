@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>J14 AI creature behaviour: NPCManager's thinks, brain stims and the mental states.</summary>
+/// <summary>AI creature behaviour: NPCManager's thinks, brain stims and the mental states.</summary>
 public class AITests
 {
     static string Why()

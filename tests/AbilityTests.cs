@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J15 abilities, specials, projectiles and damage.</summary>
+/// <summary>Abilities, specials, projectiles and damage.</summary>
 public class AbilityTests
 {
     static string Why()

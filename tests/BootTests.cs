@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J1 boot and frame loop, J2 licence check.</summary>
+/// <summary>Boot and frame loop, and the licence check.</summary>
 public class BootTests
 {
     [Fact]

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J23 collectibles and tallies: what the player collects in the overworld is counted by WorldManager.GetNum*.</summary>
+/// <summary>Collectibles and tallies: what the player collects in the overworld is counted by WorldManager.GetNum*.</summary>
 public class CollectibleTests
 {
     static WorldManager World

@@ -2,7 +2,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J26 debug console and the 0-4-5-1 key sequence, in this shipping configuration.</summary>
+/// <summary>Debug console and the 0-4-5-1 key sequence, in this shipping configuration.</summary>
 public class DebugConsoleTests
 {
     /// <summary>

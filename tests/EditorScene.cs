@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// The level editor's content of 5-MenuScreenRedux (J18, J19), as the scene file holds it: the
+/// The level editor's content of 5-MenuScreenRedux, as the scene file holds it: the
 /// shipping game with its states' widgets, LayoutControl with its canvases, toggles and buttons
 /// wired as the scene wires them, the content palette and its prefabs, the hero, the ground.
 /// </summary>

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>J24 visual FX and render optimisation.</summary>
+/// <summary>Visual FX and render optimisation.</summary>
 public class FXTests
 {
     static FXManager FX

@@ -3,9 +3,9 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using InControl;
-using static J456Scene;
+using static SaveAndOptionsScene;
 
-/// <summary>J6 input mapping and rebinding.</summary>
+/// <summary>Input mapping and rebinding.</summary>
 public class InputMappingTests : IDisposable
 {
     // The mappings are static, as in the game; each test puts the defaults back for the next.

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>J18 level editor: placement modes, the life budget, the layout file.</summary>
+/// <summary>Level editor: placement modes, the life budget, the layout file.</summary>
 public class LevelEditorTests
 {
     static void GiveOverworldProgress()

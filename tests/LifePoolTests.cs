@@ -3,7 +3,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J12 life pool, wells, traps, ally waypoints, death and respawn.</summary>
+/// <summary>Life pool, wells, traps, ally waypoints, death and respawn.</summary>
 public class LifePoolTests
 {
     static LifePoolManager LifePool

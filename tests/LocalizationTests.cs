@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>J8 localization: the language setting switches TMCStrings and the localized texts.</summary>
+/// <summary>Localization: the language setting switches TMCStrings and the localized texts.</summary>
 public class LocalizationTests
 {
     /// <summary>

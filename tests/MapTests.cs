@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>J17 map and well teleport: the map key opens the map, a click on a well's icon moves the player there, MapUnlock unlocks its area.</summary>
+/// <summary>Map and well teleport: the map key opens the map, a click on a well's icon moves the player there, MapUnlock unlocks its area.</summary>
 public class MapTests
 {
     /// <summary>

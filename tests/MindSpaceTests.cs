@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J13 mind space: inspect, the player's inventory and the escape menu, and clicks on its buttons.</summary>
+/// <summary>Mind space: inspect, the player's inventory and the escape menu, and clicks on its buttons.</summary>
 public class MindSpaceTests
 {
     /// <summary>Boots the overworld with a ghosted bug 3 ahead (inspectable without being marked); the player can inspect.</summary>
@@ -219,7 +219,7 @@ public class MindSpaceTests
     [Fact]
     public void TheReferenceListOpensATrayOfItsPresentedTutorials()
     {
-        // J10: the inventory's reference list offers a tray for the tutorials presented so far.
+        // The inventory's reference list offers a tray for the tutorials presented so far.
         BootWithBug(() =>
         {
             LocalizationTests.Terms("TUTORIALTRAY_CONTROLS", "Controls", "Commandes", "TUTORIALTRAY_TRAPPING", "Trapping", "Piégeage");
@@ -281,8 +281,8 @@ public class MindSpaceTests
         Game.Run(30);
         PlayerTests.Press(KeyCode.Escape, 30);
         Click(Menu<MC_GUIButton_Generic>());
-        Assert.True(J456Scene.Shown("OptionsCanvas(Clone)"));
-        J456Scene.Click(GameObject.Find("OptionsCanvas(Clone)").transform, "OKButton");
+        Assert.True(SaveAndOptionsScene.Shown("OptionsCanvas(Clone)"));
+        SaveAndOptionsScene.Click(GameObject.Find("OptionsCanvas(Clone)").transform, "OKButton");
         Game.Run(30);
         Assert.True(MindSpaceUIManager.bInOptions);
         Click(Menu<MC_GUIButton_ReturnToGame>());

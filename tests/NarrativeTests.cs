@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>J9 narrative threads, voice-over, music and subtitles.</summary>
+/// <summary>Narrative threads, voice-over, music and subtitles.</summary>
 public class NarrativeTests
 {
     /// <summary>A bus of the scene's SECTR audio system, by name.</summary>

@@ -2,9 +2,9 @@ using System.IO;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
-using static J456Scene;
+using static SaveAndOptionsScene;
 
-/// <summary>J5 options.</summary>
+/// <summary>Options.</summary>
 public class OptionsTests
 {
     static string OptionsFile

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J16 steering, pathfinding and patrols.</summary>
+/// <summary>Steering, pathfinding and patrols.</summary>
 public class PathfindingTests
 {
     [Fact]

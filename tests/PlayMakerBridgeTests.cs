@@ -3,7 +3,7 @@ using HutongGames.PlayMaker.Actions;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J27 PlayMaker bridge: the game's FSM actions and the TMCListenFor*Events listeners.</summary>
+/// <summary>PlayMaker bridge: the game's FSM actions and the TMCListenFor*Events listeners.</summary>
 public class PlayMakerBridgeTests
 {
     /// <summary>A PlayMaker FSM on go as a scene file holds it; it starts in its first state.</summary>

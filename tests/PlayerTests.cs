@@ -2,7 +2,7 @@ using HutongGames.PlayMaker;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J11 player body and actions: keys drive PlayerInput and the brain's input states, which drive the body's states.</summary>
+/// <summary>Player body and actions: keys drive PlayerInput and the brain's input states, which drive the body's states.</summary>
 public class PlayerTests
 {
     /// <summary>Boots the overworld with a floor and the given content, then grants the progress the actions need.</summary>

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>J19 playtest, scoring, success, game over and the desktop.</summary>
+/// <summary>Playtest, scoring, success, game over and the desktop.</summary>
 public class PlaytestTests
 {
     [Fact]

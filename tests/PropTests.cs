@@ -2,7 +2,7 @@ using HutongGames.PlayMaker;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J22 interactive props: doors, elevators, airlocks, gate wheels, puzzle sockets, scanners, buttons.</summary>
+/// <summary>Interactive props: doors, elevators, airlocks, gate wheels, puzzle sockets, scanners, buttons.</summary>
 public class PropTests
 {
     static void Boot(System.Action content)

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// J15: the ranged abilities a creature in combat runs through BodyStateRangedAction (fire spurt,
+/// The ranged abilities a creature in combat runs through BodyStateRangedAction (fire spurt,
 /// railgun, repulsor, tractor beam, mind swap, shield ally), the specials (glow, group think,
 /// parasite with its spore projectile, teleport other).
 /// </summary>

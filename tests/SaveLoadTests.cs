@@ -3,9 +3,9 @@ using System.IO;
 using HutongGames.PlayMaker;
 using UnityEngine;
 using Xunit;
-using static J456Scene;
+using static SaveAndOptionsScene;
 
-/// <summary>J4 save and load a game.</summary>
+/// <summary>Save and load a game.</summary>
 public class SaveLoadTests
 {
     static GameObject s_door;

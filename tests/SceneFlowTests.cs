@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>J3 scene flow: entry map, title buttons, continue, new game and the intro.</summary>
+/// <summary>Scene flow: entry map, title buttons, continue, new game and the intro.</summary>
 public class SceneFlowTests
 {
     /// <summary>The title scene's menu as its scene file holds it: marker, menu driver, buttons.</summary>

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>J7 screens and dialogs: the screen manager's stacks, its dialogs and the HUD texts.</summary>
+/// <summary>Screens and dialogs: the screen manager's stacks, its dialogs and the HUD texts.</summary>
 public class ScreenTests
 {
     public static TMCScreenManager Screens

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>J20 scripted sequences and cutscenes.</summary>
+/// <summary>Scripted sequences and cutscenes.</summary>
 public class SequenceTests
 {
     /// <summary>Ground under the scene's volumes, so the player stands where the test puts them.</summary>

@@ -1,7 +1,7 @@
 using Steamworks;
 using Xunit;
 
-/// <summary>J25 achievements and stats, through TMCSteamManager on the owned Steam stand-in.</summary>
+/// <summary>Achievements and stats, through TMCSteamManager on the owned Steam stand-in.</summary>
 public class SteamStatsTests
 {
     /// <summary>

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J16: formation steering around a shared target, and the patrol route controller switching patrols.</summary>
+/// <summary>Formation steering around a shared target, and the patrol route controller switching patrols.</summary>
 public class SteeringTests
 {
     static float Bearing(BodyComponentNPC body, BodyComponentNPC target)

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>J21 story set pieces: the IT call into the demo, the void's finale.</summary>
+/// <summary>Story set pieces: the IT call into the demo, the void's finale.</summary>
 public class StorySetPieceTests
 {
     /// <summary>Boots as a fresh process would: the Steam manager's request flags are statics that outlive a quit.</summary>

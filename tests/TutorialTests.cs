@@ -5,7 +5,7 @@ using HutongGames.PlayMaker.Actions;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J10 tutorials, pop-up help and goals.</summary>
+/// <summary>Tutorials, pop-up help and goals.</summary>
 public class TutorialTests
 {
     /// <summary>Gives one of the GlobalInfo prefab's tutorials its text (and whether it is modal, its reminder time).</summary>

@@ -4,8 +4,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Shared steps of the save/load, options and input-mapping tests (J4, J5, J6).</summary>
-static class J456Scene
+/// <summary>Shared steps of the save/load, options and input-mapping tests.</summary>
+static class SaveAndOptionsScene
 {
     /// <summary>Game.Boot, running the scene's first 30 frames.</summary>
     public static void Boot(string scene, Action content = null)

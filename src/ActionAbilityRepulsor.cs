@@ -85,13 +85,13 @@ public class ActionAbilityRepulsor : ActionAbility
         m_cooldownTimer = m_ActionDataRepulsor.m_actionCooldownTime;
         
         // The idle effect hides while cooling down and returns when the cooldown hits zero.
-        if ((bool)(UnityEngine.Object)m_CurIdleFX)
+        if (m_CurIdleFX)
         {
             m_CurIdleFX.SetActive(false);
         }
 
 		int speedId = Shader.PropertyToID("_Speed");
-		if ((bool)(UnityEngine.Object)m_owningBody.m_bodySockets.m_repulsorAttachmentSocket)
+		if (m_owningBody.m_bodySockets.m_repulsorAttachmentSocket)
 		{
 			float fSpeed = m_owningBody.m_bodySockets.m_repulsorAttachmentSocket.GetComponent<Renderer>().material.GetFloat(speedId);
 			// Reverses the attachment shader's _Speed and doubles it; the cooldown end multiplies
@@ -124,14 +124,14 @@ public class ActionAbilityRepulsor : ActionAbility
         
         if ( m_currentlyAlive == false && m_previouslyAlive == true )
         {
-            if ((bool)(UnityEngine.Object)m_CurIdleFX)
+            if (m_CurIdleFX)
             {
                 m_CurIdleFX.SetActive(false);          
             }
          }
         else if ( m_currentlyAlive == true && m_previouslyAlive == false )
         {
-            if ((bool)(UnityEngine.Object)m_CurIdleFX)
+            if (m_CurIdleFX)
             {
                 m_CurIdleFX.SetActive(true);
             }
@@ -143,7 +143,7 @@ public class ActionAbilityRepulsor : ActionAbility
         if (m_cooldownTimer > 0)
         {
             m_cooldownTimer -= fDeltaSeconds;
-            if ((bool)(UnityEngine.Object)m_owningBody.m_bodySockets.m_repulsorAttachmentSocket)
+            if (m_owningBody.m_bodySockets.m_repulsorAttachmentSocket)
             {
 				// With cooldown C, _Fade stays 1 until 0.25·C + 0.25 s remain, then falls to 0
 				// over 0.25 s; e.g. C = 4 fades between 1.25 s and 1.0 s left.
@@ -153,14 +153,14 @@ public class ActionAbilityRepulsor : ActionAbility
 
             if (m_cooldownTimer <= 0)
             {
-                if ((bool)(UnityEngine.Object)m_CurIdleFX)
+                if (m_CurIdleFX)
                 {
                     m_CurIdleFX.SetActive(true);
                     m_CurIdleFX.GetComponent<Renderer>().material.SetFloat(fadeId, 0);
                 }
                 int speedId = Shader.PropertyToID("_Speed");
 
-                if ((bool)(UnityEngine.Object)m_owningBody.m_bodySockets.m_repulsorAttachmentSocket)
+                if (m_owningBody.m_bodySockets.m_repulsorAttachmentSocket)
                 {
 					float fSpeed = m_owningBody.m_bodySockets.m_repulsorAttachmentSocket.GetComponent<Renderer>().material.GetFloat(speedId);
                     m_owningBody.m_bodySockets.m_repulsorAttachmentSocket.GetComponent<Renderer>().material.SetFloat(speedId, fSpeed * -0.5f);
@@ -178,12 +178,12 @@ public class ActionAbilityRepulsor : ActionAbility
             {
                 // t goes from 1 to 0 over the fade, so _Fade rises from 0 to 1.
                 double t = (double)Mathf.Clamp01(m_fadeInTimer / 0.5f);
-                if ((bool)(UnityEngine.Object)m_CurIdleFX)
+                if (m_CurIdleFX)
                 {
                     m_CurIdleFX.GetComponent<Renderer>().material.SetFloat(fadeId, Mathf.Lerp(1, 0, (float)t));
                 }
 
-                if ((bool)(UnityEngine.Object)m_owningBody.m_bodySockets.m_repulsorAttachmentSocket)
+                if (m_owningBody.m_bodySockets.m_repulsorAttachmentSocket)
                 {
                     m_owningBody.m_bodySockets.m_repulsorAttachmentSocket.GetComponent<Renderer>().material.SetFloat("_Fade", Mathf.Lerp(1, 0, (float)t));
                 }
@@ -192,12 +192,12 @@ public class ActionAbilityRepulsor : ActionAbility
             {
                 // Final frame pins _Fade at exactly 1, since the timer usually overshoots below
                 // zero.
-                if ((bool)(UnityEngine.Object)m_CurIdleFX)
+                if (m_CurIdleFX)
                 {
                     m_CurIdleFX.GetComponent<Renderer>().material.SetFloat("_Fade", 1);
                 }
 
-                if ((bool)(UnityEngine.Object)m_owningBody.m_bodySockets.m_repulsorAttachmentSocket)
+                if (m_owningBody.m_bodySockets.m_repulsorAttachmentSocket)
                 {
                     m_owningBody.m_bodySockets.m_repulsorAttachmentSocket.GetComponent<Renderer>().material.SetFloat("_Fade", 1);
                 }
@@ -228,7 +228,7 @@ public class ActionAbilityRepulsor : ActionAbility
                 m_ActionDataRepulsor.m_actionRange.m_max);
         }
 
-        if ((bool)(UnityEngine.Object)m_owningBody.m_bodySockets.m_repulsorAttachmentSocket)
+        if (m_owningBody.m_bodySockets.m_repulsorAttachmentSocket)
         {
             m_owningBody.m_bodySockets.m_repulsorAttachmentSocket.gameObject.SetActive(true);
         }
@@ -238,7 +238,7 @@ public class ActionAbilityRepulsor : ActionAbility
     protected override void OnActionAbilityUnacquiredDerived()
     {
         FXManager.StopEffect(m_CurIdleFX);
-		if ((bool)(UnityEngine.Object)m_owningBody.m_bodySockets.m_repulsorAttachmentSocket)
+		if (m_owningBody.m_bodySockets.m_repulsorAttachmentSocket)
 		{
             m_owningBody.m_bodySockets.m_repulsorAttachmentSocket.gameObject.SetActive(false);
 		}

@@ -49,13 +49,13 @@ public class ActionAbilityShieldAlly : ActionAbility
         m_shieldBeamInstance.SetWidth(0.2f, 1.0f);
         m_shieldBeamInstance.enabled = false;
 
-        if ((bool)(UnityEngine.Object)m_owningBody.m_bodySockets.m_ShieldAttachmentSocket)
+        if (m_owningBody.m_bodySockets.m_ShieldAttachmentSocket)
         {
             m_shieldAttachment = m_owningBody.m_bodySockets.m_ShieldAttachmentSocket;
             m_shieldAttachment.gameObject.SetActive(true);
         }
 
-        if ((bool)(UnityEngine.Object)m_owningBody.m_bodySockets.m_ShieldFXSocket)
+        if (m_owningBody.m_bodySockets.m_ShieldFXSocket)
         {
             m_shieldFXSocket = m_owningBody.m_bodySockets.m_ShieldFXSocket;
             m_shieldFXSocket.gameObject.SetActive(true);
@@ -71,10 +71,10 @@ public class ActionAbilityShieldAlly : ActionAbility
             UnityEngine.Object.Destroy(m_shieldBeamInstance.gameObject);
             m_shieldBeamInstance = null;
 
-            if ((bool)(UnityEngine.Object)m_shieldAttachment)
+            if (m_shieldAttachment)
                 m_shieldAttachment.gameObject.SetActive(false);
 
-            if ((bool)(UnityEngine.Object)m_shieldFXSocket)
+            if (m_shieldFXSocket)
                 m_shieldFXSocket.gameObject.SetActive(false);
         }
     }

@@ -211,8 +211,6 @@ public class MocapSceneNotifies : MonoBehaviour
 			if( m_previousTag )
 				StartCoroutine( ScaleOut( m_previousTag ) );
 
-			// This clears a local, not the component's tag property.
-			GameObject tag = null;
 			m_previousTag = null;
 		}
 

@@ -260,17 +260,7 @@ public class RangedAbilityTests
             member = Plain("Member", AIScene.At(12, 0), blueID);
             red = Plain("Red", AIScene.At(12, 6), redID);
             outsider = Plain("Outsider", AIScene.At(-18, 10), blueID);
-            SpecialDataTeleportOther teleport = AIScene.Data<SpecialDataTeleportOther>();
-            teleport.m_cylinderRadius = 1.5f;
-            System.Action<BodyComponentNPC> pad = b =>
-            {
-                b.m_alwaysImmobile = true;
-                b.m_bodySockets.m_teleportSocket = GameScenes.Child(b.gameObject, "TeleportPad").transform;
-                b.m_bodySockets.m_teleportSocket.localPosition = new Vector3(0f, 0f, 2f);
-            };
-            padA = Plain("PadA", AIScene.At(-10, -8), padID, new SpecialData[] { teleport }, pad);
-            padB = Plain("PadB", AIScene.At(-10, 4), padID, new SpecialData[] { teleport }, pad);
-            rider = Plain("Rider", AIScene.At(-10, -6), AIScene.Group("Grey"));
+            TeleportPads(padID, out padA, out padB, out rider);
         });
 
         // In the owner's range the member thinks the owner's thoughts: Red is its enemy too.
@@ -286,24 +276,29 @@ public class RangedAbilityTests
         NoExceptions();
     }
 
+    /// <summary>Two teleport pads of the group, each sending from a socket 2 m ahead, and a rider standing on pad A.</summary>
+    static void TeleportPads(GroupIDCreature padID, out BodyComponentNPC padA, out BodyComponentNPC padB, out BodyComponentNPC rider)
+    {
+        SpecialDataTeleportOther teleport = AIScene.Data<SpecialDataTeleportOther>();
+        teleport.m_cylinderRadius = 1.5f;
+        System.Action<BodyComponentNPC> pad = b =>
+        {
+            b.m_alwaysImmobile = true;
+            b.m_bodySockets.m_teleportSocket = GameScenes.Child(b.gameObject, "TeleportPad").transform;
+            b.m_bodySockets.m_teleportSocket.localPosition = new Vector3(0f, 0f, 2f);
+        };
+        padA = Plain("PadA", AIScene.At(-10, -8), padID, new SpecialData[] { teleport }, pad);
+        padB = Plain("PadB", AIScene.At(-10, 4), padID, new SpecialData[] { teleport }, pad);
+        rider = Plain("Rider", AIScene.At(-10, -6), AIScene.Group("Grey"));
+    }
+
     [Fact]
     public void ABodyInFlightStillArrivesWhenItsSendingPadDies()
     {
         BodyComponentNPC padA = null, padB = null, rider = null;
         AIScene.Boot(() =>
         {
-            GroupIDCreature padID = AIScene.Group("Pad");
-            SpecialDataTeleportOther teleport = AIScene.Data<SpecialDataTeleportOther>();
-            teleport.m_cylinderRadius = 1.5f;
-            System.Action<BodyComponentNPC> pad = b =>
-            {
-                b.m_alwaysImmobile = true;
-                b.m_bodySockets.m_teleportSocket = GameScenes.Child(b.gameObject, "TeleportPad").transform;
-                b.m_bodySockets.m_teleportSocket.localPosition = new Vector3(0f, 0f, 2f);
-            };
-            padA = Plain("PadA", AIScene.At(-10, -8), padID, new SpecialData[] { teleport }, pad);
-            padB = Plain("PadB", AIScene.At(-10, 4), padID, new SpecialData[] { teleport }, pad);
-            rider = Plain("Rider", AIScene.At(-10, -6), AIScene.Group("Grey"));
+            TeleportPads(AIScene.Group("Pad"), out padA, out padB, out rider);
         });
 
         // Ramped up, the rider is in flight (its controller off) when pad A is killed.

@@ -76,14 +76,13 @@ public class BodyComponentNPC : BodyComponent
         {
             this.DetachFromPlatform();
         }
-        UnityEngine.Transform transform = platform.transform;
+        UnityEngine.Transform platformTransform = platform.transform;
         // Only unit-scale platforms are used as parents, so parenting does not distort the body. A
         // scaled box detaches the body instead.
-        bool flag = transform.localScale.Equals(Vector3.one);
-        if (flag)
+        if (platformTransform.localScale.Equals(Vector3.one))
         {
             this.m_platform = platform;
-            base.transform.SetParent(transform, true);
+            base.transform.SetParent(platformTransform, true);
         }
         else
         {
@@ -119,10 +118,9 @@ public class BodyComponentNPC : BodyComponent
         Vector3 center = this.m_platform.bounds.center;
         Vector3 direction = center - bodyFeetPosition;
         RaycastHit raycastHit;
-        bool flag = Physics.Raycast(bodyFeetPosition, direction, out raycastHit, direction.magnitude, (int)WorldManager.s_terrainLayerMask);
         // Something other than the platform between the feet and its centre means the body has
         // stepped off onto other terrain.
-        if (flag && raycastHit.collider != this.m_platform)
+        if (Physics.Raycast(bodyFeetPosition, direction, out raycastHit, direction.magnitude, WorldManager.s_terrainLayerMask) && raycastHit.collider != this.m_platform)
         {
             return false;
         }
@@ -266,8 +264,8 @@ public class BodyComponentNPC : BodyComponent
                 if (this.m_parasiteTimer < 0f)
                 {
                     this.m_parasiteTimer = 1f;
-                    int num = Mathf.CeilToInt((float)this.GetMaxHealth() * GlobalManagers.GetInstance().m_globalInfoComponent.m_abilitiesConfigPrefab.m_percentageParasiteDamagePerSecond);
-                    this.TakeDamage(num, null, DamageType.Parasite, Vector3.zero, 0f);
+                    int parasiteDamage = Mathf.CeilToInt(this.GetMaxHealth() * GlobalManagers.GetInstance().m_globalInfoComponent.m_abilitiesConfigPrefab.m_percentageParasiteDamagePerSecond);
+                    this.TakeDamage(parasiteDamage, null, DamageType.Parasite, Vector3.zero, 0f);
                 }
                 break;
             default:
@@ -396,12 +394,12 @@ public class BodyComponentNPC : BodyComponent
         {
             return 0f;
         }
-        float num = this.m_brain.GetMovementSpeedMultiplier() * this.m_movementMode.GetMovementModeSpeed();
+        float movementSpeed = this.m_brain.GetMovementSpeedMultiplier() * this.m_movementMode.GetMovementModeSpeed();
         if (this.m_isForcedToUseWalkingSpeed)
         {
-            num = Mathf.Min(1f, num);
+            movementSpeed = Mathf.Min(BodyComponentNPC.kWalkingSpeed, movementSpeed);
         }
-        return num;
+        return movementSpeed;
     }
 
     public float GetMovementSpeedPercent()
@@ -410,14 +408,14 @@ public class BodyComponentNPC : BodyComponent
         {
             return 0f;
         }
-        float num = this.GetCurrentVelocity().magnitude;
+        float currentSpeed = this.GetCurrentVelocity().magnitude;
         float movementModeSpeed = this.m_movementMode.GetMovementModeSpeed();
-        if (num > movementModeSpeed)
+        if (currentSpeed > movementModeSpeed)
         {
-            num = movementModeSpeed;
+            currentSpeed = movementModeSpeed;
         }
         // The current speed as a fraction of the mode's top speed, clamped to 1.
-        return Mathf.InverseLerp(0f, movementModeSpeed, num);
+        return Mathf.InverseLerp(0f, movementModeSpeed, currentSpeed);
     }
 
     /// <summary>
@@ -445,8 +443,7 @@ public class BodyComponentNPC : BodyComponent
             UnityEngine.Vector3 center = Vector3.zero;
             float defaultRadius = 0.05f;
             float defaultHeight = 0.05f;
-            bool flag = null != base.collider;
-            if (flag)
+            if (null != base.collider)
             {
                 UnityEngine.Bounds bounds = base.collider.bounds;
                 center = UtilityMethods.ConvertPositionFromWorldToLocal(bounds.center, base.transform);
@@ -471,32 +468,31 @@ public class BodyComponentNPC : BodyComponent
         this.m_selfBehaviorComCreature = UtilityMethods.EnsureComponent<BehaviorComCreature>(base.gameObject);
         this.m_selfBehaviorComCreature.AwakeBehavior();
         this.m_cachedBehaviorCapabilities = this.m_selfBehaviorComCreature;
-        List<IFSMStateInterface> list = new List<IFSMStateInterface>();
-        list.Add(this.m_bodyStateIdle);
-        list.Add(this.m_bodyStateHop);
-        list.Add(this.m_bodyStateMeleeAttack);
-        list.Add(this.m_bodyStateRangedAction);
-        list.Add(this.m_bodyStateHitReaction);
-        list.Add(this.m_bodyStateTrapped);
-        list.Add(this.m_bodyStateBeingCarried);
-        list.Add(this.m_bodyStateBeingMindSwapped);
-        list.Add(this.m_bodyStateGhosted);
-        list.Add(this.m_bodyStateScripted);
-        this.m_creatureBodyFSM.InitAndStartBodyFSM(this, list);
+        List<IFSMStateInterface> bodyStates = new List<IFSMStateInterface>();
+        bodyStates.Add(this.m_bodyStateIdle);
+        bodyStates.Add(this.m_bodyStateHop);
+        bodyStates.Add(this.m_bodyStateMeleeAttack);
+        bodyStates.Add(this.m_bodyStateRangedAction);
+        bodyStates.Add(this.m_bodyStateHitReaction);
+        bodyStates.Add(this.m_bodyStateTrapped);
+        bodyStates.Add(this.m_bodyStateBeingCarried);
+        bodyStates.Add(this.m_bodyStateBeingMindSwapped);
+        bodyStates.Add(this.m_bodyStateGhosted);
+        bodyStates.Add(this.m_bodyStateScripted);
+        this.m_creatureBodyFSM.InitAndStartBodyFSM(this, bodyStates);
         this.m_brain = UtilityMethods.EnsureComponent<BrainComponentAI>(base.gameObject);
         this.m_desiredUpAxis = Vector3.up;
         this.m_skinnedRenderers = base.GetComponentsInChildren<SkinnedMeshRenderer>(true);
-        bool flag2 = null != this.m_meshRenderer;
-        if (flag2)
+        if (null != this.m_meshRenderer)
         {
             this.m_OriginalMaterials = new UnityEngine.Material[this.m_meshRenderer.sharedMaterials.Length];
             this.m_OriginalShaders = new UnityEngine.Shader[this.m_meshRenderer.sharedMaterials.Length];
         }
-        int num = this.m_OriginalMaterials.Length;
-        if (num != 0)
+        int materialCount = this.m_OriginalMaterials.Length;
+        if (materialCount != 0)
         {
-            this.m_SelectedMaterials = new UnityEngine.Material[num];
-            for (int i = 0; i < num; i++)
+            this.m_SelectedMaterials = new UnityEngine.Material[materialCount];
+            for (int i = 0; i < materialCount; i++)
             {
                 this.m_OriginalMaterials[i] = this.m_meshRenderer.sharedMaterials[i];
                 this.m_OriginalShaders[i] = this.m_OriginalMaterials[i].shader;
@@ -507,8 +503,7 @@ public class BodyComponentNPC : BodyComponent
         this.m_currentlyHasPlayerAsAlly = false;
         this.m_playerAllegianceColor = Color.red;
         this.m_trapCheckPending = false;
-        bool flag3 = null == this.m_startingPose;
-        if (flag3)
+        if (null == this.m_startingPose)
         {
             this.m_holdStartingPose = false;
         }
@@ -531,11 +526,11 @@ public class BodyComponentNPC : BodyComponent
         this.m_pickupCarryRadius = 0f;
         this.m_playerIsRidingMeLikeAPony = false;
         this.m_receptiveToMounting = false;
-        UnityEngine.Collider[] componentsInChildren = base.GetComponentsInChildren<UnityEngine.Collider>();
-        int num = componentsInChildren.Length;
-        for (int i = 0; i < num; i++)
+        UnityEngine.Collider[] childColliders = base.GetComponentsInChildren<UnityEngine.Collider>();
+        int colliderCount = childColliders.Length;
+        for (int i = 0; i < colliderCount; i++)
         {
-            UnityEngine.Collider collider = componentsInChildren[i];
+            UnityEngine.Collider collider = childColliders[i];
             UtilityMethods.Assert(collider.enabled, "Disabled colliders detected upon startup, which can cause problems with Pickup", base.gameObject);
             BoxCollider boxCollider = collider as UnityEngine.BoxCollider;
             if (null != boxCollider)
@@ -544,21 +539,18 @@ public class BodyComponentNPC : BodyComponent
                 {
                     // Trigger boxes driven by PlayMaker are not measured and never become the
                     // riding box.
-                    bool flag = null != boxCollider.GetComponent<PlayMakerFSM>();
-                    if (flag)
+                    if (null != boxCollider.GetComponent<PlayMakerFSM>())
                     {
                         continue;
                     }
                 }
-                bool flag2 = boxCollider.name.Equals(TMCStrings.CREATURE_BOX_IDENTIFIER);
-                if (flag2)
+                if (boxCollider.name.Equals(TMCStrings.CREATURE_BOX_IDENTIFIER))
                 {
                     this.m_ridingBox = boxCollider;
                     this.m_ridingBoxParent = boxCollider.transform.parent;
                 }
             }
-            bool flag3 = collider.bounds.extents.z > this.m_pickupCarryRadius;
-            if (flag3)
+            if (collider.bounds.extents.z > this.m_pickupCarryRadius)
             {
                 this.m_pickupCarryRadius = collider.bounds.extents.z;
             }
@@ -567,8 +559,7 @@ public class BodyComponentNPC : BodyComponent
         instance.m_WorldManager.RegisterBody(this);
         instance.m_NPCManager.RegisterNPCBody(this);
         this.m_brain.InitBrain();
-        bool flag4 = this.GetCurrentHealth() == 0 && !instance.m_SaveLoadManager.IsRestoringSceneFromSaveFile();
-        if (flag4)
+        if (this.GetCurrentHealth() == 0 && !instance.m_SaveLoadManager.IsRestoringSceneFromSaveFile())
         {
             this.BecomeGhosted(null, true);
         }
@@ -609,36 +600,34 @@ public class BodyComponentNPC : BodyComponent
     /// </summary>
     private void SetBodyAllegiance(TMCAllegiance allegiance, float unscaledTime)
     {
-        Color color = Color.yellow;
-        bool flag = false;
+        Color allegianceColor = Color.yellow;
+        bool isAlly = false;
         switch (allegiance)
         {
             case TMCAllegiance.Enemy:
-                color = Color.red;
+                allegianceColor = Color.red;
                 break;
             case TMCAllegiance.Ally:
-                flag = true;
-                color = Color.green;
+                isAlly = true;
+                allegianceColor = Color.green;
                 break;
             default:
                 break;
         }
         float t = Mathf.Min(unscaledTime, 1f);
-        this.m_playerAllegianceColor = Color.Lerp(this.m_playerAllegianceColor, color, t);
+        this.m_playerAllegianceColor = Color.Lerp(this.m_playerAllegianceColor, allegianceColor, t);
         this.m_meshRenderer.material.SetColor("_Allegiance", this.m_playerAllegianceColor);
         this.m_bodySockets.EnsureProperAllegianceColors(this.m_playerAllegianceColor);
-        bool flag2 = this.m_currentlyHasPlayerAsAlly != flag;
-        if (flag2)
+        if (this.m_currentlyHasPlayerAsAlly != isAlly)
         {
-            this.m_currentlyHasPlayerAsAlly = flag;
+            this.m_currentlyHasPlayerAsAlly = isAlly;
             this.InduceCollidabilityRefresh();
         }
     }
 
     public override void OverlayChangePreparation()
     {
-        bool flag = null != this.m_ridingBox;
-        if (flag)
+        if (null != this.m_ridingBox)
         {
             this.m_ridingBox.transform.SetParent(null);
         }
@@ -646,8 +635,7 @@ public class BodyComponentNPC : BodyComponent
 
     public override void OverlayChangePostparation()
     {
-        bool flag = null != this.m_ridingBox;
-        if (flag)
+        if (null != this.m_ridingBox)
         {
             this.m_ridingBox.transform.SetParent(this.m_ridingBoxParent);
         }
@@ -656,8 +644,8 @@ public class BodyComponentNPC : BodyComponent
     private void InitializeSpecialOverlays()
     {
         int i = 0;
-        int num = this.m_skinnedRenderers.Length;
-        while (i < num)
+        int rendererCount = this.m_skinnedRenderers.Length;
+        while (i < rendererCount)
         {
             SkinnedMeshRenderer skinnedMeshRenderer = this.m_skinnedRenderers[i];
             if (null != skinnedMeshRenderer)
@@ -681,14 +669,12 @@ public class BodyComponentNPC : BodyComponent
         this.InitializeSpecialOverlays();
         this.m_cachedBehaviorCapabilities.InitializeSpecialsOnBody(this);
         this.m_brain.ResetBrain(false);
-        bool flag = null != this.m_infectedEffectInstance;
-        if (flag)
+        if (null != this.m_infectedEffectInstance)
         {
             FXManager.StopEffect(this.m_infectedEffectInstance);
             this.m_infectedEffectInstance = FXManager.PlayEffect(base.gameObject, this.m_infectedEffect);
         }
-        bool flag2 = null != this.m_bodySockets.m_sentienceAttachmentSocket;
-        if (flag2)
+        if (null != this.m_bodySockets.m_sentienceAttachmentSocket)
         {
             bool active = this.IsSentient();
             this.m_bodySockets.m_sentienceAttachmentSocket.gameObject.SetActive(active);
@@ -727,21 +713,21 @@ public class BodyComponentNPC : BodyComponent
 
     private void UpdateBodySpecials(float scaledDeltaSeconds)
     {
-        bool flag = this.WasAliveAndWellLastFrame();
-        bool forwardToSpecialRecipient = flag || !this.IsGhosted();
+        bool wasAliveAndWell = this.WasAliveAndWellLastFrame();
+        bool forwardToSpecialRecipient = wasAliveAndWell || !this.IsGhosted();
 
         this.m_specialAttributeIterator = this.m_specialAttributeInventory.GetEnumerator();
         while (this.m_specialAttributeIterator.MoveNext())
         {
             SpecialAttribute current = this.m_specialAttributeIterator.Current;
-            current.UpdateSpecialAttribute(scaledDeltaSeconds, flag, forwardToSpecialRecipient);
+            current.UpdateSpecialAttribute(scaledDeltaSeconds, wasAliveAndWell, forwardToSpecialRecipient);
         }
 
         this.m_specialAttributeIterator = this.m_intrinsicSpecialAttributes.GetEnumerator();
         while (this.m_specialAttributeIterator.MoveNext())
         {
-            SpecialAttribute current2 = this.m_specialAttributeIterator.Current;
-            current2.UpdateSpecialAttribute(scaledDeltaSeconds, flag, forwardToSpecialRecipient);
+            SpecialAttribute intrinsicAttribute = this.m_specialAttributeIterator.Current;
+            intrinsicAttribute.UpdateSpecialAttribute(scaledDeltaSeconds, wasAliveAndWell, forwardToSpecialRecipient);
         }
     }
 
@@ -757,12 +743,12 @@ public class BodyComponentNPC : BodyComponent
         {
             return;
         }
-        BehaviorComCreature behaviorComCreature = this.CalculateBehaviorCapabilities();
+        BehaviorComCreature behaviorCapabilities = this.CalculateBehaviorCapabilities();
         // Switching between own and group-think behaviour forces a brain think and rebuilds
         // movement, action and specials on this frame.
-        if (behaviorComCreature != this.m_cachedBehaviorCapabilities)
+        if (behaviorCapabilities != this.m_cachedBehaviorCapabilities)
         {
-            this.m_cachedBehaviorCapabilities = behaviorComCreature;
+            this.m_cachedBehaviorCapabilities = behaviorCapabilities;
             this.m_brain.InduceThink();
             this.m_behaviorsNeedInitializing = true;
         }
@@ -806,24 +792,21 @@ public class BodyComponentNPC : BodyComponent
         // frozen. Traps, parasite and death below still run.
         if (!this.m_isBeingCarriedByPlayer)
         {
-            TMCAllegiance tmcallegiance = this.m_cachedBehaviorCapabilities.DetermineAllegianceToHero();
-            this.SetBodyAllegiance(tmcallegiance, unscaledDeltaSeconds);
+            TMCAllegiance allegiance = this.m_cachedBehaviorCapabilities.DetermineAllegianceToHero();
+            this.SetBodyAllegiance(allegiance, unscaledDeltaSeconds);
             // In the frame the trapped state is requested, no movement or rotation intention is
             // gathered. The flag is cleared before the FSM ticks.
             if (!this.m_enteringTrappedState)
             {
                 instance.m_NPCManager.CheckForTeleporterAcquisition(this);
                 BodyState currentBodyState = this.m_creatureBodyFSM.GetCurrentBodyState();
-                bool flag = currentBodyState != null && !this.IsPlanted();
-                if (flag)
+                if (currentBodyState != null && !this.IsPlanted())
                 {
                     this.m_velocityIntentionInWorldSpace = currentBodyState.GetVelocityIntention();
                     this.m_creatureCanMove = true;
-                    bool flag2 = !this.IsOnGround();
-                    if (flag2)
+                    if (!this.IsOnGround())
                     {
-                        bool flag3 = this.IsBeingRiddenLikeAPonyByThePlayer();
-                        if (flag3)
+                        if (this.IsBeingRiddenLikeAPonyByThePlayer())
                         {
                             this.m_lastGroundNormal = Vector3.up;
                         }
@@ -831,7 +814,7 @@ public class BodyComponentNPC : BodyComponent
                         {
                             // In the air, the remembered ground normal drifts back to world up at
                             // pi radians per second. A rider keeps the mount level at once.
-                            this.m_lastGroundNormal = Vector3.RotateTowards(this.m_lastGroundNormal, Vector3.up, 3.1415927f * scaledDeltaSeconds, 0f);
+                            this.m_lastGroundNormal = Vector3.RotateTowards(this.m_lastGroundNormal, Vector3.up, Mathf.PI * scaledDeltaSeconds, 0f);
                         }
                     }
                     if (!this.m_alwaysUpright)
@@ -849,12 +832,10 @@ public class BodyComponentNPC : BodyComponent
                 }
             }
             Vector3 lookPos = Vector3.zero;
-            bool flag4 =
-                this.WasAliveAndWellLastFrame() &&
+            if (this.WasAliveAndWellLastFrame() &&
                 null != this.m_bodySockets.m_lookBone &&
                 this.IsSentient() &&
-                this.m_brain.GetLookIntentionFromMovement(out lookPos);
-            if (flag4)
+                this.m_brain.GetLookIntentionFromMovement(out lookPos))
             {
                 this.m_bodySockets.SetLookFocus(lookPos);
             }
@@ -929,9 +910,9 @@ public class BodyComponentNPC : BodyComponent
 
     protected override void LateUpdateBodyDerived(float scaledDeltaSeconds, float unscaledDeltaSeconds, bool isWorldPaused)
     {
-        bool flag = isWorldPaused || this.m_creatureLOD.IsDormant();
-        this.m_bodySockets.LateUpdateBodySockets(scaledDeltaSeconds, !flag);
-        if (flag)
+        bool isPausedOrDormant = isWorldPaused || this.m_creatureLOD.IsDormant();
+        this.m_bodySockets.LateUpdateBodySockets(scaledDeltaSeconds, !isPausedOrDormant);
+        if (isPausedOrDormant)
         {
             return;
         }
@@ -950,13 +931,13 @@ public class BodyComponentNPC : BodyComponent
         }
         if (this.m_brain)
         {
-            BodyComponentNPC bodyComponentNPC = this.m_brain.GetAllyBody() as BodyComponentNPC;
-            if (bodyComponentNPC)
+            BodyComponentNPC allyBody = this.m_brain.GetAllyBody() as BodyComponentNPC;
+            if (allyBody)
             {
-                BrainComponentAI brain2 = bodyComponentNPC.GetBrain();
-                if (brain2)
+                BrainComponentAI allyBrain = allyBody.GetBrain();
+                if (allyBrain)
                 {
-                    brain2.ReceiveBrainStim(new BrainStimAllyDied(this, perpetratorBody));
+                    allyBrain.ReceiveBrainStim(new BrainStimAllyDied(this, perpetratorBody));
                 }
             }
         }
@@ -1082,39 +1063,37 @@ public class BodyComponentNPC : BodyComponent
     {
         // The look target is 1000 units ahead, so the animator's look-at acts as a direction, not
         // a point.
-        Vector3 b = base.transform.position + 1000f * (intendedRotation * Vector3.forward);
-        bool flag = null != this.m_Animator;
-        if (flag)
+        Vector3 lookTarget = base.transform.position + 1000f * (intendedRotation * Vector3.forward);
+        if (null != this.m_Animator)
         {
-            this.m_Animator.SetLookAtPosition(b);
+            this.m_Animator.SetLookAtPosition(lookTarget);
         }
-        bool flag2 = this.IsBeingRiddenLikeAPonyByThePlayer();
-        Vector3 a = this.m_desiredUpAxis;
-        Vector3 a2 = b - base.transform.position;
+        bool isRiddenByPlayer = this.IsBeingRiddenLikeAPonyByThePlayer();
+        Vector3 upAxis = this.m_desiredUpAxis;
+        Vector3 forward = lookTarget - base.transform.position;
         // Forward is made perpendicular to the desired up axis, except for a flyer in combat that
         // has no rider and is not being mounted. That case may pitch to face its target.
-        bool flag3 = this.m_receptiveToMounting || flag2 || !this.CanFly() || !this.m_brain.IsInCombat();
-        if (flag3)
+        if (this.m_receptiveToMounting || isRiddenByPlayer || !this.CanFly() || !this.m_brain.IsInCombat())
         {
-            Vector3.OrthoNormalize(ref a, ref a2);
+            Vector3.OrthoNormalize(ref upAxis, ref forward);
         }
-        Quaternion to = Quaternion.LookRotation(a2, a);
+        Quaternion targetRotation = Quaternion.LookRotation(forward, upAxis);
 
         BodyComponentPlayer player = WorldManager.s_PlayerBody;
-        Quaternion rotation3 = Quaternion.identity;
+        Quaternion riderRotation = Quaternion.identity;
         // The player is a child while riding. Its world rotation is saved and restored, so turning
         // the mount does not spin the rider.
-        if (flag2)
+        if (isRiddenByPlayer)
         {
-            rotation3 = player.transform.rotation;
+            riderRotation = player.transform.rotation;
         }
 
-        float num = (this.m_movementMode == null) ? (180f * fDeltaSeconds * this.m_brain.GetTurnSpeedMultiplier()) : (this.m_movementMode.GetMovementModeTurnSpeedDeg() * fDeltaSeconds * this.m_brain.GetTurnSpeedMultiplier());
+        float maxTurnDegrees = (this.m_movementMode == null) ? (180f * fDeltaSeconds * this.m_brain.GetTurnSpeedMultiplier()) : (this.m_movementMode.GetMovementModeTurnSpeedDeg() * fDeltaSeconds * this.m_brain.GetTurnSpeedMultiplier());
 
-        base.transform.rotation = Quaternion.RotateTowards(base.transform.rotation, to, num);
-        if (flag2)
+        base.transform.rotation = Quaternion.RotateTowards(base.transform.rotation, targetRotation, maxTurnDegrees);
+        if (isRiddenByPlayer)
         {
-            player.transform.rotation = rotation3;
+            player.transform.rotation = riderRotation;
         }
     }
 
@@ -1142,50 +1121,47 @@ public class BodyComponentNPC : BodyComponent
             return;
         }
 
-        Vector3 a;
-        bool flag = this.ExtractFromVelocityMotors(fDeltaSeconds, out a);
+        Vector3 motorMovement;
+        bool hasVelocityMotors = this.ExtractFromVelocityMotors(fDeltaSeconds, out motorMovement);
         // A throw ends when the body is not held, has no velocity motors, and the impulse speed is
         // under about 0.32. Collision is then restored and nearby NPCs within 8 units are told
         // they saw it.
-        bool flag2 = this.m_currentlyBeingThrownOrCarried && !this.m_isBeingCarriedByPlayer && !flag && this.m_impulseVelocity.sqrMagnitude < 0.1f;
-        if (flag2)
+        if (this.m_currentlyBeingThrownOrCarried && !this.m_isBeingCarriedByPlayer && !hasVelocityMotors && this.m_impulseVelocity.sqrMagnitude < 0.1f)
         {
             this.m_currentlyBeingThrownOrCarried = false;
             this.ResetCollisionAfterThrow();
             GlobalManagers.GetInstance().m_NPCManager.BroadcastBrainStimToAllNPCs(this, new BrainStimWitnessThrown(this), this.GetHeadPosition(), 8f, true);
         }
-        bool flag3 = this.CanFly();
-        bool flag4 = !flag3 && this.IsOnGround();
-        if (flag4)
+        bool canFly = this.CanFly();
+        if (!canFly && this.IsOnGround())
         {
-            Vector3 lhs = this.m_lastGroundNormal;
-            Vector3 rhs = intendedVelocityThisFrame;
+            Vector3 groundNormal = this.m_lastGroundNormal;
+            Vector3 movementDirection = intendedVelocityThisFrame;
             // Ground movement is projected onto the ground plane and keeps its original speed, so
             // slopes do not slow it.
-            Vector3.OrthoNormalize(ref lhs, ref rhs);
-            intendedVelocityThisFrame = intendedVelocityThisFrame.magnitude * rhs;
+            Vector3.OrthoNormalize(ref groundNormal, ref movementDirection);
+            intendedVelocityThisFrame = intendedVelocityThisFrame.magnitude * movementDirection;
         }
-        bool flag5 = this.IsAffectedByTractorBeam();
+        bool isAffectedByTractorBeam = this.IsAffectedByTractorBeam();
         this.m_intendedMovementThisFrame = fDeltaSeconds * intendedVelocityThisFrame;
         this.m_bumpDetected = false;
         Vector3 velocity;
-        bool flag6 = this.WasAliveAndWellLastFrame() && this.m_movementMode != null;
-        if (flag6)
+        if (this.WasAliveAndWellLastFrame() && this.m_movementMode != null)
         {
             // During a throw or tractor beam, only motor velocity is used. The body's own walk
             // intention is discarded.
-            Vector3 movedPosition = (!flag5 && !this.m_currentlyBeingThrownOrCarried) ? this.m_intendedMovementThisFrame : Vector3.zero;
-            this.m_movementMode.DoMovementTranslation(out velocity, movedPosition + a, ref this.m_impulseVelocity, currentBodyState, fDeltaSeconds);
+            Vector3 movedPosition = (!isAffectedByTractorBeam && !this.m_currentlyBeingThrownOrCarried) ? this.m_intendedMovementThisFrame : Vector3.zero;
+            this.m_movementMode.DoMovementTranslation(out velocity, movedPosition + motorMovement, ref this.m_impulseVelocity, currentBodyState, fDeltaSeconds);
         }
         else
         {
-            velocity = a;
+            velocity = motorMovement;
         }
-        currentBodyState.AlterMovementTranslation(ref velocity, a, ref this.m_impulseVelocity, currentBodyState, fDeltaSeconds);
+        currentBodyState.AlterMovementTranslation(ref velocity, motorMovement, ref this.m_impulseVelocity, currentBodyState, fDeltaSeconds);
         // Flyers and tractor-beamed bodies never get gravity. Otherwise the current body state
         // decides.
-        bool flag7 = !flag3 && !flag5 && currentBodyState.IsAffectedByGravity();
-        this.ApplyMovement(velocity, flag7, fDeltaSeconds);
+        bool applyGravity = !canFly && !isAffectedByTractorBeam && currentBodyState.IsAffectedByGravity();
+        this.ApplyMovement(velocity, applyGravity, fDeltaSeconds);
     }
 
     /// <summary>
@@ -1195,51 +1171,47 @@ public class BodyComponentNPC : BodyComponent
     /// </summary>
     private void ApplyMovement(Vector3 netMovement, bool applyGravity, float fDeltaSeconds)
     {
-        Vector3 vector = this.m_impulseVelocity;
-        float num = fDeltaSeconds * BodyComponentNPC.kFallingSpeed;
+        Vector3 impulseAndFallVelocity = this.m_impulseVelocity;
+        float gravityStep = fDeltaSeconds * BodyComponentNPC.kFallingSpeed;
         if (applyGravity)
         {
-            this.m_fallingVelocity += num;
+            this.m_fallingVelocity += gravityStep;
             // The clamp works on negative numbers: the value stops at twice gravity. With
             // gravity.y of -9.81, the fall speed is capped at -19.62 per second.
-            bool flag = this.m_fallingVelocity < BodyComponentNPC.kTerminalVelocity;
-            if (flag)
+            if (this.m_fallingVelocity < BodyComponentNPC.kTerminalVelocity)
             {
                 this.m_fallingVelocity = BodyComponentNPC.kTerminalVelocity;
             }
-            vector.y += this.m_fallingVelocity;
+            impulseAndFallVelocity.y += this.m_fallingVelocity;
 
             // The platform check runs only while gravity applies. A body without gravity detaches
             // in the else branch instead.
-            bool flag2 = !this.IsStillOnPlatformBounds(fDeltaSeconds);
-            if (flag2)
+            if (!this.IsStillOnPlatformBounds(fDeltaSeconds))
             {
                 this.DetachFromPlatform();
             }
-            bool flag3 = this.IsOnGround();
-            bool pushingAgainstStep = this.m_pushingAgainstStep;
-            if (pushingAgainstStep)
+            bool isOnGround = this.IsOnGround();
+            if (this.m_pushingAgainstStep)
             {
                 // When pushing against a step on the ground, vertical impulse and gravity are
                 // dropped for this step, so the controller's step offset can lift the body.
-                if (flag3)
+                if (isOnGround)
                 {
-                    vector.y = 0f;
+                    impulseAndFallVelocity.y = 0f;
                 }
                 this.m_pushingAgainstStep = false;
             }
             else
             {
-                bool slideDownAnIncline = this.m_slideDownAnIncline;
-                if (slideDownAnIncline)
+                if (this.m_slideDownAnIncline)
                 {
-                    if (flag3)
+                    if (isOnGround)
                     {
                         // The slide is scaled by the incline's up component, with a floor of 0.5.
                         // On a 60 degree slope, cos gives 0.5, and falling speed 10 adds 5 along
                         // the normal.
-                        float num2 = Mathf.Max(0.5f, Vector3.Dot(this.m_slideDownAnInclineNormal, Vector3.up));
-                        vector += Mathf.Abs(vector.y) * num2 * this.m_slideDownAnInclineNormal;
+                        float inclineFactor = Mathf.Max(0.5f, Vector3.Dot(this.m_slideDownAnInclineNormal, Vector3.up));
+                        impulseAndFallVelocity += Mathf.Abs(impulseAndFallVelocity.y) * inclineFactor * this.m_slideDownAnInclineNormal;
                     }
                     this.m_slideDownAnIncline = false;
                 }
@@ -1263,20 +1235,18 @@ public class BodyComponentNPC : BodyComponent
             this.m_charController.stepOffset = this.m_startingStepOffset;
         }
 
-        bool flag7 = this.m_impulseVelocity.sqrMagnitude > 0.01f;
-        bool flag8 = vector.magnitude > 0f || netMovement.magnitude > 0f;
-        if (flag8)
+        bool hasLiveImpulse = this.m_impulseVelocity.sqrMagnitude > 0.01f;
+        if (impulseAndFallVelocity.magnitude > 0f || netMovement.magnitude > 0f)
         {
             // The impulse and fall parts are velocities, so they are scaled by the step time here.
             // netMovement already holds a displacement.
-            netMovement += fDeltaSeconds * vector;
+            netMovement += fDeltaSeconds * impulseAndFallVelocity;
             this.m_charController.Move(netMovement);
         }
         // Grounding is trusted only when the body is not sliding and has no live impulse. Grounded
         // bodies keep half a gravity step of downward speed, so the next Move presses them to the
         // floor. Each other step uses up one of the grace steps that IsOnGround still counts.
-        bool flag6 = !this.m_slideDownAnIncline && !flag7 && this.m_charController.isGrounded;
-        if (flag6)
+        if (!this.m_slideDownAnIncline && !hasLiveImpulse && this.m_charController.isGrounded)
         {
             this.m_numStepsUntilConsideredOffGround = 1;
             this.m_fallingVelocity = 0.5f * BodyComponentNPC.kFallingSpeed;
@@ -1304,8 +1274,7 @@ public class BodyComponentNPC : BodyComponent
 
         base.TeleportBody(newLocation, cameraRotation, notifyAllTeleportPadsOfThis, clearImpulses);
         // Teleporting an idle body ends its starting pose and restarts its idle animations.
-        bool flag = this.m_bodyStateIdle == this.m_creatureBodyFSM.GetCurrentBodyState();
-        if (flag)
+        if (this.m_bodyStateIdle == this.m_creatureBodyFSM.GetCurrentBodyState())
         {
             this.RelaxStartingPose();
             this.m_bodyStateIdle.SetupAnimations();
@@ -1316,18 +1285,15 @@ public class BodyComponentNPC : BodyComponent
     {
         WorldManager.s_PlayerBody.CheckForPlatformDetachment(base.transform);
         BrainComponentAI brain = this.GetBrain();
-        bool flag = null != brain;
-        if (flag)
+        if (null != brain)
         {
             brain.DeActivateBrain();
         }
-        bool flag2 = this.m_creatureVoice != null;
-        if (flag2)
+        if (this.m_creatureVoice != null)
         {
             this.m_creatureVoice.OnCreatureVoiceShutdown();
         }
-        bool flag3 = this.m_bodySockets != null;
-        if (flag3)
+        if (this.m_bodySockets != null)
         {
             this.m_bodySockets.OnBodySocketShutdown();
         }
@@ -1336,14 +1302,12 @@ public class BodyComponentNPC : BodyComponent
     protected override void OnEnableBodyDerived()
     {
         BrainComponentAI brain = this.GetBrain();
-        bool flag = null != brain;
-        if (flag)
+        if (null != brain)
         {
             brain.ReActivateBrain();
         }
         this.InduceCollidabilityRefresh();
-        bool flag2 = this.m_creatureBodyFSM != null;
-        if (flag2)
+        if (this.m_creatureBodyFSM != null)
         {
             this.m_creatureBodyFSM.OnBodyEnabled();
         }
@@ -1384,10 +1348,10 @@ public class BodyComponentNPC : BodyComponent
     {
         // Carry point: to the arm's left by 1.25 radii plus the x offset, up by the y offset along
         // the camera, and forward by one radius plus the z offset.
-        Vector3 vector = bodyTransform.right * (-1.25f * this.m_pickupCarryRadius + this.m_pickupCarryOffset.x);
-        Vector3 vector2 = lookTransform.up * this.m_pickupCarryOffset.y;
-        Vector3 vector3 = lookTransform.forward * (this.m_pickupCarryRadius + this.m_pickupCarryOffset.z);
-        Vector3 result = lookTransform.position + vector + vector2 + vector3;
+        Vector3 sideOffset = bodyTransform.right * (-1.25f * this.m_pickupCarryRadius + this.m_pickupCarryOffset.x);
+        Vector3 upOffset = lookTransform.up * this.m_pickupCarryOffset.y;
+        Vector3 forwardOffset = lookTransform.forward * (this.m_pickupCarryRadius + this.m_pickupCarryOffset.z);
+        Vector3 result = lookTransform.position + sideOffset + upOffset + forwardOffset;
         return result;
     }
 
@@ -1398,9 +1362,9 @@ public class BodyComponentNPC : BodyComponent
 
     private Vector3 GetSafeCarryPosition()
     {
-        Vector3 vector = WorldManager.s_PlayerBody.GetColliderCenter();
-        vector.y += this.m_obstructedCarryVerticalOffset;
-        return vector;
+        Vector3 safeCarryPosition = WorldManager.s_PlayerBody.GetColliderCenter();
+        safeCarryPosition.y += this.m_obstructedCarryVerticalOffset;
+        return safeCarryPosition;
     }
 
     /// <summary>
@@ -1409,15 +1373,15 @@ public class BodyComponentNPC : BodyComponent
     /// </summary>
     public void PositionSelfDuringCarry(float fDeltaSeconds, Transform armTransform)
     {
-        Transform transform = WorldManager.s_worldCamera.transform;
+        Transform cameraTransform = WorldManager.s_worldCamera.transform;
         Vector3 position = base.transform.position;
-        Vector3 vector = this.CalculateCarryingPosition(transform, armTransform);
+        Vector3 carryPosition = this.CalculateCarryingPosition(cameraTransform, armTransform);
         RaycastHit raycastHit;
         if (this.m_obstructedDuringPickup)
         {
             // Once obstructed, the carry stays obstructed until the player has a clear line to the
             // target carry point. Before that, the check uses the body's current position.
-            this.m_obstructedDuringPickup = !UtilityMethods.HasClearLineFromSelf(WorldManager.s_PlayerBody, vector, out raycastHit, true, base.gameObject, WorldManager.s_attackLayerMaskIgnoreZapWall);
+            this.m_obstructedDuringPickup = !UtilityMethods.HasClearLineFromSelf(WorldManager.s_PlayerBody, carryPosition, out raycastHit, true, base.gameObject, WorldManager.s_attackLayerMaskIgnoreZapWall);
         }
         else
         {
@@ -1426,29 +1390,27 @@ public class BodyComponentNPC : BodyComponent
         // The ease factor is 12 per second, clamped to between 0.01 and 1. At 60 frames per second
         // that is 0.2 of the remaining gap each frame. Unnaturally fast player motion uses 0.8 so
         // the body keeps up.
-        float num = Mathf.Clamp(12f * fDeltaSeconds, 0.01f, 1f);
-        bool flag = WorldManager.s_PlayerBrain.IsMovingUnnaturallyFast();
-        if (flag)
+        float easeFactor = Mathf.Clamp(12f * fDeltaSeconds, 0.01f, 1f);
+        if (WorldManager.s_PlayerBrain.IsMovingUnnaturallyFast())
         {
-            num = 0.8f;
+            easeFactor = 0.8f;
         }
-        bool obstructedDuringPickup = this.m_obstructedDuringPickup;
-        if (obstructedDuringPickup)
+        if (this.m_obstructedDuringPickup)
         {
             // The obstructed path sets the transform directly and skips the controller, so the
             // body cannot snag on the blocking geometry.
-            vector = this.GetSafeCarryPosition();
-            vector = Vector3.Lerp(position, vector, num);
-            base.transform.position = vector;
+            carryPosition = this.GetSafeCarryPosition();
+            carryPosition = Vector3.Lerp(position, carryPosition, easeFactor);
+            base.transform.position = carryPosition;
         }
         else
         {
-            vector = Vector3.Lerp(position, vector, num);
-            this.m_charController.Move(vector - position);
+            carryPosition = Vector3.Lerp(position, carryPosition, easeFactor);
+            this.m_charController.Move(carryPosition - position);
         }
-        Quaternion quaternion = Quaternion.Euler(this.m_pickupCarryRotationDeg);
-        Quaternion to = Quaternion.LookRotation(quaternion * armTransform.forward, armTransform.up);
-        base.transform.rotation = Quaternion.RotateTowards(base.transform.rotation, to, 720f * fDeltaSeconds);
+        Quaternion carryRotation = Quaternion.Euler(this.m_pickupCarryRotationDeg);
+        Quaternion targetRotation = Quaternion.LookRotation(carryRotation * armTransform.forward, armTransform.up);
+        base.transform.rotation = Quaternion.RotateTowards(base.transform.rotation, targetRotation, 720f * fDeltaSeconds);
     }
 
     public bool IsBumpingAgainstSomething()
@@ -1462,8 +1424,7 @@ public class BodyComponentNPC : BodyComponent
     /// </summary>
     private void OnControllerColliderHit(ControllerColliderHit hit)
     {
-        bool isBeingCarriedByPlayer = this.m_isBeingCarriedByPlayer;
-        if (isBeingCarriedByPlayer)
+        if (this.m_isBeingCarriedByPlayer)
         {
             // While carried, any contact marks the carry as obstructed and stops the body from
             // colliding with the player, both its controller and its riding box.
@@ -1478,14 +1439,12 @@ public class BodyComponentNPC : BodyComponent
         {
             // Colliders under this body's own hierarchy are ignored once and then never block it
             // again.
-            bool flag = collider.transform.IsChildOf(base.transform);
-            if (flag)
+            if (collider.transform.IsChildOf(base.transform))
             {
                 UtilityMethods.SafeIgnoreCollision(this.m_charController, collider, true);
                 return;
             }
-            bool flag2 = !UtilityMethods.CollidesWithLayer(collider.gameObject, WorldManager.s_attackLayerMaskIgnoreZapWall);
-            if (flag2)
+            if (!UtilityMethods.CollidesWithLayer(collider.gameObject, WorldManager.s_attackLayerMaskIgnoreZapWall))
             {
                 return;
             }
@@ -1499,9 +1458,7 @@ public class BodyComponentNPC : BodyComponent
         }
         if (this.WasAliveAndWellLastFrame())
         {
-            float magnitude = this.m_impulseVelocity.magnitude;
-            bool flag3 = magnitude > 0.1f;
-            if (flag3)
+            if (this.m_impulseVelocity.magnitude > 0.1f)
             {
                 // A live impulse bounces off the surface with a factor of 0.5. Speeds of 0.1 or
                 // less are zeroed, so a thrown body settles instead of jittering.
@@ -1520,37 +1477,32 @@ public class BodyComponentNPC : BodyComponent
         this.ResetCollisionAfterThrow();
         Vector3 bodyFeetPosition = this.GetBodyFeetPosition();
         float stepOffset = this.m_charController.stepOffset;
-        bool flag4 = false;
-        bool flag5 = false;
-        bool flag6 = hit.normal.y > 0f;
-        if (flag6)
+        bool isWalkable = false;
+        bool isUnwalkable = false;
+        if (hit.normal.y > 0f)
         {
             // Box colliders under the feet can become the platform, unless they already are or a
             // teleporter has the body.
-            bool flag7 = null != boxCollider && this.m_platform != boxCollider && this.m_teleporterAffectingMe == null;
-            if (flag7)
+            if (null != boxCollider && this.m_platform != boxCollider && this.m_teleporterAffectingMe == null)
             {
-                bool flag8 = UtilityMethods.AreFeetReasonablyOnBoxCollider(bodyFeetPosition, stepOffset, this.GetCurrentVelocity().y * UtilityMethods.GetSafeDeltaScaledTime(), boxCollider.bounds);
-                if (flag8)
+                if (UtilityMethods.AreFeetReasonablyOnBoxCollider(bodyFeetPosition, stepOffset, this.GetCurrentVelocity().y * UtilityMethods.GetSafeDeltaScaledTime(), boxCollider.bounds))
                 {
                     this.AttachToPlatform(boxCollider);
                 }
             }
-            float num = Vector3.Dot(hit.normal, Vector3.up);
+            float surfaceUpDot = Vector3.Dot(hit.normal, Vector3.up);
             // Compares the surface normal to the slope limit as cosines. With a 45 degree limit,
             // any normal with an up component above 0.707 counts as walkable.
-            float maxDotProductForSlopeLimit = Mathf.Cos(this.m_charController.slopeLimit * 0.017453292f);
-            bool flag9 = num > maxDotProductForSlopeLimit;
-            flag4 = flag9;
-            flag5 = !flag4;
+            float maxDotProductForSlopeLimit = Mathf.Cos(this.m_charController.slopeLimit * Mathf.Deg2Rad);
+            isWalkable = surfaceUpDot > maxDotProductForSlopeLimit;
+            isUnwalkable = !isWalkable;
             
-            if (flag4)
+            if (isWalkable)
             {
-                float max_angle_delta = 3.1415927f * Time.smoothDeltaTime;
+                float max_angle_delta = Mathf.PI * Time.smoothDeltaTime;
                 // The normal blends toward the hit at pi radians per second. The blend is halved
                 // when moving onto a steeper surface, so brief bumps do not tilt the body much.
-                bool flag10 = Vector3.Dot(this.m_lastGroundNormal, Vector3.up) > num;
-                if (flag10)
+                if (Vector3.Dot(this.m_lastGroundNormal, Vector3.up) > surfaceUpDot)
                 {
                     max_angle_delta *= 0.5f;
                 }
@@ -1566,7 +1518,7 @@ public class BodyComponentNPC : BodyComponent
         }
         else
         {
-            flag5 = true;
+            isUnwalkable = true;
             this.m_headBumpDetected = true;
         }
         if (this.m_footstepSoundQueued)
@@ -1575,12 +1527,12 @@ public class BodyComponentNPC : BodyComponent
         }
         
         // Am I trying to walk into a wall
-        if (flag5 && null == base.transform.parent && (this.m_intendedMovementThisFrame.magnitude > 0.5f && Vector3.Dot(hit.normal, this.m_intendedMovementThisFrame) < 0f) && !this.m_brain.IsNearDestination() && this.IsOnGround())
+        if (isUnwalkable && null == base.transform.parent && (this.m_intendedMovementThisFrame.magnitude > 0.5f && Vector3.Dot(hit.normal, this.m_intendedMovementThisFrame) < 0f) && !this.m_brain.IsNearDestination() && this.IsOnGround())
         {
             // Raises the probe to step height. If nothing is in the way there within two radii,
             // the wall is a climbable step and the push-against-step handling is used.
             bodyFeetPosition.y += stepOffset;
-            this.m_pushingAgainstStep = !Physics.Raycast(bodyFeetPosition, this.m_intendedMovementThisFrame, 2f * this.GetEffectiveRadius(), (int)WorldManager.s_terrainLayerMask);
+            this.m_pushingAgainstStep = !Physics.Raycast(bodyFeetPosition, this.m_intendedMovementThisFrame, 2f * this.GetEffectiveRadius(), WorldManager.s_terrainLayerMask);
         }
         if (this.m_movementMode != null)
         {
@@ -1626,81 +1578,71 @@ public class BodyComponentNPC : BodyComponent
         }
         Physics.IgnoreCollision(this.m_charController, this.m_ridingBox, true);
         BodyComponentPlayer bodyComponentPlayer = WorldManager.s_PlayerBody;
-        bool flag = bodyComponentPlayer.IsSkyBastard();
-        if (flag)
+        if (bodyComponentPlayer.IsSkyBastard())
         {
             return;
         }
         // Riding is detected purely by the player being parented under this body, not by a flag.
         this.m_playerIsRidingMeLikeAPony = bodyComponentPlayer.transform.IsChildOf(base.transform);
-        bool playerIsRidingMeLikeAPony = this.m_playerIsRidingMeLikeAPony;
-        if (playerIsRidingMeLikeAPony)
+        if (this.m_playerIsRidingMeLikeAPony)
         {
             // The box scale is forced back to one whenever it is in use, since AttachToPlatform
             // refuses non-unit scales.
-            bool flag2 = !this.m_ridingBox.transform.localScale.Equals(Vector3.one);
-            if (flag2)
+            if (!this.m_ridingBox.transform.localScale.Equals(Vector3.one))
             {
                 this.m_ridingBox.transform.localScale = Vector3.one;
             }
             return;
         }
         CharacterController charController = bodyComponentPlayer.GetCharController();
-        bool flag3 = !charController.enabled || bodyComponentPlayer.m_InCutscene || bodyComponentPlayer.m_InPartialCutscene;
-        if (flag3)
+        if (!charController.enabled || bodyComponentPlayer.m_InCutscene || bodyComponentPlayer.m_InPartialCutscene)
         {
             return;
         }
         Physics.IgnoreCollision(charController, this.m_charController, true);
-        bool isBeingCarriedByPlayer = this.m_isBeingCarriedByPlayer;
-        if (isBeingCarriedByPlayer)
+        if (this.m_isBeingCarriedByPlayer)
         {
             Physics.IgnoreCollision(charController, this.m_ridingBox, true);
             return;
         }
-        bool flag4 = bodyComponentPlayer.IsOnGround();
+        bool playerIsOnGround = bodyComponentPlayer.IsOnGround();
         Vector3 bodyFeetPosition = bodyComponentPlayer.GetBodyFeetPosition();
         Vector3 center = this.m_ridingBox.bounds.center;
-        float y = center.y;
-        bool flag5 = !this.WasAliveAndWellLastFrame();
+        float boxCenterY = center.y;
+        bool isNotAliveAndWell = !this.WasAliveAndWellLastFrame();
         // While the player is airborne and overlapping the box of a flyer or of a dead body, and
         // exactly one of the two is alive, the player is pushed out. The push is sideways toward
         // the centre and up from below.
-        bool flag6 = !flag4 && (this.CanFly() || flag5) && flag5 != bodyComponentPlayer.WasAliveAndWellLastFrame() && this.m_ridingBox.bounds.Intersects(charController.bounds);
-        if (flag6)
+        if (!playerIsOnGround && (this.CanFly() || isNotAliveAndWell) && isNotAliveAndWell != bodyComponentPlayer.WasAliveAndWellLastFrame() && this.m_ridingBox.bounds.Intersects(charController.bounds))
         {
-            Vector3 vector = center - bodyFeetPosition;
-            vector.y = 0f;
-            float num = vector.magnitude;
-            vector.Normalize();
-            float magnitude = this.m_ridingBox.bounds.extents.magnitude;
-            float num2 = num / magnitude;
-            bool flag7 = num2 > 1f;
-            if (flag7)
+            Vector3 toBoxCenter = center - bodyFeetPosition;
+            toBoxCenter.y = 0f;
+            float horizontalDistance = toBoxCenter.magnitude;
+            toBoxCenter.Normalize();
+            float extentsLength = this.m_ridingBox.bounds.extents.magnitude;
+            float distanceFraction = horizontalDistance / extentsLength;
+            if (distanceFraction > 1f)
             {
-                num2 = 1f;
+                distanceFraction = 1f;
             }
             // Horizontal push grows with distance from the box centre, from 0 up to 8 at one
             // extents length. Lift shrinks the other way: from 35 at the centre to 0 at the edge,
             // and only when the player's feet are below the box centre.
-            float num3 = Mathf.Lerp(0f, 8f, num2);
-            Vector3 vector2 = num3 * vector;
-            bool flag8 = bodyFeetPosition.y < y;
-            if (flag8)
+            float pushSpeed = Mathf.Lerp(0f, 8f, distanceFraction);
+            Vector3 pushVelocity = pushSpeed * toBoxCenter;
+            if (bodyFeetPosition.y < boxCenterY)
             {
-                vector2.y += (1f - num2) * 35f;
+                pushVelocity.y += (1f - distanceFraction) * 35f;
             }
-            bodyComponentPlayer.ApplyVelocityMotor(base.gameObject, vector2, 0.1f);
+            bodyComponentPlayer.ApplyVelocityMotor(base.gameObject, pushVelocity, 0.1f);
         }
         // Receptive only while the player is airborne with feet above the box centre. The box is
         // solid to the player in exactly that case.
-        this.m_receptiveToMounting = (!flag4 && bodyFeetPosition.y > y);
+        this.m_receptiveToMounting = (!playerIsOnGround && bodyFeetPosition.y > boxCenterY);
         Physics.IgnoreCollision(charController, this.m_ridingBox, !this.m_receptiveToMounting);
-        bool receptiveToMounting = this.m_receptiveToMounting;
-        if (receptiveToMounting)
+        if (this.m_receptiveToMounting)
         {
-            bool flag9 = !this.m_ridingBox.transform.localScale.Equals(Vector3.one);
-            if (flag9)
+            if (!this.m_ridingBox.transform.localScale.Equals(Vector3.one))
             {
                 this.m_ridingBox.transform.localScale = Vector3.one;
             }
@@ -1723,8 +1665,8 @@ public class BodyComponentNPC : BodyComponent
         {
             return false;
         }
-        bool flag = WorldManager.s_PlayerBody.IsSkyBastard();
-        Physics.IgnoreCollision(charController, this.m_charController, (this.m_currentlyBeingThrownOrCarried || flag || this.m_currentlyHasPlayerAsAlly || null != this.m_ridingBox));
+        bool playerIsSkyBastard = WorldManager.s_PlayerBody.IsSkyBastard();
+        Physics.IgnoreCollision(charController, this.m_charController, (this.m_currentlyBeingThrownOrCarried || playerIsSkyBastard || this.m_currentlyHasPlayerAsAlly || null != this.m_ridingBox));
         this.InduceTrapCheck();
         return true;
     }
@@ -1736,20 +1678,17 @@ public class BodyComponentNPC : BodyComponent
 
     public bool IsImmobile()
     {
-        bool result = this.m_alwaysImmobile || this.m_movementMode == null || !this.m_movementMode.CanMovementModeNavigate();
-        return result;
+        return this.m_alwaysImmobile || this.m_movementMode == null || !this.m_movementMode.CanMovementModeNavigate();
     }
 
     public bool CanNavigate()
     {
-        bool result = !this.m_alwaysImmobile && this.m_movementMode != null && this.m_movementMode.CanMovementModeNavigate();
-        return result;
+        return !this.m_alwaysImmobile && this.m_movementMode != null && this.m_movementMode.CanMovementModeNavigate();
     }
 
     public bool CanFly()
     {
-        bool result = !this.m_alwaysImmobile && this.m_movementMode != null && !this.m_movementMode.IsMovementModeAffectedByGravity();
-        return result;
+        return !this.m_alwaysImmobile && this.m_movementMode != null && !this.m_movementMode.IsMovementModeAffectedByGravity();
     }
 
     public bool IsE4GuardWeird() {
@@ -1856,18 +1795,16 @@ public class BodyComponentNPC : BodyComponent
         BehaviorComCreature aliveAndWellGroupThinkOwner = instance.m_NPCManager.GetAliveAndWellGroupThinkOwner(this.m_selfBehaviorComCreature.GetSelfIdentifierFromBehavior() as GroupIDCreature);
         if (null != aliveAndWellGroupThinkOwner && this.m_selfBehaviorComCreature != aliveAndWellGroupThinkOwner)
         {
-            BodyComponentPlayer bodyComponentPlayer = WorldManager.s_PlayerBody;
-            bool flag = bodyComponentPlayer.IsSkyBastard();
-            if (flag)
+            if (WorldManager.s_PlayerBody.IsSkyBastard())
             {
                 result = aliveAndWellGroupThinkOwner;
             }
             else
             {
-                float num = aliveAndWellGroupThinkOwner.GetGroupThinkRange();
-                num *= num;
+                float sqrGroupThinkRange = aliveAndWellGroupThinkOwner.GetGroupThinkRange();
+                sqrGroupThinkRange *= sqrGroupThinkRange;
                 float sqrMagnitude = (aliveAndWellGroupThinkOwner.transform.position - base.transform.position).sqrMagnitude;
-                if (sqrMagnitude < num)
+                if (sqrMagnitude < sqrGroupThinkRange)
                 {
                     if (this.m_cachedBehaviorCapabilities != aliveAndWellGroupThinkOwner && aliveAndWellGroupThinkOwner.IsAlly(GroupID.ThePlayerID) && !this.m_selfBehaviorComCreature.IsAlly(GroupID.ThePlayerID))
                     {
@@ -1877,8 +1814,7 @@ public class BodyComponentNPC : BodyComponent
                 }
                 else
                 {
-                    bool flag2 = aliveAndWellGroupThinkOwner == this.m_cachedBehaviorCapabilities && aliveAndWellGroupThinkOwner.IsAlly(GroupID.ThePlayerID);
-                    if (flag2)
+                    if (aliveAndWellGroupThinkOwner == this.m_cachedBehaviorCapabilities && aliveAndWellGroupThinkOwner.IsAlly(GroupID.ThePlayerID))
                     {
                         instance.m_screenManager.SetStatusMsg(this.GetDisplayName() + " " + TMCStrings.Groupthink_BeyondRange, 5f, base.gameObject);
                     }
@@ -1959,12 +1895,10 @@ public class BodyComponentNPC : BodyComponent
             return;
         }
         this.m_hasBeenMarkedByPlayer = true;
-        bool flag = !this.m_canBeSummonedFromMap && allowSummonFromMap;
-        if (flag)
+        if (!this.m_canBeSummonedFromMap && allowSummonFromMap)
         {
             GlobalManagers instance = GlobalManagers.GetInstance();
-            bool flag2 = this.m_selfBehaviorComCreature.GetSelfIdentifierFromBehavior() != instance.m_TutorialManager.m_skyBastardID;
-            if (flag2)
+            if (this.m_selfBehaviorComCreature.GetSelfIdentifierFromBehavior() != instance.m_TutorialManager.m_skyBastardID)
             {
                 this.m_canBeSummonedFromMap = true;
                 instance.m_MapManager.AddEditedNPC(this);
@@ -1985,19 +1919,17 @@ public class BodyComponentNPC : BodyComponent
         BrainComponentAI brain = this.GetBrain();
         if (null != brain)
         {
-            bool flag = !this.m_blockResetTeleport;
-            if (flag)
+            if (!this.m_blockResetTeleport)
             {
                 Vector3 pos;
                 Quaternion rot;
                 brain.GetHomeLocationAndRotation(out pos, out rot);
                 this.TeleportBody(pos, rot, true, true);
-                bool flag2 = !this.m_isBeingCarriedByPlayer && WorldManager.s_PlayerBody == brain.GetAllyBody();
-                if (flag2)
+                if (!this.m_isBeingCarriedByPlayer && WorldManager.s_PlayerBody == brain.GetAllyBody())
                 {
-                    Quaternion rotation = Quaternion.AngleAxis((float)UnityEngine.Random.Range(1, 359), Vector3.up);
-                    Vector3 a = rotation * WorldManager.s_PlayerBody.transform.forward;
-                    this.ApplyVelocityMotor(WorldManager.s_PlayerObject, a * 8f, 0.8f);
+                    Quaternion randomTurn = Quaternion.AngleAxis(UnityEngine.Random.Range(1, 359), Vector3.up);
+                    Vector3 flingDirection = randomTurn * WorldManager.s_PlayerBody.transform.forward;
+                    this.ApplyVelocityMotor(WorldManager.s_PlayerObject, flingDirection * 8f, 0.8f);
                     this.InjectMovementPotential(this.GetEffectiveRadius() + UnityEngine.Random.Range(2.5f, 3f));
                 }
             }
@@ -2008,12 +1940,12 @@ public class BodyComponentNPC : BodyComponent
 
     public bool HasMovementMode(MovementData movementData)
     {
-        bool flag = null == movementData && null == this.m_movementMode;
-        if (!flag)
+        bool result = null == movementData && null == this.m_movementMode;
+        if (!result)
         {
-            flag = (this.m_movementMode != null && this.m_movementMode.IsOfSameType(movementData));
+            result = (this.m_movementMode != null && this.m_movementMode.IsOfSameType(movementData));
         }
-        return flag;
+        return result;
     }
 
     /// <summary>
@@ -2022,36 +1954,29 @@ public class BodyComponentNPC : BodyComponent
     /// </summary>
     private void SetMovementMode(MovementData movementData)
     {
-        bool flag = this.m_movementMode == null;
-        if (flag)
+        if (this.m_movementMode == null)
         {
-            bool flag2 = null != this.m_bodySockets.m_flightAttachmentSocket;
-            if (flag2)
+            if (null != this.m_bodySockets.m_flightAttachmentSocket)
             {
                 this.m_bodySockets.m_flightAttachmentSocket.gameObject.SetActive(false);
             }
-            bool flag3 = null != this.m_bodySockets.m_groundMoveAttachmentSocket;
-            if (flag3)
+            if (null != this.m_bodySockets.m_groundMoveAttachmentSocket)
             {
                 this.m_bodySockets.m_groundMoveAttachmentSocket.gameObject.SetActive(false);
             }
-            bool flag4 = null != this.m_bodySockets.m_floatAttachmentSocket;
-            if (flag4)
+            if (null != this.m_bodySockets.m_floatAttachmentSocket)
             {
                 this.m_bodySockets.m_floatAttachmentSocket.gameObject.SetActive(false);
             }
         }
-        bool flag5 = !this.HasMovementMode(movementData);
-        if (flag5)
+        if (!this.HasMovementMode(movementData))
         {
-            bool flag6 = this.m_movementMode != null;
-            if (flag6)
+            if (this.m_movementMode != null)
             {
                 this.m_movementMode.OnMovementUnacquired();
             }
             MovementMode movementMode = null;
-            bool flag7 = null != movementData;
-            if (flag7)
+            if (null != movementData)
             {
                 movementMode = movementData.SpawnMovementMode(this);
                 movementMode.OnMovementAcquired();
@@ -2062,81 +1987,67 @@ public class BodyComponentNPC : BodyComponent
 
     public bool HasActionAbility(ActionData actionData)
     {
-        bool flag = null == actionData && null == this.m_actionAbility;
-        if (!flag)
+        bool result = null == actionData && null == this.m_actionAbility;
+        if (!result)
         {
-            flag = (this.m_actionAbility != null && this.m_actionAbility.IsOfSameType(actionData));
+            result = (this.m_actionAbility != null && this.m_actionAbility.IsOfSameType(actionData));
         }
-        return flag;
+        return result;
     }
 
     private void SetActionAbility(ActionData actionData)
     {
-        bool flag = this.m_actionAbility == null;
-        if (flag)
+        if (this.m_actionAbility == null)
         {
-            bool flag2 = null != this.m_bodySockets.m_firespurtAttachmentSocket;
-            if (flag2)
+            if (null != this.m_bodySockets.m_firespurtAttachmentSocket)
             {
                 this.m_bodySockets.m_firespurtAttachmentSocket.gameObject.SetActive(false);
             }
-            bool flag3 = null != this.m_bodySockets.m_firespurtFXSocket;
-            if (flag3)
+            if (null != this.m_bodySockets.m_firespurtFXSocket)
             {
                 this.m_bodySockets.m_firespurtFXSocket.gameObject.SetActive(false);
             }
-            bool flag4 = null != this.m_bodySockets.m_meleeAttachmentSocket;
-            if (flag4)
+            if (null != this.m_bodySockets.m_meleeAttachmentSocket)
             {
                 this.m_bodySockets.m_meleeAttachmentSocket.gameObject.SetActive(false);
             }
-            bool flag5 = null != this.m_bodySockets.m_mindswapAttachmentSocket;
-            if (flag5)
+            if (null != this.m_bodySockets.m_mindswapAttachmentSocket)
             {
                 this.m_bodySockets.m_mindswapAttachmentSocket.gameObject.SetActive(false);
             }
-            bool flag6 = null != this.m_bodySockets.m_mindswapFXAttachmentSocket;
-            if (flag6)
+            if (null != this.m_bodySockets.m_mindswapFXAttachmentSocket)
             {
                 this.m_bodySockets.m_mindswapFXAttachmentSocket.gameObject.SetActive(false);
             }
-            bool flag7 = null != this.m_bodySockets.m_railgunAttachmentSocket;
-            if (flag7)
+            if (null != this.m_bodySockets.m_railgunAttachmentSocket)
             {
                 this.m_bodySockets.m_railgunAttachmentSocket.gameObject.SetActive(false);
             }
-            bool flag8 = null != this.m_bodySockets.m_repulsorAttachmentSocket;
-            if (flag8)
+            if (null != this.m_bodySockets.m_repulsorAttachmentSocket)
             {
                 this.m_bodySockets.m_repulsorAttachmentSocket.gameObject.SetActive(false);
             }
-            bool flag9 = null != this.m_bodySockets.m_ShieldAttachmentSocket;
-            if (flag9)
+            if (null != this.m_bodySockets.m_ShieldAttachmentSocket)
             {
                 this.m_bodySockets.m_ShieldAttachmentSocket.gameObject.SetActive(false);
             }
-            bool flag10 = null != this.m_bodySockets.m_ShieldFXSocket;
-            if (flag10)
+            if (null != this.m_bodySockets.m_ShieldFXSocket)
             {
                 this.m_bodySockets.m_ShieldFXSocket.gameObject.SetActive(false);
             }
-            bool flag11 = null != this.m_bodySockets.m_tractorbeamAttachmentSocket;
-            if (flag11)
+            if (null != this.m_bodySockets.m_tractorbeamAttachmentSocket)
             {
                 this.m_bodySockets.m_tractorbeamAttachmentSocket.gameObject.SetActive(false);
             }
         }
-        bool flag12 = !this.HasActionAbility(actionData);
-        if (flag12)
+        if (!this.HasActionAbility(actionData))
         {
-            bool flag13 = this.m_actionAbility != null;
-            if (flag13)
+            if (this.m_actionAbility != null)
             {
                 this.m_actionAbility.OnActionAbilityUnacquired();
             }
             ActionAbility actionAbility = null;
-            bool flag14 = null != actionData;
-            if (flag14)
+            if (null != actionData)
             {
                 actionAbility = actionData.SpawnActionAbility(this);
                 actionAbility.OnActionAbilityAcquired();
@@ -2145,33 +2056,29 @@ public class BodyComponentNPC : BodyComponent
             this.m_intendedAbilityTarget = null;
         }
         // The no-action socket is shown exactly when there is no action ability.
-        bool flag15 = null != this.m_bodySockets.m_noActionAttachmentSocket;
-        if (flag15)
+        if (null != this.m_bodySockets.m_noActionAttachmentSocket)
         {
-            bool flag16 = null == this.m_actionAbility;
-            this.m_bodySockets.m_noActionAttachmentSocket.gameObject.SetActive(flag16);
+            this.m_bodySockets.m_noActionAttachmentSocket.gameObject.SetActive(null == this.m_actionAbility);
         }
     }
 
     public override int GetMaxHealth() {
-        int num = this.m_HealthMax;
-        bool flag = this.m_cachedBehaviorCapabilities;
-        if (flag)
+        int maxHealth = this.m_HealthMax;
+        if (this.m_cachedBehaviorCapabilities)
         {
-            num += (int)this.m_cachedBehaviorCapabilities.GetUpgradeContribution(CreatureStatType.MaxLife);
+            maxHealth += (int)this.m_cachedBehaviorCapabilities.GetUpgradeContribution(CreatureStatType.MaxLife);
         }
-        return num;
+        return maxHealth;
     }
 
     public override bool IsGhosted()
     {
-        bool result = this.m_bodyStateGhosted == this.m_creatureBodyFSM.GetCurrentBodyState();
-        return result;
+        return this.m_bodyStateGhosted == this.m_creatureBodyFSM.GetCurrentBodyState();
     }
 
     public override bool ShouldBeGhosted()
     {
-        float currentHealth = (float)this.GetCurrentHealth();
+        float currentHealth = this.GetCurrentHealth();
         return currentHealth <= 0f;
     }
 
@@ -2216,8 +2123,7 @@ public class BodyComponentNPC : BodyComponent
     public override void BecomeGhosted(BodyComponentNPC perpetrator, bool instantly)
     {
         GlobalManagers instance = GlobalManagers.GetInstance();
-        bool flag = !instance.m_SaveLoadManager.IsRestoringSceneFromSaveFile();
-        if (flag)
+        if (!instance.m_SaveLoadManager.IsRestoringSceneFromSaveFile())
         {
             this.SetCurrentHealth(0);
         }
@@ -2231,7 +2137,7 @@ public class BodyComponentNPC : BodyComponent
         {
             return;
         }
-        FSMStateRequest stateChangeRequest = new FSMStateRequest((FSMUniqueStateID)typeof(BodyStateIdle));
+        FSMStateRequest stateChangeRequest = new FSMStateRequest(typeof(BodyStateIdle));
         this.m_creatureBodyFSM.RequestStateChange(stateChangeRequest);
         this.GetBrain().ResetBrainTargets();
     }
@@ -2248,30 +2154,25 @@ public class BodyComponentNPC : BodyComponent
             return false;
         }
         TMCFinalShippingGame finalShippingGame = GlobalManagers.GetInstance().GetFinalShippingGame();
-        bool flag = null != finalShippingGame && !finalShippingGame.m_LevelLayoutControl.IsInspectionAllowed();
-        if (flag)
+        if (null != finalShippingGame && !finalShippingGame.m_LevelLayoutControl.IsInspectionAllowed())
         {
             return false;
         }
-        bool flag2 = DebugConsoleScript.s_GodPlayerMode || WorldManager.s_PlayerBody.IsSkyBastard();
-        if (flag2)
+        if (DebugConsoleScript.s_GodPlayerMode || WorldManager.s_PlayerBody.IsSkyBastard())
         {
             return true;
         }
-        bool flag3 = this.IsGhosted();
-        bool flag6;
-        if (flag3)
+        bool canBeInspected;
+        if (this.IsGhosted())
         {
-            bool flag4 = !WorldManager.s_PlayerBody.CanSeeGhosts();
-            if (flag4)
+            if (!WorldManager.s_PlayerBody.CanSeeGhosts())
             {
                 return false;
             }
         }
         else 
         {
-            bool flag5 = WorldManager.s_PlayerBody.IsGhosted();
-            if (flag5)
+            if (WorldManager.s_PlayerBody.IsGhosted())
             {
                 return false;
             }
@@ -2280,31 +2181,29 @@ public class BodyComponentNPC : BodyComponent
         {
             Vector3 positionForSight = this.GetPositionForSight(WorldManager.s_worldCamera.transform);
             float sqrMagnitude = (inspectorPosition - positionForSight).sqrMagnitude;
-            float num = (null == finalShippingGame) ? Mathf.Max(WorldManager.s_PlayerBrain.m_sightDistance, this.m_minVisibilityDistance) : finalShippingGame.GetTargetingDistance();
-            flag6 = (sqrMagnitude < num * num);
+            float sightDistance = (null == finalShippingGame) ? Mathf.Max(WorldManager.s_PlayerBrain.m_sightDistance, this.m_minVisibilityDistance) : finalShippingGame.GetTargetingDistance();
+            canBeInspected = (sqrMagnitude < sightDistance * sightDistance);
         }
         else
         {
-            flag6 = !this.WasAliveAndWellLastFrame();
-            if (flag6)
+            canBeInspected = !this.WasAliveAndWellLastFrame();
+            if (canBeInspected)
             {
-                float sqrMagnitude2 = (inspectorPosition - this.m_BodyCenter.position).sqrMagnitude;
-                flag6 = (sqrMagnitude2 < BodyComponentNPC.kInspectDistance * BodyComponentNPC.kInspectDistance);
+                float sqrMagnitude = (inspectorPosition - this.m_BodyCenter.position).sqrMagnitude;
+                canBeInspected = (sqrMagnitude < BodyComponentNPC.kInspectDistance * BodyComponentNPC.kInspectDistance);
             }
         }
-        return flag6;
+        return canBeInspected;
     }
 
     public override bool IsAliveAndWell()
     {
-        bool result = !this.IsTrapped() && !this.ShouldBeGhosted();
-        return result;
+        return !this.IsTrapped() && !this.ShouldBeGhosted();
     }
 
     public bool IsTrapped()
     {
-        bool result = (this.m_bodyStateTrapped == this.m_creatureBodyFSM.GetCurrentBodyState());
-        return result;
+        return (this.m_bodyStateTrapped == this.m_creatureBodyFSM.GetCurrentBodyState());
     }
 
     public bool IsScripted(out bool hasLooped)
@@ -2340,7 +2239,7 @@ public class BodyComponentNPC : BodyComponent
 
     public void ExitScriptedState()
     {
-        FSMStateRequest stateChangeRequest = new FSMStateRequest((FSMUniqueStateID)typeof(BodyStateIdle));
+        FSMStateRequest stateChangeRequest = new FSMStateRequest(typeof(BodyStateIdle));
         this.m_creatureBodyFSM.RequestStateChange(stateChangeRequest);
     }
 
@@ -2367,9 +2266,9 @@ public class BodyComponentNPC : BodyComponent
         }
         else
         {
-            string localizedString = UtilityMethods.GetLocalizedString("TrapTutorialMouse");
-            string localizedString2 = UtilityMethods.GetLocalizedString("TrapTutorialGamepad");
-            string text = TMCInputManager.IsUsingMouseAndKeyboard() ? localizedString : localizedString2;
+            string mouseTutorialText = UtilityMethods.GetLocalizedString("TrapTutorialMouse");
+            string gamepadTutorialText = UtilityMethods.GetLocalizedString("TrapTutorialGamepad");
+            string text = TMCInputManager.IsUsingMouseAndKeyboard() ? mouseTutorialText : gamepadTutorialText;
             MindSpaceUIManager.DisplayModalText(text, TMCModalDialogueScreen.Purpose.Notification, null);
             lifePoolManager.m_FirstTrapHasOccurred = true;
         }
@@ -2386,14 +2285,14 @@ public class BodyComponentNPC : BodyComponent
 
     private void TrapCellEvaluationCallback(Vector2 position, bool bBlocked)
     {
-        Vector3 vector = new Vector3(position.x, base.transform.position.y, position.y);
+        Vector3 cellPosition = new Vector3(position.x, base.transform.position.y, position.y);
         if (bBlocked)
         {
-            Debug.DrawLine(base.transform.position, vector, Color.red, 3f);
+            Debug.DrawLine(base.transform.position, cellPosition, Color.red, 3f);
         }
         else
         {
-            Debug.DrawLine(base.transform.position, vector, Color.magenta, 3f);
+            Debug.DrawLine(base.transform.position, cellPosition, Color.magenta, 3f);
         }
     }
 
@@ -2403,8 +2302,7 @@ public class BodyComponentNPC : BodyComponent
         {
             return;
         }
-        bool flag = null != this.m_brain;
-        if (flag)
+        if (null != this.m_brain)
         {
             this.m_brain.ReceiveBrainStim(new BrainStimTrapImpulse());
         }
@@ -2413,8 +2311,7 @@ public class BodyComponentNPC : BodyComponent
 
     public override void OnTrapDeactivation()
     {
-        bool flag = this.IsTrapped();
-        if (flag)
+        if (this.IsTrapped())
         {
             this.m_trapCheckPending = true;
         }
@@ -2423,87 +2320,76 @@ public class BodyComponentNPC : BodyComponent
     protected override string DoBodyDebugInfo()
     {
         UtilityMethods.DrawTextInWorld(WorldManager.s_worldCamera, base.transform.position + base.transform.up, "Currently Debugging\n" + base.name, Color.cyan);
-        string str = "\tDistance From Player: " + this.m_distanceFromPlayer.ToString("0.0") + "\n";
-        str += this.m_creatureLOD.DoCreatureLODDebugInfo();
-        string str2 = str;
-        str = str2 + "\tCanRotate: " + this.CanRotate() + "\n";
+        string debugInfo = "\tDistance From Player: " + this.m_distanceFromPlayer.ToString("0.0") + "\n";
+        debugInfo += this.m_creatureLOD.DoCreatureLODDebugInfo();
+        debugInfo = debugInfo + "\tCanRotate: " + this.CanRotate() + "\n";
         if (this.m_movementMode == null)
         {
-            str += "\tNo Movement\n";
+            debugInfo += "\tNo Movement\n";
         }
         else
         {
-            str = str + "\tMovementMode: " + this.m_movementMode.GetType().ToString() + "\n";
+            debugInfo = debugInfo + "\tMovementMode: " + this.m_movementMode.GetType().ToString() + "\n";
             float magnitude = this.GetCurrentVelocity().magnitude;
             float movementModeSpeed = this.m_movementMode.GetMovementModeSpeed();
-            str2 = str;
-            str = str2 + "\tSpeed: " + magnitude.ToString("0.0") + "/" + movementModeSpeed.ToString("0.0");
+            debugInfo = debugInfo + "\tSpeed: " + magnitude.ToString("0.0") + "/" + movementModeSpeed.ToString("0.0");
             if (this.m_isForcedToUseWalkingSpeed)
             {
-                str += " (forced to walk)\n";
+                debugInfo += " (forced to walk)\n";
             }
             else
             {
-                str = str + " (" + (100f * magnitude / movementModeSpeed).ToString("0.0") + "%)\n";
+                debugInfo = debugInfo + " (" + (100f * magnitude / movementModeSpeed).ToString("0.0") + "%)\n";
             }
         }
-        bool flag = this.m_cachedBehaviorCapabilities != this.m_selfBehaviorComCreature;
-        if (flag)
+        if (this.m_cachedBehaviorCapabilities != this.m_selfBehaviorComCreature)
         {
-            str += "\t[GROUPTHINK]\n";
+            debugInfo += "\t[GROUPTHINK]\n";
         }
-        str = str + "\tIsVisibleToCamera: " + this.IsBodyVisibleToAnyCamera().ToString() + "\n";
-        str2 = str;
-        str = str2 + "\tBumpDetected: " + this.m_bumpDetected + "\n";
-        str2 = str;
-        str = str2 + "\tHeadBumpDetected: " + this.m_headBumpDetected + "\n";
-        str2 = str;
-        str = str2 + "\tPushingAgainstStep: " + this.m_pushingAgainstStep + "\n";
-        bool flag2 = this.HasActiveVelocityMotors();
-        if (flag2)
+        debugInfo = debugInfo + "\tIsVisibleToCamera: " + this.IsBodyVisibleToAnyCamera().ToString() + "\n";
+        debugInfo = debugInfo + "\tBumpDetected: " + this.m_bumpDetected + "\n";
+        debugInfo = debugInfo + "\tHeadBumpDetected: " + this.m_headBumpDetected + "\n";
+        debugInfo = debugInfo + "\tPushingAgainstStep: " + this.m_pushingAgainstStep + "\n";
+        if (this.HasActiveVelocityMotors())
         {
-            str += "\tApplying Velocity Motors\n";
+            debugInfo += "\tApplying Velocity Motors\n";
         }
         else
         {
-            bool currentlyBeingThrownOrCarried = this.m_currentlyBeingThrownOrCarried;
-            if (currentlyBeingThrownOrCarried)
+            if (this.m_currentlyBeingThrownOrCarried)
             {
-                str += "\tBeing Thrown or Carried";
-                str = str + " | ObstructedDuringPickup: " + this.m_obstructedDuringPickup.ToString() + "\n";
+                debugInfo += "\tBeing Thrown or Carried";
+                debugInfo = debugInfo + " | ObstructedDuringPickup: " + this.m_obstructedDuringPickup.ToString() + "\n";
             }
             else
             {
-                float f = Vector3.Dot(this.m_lastGroundNormal, Vector3.up);
+                float groundUpDot = Vector3.Dot(this.m_lastGroundNormal, Vector3.up);
                 float radians = 0f;
-                if (f <= 1f)
+                if (groundUpDot <= 1f)
                 {
-                    radians = Mathf.Acos(f);
+                    radians = Mathf.Acos(groundUpDot);
                 }
-                float num = 57.29578f * radians;
-                bool flag3 = this.m_platform;
-                if (flag3)
+                float slopeDegrees = 57.29578f * radians;
+                if (this.m_platform)
                 {
-                    str2 = str;
-                    str = str2 + "\tAttached To " + this.m_platform.name + " (" + num.ToString("0.0") + " degree slope)\n";
+                    debugInfo = debugInfo + "\tAttached To " + this.m_platform.name + " (" + slopeDegrees.ToString("0.0") + " degree slope)\n";
                 }
                 else
                 {
-                    str2 = str;
-                    str = str2 + "\tIsGrounded: " + this.IsOnGround().ToString() + " (" + num.ToString("0.0") + " degree slope)\n";
+                    debugInfo = debugInfo + "\tIsGrounded: " + this.IsOnGround().ToString() + " (" + slopeDegrees.ToString("0.0") + " degree slope)\n";
                 }
             }
         }
         if (this.m_playerIsRidingMeLikeAPony)
         {
-            str += "\tBeing a Pony\n";
+            debugInfo += "\tBeing a Pony\n";
         }
         else
         {
-            str = str + "\tReceptiveToMounting: " + this.m_receptiveToMounting.ToString() + "\n";
+            debugInfo = debugInfo + "\tReceptiveToMounting: " + this.m_receptiveToMounting.ToString() + "\n";
         }
-        str += this.m_creatureBodyFSM.DoBodyFSMDebugInfo();
-        return str + this.m_brain.GetBrainDebugInfo();
+        debugInfo += this.m_creatureBodyFSM.DoBodyFSMDebugInfo();
+        return debugInfo + this.m_brain.GetBrainDebugInfo();
     }
 
     /// <summary>
@@ -2517,19 +2403,19 @@ public class BodyComponentNPC : BodyComponent
             return false;
         }
         BodyState currentBodyState = this.m_creatureBodyFSM.GetCurrentBodyState();
-        bool flag = this.GetCurrentHealth() > 0 && !WorldManager.s_PlayerObjectScript.isGhosted;
-        if (flag)
+        bool canStartDrain = this.GetCurrentHealth() > 0 && !WorldManager.s_PlayerObjectScript.isGhosted;
+        if (canStartDrain)
         {
-            bool flag2 = this.m_hasBeenMarkedByPlayer || this.m_bodyStateTrapped == currentBodyState || this.m_bodyStateGhosted == currentBodyState;
+            bool isMarkedTrappedOrGhosted = this.m_hasBeenMarkedByPlayer || this.m_bodyStateTrapped == currentBodyState || this.m_bodyStateGhosted == currentBodyState;
             BehaviorComCreature behaviorComCreature = this.GetBehaviorCapabilities(true) as BehaviorComCreature;
-            flag = (flag2 || null == behaviorComCreature.m_movementData);
+            canStartDrain = (isMarkedTrappedOrGhosted || null == behaviorComCreature.m_movementData);
         }
-        if (flag)
+        if (canStartDrain)
         {
             float sqrMagnitude = (this.m_BodyCenter.position - DrainerPosition).sqrMagnitude;
-            flag = (sqrMagnitude <= this.m_DrainableDistance * this.m_DrainableDistance);
+            canStartDrain = (sqrMagnitude <= this.m_DrainableDistance * this.m_DrainableDistance);
         }
-        return flag;
+        return canStartDrain;
     }
 
     public override void StartLifeDrain()
@@ -2539,8 +2425,7 @@ public class BodyComponentNPC : BodyComponent
     protected override int DoLifeDrainDerived()
     {
         int currentHealth = this.GetCurrentHealth();
-        bool flag = currentHealth > 0;
-        if (flag)
+        if (currentHealth > 0)
         {
             this.SetCurrentHealth(0);
         }
@@ -2549,8 +2434,7 @@ public class BodyComponentNPC : BodyComponent
 
     public override void StopLifeDrain()
     {
-        bool flag = this.ShouldBeGhosted();
-        if (flag)
+        if (this.ShouldBeGhosted())
         {
             this.BecomeGhosted(null, false);
         }
@@ -2559,8 +2443,7 @@ public class BodyComponentNPC : BodyComponent
     protected override bool CanStartFillDerived()
     {
         BodyState currentBodyState = this.m_creatureBodyFSM.GetCurrentBodyState();
-        bool flag = this.m_bodyStateGhosted == currentBodyState || this.m_cachedBehaviorCapabilities.IsAlly(GroupID.ThePlayerID);
-        return flag;
+        return this.m_bodyStateGhosted == currentBodyState || this.m_cachedBehaviorCapabilities.IsAlly(GroupID.ThePlayerID);
     }
 
     public override void StartLifeFill()
@@ -2577,13 +2460,12 @@ public class BodyComponentNPC : BodyComponent
         int currentHealth = this.GetCurrentHealth();
         FXManager.PlayEffect(base.gameObject, this.m_FillingFX);
         int maxHealth = this.GetMaxHealth();
-        int num = maxHealth - currentHealth;
-        bool flag = num > 0;
-        if (flag)
+        int healthAdded = maxHealth - currentHealth;
+        if (healthAdded > 0)
         {
             this.SetCurrentHealth(maxHealth);
         }
-        return num;
+        return healthAdded;
     }
 
     public override void StopLifeFill()
@@ -2612,14 +2494,14 @@ public class BodyComponentNPC : BodyComponent
         {
             return false;
         }
-        bool flag = this.IsGhosted();
-        if (flag && !WorldManager.s_PlayerBody.CanSeeGhosts())
+        bool isGhosted = this.IsGhosted();
+        if (isGhosted && !WorldManager.s_PlayerBody.CanSeeGhosts())
         {
             return false;
         }
         if (PlayerGhosted)
         {
-            return flag;
+            return isGhosted;
         }
         return true;
     }
@@ -2631,17 +2513,16 @@ public class BodyComponentNPC : BodyComponent
     /// </summary>
     private void PrepareCollisionForThrow()
     {
-        Vector3 vector = this.m_charController.center - Vector3.up * (this.m_charController.height * 0.5f - this.m_charController.radius);
+        Vector3 flattenedCenter = this.m_charController.center - Vector3.up * (this.m_charController.height * 0.5f - this.m_charController.radius);
         this.m_charController.height = this.m_charController.radius;
-        this.m_charController.center = vector;
+        this.m_charController.center = flattenedCenter;
         this.m_charController.stepOffset = 0f;
         this.m_collisionFlattenedForThrow = true;
     }
 
     private void ResetCollisionAfterThrow()
     {
-        bool collisionFlattenedForThrow = this.m_collisionFlattenedForThrow;
-        if (collisionFlattenedForThrow)
+        if (this.m_collisionFlattenedForThrow)
         {
             this.m_charController.height = this.m_originalControllerHeight;
             this.m_charController.center = this.m_originalControllerCenter;
@@ -2710,7 +2591,7 @@ public class BodyComponentNPC : BodyComponent
     /// </summary>
     public void OnPickupOrDrop(bool bPickup, out bool safeToThrow)
     {
-        bool flag = base.enabled && base.gameObject.activeInHierarchy;
+        bool isActiveAndEnabled = base.enabled && base.gameObject.activeInHierarchy;
         this.m_isBeingCarriedByPlayer = bPickup;
         if (bPickup)
         {
@@ -2718,7 +2599,7 @@ public class BodyComponentNPC : BodyComponent
             this.m_currentlyBeingThrownOrCarried = true;
             this.ClearVelocityMotorsAndImpulses();
             this.MarkAsOwnedByPlayer(true);
-            if (flag)
+            if (isActiveAndEnabled)
             {
                 this.InduceCollidabilityRefresh();
             }
@@ -2733,8 +2614,7 @@ public class BodyComponentNPC : BodyComponent
             this.m_fallingVelocity = 0f;
             this.m_numStepsUntilConsideredOffGround = 0;
             safeToThrow = !this.m_obstructedDuringPickup;
-            bool obstructedDuringPickup = this.m_obstructedDuringPickup;
-            if (obstructedDuringPickup)
+            if (this.m_obstructedDuringPickup)
             {
                 base.transform.position = WorldManager.s_PlayerBody.GetColliderCenter();
             }
@@ -2749,8 +2629,7 @@ public class BodyComponentNPC : BodyComponent
     public ActionData GetCurrentActionData()
     {
         ActionData result = null;
-        bool flag = this.m_actionAbility != null;
-        if (flag)
+        if (this.m_actionAbility != null)
         {
             result = this.m_actionAbility.GetActionData();
         }
@@ -2882,8 +2761,7 @@ public class BodyComponentNPC : BodyComponent
     /// </summary>
     public void SetDamageMultiplier(DamageType damageType, float multiplier, out float originalMultiplierValue)
     {
-        bool flag = this.m_damageMultiplierLookup.TryGetValue(damageType, out originalMultiplierValue);
-        if (flag)
+        if (this.m_damageMultiplierLookup.TryGetValue(damageType, out originalMultiplierValue))
         {
             if (multiplier == 1f)
             {
@@ -2896,8 +2774,7 @@ public class BodyComponentNPC : BodyComponent
         }
         else
         {
-            bool flag2 = multiplier != 1f;
-            if (flag2)
+            if (multiplier != 1f)
             {
                 originalMultiplierValue = 1f;
                 this.m_damageMultiplierLookup.Add(damageType, multiplier);
@@ -2907,8 +2784,7 @@ public class BodyComponentNPC : BodyComponent
 
     private void DoWeakHitReaction(BodyComponentNPC perpetratorBody, int damageAmount, DamageType damageType)
     {
-        bool flag = this.WasAliveAndWellLastFrame();
-        if (flag)
+        if (this.WasAliveAndWellLastFrame())
         {
             switch (damageType)
             {
@@ -2949,8 +2825,7 @@ public class BodyComponentNPC : BodyComponent
         // While this body is being mind-swapped, ordinary damage from anyone but itself is
         // swallowed. Only the alert broadcast goes out, so the swap is not broken by a stray hit.
         // The two mind-swap damage types still pass through.
-        bool flag = this.m_bodyStateBeingMindSwapped == this.m_creatureBodyFSM.GetCurrentBodyState() && damageType != DamageType.MindSwapFinish && damageType != DamageType.MindSwapControl && perpetrator != this;
-        if (flag)
+        if (this.m_bodyStateBeingMindSwapped == this.m_creatureBodyFSM.GetCurrentBodyState() && damageType != DamageType.MindSwapFinish && damageType != DamageType.MindSwapControl && perpetrator != this)
         {
             this.m_creatureLOD.DelayDormancy();
             instance.m_NPCManager.BroadcastBrainStimToAllNPCs(this, new BrainStimEnemyConfirmed(perpetrator, this, true), this.GetHeadPosition(), BrainStimEnemyConfirmed.s_broadcastDistance, false);
@@ -2959,8 +2834,7 @@ public class BodyComponentNPC : BodyComponent
         // A parasite carrier hit by anything other than a spore, with a known perpetrator, takes
         // its full max health as damage. In that case the damage multipliers are not applied. An
         // immortal carrier takes the hit as given, but still releases its revenge spore.
-        bool flag2 = this.m_parasiteStatus == ParasiteStatus.Carrier && null != perpetrator && DamageType.Spore != damageType;
-        if (flag2)
+        if (this.m_parasiteStatus == ParasiteStatus.Carrier && null != perpetrator && DamageType.Spore != damageType)
         {
             if (this.m_immortal)
             {
@@ -2973,28 +2847,26 @@ public class BodyComponentNPC : BodyComponent
         }
         else
         {
-            float num;
+            float multiplier;
             // The multiplier scales the impulse as well as the damage. A 0.5 fire multiplier turns
             // 7 damage into RoundToInt(3.5) = 4 and halves the push.
-            bool flag3 = this.m_damageMultiplierLookup.TryGetValue(damageType, out num);
-            if (flag3)
+            if (this.m_damageMultiplierLookup.TryGetValue(damageType, out multiplier))
             {
-                damageAmount = Mathf.RoundToInt(num * (float)damageAmount);
-                impulse *= num;
+                damageAmount = Mathf.RoundToInt(multiplier * damageAmount);
+                impulse *= multiplier;
             }
         }
-        Vector3 vector = impulse;
         // When true, a damaging hit may use the full hit-reaction state. The types that clear it
         // get only the light FX reaction unless the hit kills.
-        bool flag4 = true;
+        bool allowFullHitReaction = true;
         // Knockback starts as allowed only if the body can be affected by the tractor beam and the
         // impulse is not tiny. With sqrMagnitude 0.1, an impulse shorter than about 0.32 is
         // ignored. The switch below can only narrow this further.
-        bool flag5 = this.CanBeAffectedByTractorBeam() && vector.sqrMagnitude > 0.1f;
+        bool applyKnockback = this.CanBeAffectedByTractorBeam() && impulse.sqrMagnitude > 0.1f;
         switch (damageType)
         {
             case DamageType.TractorBeam:
-                flag5 &= !this.m_immuneToTractorBeam;
+                applyKnockback &= !this.m_immuneToTractorBeam;
                 if (this.m_immuneToTractorBeam || this.m_alwaysImmobile)
                 {
                     instance.m_TutorialManager.AttemptTutorialPresentation(TutorialEnum.ImmuneToTractorBeam, null, null);
@@ -3005,7 +2877,7 @@ public class BodyComponentNPC : BodyComponent
                 }
                 break;
             case DamageType.Spore:
-                flag4 = false;
+                allowFullHitReaction = false;
                 // An immune body takes exactly 1 damage from a spore, whatever amount came in. A
                 // vulnerable one becomes infected, and any other status is left unchanged.
                 if (m_immuneToParasite) {
@@ -3016,13 +2888,13 @@ public class BodyComponentNPC : BodyComponent
                 }
                 break;
             case DamageType.Fire:
-                flag4 = false;
+                allowFullHitReaction = false;
                 break;
             case DamageType.Parasite:
-                flag4 = false;
+                allowFullHitReaction = false;
                 break;
             case DamageType.Vacuum:
-                flag4 = false;
+                allowFullHitReaction = false;
                 break;
             case DamageType.MindSwapControl:
                 // Only a body that allows mind swap enters the being-mind-swapped state. Otherwise
@@ -3031,18 +2903,18 @@ public class BodyComponentNPC : BodyComponent
                 {
                     FSMStateRequest stateChangeRequest = new BodyStateBeingMindSwapped.Request(perpetrator);
                     this.m_creatureBodyFSM.RequestStateChange(stateChangeRequest);
-                    flag4 = false;
+                    allowFullHitReaction = false;
                 }
                 break;
             default:
-                if (flag5)
+                if (applyKnockback)
                 {
                     // Planted bodies never get knocked back. The optional immobile immunity also
                     // cancels knockback while the current movement mode cannot navigate.
-                    flag5 = !this.IsPlanted();
-                    if (flag5 && this.m_immuneToKnockbackWhileImmobile)
+                    applyKnockback = !this.IsPlanted();
+                    if (applyKnockback && this.m_immuneToKnockbackWhileImmobile)
                     {
-                        flag5 = !this.IsImmobile();
+                        applyKnockback = !this.IsImmobile();
                     }
                     
                 }
@@ -3050,14 +2922,14 @@ public class BodyComponentNPC : BodyComponent
                 // ticks do not keep the body locked in hit reactions.
                 if (this.m_parasiteStatus == ParasiteStatus.Infected)
                 {
-                    flag4 = false;
+                    allowFullHitReaction = false;
                 }
                 break;
         }
-        bool flag6 = damageAmount > 0;
+        bool isDamaging = damageAmount > 0;
         // Any real damage or knockback keeps the LOD from sending the body dormant, so the
         // reaction plays out even far from the player.
-        if (flag6 || flag5)
+        if (isDamaging || applyKnockback)
         {
             this.m_creatureLOD.DelayDormancy();
         }
@@ -3065,11 +2937,10 @@ public class BodyComponentNPC : BodyComponent
         // broadcasts an enemy sighting.
         if (null != perpetrator && perpetrator != this)
         {
-            if (flag5)
+            if (applyKnockback)
             {
-                this.ApplyVelocityMotor(perpetrator.gameObject, vector, impulseDuration);
-                bool flag7 = damageType == DamageType.TractorBeam;
-                if (flag7)
+                this.ApplyVelocityMotor(perpetrator.gameObject, impulse, impulseDuration);
+                if (damageType == DamageType.TractorBeam)
                 {
                     // A tractor-beam push also banks a little stored movement (0.42). This only
                     // has an effect for hovering or ghosted bodies, as InjectMovementPotential
@@ -3080,31 +2951,28 @@ public class BodyComponentNPC : BodyComponent
             this.m_brain.ReceiveBrainStim(new BrainStimAttacked(perpetrator, damageAmount));
             instance.m_NPCManager.BroadcastBrainStimToAllNPCs(this, new BrainStimEnemyConfirmed(perpetrator, this, true), this.GetHeadPosition(), BrainStimEnemyConfirmed.s_broadcastDistance, false);
         }
-        if (flag6)
+        if (isDamaging)
         {
             // Health is clamped at zero. With 3 health and 10 damage, the new value is 0 and 3
             // goes to the well, not 10.
-            int num2 = Math.Max(0, this.GetCurrentHealth() - damageAmount);
-            bool flag8 = !this.m_immortal && !DebugConsoleScript.s_GodCreaturesMode;
-            if (flag8)
+            int newHealth = Math.Max(0, this.GetCurrentHealth() - damageAmount);
+            if (!this.m_immortal && !DebugConsoleScript.s_GodCreaturesMode)
             {
                 // Parasite ticks lower health without feeding the life pool well. Every other type
                 // sends only the health actually lost.
-                bool flag9 = damageType != DamageType.Parasite;
-                if (flag9)
+                if (damageType != DamageType.Parasite)
                 {
-                    instance.m_LifePoolManager.SendDamageToWell(this.GetCurrentHealth() - num2);
+                    instance.m_LifePoolManager.SendDamageToWell(this.GetCurrentHealth() - newHealth);
                 }
-                this.SetCurrentHealth(num2);
+                this.SetCurrentHealth(newHealth);
             }
             // A killing blow always takes the full hit-reaction state. Otherwise that state is
             // used only for types that allow it and only when the body is not mid-attack, so an
             // attack animation is not cut off.
-            bool flag10 = num2 == 0 || (flag4 && !this.IsCurrentlyAttacking());
-            if (flag10)
+            if (newHealth == 0 || (allowFullHitReaction && !this.IsCurrentlyAttacking()))
             {
-                BodyStateHitReaction.Request stateChangeRequest2 = new BodyStateHitReaction.Request(perpetrator, damageAmount, damageType);
-                this.m_creatureBodyFSM.RequestStateChange(stateChangeRequest2);
+                BodyStateHitReaction.Request hitReactionRequest = new BodyStateHitReaction.Request(perpetrator, damageAmount, damageType);
+                this.m_creatureBodyFSM.RequestStateChange(hitReactionRequest);
             }
             else
             {
@@ -3123,15 +2991,15 @@ public class BodyComponentNPC : BodyComponent
     {
         if (null == this.m_GroupThinkFX)
         {
-            GameObject gameObject = UnityEngine.Object.Instantiate(GlobalManagers.GetInstance().m_NPCManager.m_groupThinkBeam.gameObject, this.m_BodyCenter.position, base.transform.rotation) as GameObject;
-            gameObject.transform.SetParent(this.m_BodyCenter);
-            this.m_GroupThinkFX = gameObject.GetComponent<LineRenderer>();
+            GameObject groupThinkBeam = UnityEngine.Object.Instantiate(GlobalManagers.GetInstance().m_NPCManager.m_groupThinkBeam.gameObject, this.m_BodyCenter.position, base.transform.rotation) as GameObject;
+            groupThinkBeam.transform.SetParent(this.m_BodyCenter);
+            this.m_GroupThinkFX = groupThinkBeam.GetComponent<LineRenderer>();
         }
         this.m_GroupThinkFX.gameObject.SetActive(true);
-        Vector3 fillDrainFocalPoint = this.GetFillDrainFocalPoint();
-        Vector3 fillDrainFocalPoint2 = thinkerBody.GetFillDrainFocalPoint();
+        Vector3 selfFocalPoint = this.GetFillDrainFocalPoint();
+        Vector3 thinkerFocalPoint = thinkerBody.GetFillDrainFocalPoint();
         int segments = UnityEngine.Random.Range(4, 8);
-        TMC_UtilityFX.UpdateGroupThinkLine(ref this.m_GroupThinkFX, fillDrainFocalPoint2, fillDrainFocalPoint, segments, 1f, this.m_groupThinkBeamColor);
+        TMC_UtilityFX.UpdateGroupThinkLine(ref this.m_GroupThinkFX, thinkerFocalPoint, selfFocalPoint, segments, 1f, this.m_groupThinkBeamColor);
     }
 
     public void SetParasiteUponSaveLoad(bool wantInfect)
@@ -3163,25 +3031,22 @@ public class BodyComponentNPC : BodyComponent
         activeWriter.Write<float>(this.m_parasiteTimer, BodyComponent.CreateSaveTag(savedInstanceID, "m_parasiteTimer"));
         activeWriter.Write<bool>(this.m_infectWithParasiteUponLoad, BodyComponent.CreateSaveTag(savedInstanceID, "m_infectWithParasiteUponLoad"));
         activeWriter.Write<bool>(null != this.m_mindSwapTreasureGlow, BodyComponent.CreateSaveTag(savedInstanceID, "hasMindSwapTreasureGlow"));
-        bool flag = this.m_platform;
-        if (flag)
+        if (this.m_platform)
         {
             this.m_savedPlatformID = GlobalManagers.GetInstance().m_SaveLoadManager.GetIDFromGameObject(this.m_platform.gameObject);
             this.m_savedPlatformOffset = base.transform.position - this.m_platform.transform.position;
-            float y = this.GetCurrentVelocity().y;
-            bool flag2 = y > 0f;
-            if (flag2)
+            float verticalSpeed = this.GetCurrentVelocity().y;
+            if (verticalSpeed > 0f)
             {
                 // A platform rising fast saves the body a little higher, 0.08 times vertical
                 // speed. At 5 units per second that is 0.4.
-                this.m_savedPlatformOffset.y = this.m_savedPlatformOffset.y + 0.08f * y;
+                this.m_savedPlatformOffset.y = this.m_savedPlatformOffset.y + 0.08f * verticalSpeed;
             }
             activeWriter.Write<string>(this.m_savedPlatformID, BodyComponent.CreateSaveTag(savedInstanceID, "m_savedPlatformID"));
             activeWriter.Write<Vector3>(this.m_savedPlatformOffset, BodyComponent.CreateSaveTag(savedInstanceID, "m_savedPlatformOffset"));
         }
         BrainComponentAI brain = this.GetBrain();
-        bool flag3 = null != brain;
-        if (flag3)
+        if (null != brain)
         {
             brain.SaveBrain(activeWriter, savedInstanceID);
         }
@@ -3193,8 +3058,7 @@ public class BodyComponentNPC : BodyComponent
         this.m_infectWithParasiteUponLoad = false;
         this.m_selfBehaviorComCreature.PreLoadBehaviors();
         BrainComponentAI brain = this.GetBrain();
-        bool flag = null != brain;
-        if (flag)
+        if (null != brain)
         {
             brain.PreLoadBrain();
         }
@@ -3213,14 +3077,13 @@ public class BodyComponentNPC : BodyComponent
         this.m_holdStartingPose = activeReader.Read<bool>(BodyComponent.CreateSaveTag(savedInstanceID, "m_holdStartingPose"));
         this.m_isBeingCarriedByPlayer = activeReader.Read<bool>(BodyComponent.CreateSaveTag(savedInstanceID, "m_isBeingCarriedByPlayer"));
         UtilityMethods.SafeRead<bool>(ref this.m_playerIsRidingMeLikeAPony, activeReader, BodyComponent.CreateSaveTag(savedInstanceID, "m_playerIsRidingMeLikeAPony"));
-        bool flag = !UtilityMethods.SafeRead<bool>(ref this.m_alwaysImmobile, activeReader, BodyComponent.CreateSaveTag(savedInstanceID, "m_alwaysImmobile")) && base.name.Equals("MushroomWizard");
-        if (flag)
+        if (!UtilityMethods.SafeRead<bool>(ref this.m_alwaysImmobile, activeReader, BodyComponent.CreateSaveTag(savedInstanceID, "m_alwaysImmobile")) && base.name.Equals("MushroomWizard"))
         {
             this.m_alwaysImmobile = false;
         }
-        bool flag2 = false;
-        UtilityMethods.SafeRead<bool>(ref flag2, activeReader, BodyComponent.CreateSaveTag(savedInstanceID, "hasMindSwapTreasureGlow"));
-        if (flag2)
+        bool hasMindSwapTreasureGlow = false;
+        UtilityMethods.SafeRead<bool>(ref hasMindSwapTreasureGlow, activeReader, BodyComponent.CreateSaveTag(savedInstanceID, "hasMindSwapTreasureGlow"));
+        if (hasMindSwapTreasureGlow)
         {
             this.AddMindSwapTreasureGlow();
         }
@@ -3232,14 +3095,12 @@ public class BodyComponentNPC : BodyComponent
         this.m_wasGhostedDuringPreviousSave = activeReader.Read<bool>(BodyComponent.CreateSaveTag(savedInstanceID, "ShouldBeGhosted"));
         this.m_savedPlatformID = string.Empty;
         this.m_savedPlatformOffset = Vector3.zero;
-        bool flag3 = UtilityMethods.SafeRead<string>(ref this.m_savedPlatformID, activeReader, BodyComponent.CreateSaveTag(savedInstanceID, "m_savedPlatformID"));
-        if (flag3)
+        if (UtilityMethods.SafeRead<string>(ref this.m_savedPlatformID, activeReader, BodyComponent.CreateSaveTag(savedInstanceID, "m_savedPlatformID")))
         {
             this.m_savedPlatformOffset = activeReader.Read<Vector3>(BodyComponent.CreateSaveTag(savedInstanceID, "m_savedPlatformOffset"));
         }
         BrainComponentAI brain = this.GetBrain();
-        bool flag4 = null != brain;
-        if (flag4)
+        if (null != brain)
         {
             brain.LoadBrain(activeReader, savedInstanceID);
         }
@@ -3252,22 +3113,18 @@ public class BodyComponentNPC : BodyComponent
     {
         this.m_selfBehaviorComCreature.PostLoadBehaviors();
         this.m_behaviorsNeedInitializing = true;
-        bool flag = !base.gameObject.activeInHierarchy;
-        if (!flag)
+        if (base.gameObject.activeInHierarchy)
         {
-            bool wasTrappedDuringPreviousSave = this.m_wasTrappedDuringPreviousSave;
-            if (wasTrappedDuringPreviousSave)
+            if (this.m_wasTrappedDuringPreviousSave)
             {
-                bool flag2 = !this.IsTrapped();
-                if (flag2)
+                if (!this.IsTrapped())
                 {
                     this.BecomeTrapped();
                 }
             }
             else
             {
-                bool wasGhostedDuringPreviousSave = this.m_wasGhostedDuringPreviousSave;
-                if (wasGhostedDuringPreviousSave)
+                if (this.m_wasGhostedDuringPreviousSave)
                 {
                     this.BecomeGhosted(null, true);
                 }
@@ -3276,8 +3133,7 @@ public class BodyComponentNPC : BodyComponent
                     this.Revive();
                 }
             }
-            bool isBeingCarriedByPlayer = this.m_isBeingCarriedByPlayer;
-            if (isBeingCarriedByPlayer)
+            if (this.m_isBeingCarriedByPlayer)
             {
                 WorldManager.s_PlayerBody.PickupNPC(this);
             }
@@ -3285,39 +3141,33 @@ public class BodyComponentNPC : BodyComponent
             {
                 this.InduceCollidabilityRefresh();
             }
-            bool flag3 = this.m_playerIsRidingMeLikeAPony && null != this.m_ridingBox;
-            if (flag3)
+            if (this.m_playerIsRidingMeLikeAPony && null != this.m_ridingBox)
             {
                 CharacterController charController = WorldManager.s_PlayerBody.GetCharController();
                 UtilityMethods.SafeIgnoreCollision(charController, this.m_ridingBox, false);
             }
             BrainComponentAI brain = this.GetBrain();
-            bool flag4 = null != brain;
-            if (flag4)
+            if (null != brain)
             {
                 brain.PostLoadBrain();
             }
-            bool flag5 = this.m_savedPlatformID.Length > 0;
-            if (flag5)
+            if (this.m_savedPlatformID.Length > 0)
             {
                 GameObject gameObjectFromID = GlobalManagers.GetInstance().m_SaveLoadManager.GetGameObjectFromID(this.m_savedPlatformID);
-                bool flag6 = gameObjectFromID;
-                if (flag6)
+                if (gameObjectFromID)
                 {
-                    BoxCollider component = gameObjectFromID.GetComponent<BoxCollider>();
-                    bool flag7 = component;
-                    if (flag7)
+                    BoxCollider platformCollider = gameObjectFromID.GetComponent<BoxCollider>();
+                    if (platformCollider)
                     {
                         // Restored platform riders are lifted 0.25 so they do not start inside the
                         // platform.
                         this.m_savedPlatformOffset.y = this.m_savedPlatformOffset.y + 0.25f;
-                        base.transform.position = this.m_savedPlatformOffset + component.transform.position;
-                        this.AttachToPlatform(component);
+                        base.transform.position = this.m_savedPlatformOffset + platformCollider.transform.position;
+                        this.AttachToPlatform(platformCollider);
                     }
                 }
             }
-            bool infectWithParasiteUponLoad = this.m_infectWithParasiteUponLoad;
-            if (infectWithParasiteUponLoad)
+            if (this.m_infectWithParasiteUponLoad)
             {
                 // A zero-damage spore hit is used to infect through the normal damage path.
                 this.TakeDamage(0, null, DamageType.Spore, Vector3.zero, 0f);
@@ -3333,8 +3183,7 @@ public class BodyComponentNPC : BodyComponent
 
     public void AddMindSwapTreasureGlow()
     {
-        bool flag = null != this.m_mindSwapTreasureGlow;
-        if (!flag)
+        if (null == this.m_mindSwapTreasureGlow)
         {
             Transform bodyCenter = this.m_BodyCenter;
             this.m_mindSwapTreasureGlow = (UnityEngine.Object.Instantiate(GlobalManagers.GetInstance().m_globalInfoComponent.m_abilitiesConfigPrefab.m_mindSwapTreasureGlowPrefab, bodyCenter.position, bodyCenter.rotation) as GameObject);
@@ -3344,8 +3193,7 @@ public class BodyComponentNPC : BodyComponent
 
     public void RemoveMindSwapTreasureGlow()
     {
-        bool flag = null == this.m_mindSwapTreasureGlow;
-        if (!flag)
+        if (null != this.m_mindSwapTreasureGlow)
         {
             this.m_mindSwapTreasureGlow.transform.SetParent(null);
             UnityEngine.Object.Destroy(this.m_mindSwapTreasureGlow);

@@ -109,18 +109,17 @@ public class SteeringInfluenceAvoidance : SteeringInfluence
 		// A non-player target is skipped when this body has the teleport-other attribute.
 		if (!component.IsPlayer())
 		{
-			bool flag = null != m_owningBrain.m_body.GetSpecialAttribute<SpecialAttributeTeleportOther>();
-			if (flag)
+			if (null != m_owningBrain.m_body.GetSpecialAttribute<SpecialAttributeTeleportOther>())
 			{
 				return false;
 			}
 		}
 		BodyComponent allyBody = m_owningBrain.GetAllyBody();
 		// Creatures that share this brain's ally body are not avoided.
-		if ((bool)allyBody)
+		if (allyBody)
 		{
-			BrainComponentAI component2 = go.GetComponent<BrainComponentAI>();
-			if (null != component2 && allyBody == component2.GetAllyBody())
+			BrainComponentAI brain = go.GetComponent<BrainComponentAI>();
+			if (null != brain && allyBody == brain.GetAllyBody())
 			{
 				return false;
 			}
@@ -135,30 +134,29 @@ public class SteeringInfluenceAvoidance : SteeringInfluence
 	/// </summary>
 	private void CalculateWhisker(Vector3 selfPosition, Vector3 whisker, bool bPushOffWalls, GameObject trackedFormationtarget, ref Vector3 avoidanceValueToModify)
 	{
-		Vector3 end = selfPosition + whisker * 5f;
+		Vector3 end = selfPosition + whisker * kAvoidanceRadius;
 		RaycastHit hit;
-		bool flag = !UtilityMethods.HasClearLineFromSelf(m_owningBrain.m_body, end, out hit, false, m_trackedAvoidable, WorldManager.s_AIVisionLayerMask);
-		Debug.DrawLine(selfPosition, end, (flag && bPushOffWalls) ? Color.blue : Color.grey);
-		if (flag)
+		bool isBlocked = !UtilityMethods.HasClearLineFromSelf(m_owningBrain.m_body, end, out hit, false, m_trackedAvoidable, WorldManager.s_AIVisionLayerMask);
+		Debug.DrawLine(selfPosition, end, (isBlocked && bPushOffWalls) ? Color.blue : Color.grey);
+		if (isBlocked)
 		{
-			CharacterController val = hit.collider as CharacterController;
-			bool flag2 = null != val;
-			if (flag2)
+			CharacterController hitController = hit.collider as CharacterController;
+			if (null != hitController)
 			{
-				GameObject gameObject = val.gameObject;
-				if (IsObjectAvoidable(gameObject, trackedFormationtarget))
+				GameObject hitObject = hitController.gameObject;
+				if (IsObjectAvoidable(hitObject, trackedFormationtarget))
 				{
 					if (null == m_trackedAvoidable)
 					{
-						m_trackedAvoidable = gameObject;
+						m_trackedAvoidable = hitObject;
 					}
-					else if (m_trackedAvoidable != gameObject)
+					else if (m_trackedAvoidable != hitObject)
 					{
-						float sqrMagnitude = (m_trackedAvoidable.transform.position - selfPosition).sqrMagnitude;
-						float sqrMagnitude2 = (val.transform.position - selfPosition).sqrMagnitude;
-						if (sqrMagnitude2 < sqrMagnitude)
+						float trackedSqrDistance = (m_trackedAvoidable.transform.position - selfPosition).sqrMagnitude;
+						float hitSqrDistance = (hitController.transform.position - selfPosition).sqrMagnitude;
+						if (hitSqrDistance < trackedSqrDistance)
 						{
-							m_trackedAvoidable = gameObject;
+							m_trackedAvoidable = hitObject;
 						}
 					}
 				}
@@ -167,8 +165,8 @@ public class SteeringInfluenceAvoidance : SteeringInfluence
 			{
 				// Weight falls linearly with distance: a hit at 1 unit gives 1 - 1/5 = 0.8, and a
 				// hit at 5 gives 0.
-				float num = 1f - hit.distance / 5f;
-				avoidanceValueToModify += num * hit.normal;
+				float weight = 1f - hit.distance / kAvoidanceRadius;
+				avoidanceValueToModify += weight * hit.normal;
 			}
 		}
 	}
@@ -182,7 +180,7 @@ public class SteeringInfluenceAvoidance : SteeringInfluence
 		if (null != m_trackedAvoidable)
 		{
 			GameObject trackedFormationtarget;
-			bool num = m_owningBrain.IsInFormation(out trackedFormationtarget);
+			m_owningBrain.IsInFormation(out trackedFormationtarget);
 			if (!IsObjectAvoidable(m_trackedAvoidable, trackedFormationtarget))
 			{
 				m_trackedAvoidable = null;
@@ -199,24 +197,24 @@ public class SteeringInfluenceAvoidance : SteeringInfluence
 	private void CalculateWhiskerAvoidances(Vector3 selfPosition, Vector3 pathSteering, Vector3 intendedDirection, float fDeltaTime, bool bCanFly, bool isbeingRiddenLikeAPony)
 	{
 		m_whiskerAvoidance = Vector3.zero;
-		bool flag = m_pathingInfluence.IsPathfindingStuck();
-		bool flag2 = m_pathingInfluence.WantsPushingOffWalls();
-		if (!DemoSceneControl.s_npcsAvoidObstacles && !flag && !flag2)
+		bool isStuck = m_pathingInfluence.IsPathfindingStuck();
+		bool pushOffWalls = m_pathingInfluence.WantsPushingOffWalls();
+		if (!DemoSceneControl.s_npcsAvoidObstacles && !isStuck && !pushOffWalls)
 		{
 			return;
 		}
 		m_whiskerCycleTimer += fDeltaTime;
 		// Starts at 1, reaches 0 at 0.5 s and returns to 1 at 1 s, so the angle swings between 90
 		// degrees and straight ahead.
-		float num = 0.5f * (1f + Mathf.Cos((float)Math.PI * m_whiskerCycleTimer / 0.5f));
-		float angle = (float)Math.PI / 2f * num;
+		float angleFraction = 0.5f * (1f + Mathf.Cos((float)Math.PI * m_whiskerCycleTimer / kWhiskerCycleDuration));
+		float angle = (float)Math.PI / 2f * angleFraction;
 		Vector3 whisker = pathSteering;
 		GameObject trackedFormationtarget;
-		bool num2 = m_owningBrain.IsInFormation(out trackedFormationtarget);
+		m_owningBrain.IsInFormation(out trackedFormationtarget);
 		if (isbeingRiddenLikeAPony)
 		{
 			// A ridden creature always pushes off walls and casts both sides every frame.
-			flag2 = true;
+			pushOffWalls = true;
 			if (bCanFly)
 			{
 				Vector3 colliderCenter = WorldManager.s_PlayerBody.GetColliderCenter();
@@ -224,55 +222,55 @@ public class SteeringInfluenceAvoidance : SteeringInfluence
 				// The rays start at the player's collider center: straight up, up-forward and
 				// up-back. The first terrain hit supplies the normal pushing away from the
 				// overhead surface.
-				if (Physics.Raycast(colliderCenter, ((Component)m_owningBrain).transform.up, out hitInfo, 5f, (int)WorldManager.s_terrainLayerMask) || Physics.Raycast(colliderCenter, ((Component)m_owningBrain).transform.up + intendedDirection, out hitInfo, 5f, (int)WorldManager.s_terrainLayerMask) || Physics.Raycast(colliderCenter, ((Component)m_owningBrain).transform.up - intendedDirection, out hitInfo, 5f, (int)WorldManager.s_terrainLayerMask))
+				if (Physics.Raycast(colliderCenter, m_owningBrain.transform.up, out hitInfo, 5f, WorldManager.s_terrainLayerMask) || Physics.Raycast(colliderCenter, m_owningBrain.transform.up + intendedDirection, out hitInfo, 5f, WorldManager.s_terrainLayerMask) || Physics.Raycast(colliderCenter, m_owningBrain.transform.up - intendedDirection, out hitInfo, 5f, WorldManager.s_terrainLayerMask))
 				{
 					m_avoidanceValueFromPonyRiding = hitInfo.normal;
 				}
 			}
-			if (flag || flag2)
+			if (isStuck || pushOffWalls)
 			{
-				whisker = Vector3.RotateTowards(-intendedDirection, ((Component)m_owningBrain).transform.right, angle, 0f);
+				whisker = Vector3.RotateTowards(-intendedDirection, m_owningBrain.transform.right, angle, 0f);
 				CalculateWhisker(selfPosition, whisker, true, trackedFormationtarget, ref m_whiskerAvoidance);
-				whisker = Vector3.RotateTowards(-intendedDirection, -((Component)m_owningBrain).transform.right, angle, 0f);
+				whisker = Vector3.RotateTowards(-intendedDirection, -m_owningBrain.transform.right, angle, 0f);
 				CalculateWhisker(selfPosition, whisker, true, trackedFormationtarget, ref m_whiskerAvoidance);
 			}
-			whisker = Vector3.RotateTowards(intendedDirection, ((Component)m_owningBrain).transform.right, angle, 0f);
-			CalculateWhisker(selfPosition, whisker, flag2, trackedFormationtarget, ref m_whiskerAvoidance);
-			whisker = Vector3.RotateTowards(intendedDirection, -((Component)m_owningBrain).transform.right, angle, 0f);
-			CalculateWhisker(selfPosition, whisker, flag2, trackedFormationtarget, ref m_whiskerAvoidance);
+			whisker = Vector3.RotateTowards(intendedDirection, m_owningBrain.transform.right, angle, 0f);
+			CalculateWhisker(selfPosition, whisker, pushOffWalls, trackedFormationtarget, ref m_whiskerAvoidance);
+			whisker = Vector3.RotateTowards(intendedDirection, -m_owningBrain.transform.right, angle, 0f);
+			CalculateWhisker(selfPosition, whisker, pushOffWalls, trackedFormationtarget, ref m_whiskerAvoidance);
 		}
 		else
 		{
 			if (m_amortizationSemaphore)
 			{
-				if (flag || flag2)
+				if (isStuck || pushOffWalls)
 				{
-					whisker = Vector3.RotateTowards(-intendedDirection, -((Component)m_owningBrain).transform.right, angle, 0f);
+					whisker = Vector3.RotateTowards(-intendedDirection, -m_owningBrain.transform.right, angle, 0f);
 					CalculateWhisker(selfPosition, whisker, true, trackedFormationtarget, ref m_whiskerAvoidance);
 				}
-				whisker = Vector3.RotateTowards(intendedDirection, ((Component)m_owningBrain).transform.right, angle, 0f);
-				CalculateWhisker(selfPosition, whisker, flag2, trackedFormationtarget, ref m_whiskerAvoidance);
+				whisker = Vector3.RotateTowards(intendedDirection, m_owningBrain.transform.right, angle, 0f);
+				CalculateWhisker(selfPosition, whisker, pushOffWalls, trackedFormationtarget, ref m_whiskerAvoidance);
 			}
 			else
 			{
-				if (flag || flag2)
+				if (isStuck || pushOffWalls)
 				{
-					whisker = Vector3.RotateTowards(-intendedDirection, ((Component)m_owningBrain).transform.right, angle, 0f);
+					whisker = Vector3.RotateTowards(-intendedDirection, m_owningBrain.transform.right, angle, 0f);
 					CalculateWhisker(selfPosition, whisker, true, trackedFormationtarget, ref m_whiskerAvoidance);
 				}
-				whisker = Vector3.RotateTowards(intendedDirection, -((Component)m_owningBrain).transform.right, angle, 0f);
-				CalculateWhisker(selfPosition, whisker, flag2, trackedFormationtarget, ref m_whiskerAvoidance);
+				whisker = Vector3.RotateTowards(intendedDirection, -m_owningBrain.transform.right, angle, 0f);
+				CalculateWhisker(selfPosition, whisker, pushOffWalls, trackedFormationtarget, ref m_whiskerAvoidance);
 			}
 			// Toggles so the next frame checks the other side.
 			m_amortizationSemaphore = !m_amortizationSemaphore;
 		}
 		if (bCanFly)
 		{
-			whisker = Vector3.RotateTowards(intendedDirection, ((Component)m_owningBrain).transform.up, angle, 0f);
+			whisker = Vector3.RotateTowards(intendedDirection, m_owningBrain.transform.up, angle, 0f);
 			CalculateWhisker(selfPosition, whisker, true, trackedFormationtarget, ref m_whiskerAvoidance);
-			if (flag || flag2)
+			if (isStuck || pushOffWalls)
 			{
-				whisker = Vector3.RotateTowards(intendedDirection, -((Component)m_owningBrain).transform.up, angle, 0f);
+				whisker = Vector3.RotateTowards(intendedDirection, -m_owningBrain.transform.up, angle, 0f);
 				CalculateWhisker(selfPosition, whisker, true, trackedFormationtarget, ref m_whiskerAvoidance);
 			}
 		}
@@ -290,47 +288,42 @@ public class SteeringInfluenceAvoidance : SteeringInfluence
 		m_avoidanceValueFromEdges = Vector3.zero;
 		m_isEdgeDetected = false;
 		m_avoidanceValueFromPonyRiding = Vector3.zero;
-		Vector3 selfPosition = ((Component)m_owningBrain).transform.position;
+		Vector3 selfPosition = m_owningBrain.transform.position;
 		BodyComponentNPC body = m_owningBrain.m_body;
-		bool flag = body.CanFly();
+		bool canFly = body.CanFly();
 		Vector3 currentVelocity = body.GetCurrentVelocity();
 		// Predicted position one frame ahead, so the tracked creature is measured from where this
 		// body is about to be.
-		Vector3 vector = selfPosition + currentVelocity * fDeltaTime;
-		float magnitude = (vector - selfPosition).magnitude;
+		Vector3 predictedPosition = selfPosition + currentVelocity * fDeltaTime;
+		float travelDistance = (predictedPosition - selfPosition).magnitude;
 		Vector3 pathSteering = m_pathingInfluence.GetSteeringValue();
 		// Flyers follow the path steering once it is non-negligible. Otherwise the body's forward
 		// is used, which keeps the direction non-zero.
-		Vector3 intendedDirection = (flag && !(pathSteering.sqrMagnitude <= 0.001f)) ? pathSteering : ((Component)m_owningBrain).transform.forward;
-		bool flag2 = body.IsBeingRiddenLikeAPonyByThePlayer();
-		if (m_lastFrameWasThoughtful || flag2)
+		Vector3 intendedDirection = (canFly && !(pathSteering.sqrMagnitude <= 0.001f)) ? pathSteering : m_owningBrain.transform.forward;
+		bool isRidden = body.IsBeingRiddenLikeAPonyByThePlayer();
+		if (m_lastFrameWasThoughtful || isRidden)
 		{
-			CalculateWhiskerAvoidances(selfPosition, pathSteering, intendedDirection, fDeltaTime, flag, flag2);
+			CalculateWhiskerAvoidances(selfPosition, pathSteering, intendedDirection, fDeltaTime, canFly, isRidden);
 			m_whiskerAvoidancePosition = selfPosition;
-			float num = 1f;
-			if (flag2)
-			{
-				num *= 2f;
-			}
 			m_avoidanceValue = m_whiskerAvoidance;
 		}
 		else
 		{
 			// Stale whisker results fade as the body moves away from where they were cast,
 			// reaching zero after 5 units and turning negative beyond that.
-			float num2 = 1f - (m_whiskerAvoidancePosition - selfPosition).magnitude / 5f;
-			m_avoidanceValue = num2 * m_whiskerAvoidance;
+			float staleWeight = 1f - (m_whiskerAvoidancePosition - selfPosition).magnitude / kAvoidanceRadius;
+			m_avoidanceValue = staleWeight * m_whiskerAvoidance;
 		}
 		if (null != m_trackedAvoidable)
 		{
-			Vector3 vector2 = vector - m_trackedAvoidable.transform.position;
-			if (!flag)
+			Vector3 avoidableToSelf = predictedPosition - m_trackedAvoidable.transform.position;
+			if (!canFly)
 			{
 				// Ground walkers ignore the height difference to the avoidable.
-				vector2.y = 0f;
+				avoidableToSelf.y = 0f;
 			}
-			float magnitude2 = vector2.magnitude;
-			if (magnitude2 > 5f)
+			float distFromAvoidable = avoidableToSelf.magnitude;
+			if (distFromAvoidable > kAvoidanceRadius)
 			{
 				m_trackedAvoidable = null;
 			}
@@ -340,24 +333,24 @@ public class SteeringInfluenceAvoidance : SteeringInfluence
 			}
 			else
 			{
-				Debug.DrawLine(vector, m_trackedAvoidable.transform.position, Color.blue);
-				m_avoidanceValue += CalculateTwistAvoidance(intendedDirection, vector2, magnitude2);
+				Debug.DrawLine(predictedPosition, m_trackedAvoidable.transform.position, Color.blue);
+				m_avoidanceValue += CalculateTwistAvoidance(intendedDirection, avoidableToSelf, distFromAvoidable);
 			}
 		}
 		GlobalManagers instance = GlobalManagers.GetInstance();
 		// The ledge probe reaches 1.8 units plus this frame's travel distance.
-		float r = 1.8f + magnitude;
+		float edgeProbeLength = 1.8f + travelDistance;
 		int numWhiskers = 4;
-		Vector3 up = ((Component)m_owningBrain).transform.up;
+		Vector3 up = m_owningBrain.transform.up;
 		// When an apple target exists, hazard avoidance is skipped.
-		bool flag3 = null != m_owningBrain.GetAppleTarget();
-		if (flag)
+		bool hasAppleTarget = null != m_owningBrain.GetAppleTarget();
+		if (canFly)
 		{
-			if (!flag3)
+			if (!hasAppleTarget)
 			{
 				bool wantsShockAvoidance = null == body.GetSpecialAttribute<SpecialAttributeFieldDisruptor>();
 				bool wantsFireAvoidance = null == body.GetSpecialAttribute<SpecialAttributeFireProof>();
-				m_avoidanceValue += UtilityMethods.CalculateHazardAvoidance(selfPosition + up, intendedDirection, numWhiskers, 1.5f + body.GetEffectiveRadius(), flag, wantsShockAvoidance, wantsFireAvoidance);
+				m_avoidanceValue += UtilityMethods.CalculateHazardAvoidance(selfPosition + up, intendedDirection, numWhiskers, kHazardAvoidanceRadius + body.GetEffectiveRadius(), canFly, wantsShockAvoidance, wantsFireAvoidance);
 			}
 		}
 		else
@@ -370,15 +363,15 @@ public class SteeringInfluenceAvoidance : SteeringInfluence
 			{
 				body.InduceTrapCheck();
 			}
-			m_avoidanceValueFromEdges = UtilityMethods.CalculateEdgeAvoidance(selfPosition + up, up, intendedDirection, numWhiskers, r, WorldManager.s_terrainLayerMask);
+			m_avoidanceValueFromEdges = UtilityMethods.CalculateEdgeAvoidance(selfPosition + up, up, intendedDirection, numWhiskers, edgeProbeLength, WorldManager.s_terrainLayerMask);
 			m_isEdgeDetected = m_avoidanceValueFromEdges.sqrMagnitude > 0.0001f;
-			if (!m_isEdgeDetected && !flag3)
+			if (!m_isEdgeDetected && !hasAppleTarget)
 			{
-				bool wantsShockAvoidance2 = null == body.GetSpecialAttribute<SpecialAttributeFieldDisruptor>();
-				bool wantsFireAvoidance2 = null == body.GetSpecialAttribute<SpecialAttributeFireProof>();
+				bool wantsShockAvoidance = null == body.GetSpecialAttribute<SpecialAttributeFieldDisruptor>();
+				bool wantsFireAvoidance = null == body.GetSpecialAttribute<SpecialAttributeFireProof>();
 				// Hazard avoidance shares the edge slot and is evaluated only when no ledge was
 				// found.
-				m_avoidanceValueFromEdges = UtilityMethods.CalculateHazardAvoidance(selfPosition + up, intendedDirection, numWhiskers, 1.5f + body.GetEffectiveRadius(), flag, wantsShockAvoidance2, wantsFireAvoidance2);
+				m_avoidanceValueFromEdges = UtilityMethods.CalculateHazardAvoidance(selfPosition + up, intendedDirection, numWhiskers, kHazardAvoidanceRadius + body.GetEffectiveRadius(), canFly, wantsShockAvoidance, wantsFireAvoidance);
 				m_isEdgeDetected = m_avoidanceValueFromEdges.sqrMagnitude > 0.0001f;
 			}
 			if (m_isEdgeDetected)
@@ -394,12 +387,12 @@ public class SteeringInfluenceAvoidance : SteeringInfluence
 			m_avoidanceValue.Normalize();
 		}
 		// Swings from 0.5 to 1.5 over 5 s and feeds the scaled obstacle-strength range.
-		float num3 = 1f + 0.5f * Mathf.Cos((float)Math.PI * Time.timeSinceLevelLoad / 2.5f);
-		Vector3 a = 1.5f * m_avoidanceValueFromTraps + m_avoidanceStrength.GetScaledValue(num3) * m_avoidanceValue + 1.5f * m_avoidanceValueFromEdges + 3f * m_avoidanceValueFromPonyRiding;
+		float strengthScale = 1f + 0.5f * Mathf.Cos((float)Math.PI * Time.timeSinceLevelLoad / kStrengthCycleDuration);
+		Vector3 targetAvoidance = kAvoidanceStrengthLifeRepulsion * m_avoidanceValueFromTraps + m_avoidanceStrength.GetScaledValue(strengthScale) * m_avoidanceValue + kAvoidanceStrengthEdgeRepulsion * m_avoidanceValueFromEdges + kAvoidanceStrengthPony * m_avoidanceValueFromPonyRiding;
 		// Blend factor is 3 per second, clamped to 0.01..1. At 60 fps that is 0.05 of the way each
 		// frame.
-		float num4 = Mathf.Clamp(3f * fDeltaTime, 0.01f, 1f);
-		m_smoothedAvoidanceValue = Vector3.Slerp(m_smoothedAvoidanceValue, a, num4);
+		float blendFactor = Mathf.Clamp(3f * fDeltaTime, 0.01f, 1f);
+		m_smoothedAvoidanceValue = Vector3.Slerp(m_smoothedAvoidanceValue, targetAvoidance, blendFactor);
 		m_lastFrameWasThoughtful = false;
 	}
 
@@ -411,15 +404,14 @@ public class SteeringInfluenceAvoidance : SteeringInfluence
 	private Vector3 CalculateTwistAvoidance(Vector3 pathingDirection, Vector3 avoidableToSelf, float distFromAvoidable)
 	{
 		avoidableToSelf.Normalize();
-		Vector3 vector = -avoidableToSelf;
-		Vector3 lhs = Vector3.Cross(vector, pathingDirection);
-		Quaternion val = ((!(lhs.y < 0f)) ? Quaternion.AngleAxis(90f, ((Component)m_owningBrain).transform.up) : Quaternion.AngleAxis(-90f, ((Component)m_owningBrain).transform.up));
-		vector = val * vector;
-		// At a distance of 2, num is 0.4, giving 0.4 sideways plus 0.6 away.
-		float num = distFromAvoidable / 5f;
-		float num2 = 1f - num;
-		Vector3 result = num * vector + num2 * avoidableToSelf;
-		return result;
+		Vector3 sideways = -avoidableToSelf;
+		Vector3 lhs = Vector3.Cross(sideways, pathingDirection);
+		Quaternion quarterTurn = ((!(lhs.y < 0f)) ? Quaternion.AngleAxis(90f, m_owningBrain.transform.up) : Quaternion.AngleAxis(-90f, m_owningBrain.transform.up));
+		sideways = quarterTurn * sideways;
+		// At a distance of 2, sidewaysWeight is 0.4, giving 0.4 sideways plus 0.6 away.
+		float sidewaysWeight = distFromAvoidable / kAvoidanceRadius;
+		float awayWeight = 1f - sidewaysWeight;
+		return sidewaysWeight * sideways + awayWeight * avoidableToSelf;
 	}
 
 	public override void ShutdownSteeringInfluence()
@@ -446,10 +438,10 @@ public class SteeringInfluenceAvoidance : SteeringInfluence
 			steeringValue *= 3f;
 			Vector3 colliderCenter = m_owningBrain.m_body.GetColliderCenter();
 			Vector3 position = colliderCenter;
-			int num = 10;
-			for (int i = 0; i < num; i++)
+			int markerCount = 10;
+			for (int i = 0; i < markerCount; i++)
 			{
-				float t = (float)i / (float)num;
+				float t = (float)i / markerCount;
 				position = colliderCenter + t * steeringValue;
 				UtilityMethods.DrawTextInWorld(WorldManager.s_worldCamera, position, "+", Color.Lerp(Color.clear, Color.yellow, t));
 			}

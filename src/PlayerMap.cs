@@ -241,9 +241,9 @@ public class PlayerMap : MonoBehaviour, SaveLoadComponentInterface
 
 	private void Start()
 	{
-		GameObject gameObject = new GameObject("helpParent");
-		gameObject.tag = SaveLoadManager.kExcludeFromSaveLoadTag;
-		m_textTransform = gameObject.transform;
+		GameObject helpParent = new GameObject("helpParent");
+		helpParent.tag = SaveLoadManager.kExcludeFromSaveLoadTag;
+		m_textTransform = helpParent.transform;
 		MainCam = GameObject.FindGameObjectWithTag("MainCamera").camera;
 		MapCam = base.camera;
 		m_textTransform.parent = base.transform;
@@ -313,18 +313,18 @@ public class PlayerMap : MonoBehaviour, SaveLoadComponentInterface
 			UpdateSelecting();
 			break;
 		}
-		if ((bool)CurrentSelectedBody)
+		if (CurrentSelectedBody)
 		{
 			Vector3 screenPosition = MapCam.WorldToScreenPoint(CurrentSelectedBody.transform.position);
 			string displayName = CurrentSelectedBody.GetDisplayName();
 			GlobalManagers.GetInstance().m_screenManager.m_mapScreen.ShowMapCreatureInfo(CurrentSelectedBody, displayName, screenPosition);
 		}
-		else if ((bool)CurrentSelectedWell)
+		else if (CurrentSelectedWell)
 		{
-			Vector3 screenPosition2 = MapCam.WorldToScreenPoint(CurrentSelectedWell.transform.position);
+			Vector3 screenPosition = MapCam.WorldToScreenPoint(CurrentSelectedWell.transform.position);
 			string text = TMCStrings.MAP_TRAVELTO + "\n";
 			text += ((CurrentSelectedWell.m_areaDescription.Length <= 0) ? "Well" : UtilityMethods.GetOptionallyLocalizedString(CurrentSelectedWell.m_areaDescription));
-			GlobalManagers.GetInstance().m_screenManager.m_mapScreen.ShowMapWellInfo(CurrentSelectedWell, text, screenPosition2);
+			GlobalManagers.GetInstance().m_screenManager.m_mapScreen.ShowMapWellInfo(CurrentSelectedWell, text, screenPosition);
 		}
 	}
 
@@ -369,18 +369,17 @@ public class PlayerMap : MonoBehaviour, SaveLoadComponentInterface
 		// screen at any zoom.
 		float x = movementInput.x * m_mapPanRate * MapCam.orthographicSize * 0.01f;
 		float z = movementInput.z * m_mapPanRate * MapCam.orthographicSize * 0.01f;
-		Vector3 vector = new Vector3(x, 0f, z);
-		if (vector.sqrMagnitude > 0f)
+		Vector3 pan = new Vector3(x, 0f, z);
+		if (pan.sqrMagnitude > 0f)
 		{
 			StopCoroutine("FindPlayer");
-			bool flag = TMCInputManager.IsUsingMouseAndKeyboard();
-			if (!flag)
+			if (!TMCInputManager.IsUsingMouseAndKeyboard())
 			{
 				// Gamepad panning runs at half speed. The held-pan multiplier grows by real time
 				// up to 3x.
-				vector *= 0.5f;
+				pan *= 0.5f;
 			}
-			MapCam.transform.position += m_panSpeedMultiplier * vector;
+			MapCam.transform.position += m_panSpeedMultiplier * pan;
 			m_panSpeedMultiplier = Mathf.Min(3f, m_panSpeedMultiplier + UtilityMethods.GetSafeDeltaRealTime());
 		}
 		else
@@ -395,19 +394,18 @@ public class PlayerMap : MonoBehaviour, SaveLoadComponentInterface
 		// cursor.
 		float x = Input.GetAxis("Mouse X") * m_mapPanRate * MapCam.orthographicSize * 0.1f;
 		float z = Input.GetAxis("Mouse Y") * m_mapPanRate * MapCam.orthographicSize * 0.1f;
-		Vector3 vector = new Vector3(x, 0f, z);
-		if (vector.sqrMagnitude > 0f)
+		Vector3 drag = new Vector3(x, 0f, z);
+		if (drag.sqrMagnitude > 0f)
 		{
 			StopCoroutine("FindPlayer");
-			MapCam.transform.position -= vector;
+			MapCam.transform.position -= drag;
 		}
 	}
 
 	private void UpdateSelecting()
 	{
-		bool flag = TMCInputManager.IsUsingMouseAndKeyboard();
 		// Gamepad selection aims at the screen center, where OnGUI draws the reticle box.
-		Vector3 mousePosition = (!flag) ? new Vector3((float)(Screen.width / 2), (float)(Screen.height / 2), 0f) : Input.mousePosition;
+		Vector3 mousePosition = (!TMCInputManager.IsUsingMouseAndKeyboard()) ? new Vector3((float)(Screen.width / 2), (float)(Screen.height / 2), 0f) : Input.mousePosition;
 		Ray ray = MapCam.ScreenPointToRay(mousePosition);
 		RaycastHit hitInfo;
 		// Looks up to 900 units on layer 25 only, the same layer the map camera culls to in Start.
@@ -417,7 +415,7 @@ public class PlayerMap : MonoBehaviour, SaveLoadComponentInterface
 			{
 				if (hitInfo.collider.gameObject == m_mapWells[i].UIWell)
 				{
-					if ((bool)CurrentSelectedMapObject)
+					if (CurrentSelectedMapObject)
 					{
 						// The icon selected before returns to zoomed normal scale before the new
 						// one is enlarged: 1.5x for wells and 2.3x for creatures.
@@ -433,7 +431,7 @@ public class PlayerMap : MonoBehaviour, SaveLoadComponentInterface
 			{
 				if (hitInfo.collider.gameObject == m_mapCreatures[j].UICreature)
 				{
-					if ((bool)CurrentSelectedMapObject)
+					if (CurrentSelectedMapObject)
 					{
 						CurrentSelectedMapObject.transform.localScale = Vector3.one * m_orthographicSizeRatio;
 					}
@@ -446,7 +444,7 @@ public class PlayerMap : MonoBehaviour, SaveLoadComponentInterface
 		}
 		else
 		{
-			if ((bool)CurrentSelectedMapObject)
+			if (CurrentSelectedMapObject)
 			{
 				// Losing the hover leaves the icon at twice the zoom scale, the same base creature
 				// icons get in ScaleMapIcons.
@@ -462,13 +460,13 @@ public class PlayerMap : MonoBehaviour, SaveLoadComponentInterface
 	{
 		if (mapOpen)
 		{
-			bool flag = TMCInputManager.IsUsingMouseAndKeyboard();
-			Screen.showCursor = flag;
-			if (!flag)
+			bool isUsingMouse = TMCInputManager.IsUsingMouseAndKeyboard();
+			Screen.showCursor = isUsingMouse;
+			if (!isUsingMouse)
 			{
-				float num = Screen.width / 20f;
-				float num2 = Screen.height / 15f;
-				GUI.Box(new Rect((float)(Screen.width / 2) - num / 2f, (float)(Screen.height / 2) - num2 / 2f, num, num2), string.Empty, WorldManager.s_PlayerFunctionsScript.TrapStyle);
+				float boxWidth = Screen.width / 20f;
+				float boxHeight = Screen.height / 15f;
+				GUI.Box(new Rect((float)(Screen.width / 2) - boxWidth / 2f, (float)(Screen.height / 2) - boxHeight / 2f, boxWidth, boxHeight), string.Empty, WorldManager.s_PlayerFunctionsScript.TrapStyle);
 			}
 		}
 	}
@@ -485,13 +483,13 @@ public class PlayerMap : MonoBehaviour, SaveLoadComponentInterface
 	public bool JumpToWell()
 	{
 		GlobalManagers instance = GlobalManagers.GetInstance();
-		if ((bool)CurrentSelectedWell)
+		if (CurrentSelectedWell)
 		{
 			instance.m_TutorialManager.ResetTimeOfLastPresentation(TutorialEnum.MapTraining);
 			CurrentSelectedWell.PlayerDeathTeleport(WorldManager.s_PlayerObject);
 			return true;
 		}
-		if ((bool)CurrentSelectedBody)
+		if (CurrentSelectedBody)
 		{
 			// A ghosted player cannot summon; it shows a popup and returns false, and nothing is
 			// teleported.
@@ -506,7 +504,7 @@ public class PlayerMap : MonoBehaviour, SaveLoadComponentInterface
 			// camera.
 			CurrentSelectedBody.TeleportBody(WorldManager.s_PlayerBody.GetColliderCenter(), Quaternion.LookRotation(-MainCam.transform.forward), true, true);
 			BrainComponentAI brain = CurrentSelectedBody.GetBrain();
-			if ((bool)brain)
+			if (brain)
 			{
 				brain.ResetBrain(true);
 			}
@@ -519,7 +517,7 @@ public class PlayerMap : MonoBehaviour, SaveLoadComponentInterface
 				CurrentSelectedBody.InjectMovementPotential(CurrentSelectedBody.GetEffectiveRadius() + UnityEngine.Random.Range(2.5f, 3f));
 			}
 			BehaviorComCreature behaviorComCreature = CurrentSelectedBody.GetBehaviorCapabilities(true) as BehaviorComCreature;
-			if ((bool)behaviorComCreature && behaviorComCreature.DetermineAllegianceToHero() == TMCAllegiance.Ally)
+			if (behaviorComCreature && behaviorComCreature.DetermineAllegianceToHero() == TMCAllegiance.Ally)
 			{
 				instance.m_TutorialManager.AttemptTutorialPresentation(TutorialEnum.SummonAllAllies, null, null);
 			}
@@ -534,32 +532,32 @@ public class PlayerMap : MonoBehaviour, SaveLoadComponentInterface
 		// Registers as a sim pauser; HideMap removes the same pauser, so each DrawMap needs one
 		// HideMap after it.
 		instance.AddSimPauser(this);
-		string text = string.Empty;
-		string text2 = string.Empty;
-		string text3 = string.Empty;
+		string selectControl = string.Empty;
+		string panControl = string.Empty;
+		string zoomControl = string.Empty;
 		m_gamePadCanvasInstance.enabled = true;
-		string text4 = UtilityMethods.GetLocalizedString("SELECT");
-		string text5 = UtilityMethods.GetLocalizedString("PAN");
-		string text6 = UtilityMethods.GetLocalizedString("ZOOM");
-		string text7 = UtilityMethods.GetLocalizedString("MAP_SUMMON_HELP");
-		string text8 = UtilityMethods.GetLocalizedString("MAP_TELEPORT_HELP");
+		string selectLabel = UtilityMethods.GetLocalizedString("SELECT");
+		string panLabel = UtilityMethods.GetLocalizedString("PAN");
+		string zoomLabel = UtilityMethods.GetLocalizedString("ZOOM");
+		string summonHelp = UtilityMethods.GetLocalizedString("MAP_SUMMON_HELP");
+		string teleportHelp = UtilityMethods.GetLocalizedString("MAP_TELEPORT_HELP");
 		if (TMCInputManager.IsUsingMouseAndKeyboard())
 		{
-			text = TMCStrings.LEFT_MOUSE_BUTTON;
-			text2 = TMCStrings.RIGHT_MOUSE_BUTTON;
-			text3 = TMCStrings.MOUSE_WHEEL;
+			selectControl = TMCStrings.LEFT_MOUSE_BUTTON;
+			panControl = TMCStrings.RIGHT_MOUSE_BUTTON;
+			zoomControl = TMCStrings.MOUSE_WHEEL;
 		}
 		else
 		{
-			text = TMCStrings.RIGHT_TRIGGER;
-			text2 = TMCStrings.LEFT_STICK;
-			text3 = TMCStrings.RIGHT_STICK;
+			selectControl = TMCStrings.RIGHT_TRIGGER;
+			panControl = TMCStrings.LEFT_STICK;
+			zoomControl = TMCStrings.RIGHT_STICK;
 		}
-		m_mapSummonText.text = text + " " + text7;
-		m_mapTeleportText.text = text + " " + text8;
-		m_mapPanText.text = text2 + ":" + text5;
-		m_mapSelectText.text = text + ":" + text4;
-		m_mapZoomText.text = text3 + ":" + text6;
+		m_mapSummonText.text = selectControl + " " + summonHelp;
+		m_mapTeleportText.text = selectControl + " " + teleportHelp;
+		m_mapPanText.text = panControl + ":" + panLabel;
+		m_mapSelectText.text = selectControl + ":" + selectLabel;
+		m_mapZoomText.text = zoomControl + ":" + zoomLabel;
 		instance.m_screenManager.OnMapShow();
 		UtilityMethods.LockPlayerCursorToMouseLook(false);
 		Screen.lockCursor = false;
@@ -573,7 +571,7 @@ public class PlayerMap : MonoBehaviour, SaveLoadComponentInterface
 		while (m_wellIterator.MoveNext())
 		{
 			WellObjectScript current = m_wellIterator.Current;
-			if ((bool)current && current.bWellActive && current.m_VisibleOnMap)
+			if (current && current.bWellActive && current.m_VisibleOnMap)
 			{
 				m_visibleWellsList.Add(current.gameObject);
 			}
@@ -582,47 +580,47 @@ public class PlayerMap : MonoBehaviour, SaveLoadComponentInterface
 		int layer = LayerMask.NameToLayer("Map");
 		while (m_visibleWellsListIterator.MoveNext())
 		{
-			GameObject current2 = m_visibleWellsListIterator.Current;
+			GameObject well = m_visibleWellsListIterator.Current;
 			// Well icons sit at y = 0 on the well's x and z, so the map camera's ray tests meet
 			// them on a single plane.
-			GameObject gameObject = Instantiate(VisibleWell, new Vector3(current2.transform.position.x, 0f, current2.transform.position.z), Quaternion.identity) as GameObject;
-			gameObject.layer = layer;
+			GameObject wellIcon = Instantiate(VisibleWell, new Vector3(well.transform.position.x, 0f, well.transform.position.z), Quaternion.identity) as GameObject;
+			wellIcon.layer = layer;
 			WellJumps wellJumps = new WellJumps();
-			wellJumps.UIWell = gameObject;
-			wellJumps.Origpos = gameObject.transform.position;
-			wellJumps.origScale = gameObject.transform.localScale;
-			wellJumps.WellScript = current2.GetComponent<WellObjectScript>();
+			wellJumps.UIWell = wellIcon;
+			wellJumps.Origpos = wellIcon.transform.position;
+			wellJumps.origScale = wellIcon.transform.localScale;
+			wellJumps.WellScript = well.GetComponent<WellObjectScript>();
 			m_mapWells.Add(wellJumps);
 		}
 		m_bodyIterator = MapManager.m_EditedBodies.GetEnumerator();
 		while (m_bodyIterator.MoveNext())
 		{
-			BodyComponentNPC current3 = m_bodyIterator.Current;
+			BodyComponentNPC body = m_bodyIterator.Current;
 			// Always-immobile bodies get no icon, so they can never be picked for summoning.
-			if (current3.m_alwaysImmobile)
+			if (body.m_alwaysImmobile)
 			{
 				continue;
 			}
 			// GetBehaviorCapabilities(false) is assumed to return an object here, and ChooseIcon
 			// falls back to VisibleCreature for any group not listed.
-			GameObject gameObject2 = ChooseIcon(current3.GetBehaviorCapabilities(false).GetSelfIdentifierFromBehavior());
-			gameObject2 = Instantiate(gameObject2, new Vector3(current3.transform.position.x, 0f, current3.transform.position.z), Quaternion.identity) as GameObject;
-			gameObject2.layer = layer;
-			Renderer renderer = gameObject2.transform.FindChild("WellPlane").renderer;
+			GameObject creatureIcon = ChooseIcon(body.GetBehaviorCapabilities(false).GetSelfIdentifierFromBehavior());
+			creatureIcon = Instantiate(creatureIcon, new Vector3(body.transform.position.x, 0f, body.transform.position.z), Quaternion.identity) as GameObject;
+			creatureIcon.layer = layer;
+			Renderer renderer = creatureIcon.transform.FindChild("WellPlane").renderer;
 			// Ghosted creatures are drawn with half alpha on the "WellPlane" child material.
-			if (current3.ShouldBeGhosted())
+			if (body.ShouldBeGhosted())
 			{
 				Color color = renderer.material.GetColor("_Color");
 				renderer.material.SetColor("_Color", new Color(color.r, color.g, color.b, 0.5f));
 			}
 			Creatures creatures = new Creatures();
-			creatures.UICreature = gameObject2;
-			creatures.CreatureBody = current3;
+			creatures.UICreature = creatureIcon;
+			creatures.CreatureBody = body;
 			// Creature icons are shown at twice prefab scale, in line with the 2x factor
 			// ScaleMapIcons applies.
-			gameObject2.transform.localScale *= 2f;
-			creatures.origScale = gameObject2.transform.localScale;
-			creatures.Origpos = gameObject2.transform.position;
+			creatureIcon.transform.localScale *= 2f;
+			creatures.origScale = creatureIcon.transform.localScale;
+			creatures.Origpos = creatureIcon.transform.position;
 			creatures.finalPos = creatures.Origpos;
 			m_mapCreatures.Add(creatures);
 		}
@@ -633,18 +631,18 @@ public class PlayerMap : MonoBehaviour, SaveLoadComponentInterface
 		{
 			while (m_discoveryGuideIterator.MoveNext())
 			{
-				DiscoveryGuide current4 = m_discoveryGuideIterator.Current;
-				if (!current4.m_discovered)
+				DiscoveryGuide guide = m_discoveryGuideIterator.Current;
+				if (!guide.m_discovered)
 				{
-					GameObject original = ((!current4.m_isInSpace) ? VisibleDiscoveryGuide : VisibleDiscoveryGuideSpace);
-					GameObject gameObject3 = Instantiate(original, current4.transform.position, Quaternion.identity) as GameObject;
-					gameObject3.layer = layer;
-					m_mapDiscoveryPoints.Add(gameObject3);
+					GameObject guidePrefab = ((!guide.m_isInSpace) ? VisibleDiscoveryGuide : VisibleDiscoveryGuideSpace);
+					GameObject guideIcon = Instantiate(guidePrefab, guide.transform.position, Quaternion.identity) as GameObject;
+					guideIcon.layer = layer;
+					m_mapDiscoveryPoints.Add(guideIcon);
 				}
 			}
 		}
-		Transform transform = WorldManager.s_PlayerObject.transform;
-		PlayerMarker = Instantiate(VisiblePlayer, transform.position, transform.rotation) as GameObject;
+		Transform playerTransform = WorldManager.s_PlayerObject.transform;
+		PlayerMarker = Instantiate(VisiblePlayer, playerTransform.position, playerTransform.rotation) as GameObject;
 		PlayerMarker.layer = layer;
 		// The visible-well list is only scratch space for this open; it is cleared so the next
 		// open does not add each well twice.
@@ -750,52 +748,52 @@ public class PlayerMap : MonoBehaviour, SaveLoadComponentInterface
 
 	private void FixCreatureOverlap()
 	{
-		int num = 0;
+		int tries = 0;
 		m_mapCreaturesIterator = m_mapCreatures.GetEnumerator();
 		while (m_mapCreaturesIterator.MoveNext())
 		{
 			Creatures current = m_mapCreaturesIterator.Current;
-			GameObject uICreature = current.UICreature;
-			Creatures creatures = CheckCreatureAgainstCreatureList(current);
-			WellJumps wellJumps = CheckCreatureAgainstWellList(current);
+			GameObject icon = current.UICreature;
+			Creatures overlappingCreature = CheckCreatureAgainstCreatureList(current);
+			WellJumps overlappingWell = CheckCreatureAgainstWellList(current);
 			// Each creature icon is pushed away from the first creature or well icon it overlaps,
 			// then tested again. Icons are placed one after another, so a creature placed early
 			// can be overlapped by one pushed later.
-			while (creatures != null || wellJumps != null)
+			while (overlappingCreature != null || overlappingWell != null)
 			{
-				if (creatures != null)
+				if (overlappingCreature != null)
 				{
-					GameObject uICreature2 = creatures.UICreature;
+					GameObject otherIcon = overlappingCreature.UICreature;
 					// If both icons share a position the normalized difference is zero and this
 					// step does not move the icon.
-					Vector3 normalized = (uICreature.transform.position - uICreature2.transform.position).normalized;
+					Vector3 pushDirection = (icon.transform.position - otherIcon.transform.position).normalized;
 					// The push length is the half-diagonal of this icon's own collider bounds, so
 					// larger icons step further each try.
-					float magnitude = uICreature.collider.bounds.extents.magnitude;
-					uICreature.transform.position += normalized * magnitude * 1f;
+					float pushLength = icon.collider.bounds.extents.magnitude;
+					icon.transform.position += pushDirection * pushLength * 1f;
 				}
-				if (wellJumps != null)
+				if (overlappingWell != null)
 				{
-					GameObject uIWell = wellJumps.UIWell;
-					Vector3 normalized2 = (uICreature.transform.position - uIWell.transform.position).normalized;
-					float magnitude2 = uICreature.collider.bounds.extents.magnitude;
-					uICreature.transform.position += normalized2 * magnitude2 * 1f;
+					GameObject wellIcon = overlappingWell.UIWell;
+					Vector3 pushDirection = (icon.transform.position - wellIcon.transform.position).normalized;
+					float pushLength = icon.collider.bounds.extents.magnitude;
+					icon.transform.position += pushDirection * pushLength * 1f;
 				}
-				creatures = CheckCreatureAgainstCreatureList(current);
-				wellJumps = CheckCreatureAgainstWellList(current);
-				num++;
+				overlappingCreature = CheckCreatureAgainstCreatureList(current);
+				overlappingWell = CheckCreatureAgainstWellList(current);
+				tries++;
 				// Stops after 51 tries, so icons packed tight or sitting right on top of each
 				// other, where the push direction is zero, cannot hang the frame. Such an icon may
 				// stay overlapped.
-				if (num > 50)
+				if (tries > 50)
 				{
-					current.finalPos = uICreature.transform.position;
-					num = 0;
+					current.finalPos = icon.transform.position;
+					tries = 0;
 					break;
 				}
 			}
-			num = 0;
-			current.finalPos = uICreature.transform.position;
+			tries = 0;
+			current.finalPos = icon.transform.position;
 		}
 	}
 
@@ -845,14 +843,14 @@ public class PlayerMap : MonoBehaviour, SaveLoadComponentInterface
 		m_mapWellsIterator = m_mapWells.GetEnumerator();
 		while (m_mapWellsIterator.MoveNext())
 		{
-			WellJumps current2 = m_mapWellsIterator.Current;
-			current2.UIWell.transform.localScale = current2.origScale * orthoRatio;
+			WellJumps well = m_mapWellsIterator.Current;
+			well.UIWell.transform.localScale = well.origScale * orthoRatio;
 		}
 		m_mapDiscoveryPointsIterator = m_mapDiscoveryPoints.GetEnumerator();
 		while (m_mapDiscoveryPointsIterator.MoveNext())
 		{
-			GameObject current3 = m_mapDiscoveryPointsIterator.Current;
-			current3.transform.localScale = Vector3.one * orthoRatio;
+			GameObject discoveryPoint = m_mapDiscoveryPointsIterator.Current;
+			discoveryPoint.transform.localScale = Vector3.one * orthoRatio;
 		}
 		PlayerMarker.transform.localScale = Vector3.one * orthoRatio;
 	}
@@ -877,17 +875,17 @@ public class PlayerMap : MonoBehaviour, SaveLoadComponentInterface
 		m_mapCreaturesIterator = m_mapCreatures.GetEnumerator();
 		while (m_mapCreaturesIterator.MoveNext())
 		{
-			Creatures current2 = m_mapCreaturesIterator.Current;
-			current2.UICreature.SetActive(false);
-			UnityEngine.Object.Destroy(current2.UICreature);
+			Creatures creature = m_mapCreaturesIterator.Current;
+			creature.UICreature.SetActive(false);
+			UnityEngine.Object.Destroy(creature.UICreature);
 		}
 		m_mapCreatures.Clear();
 		m_mapDiscoveryPointsIterator = m_mapDiscoveryPoints.GetEnumerator();
 		while (m_mapDiscoveryPointsIterator.MoveNext())
 		{
-			GameObject current3 = m_mapDiscoveryPointsIterator.Current;
-			current3.SetActive(false);
-			UnityEngine.Object.Destroy(current3);
+			GameObject discoveryPoint = m_mapDiscoveryPointsIterator.Current;
+			discoveryPoint.SetActive(false);
+			UnityEngine.Object.Destroy(discoveryPoint);
 		}
 		m_mapDiscoveryPoints.Clear();
 		if (null != m_textTransform)
@@ -912,17 +910,16 @@ public class PlayerMap : MonoBehaviour, SaveLoadComponentInterface
 
 	private Mesh MakeMapQuad()
 	{
-		float orthographicSize = MapCam.orthographicSize;
-		float num = orthographicSize;
+		float halfHeight = MapCam.orthographicSize;
 		// 1.7777778 is 16/9, so the quad covers a 16:9 view at the starting ortho size. For
 		// example, a size of 100 gives a quad 355.6 wide and 200 high.
-		float num2 = 1.7777778f * orthographicSize;
+		float halfWidth = 1.7777778f * halfHeight;
 		Mesh mesh = new Mesh();
-		Vector3 vector = new Vector3(0f - num2, num, 1f);
-		Vector3 vector2 = new Vector3(num2, num, 1f);
-		Vector3 vector3 = new Vector3(num2, 0f - num, 1f);
-		Vector3 vector4 = new Vector3(0f - num2, 0f - num, 1f);
-		Vector3[] vertices = new Vector3[4] { vector, vector2, vector3, vector4 };
+		Vector3 topLeft = new Vector3(0f - halfWidth, halfHeight, 1f);
+		Vector3 topRight = new Vector3(halfWidth, halfHeight, 1f);
+		Vector3 bottomRight = new Vector3(halfWidth, 0f - halfHeight, 1f);
+		Vector3 bottomLeft = new Vector3(0f - halfWidth, 0f - halfHeight, 1f);
+		Vector3[] vertices = new Vector3[4] { topLeft, topRight, bottomRight, bottomLeft };
 		Vector2[] uv = new Vector2[4]
 		{
 			new Vector2(0f, 1f),
@@ -983,8 +980,8 @@ public class PlayerMap : MonoBehaviour, SaveLoadComponentInterface
 		}
 		else if (!bHasDisplayedCreatureHelp && MapManager.m_EditedBodies.Count > 0)
 		{
-			string popUpMsg2 = UtilityMethods.GetLocalizedString("TutorialMapSummon");
-			GlobalManagers.GetInstance().m_screenManager.ShowPopUpHelp(popUpMsg2, 8f, Color.green, false);
+			string popUpMsg = UtilityMethods.GetLocalizedString("TutorialMapSummon");
+			GlobalManagers.GetInstance().m_screenManager.ShowPopUpHelp(popUpMsg, 8f, Color.green, false);
 			bHasDisplayedCreatureHelp = true;
 		}
 	}
@@ -1050,8 +1047,7 @@ public class PlayerMap : MonoBehaviour, SaveLoadComponentInterface
 
 	public string CreateSaveTag(string savedInstanceID, string propertyName)
 	{
-		string text = savedInstanceID + ".PlayerMap." + propertyName;
-		return text;
+		return savedInstanceID + ".PlayerMap." + propertyName;
 	}
 
 	public void SaveComponent(ES2Writer activeWriter, string savedInstanceID)
@@ -1075,13 +1071,11 @@ public class PlayerMap : MonoBehaviour, SaveLoadComponentInterface
 	{
 		// Loaded areas are added without a duplicate check, on top of whatever the list already
 		// holds.
-		List<int> list = activeReader.ReadList<int>(CreateSaveTag(savedInstanceID, "mapEnum"));
-		s_intListIterator = list.GetEnumerator();
+		List<int> savedAreas = activeReader.ReadList<int>(CreateSaveTag(savedInstanceID, "mapEnum"));
+		s_intListIterator = savedAreas.GetEnumerator();
 		while (s_intListIterator.MoveNext())
 		{
-			int current = s_intListIterator.Current;
-			MapArea item = (MapArea)current;
-			m_VisibleMapAreas.Add(item);
+			m_VisibleMapAreas.Add((MapArea)s_intListIterator.Current);
 		}
 	}
 

@@ -44,8 +44,7 @@ internal class MentalStatePatrol : MentalState
 		this.m_waypointDestination = this.m_owningBrainAI.transform.position;
 		// Arriving from a search starts at run speed. The first waypoint reached drops it back to
 		// patrol speed.
-		bool flag = previousState != null && typeof(MentalStateSearch) == previousState.GetType();
-		if (flag)
+		if (previousState != null && typeof(MentalStateSearch) == previousState.GetType())
 		{
 			this.m_currentMovementSpeed = MovementSpeed.Run;
 		}
@@ -73,8 +72,8 @@ internal class MentalStatePatrol : MentalState
 		BodyComponent allyBody = this.m_owningBrainAI.GetAllyBody();
 		if (null != allyBody)
 		{
-			MentalStateFollow.Request stateRequest2 = new MentalStateFollow.Request();
-			this.m_owningBrainAI.m_aiBrainFSM.RequestStateChange(stateRequest2);
+			MentalStateFollow.Request stateRequest = new MentalStateFollow.Request();
+			this.m_owningBrainAI.m_aiBrainFSM.RequestStateChange(stateRequest);
 			return true;
 		}
 		return false;
@@ -83,14 +82,12 @@ internal class MentalStatePatrol : MentalState
 	protected override void ThinkMentalStateDerived(float secondsSinceLastThought)
 	{
 		// When a state change was requested, the patrol bark is skipped.
-		bool flag = this.CheckForTargets();
-		if (flag)
+		if (this.CheckForTargets())
 		{
 			return;
 		}
 		CreatureVoice voice = this.m_owningBrainAI.m_body.GetVoice();
-		bool flag2 = !voice.IsBarking();
-		if (flag2 && voice.AttemptBark(this.m_patrolBark))
+		if (!voice.IsBarking() && voice.AttemptBark(this.m_patrolBark))
 		{
 			TMCConfigAudio audioConfigPrefab = GlobalManagers.GetInstance().m_globalInfoComponent.m_audioConfigPrefab;
 			voice.InhibitBarks(this.m_patrolBark.m_barkPriority, audioConfigPrefab.m_barkIntervalsPatrolFollow.GetRandomValue());
@@ -111,44 +108,43 @@ internal class MentalStatePatrol : MentalState
 		}
 		else if (null == this.m_currentWaypoint)
 		{
-			float num;
-			GameObject newWaypoint = this.m_currentPatrolRoute.GetClosestWaypoint(this.m_owningBrainAI.m_body, out num);
+			float distanceFromWaypoint;
+			GameObject newWaypoint = this.m_currentPatrolRoute.GetClosestWaypoint(this.m_owningBrainAI.m_body, out distanceFromWaypoint);
 			this.AcquireNewWaypoint(newWaypoint);
 		}
 		else
 		{
-			Vector3 vector = this.m_owningBrainAI.transform.position;
+			Vector3 selfPosition = this.m_owningBrainAI.transform.position;
 			Vector3 waypointDestination = this.m_waypointDestination;
 			if (this.m_owningBrainAI.m_body.CanFly())
 			{
 				// Flyers ignore height only when already within the threshold vertically.
 				// Otherwise height counts towards the arrival distance.
-				float value = UtilityMethods.Square(Mathf.Abs(waypointDestination.y - vector.y));
-				if (value < this.m_wayPointProximityThresholdSq)
+				float heightGapSq = UtilityMethods.Square(Mathf.Abs(waypointDestination.y - selfPosition.y));
+				if (heightGapSq < this.m_wayPointProximityThresholdSq)
 				{
-					waypointDestination.y = vector.y;
+					waypointDestination.y = selfPosition.y;
 				}
 			}
 			else
 			{
 				// Ground walkers compare distance on the horizontal plane only.
-				waypointDestination.y = vector.y;
+				waypointDestination.y = selfPosition.y;
 			}
-			float sqrMagnitude = (vector - waypointDestination).sqrMagnitude;
-			bool flag = sqrMagnitude < this.m_wayPointProximityThresholdSq;
-			if (this.m_induceNextWaypoint || flag)
+			bool hasArrived = (selfPosition - waypointDestination).sqrMagnitude < this.m_wayPointProximityThresholdSq;
+			if (this.m_induceNextWaypoint || hasArrived)
 			{
 				this.m_induceNextWaypoint = false;
 				// Routes no longer relevant to the player are dropped, and a new nearest route is
 				// found on the next tick.
 				if (this.m_currentPatrolRoute.IsRelevantToPlayer())
 				{
-					GameObject gameObject = this.m_currentPatrolRoute.GetNextWaypoint(this.m_currentWaypoint, ref this.m_backTracking);
+					GameObject nextWaypoint = this.m_currentPatrolRoute.GetNextWaypoint(this.m_currentWaypoint, ref this.m_backTracking);
 					// When the route hands back the same waypoint after a real arrival, the
 					// character stands and takes that waypoint's rotation. It must be set after
 					// AcquireNewWaypoint, which clears the flag.
-					bool matchRotation = flag && gameObject == this.m_currentWaypoint;
-					this.AcquireNewWaypoint(gameObject);
+					bool matchRotation = hasArrived && nextWaypoint == this.m_currentWaypoint;
+					this.AcquireNewWaypoint(nextWaypoint);
 					this.m_matchWaypointRotation = matchRotation;
 				}
 				else
@@ -181,8 +177,7 @@ internal class MentalStatePatrol : MentalState
 
 	public override string GetMentalStateDebugInfo()
 	{
-		string result = (!(null == this.m_currentPatrolRoute)) ? ("\t" + this.m_currentPatrolRoute.ToString() + "\n") : "\tPatrolRoute Not Found\n";
-		return result;
+		return (!(null == this.m_currentPatrolRoute)) ? ("\t" + this.m_currentPatrolRoute.ToString() + "\n") : "\tPatrolRoute Not Found\n";
 	}
 
 	public override Vector3 GetMentalStateDestination()
@@ -192,8 +187,8 @@ internal class MentalStatePatrol : MentalState
 		// Without a mental target the character heads home.
 		if (null == mentalTarget)
 		{
-			Quaternion quaternion;
-			this.m_owningBrainAI.GetHomeLocationAndRotation(out result, out quaternion);
+			Quaternion homeRotation;
+			this.m_owningBrainAI.GetHomeLocationAndRotation(out result, out homeRotation);
 		}
 		else
 		{
@@ -207,15 +202,14 @@ internal class MentalStatePatrol : MentalState
 		Quaternion result;
 		if (null == this.m_currentWaypoint)
 		{
-			Vector3 vector;
-			Quaternion quaternion;
-			this.m_owningBrainAI.GetHomeLocationAndRotation(out vector, out quaternion);
-			Vector3 vector2 = this.m_owningBrainAI.transform.position - vector;
-			vector2.y = 0f;
-			float sqrMagnitude = vector2.sqrMagnitude;
-			if (sqrMagnitude < this.m_wayPointProximityThresholdSq)
+			Vector3 homeLocation;
+			Quaternion homeRotation;
+			this.m_owningBrainAI.GetHomeLocationAndRotation(out homeLocation, out homeRotation);
+			Vector3 homeToSelf = this.m_owningBrainAI.transform.position - homeLocation;
+			homeToSelf.y = 0f;
+			if (homeToSelf.sqrMagnitude < this.m_wayPointProximityThresholdSq)
 			{
-				result = quaternion;
+				result = homeRotation;
 			}
 			else
 			{
@@ -224,10 +218,10 @@ internal class MentalStatePatrol : MentalState
 		}
 		else if (this.m_matchWaypointRotation)
 		{
-			ReduxWaypoint component = this.m_currentWaypoint.GetComponent<ReduxWaypoint>();
-			if (component)
+			ReduxWaypoint reduxWaypoint = this.m_currentWaypoint.GetComponent<ReduxWaypoint>();
+			if (reduxWaypoint)
 			{
-				result = component.GetIntendedPatrolRotation();
+				result = reduxWaypoint.GetIntendedPatrolRotation();
 			}
 			else
 			{

@@ -128,16 +128,16 @@ public class TMCSaveLoadStateSceneLoad : TMCSaveLoadState, TMCInputEaterInterfac
 		if (ES2.Exists(sceneFileName))
 		{
 			m_activeReader = ES2Reader.Create(sceneFileName);
-			string text = m_activeReader.Read<string>("loadedLevelName");
+			string savedLevelName = m_activeReader.Read<string>("loadedLevelName");
 			SaveLoadManager.s_loadedSceneFileVersion = new TMCSaveFileVersion(m_activeReader.Read<string>("kTMCSaveFileVersion"));
-			if (Application.loadedLevelName == text)
+			if (Application.loadedLevelName == savedLevelName)
 			{
 				m_sceneLoadState = SceneLoadState.PreLoadManagers;
 				m_doneLoading = false;
 			}
 			else
 			{
-				Debug.LogError("Save File from " + text + " can't be loaded if the current level is " + Application.loadedLevelName + ". Make sure code changes the scene before calling load for this file");
+				Debug.LogError("Save File from " + savedLevelName + " can't be loaded if the current level is " + Application.loadedLevelName + ". Make sure code changes the scene before calling load for this file");
 				m_activeReader = null;
 				m_doneLoading = true;
 			}
@@ -163,12 +163,12 @@ public class TMCSaveLoadStateSceneLoad : TMCSaveLoadState, TMCInputEaterInterfac
 		m_loadingPromptState = LoadingPromptState.WaitingForManagersToLoad;
 		m_promptDisplayCountdown = 0f;
 		m_shuffledLocTags.Clear();
-		int num = s_ProTipLocTagsGeneral.Length;
+		int tagCount = s_ProTipLocTagsGeneral.Length;
 		// Shuffles by inserting each tag at a random index of the growing list. The first tag is
 		// seeded so Random.Range(0, Count) never gets an empty range, and because the upper bound
 		// is exclusive a tag never lands at the very end.
 		m_shuffledLocTags.Add(s_ProTipLocTagsGeneral[0]);
-		for (int i = 1; i < num; i++)
+		for (int i = 1; i < tagCount; i++)
 		{
 			m_shuffledLocTags.Insert(UnityEngine.Random.Range(0, m_shuffledLocTags.Count), s_ProTipLocTagsGeneral[i]);
 		}
@@ -176,16 +176,16 @@ public class TMCSaveLoadStateSceneLoad : TMCSaveLoadState, TMCInputEaterInterfac
 		// during the load keeps the tips for the original device.
 		if (TMCInputManager.IsUsingMouseAndKeyboard())
 		{
-			num = s_ProTipLocTagsMouse.Length;
-			for (int j = 0; j < num; j++)
+			tagCount = s_ProTipLocTagsMouse.Length;
+			for (int j = 0; j < tagCount; j++)
 			{
 				m_shuffledLocTags.Insert(UnityEngine.Random.Range(0, m_shuffledLocTags.Count), s_ProTipLocTagsMouse[j]);
 			}
 		}
 		else
 		{
-			num = s_ProTipLocTagsGamepad.Length;
-			for (int k = 0; k < num; k++)
+			tagCount = s_ProTipLocTagsGamepad.Length;
+			for (int k = 0; k < tagCount; k++)
 			{
 				m_shuffledLocTags.Insert(UnityEngine.Random.Range(0, m_shuffledLocTags.Count), s_ProTipLocTagsGamepad[k]);
 			}
@@ -427,20 +427,19 @@ public class TMCSaveLoadStateSceneLoad : TMCSaveLoadState, TMCInputEaterInterfac
 		m_playMakerIterator = m_saveLoadPlaymakerIDs.GetEnumerator();
 		while (m_playMakerIterator.MoveNext())
 		{
-			PlayMakerFSM key2 = m_playMakerIterator.Current.Key;
-			FsmState activeState = key2.Fsm.ActiveState;
+			PlayMakerFSM fsm = m_playMakerIterator.Current.Key;
+			FsmState activeState = fsm.Fsm.ActiveState;
 			if (activeState == null)
 			{
 				continue;
 			}
-			int num = activeState.Actions.Length;
-			for (int i = 0; i < num; i++)
+			int actionCount = activeState.Actions.Length;
+			for (int i = 0; i < actionCount; i++)
 			{
-				FsmStateAction fsmStateAction = activeState.Actions[i];
-				TMCListenForGameEvents tMCListenForGameEvents = fsmStateAction as TMCListenForGameEvents;
-				if (tMCListenForGameEvents != null)
+				TMCListenForGameEvents listener = activeState.Actions[i] as TMCListenForGameEvents;
+				if (listener != null)
 				{
-					tMCListenForGameEvents.TriggerGameEvent(PlaymakerGameEventType.RestoredFromSaveFile);
+					listener.TriggerGameEvent(PlaymakerGameEventType.RestoredFromSaveFile);
 				}
 			}
 		}
@@ -461,8 +460,8 @@ public class TMCSaveLoadStateSceneLoad : TMCSaveLoadState, TMCInputEaterInterfac
 		{
 			if (m_doneLoading)
 			{
-				float num = Time.realtimeSinceStartup - m_startTimeOfLoad;
-				string infoMessage = "[DEVMODE] Loaded " + m_saveLoadGameObjectIDs.Count + " GameObjects\nand " + m_saveLoadPlaymakerIDs.Count + " Playmaker Scripts\nin " + num.ToString("0.0") + " seconds";
+				float loadSeconds = Time.realtimeSinceStartup - m_startTimeOfLoad;
+				string infoMessage = "[DEVMODE] Loaded " + m_saveLoadGameObjectIDs.Count + " GameObjects\nand " + m_saveLoadPlaymakerIDs.Count + " Playmaker Scripts\nin " + loadSeconds.ToString("0.0") + " seconds";
 				m_screenManager.QueueInfo(infoMessage);
 			}
 			else
@@ -511,13 +510,13 @@ public class TMCSaveLoadStateSceneLoad : TMCSaveLoadState, TMCInputEaterInterfac
 			{
 				if (DisplayGoal())
 				{
-					m_promptDisplayCountdown = 8f;
+					m_promptDisplayCountdown = kGoalDuration;
 					m_loadingPromptState = LoadingPromptState.DisplayingGoal;
 				}
 				else
 				{
 					DisplayProtipPrompt();
-					m_promptDisplayCountdown = 8f;
+					m_promptDisplayCountdown = kProtipPromptDuration;
 					m_loadingPromptState = LoadingPromptState.PromptingForButtonPress;
 				}
 			}
@@ -527,7 +526,7 @@ public class TMCSaveLoadStateSceneLoad : TMCSaveLoadState, TMCInputEaterInterfac
 			if (m_promptDisplayCountdown < 0f)
 			{
 				DisplayProtipPrompt();
-				m_promptDisplayCountdown = 8f;
+				m_promptDisplayCountdown = kProtipPromptDuration;
 				m_loadingPromptState = LoadingPromptState.PromptingForButtonPress;
 			}
 			break;
@@ -541,13 +540,13 @@ public class TMCSaveLoadStateSceneLoad : TMCSaveLoadState, TMCInputEaterInterfac
 			}
 			if (DisplayGoal())
 			{
-				m_promptDisplayCountdown = 8f;
+				m_promptDisplayCountdown = kGoalDuration;
 				m_loadingPromptState = LoadingPromptState.DisplayingGoal;
 			}
 			else
 			{
 				DisplayProtipPrompt();
-				m_promptDisplayCountdown = 8f;
+				m_promptDisplayCountdown = kProtipPromptDuration;
 			}
 			break;
 		}
@@ -559,12 +558,12 @@ public class TMCSaveLoadStateSceneLoad : TMCSaveLoadState, TMCInputEaterInterfac
 		string text = string.Empty;
 		if (DebugConsoleScript.IsInDEVMode())
 		{
-			float num = Time.realtimeSinceStartup;
-			float num2 = num - m_lastNoteTime;
-			if (num2 > m_slowestTotalObject.m_second)
+			float now = Time.realtimeSinceStartup;
+			float secondsSinceLastNote = now - m_lastNoteTime;
+			if (secondsSinceLastNote > m_slowestTotalObject.m_second)
 			{
 				m_slowestTotalObject.m_first = progressLabel;
-				m_slowestTotalObject.m_second = num2;
+				m_slowestTotalObject.m_second = secondsSinceLastNote;
 			}
 			m_lastNoteTime = Time.realtimeSinceStartup;
 			m_progressLabels = progressLabel + "|" + m_progressLabels;
@@ -578,8 +577,8 @@ public class TMCSaveLoadStateSceneLoad : TMCSaveLoadState, TMCInputEaterInterfac
 		// Percentage of the notes made so far against the expected total, such as 12 of 48 giving
 		// 25.0%. If the expected total is ever zero, the float division yields infinity or NaN
 		// rather than throwing.
-		float num3 = 100f * ((float)m_progressCounter / (float)m_progressExpectedTotal);
-		text = text + "Restoring PRO Mode: " + num3.ToString("0.0") + "%";
+		float percentDone = 100f * ((float)m_progressCounter / m_progressExpectedTotal);
+		text = text + "Restoring PRO Mode: " + percentDone.ToString("0.0") + "%";
 		switch (m_sceneLoadState)
 		{
 		case SceneLoadState.PreLoadManagers:
@@ -613,7 +612,7 @@ public class TMCSaveLoadStateSceneLoad : TMCSaveLoadState, TMCInputEaterInterfac
 
 	public override float GetCompletionRatio()
 	{
-		return (float)m_progressCounter / (float)m_progressExpectedTotal;
+		return (float)m_progressCounter / m_progressExpectedTotal;
 	}
 
 	/// <summary>
@@ -626,11 +625,11 @@ public class TMCSaveLoadStateSceneLoad : TMCSaveLoadState, TMCInputEaterInterfac
 
 	public override string GetSaveLoadDebugInfo()
 	{
-		float realtimeSinceStartup = Time.realtimeSinceStartup;
-		float num = realtimeSinceStartup - m_startTimeOfCurrentPhase;
-		string text = "\t" + m_sceneLoadState.ToString() + ": " + num.ToString("0.00") + " seconds\n";
-		float num2 = realtimeSinceStartup - m_startTimeOfLoad;
-		text = text + "\tTotal: " + num2.ToString("0.00") + " seconds (" + m_progressCounter + "/" + m_progressExpectedTotal + ")\n";
+		float now = Time.realtimeSinceStartup;
+		float phaseSeconds = now - m_startTimeOfCurrentPhase;
+		string text = "\t" + m_sceneLoadState.ToString() + ": " + phaseSeconds.ToString("0.00") + " seconds\n";
+		float totalSeconds = now - m_startTimeOfLoad;
+		text = text + "\tTotal: " + totalSeconds.ToString("0.00") + " seconds (" + m_progressCounter + "/" + m_progressExpectedTotal + ")\n";
 		if (DebugConsoleScript.IsInDEVMode())
 		{
 			text = text + "Slowest Object to Load: " + m_slowestTotalObject.m_first + "(" + m_slowestTotalObject.m_second.ToString("0.000") + " seconds)\n";

@@ -43,16 +43,16 @@ internal class MentalStateLookAt : MentalState
 		BodyComponent enemyBody = this.m_owningBrainAI.GetEnemyBody();
 		if (null != enemyBody)
 		{
-			MentalStateCombat.Request stateRequest2 = new MentalStateCombat.Request(enemyBody);
-			this.m_owningBrainAI.m_aiBrainFSM.RequestStateChange(stateRequest2);
+			MentalStateCombat.Request stateRequest = new MentalStateCombat.Request(enemyBody);
+			this.m_owningBrainAI.m_aiBrainFSM.RequestStateChange(stateRequest);
 			return;
 		}
 		BodyComponent allyBody = this.m_owningBrainAI.GetAllyBody();
 		// Returning to follow needs a live ally and a character flagged as a follower.
 		if (null != allyBody && allyBody.WasAliveAndWellLastFrame() && this.m_owningBrainAI.IsAnAllyFollower())
 		{
-			MentalStateFollow.Request stateRequest3 = new MentalStateFollow.Request();
-			this.m_owningBrainAI.m_aiBrainFSM.RequestStateChange(stateRequest3);
+			MentalStateFollow.Request stateRequest = new MentalStateFollow.Request();
+			this.m_owningBrainAI.m_aiBrainFSM.RequestStateChange(stateRequest);
 		}
 	}
 
@@ -62,14 +62,13 @@ internal class MentalStateLookAt : MentalState
 	/// </summary>
 	private bool IsLookingAtFocus()
 	{
-		Vector3 vector = this.m_lookRotation * Vector3.forward;
-		vector.y = 0f;
-		vector.Normalize();
-		Vector3 vector2 = this.m_owningBrainAI.transform.forward;
-		vector2.y = 0f;
-		vector2.Normalize();
-		float num = Vector3.Dot(vector, vector2);
-		return num > 0.9f;
+		Vector3 focusForward = this.m_lookRotation * Vector3.forward;
+		focusForward.y = 0f;
+		focusForward.Normalize();
+		Vector3 selfForward = this.m_owningBrainAI.transform.forward;
+		selfForward.y = 0f;
+		selfForward.Normalize();
+		return Vector3.Dot(focusForward, selfForward) > 0.9f;
 	}
 
 	protected override void ThinkMentalStateDerived(float secondsSinceLastThought)
@@ -87,8 +86,7 @@ internal class MentalStateLookAt : MentalState
 			// kept for the rest of the timer.
 			if (this.m_lookTimer > 0f)
 			{
-				bool flag = this.m_bodyToLookAt.WasAliveAndWellLastFrame();
-				if (flag)
+				if (this.m_bodyToLookAt.WasAliveAndWellLastFrame())
 				{
 					this.m_lookRotation = Quaternion.LookRotation(this.GetAppropriateLookPosition(this.m_bodyToLookAt) - this.m_owningBrainAI.transform.position, this.m_owningBrainAI.transform.up);
 				}
@@ -110,8 +108,7 @@ internal class MentalStateLookAt : MentalState
 			}
 			break;
 		}
-		bool flag2 = null != this.m_bodyToLookAt && this.m_bodyToLookAt.WasAliveAndWellLastFrame() && this.m_owningBrainAI.CanSeeCurrentTarget();
-		if (flag2)
+		if (null != this.m_bodyToLookAt && this.m_bodyToLookAt.WasAliveAndWellLastFrame() && this.m_owningBrainAI.CanSeeCurrentTarget())
 		{
 			this.m_owningBrainAI.m_body.m_bodySockets.ForceBodyLook(this.m_bodyToLookAt);
 		}
@@ -151,23 +148,21 @@ internal class MentalStateLookAt : MentalState
 			this.m_lookStates = MentalStateLookAt.LookStates.Finished;
 			return;
 		}
-		bool flag = !this.m_owningBrainAI.m_body.CanRotate();
-		if (flag)
+		if (!this.m_owningBrainAI.m_body.CanRotate())
 		{
 			this.m_lookStates = MentalStateLookAt.LookStates.Finished;
 			return;
 		}
-		bool flag2 = this.m_owningBrainAI.m_body.IsBeingRiddenLikeAPonyByThePlayer();
-		if (flag2)
+		if (this.m_owningBrainAI.m_body.IsBeingRiddenLikeAPonyByThePlayer())
 		{
 			this.m_lookStates = MentalStateLookAt.LookStates.Finished;
 		}
 		// If the vertical offset to the target exceeds the horizontal one, more than 45 degrees up
 		// or down, the stare ends. For example offset (1, 3, 1): 9 > 2.
-		Vector3 vector = this.m_bodyToLookAt.GetColliderCenter() - this.m_owningBrainAI.m_body.GetHeadPosition();
-		float num = vector.y * vector.y;
-		float num2 = vector.x * vector.x + vector.z * vector.z;
-		if (num > num2)
+		Vector3 headToTarget = this.m_bodyToLookAt.GetColliderCenter() - this.m_owningBrainAI.m_body.GetHeadPosition();
+		float verticalSq = headToTarget.y * headToTarget.y;
+		float horizontalSq = headToTarget.x * headToTarget.x + headToTarget.z * headToTarget.z;
+		if (verticalSq > horizontalSq)
 		{
 			this.m_lookStates = MentalStateLookAt.LookStates.Finished;
 		}

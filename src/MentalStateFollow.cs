@@ -81,8 +81,8 @@ internal class MentalStateFollow : MentalState
 		AllyWaypoint appleTarget = this.m_owningBrainAI.GetAppleTarget();
 		if (null != appleTarget)
 		{
-			MentalStateWaypoints.Request stateRequest2 = new MentalStateWaypoints.Request(appleTarget);
-			this.m_owningBrainAI.m_aiBrainFSM.RequestStateChange(stateRequest2);
+			MentalStateWaypoints.Request stateRequest = new MentalStateWaypoints.Request(appleTarget);
+			this.m_owningBrainAI.m_aiBrainFSM.RequestStateChange(stateRequest);
 			return;
 		}
 		// The ally is refreshed every tick so the tracker follows whichever ally the brain reports
@@ -102,21 +102,20 @@ internal class MentalStateFollow : MentalState
 		{
 			return;
 		}
-		bool flag = this.m_allyTarget.IsPlayer();
+		bool isPlayerAlly = this.m_allyTarget.IsPlayer();
 		if (this.m_followAlly)
 		{
-			bool flag2 = this.m_allyTarget.WasAliveAndWellLastFrame();
+			bool isAllyWell = this.m_allyTarget.WasAliveAndWellLastFrame();
 			// A non-player ally is treated as not well when this character carries the
 			// teleport-other attribute, so it drops formation instead of keeping spacing.
-			if (flag2 && !flag)
+			if (isAllyWell && !isPlayerAlly)
 			{
-				bool flag3 = null != this.m_owningBrainAI.m_body.GetSpecialAttribute<SpecialAttributeTeleportOther>();
-				if (flag3)
+				if (null != this.m_owningBrainAI.m_body.GetSpecialAttribute<SpecialAttributeTeleportOther>())
 				{
-					flag2 = false;
+					isAllyWell = false;
 				}
 			}
-			if (flag2)
+			if (isAllyWell)
 			{
 				this.m_owningBrainAI.SetFormationRange(MentalStateFollow.s_FollowRadius);
 			}
@@ -129,10 +128,9 @@ internal class MentalStateFollow : MentalState
 		CreatureVoice voice = body.GetVoice();
 		// Player allies get the follow bark once per ally. Other allies bark whenever the voice is
 		// free, throttled by the random inhibit interval below.
-		if (!flag || !this.m_hasDoneFollowBark)
+		if (!isPlayerAlly || !this.m_hasDoneFollowBark)
 		{
-			bool flag4 = !voice.IsBarking();
-			if (flag4 && voice.AttemptBark(this.m_followBark))
+			if (!voice.IsBarking() && voice.AttemptBark(this.m_followBark))
 			{
 				this.m_hasDoneFollowBark = true;
 				TMCConfigAudio audioConfigPrefab = GlobalManagers.GetInstance().m_globalInfoComponent.m_audioConfigPrefab;
@@ -148,13 +146,12 @@ internal class MentalStateFollow : MentalState
 		this.CheckForTargets();
 		// The body faces the ally only while following and able to see it, and never while the
 		// player rides this character with the player as ally.
-		bool flag = this.m_followAlly && null != this.m_allyTarget && this.m_owningBrainAI.CanSeeCurrentTarget();
-		if (flag)
+		bool shouldLookAtAlly = this.m_followAlly && null != this.m_allyTarget && this.m_owningBrainAI.CanSeeCurrentTarget();
+		if (shouldLookAtAlly)
 		{
-			bool flag2 = this.m_allyTarget.IsPlayer() && this.m_owningBrainAI.m_body.IsBeingRiddenLikeAPonyByThePlayer();
-			flag = !flag2;
+			shouldLookAtAlly = !(this.m_allyTarget.IsPlayer() && this.m_owningBrainAI.m_body.IsBeingRiddenLikeAPonyByThePlayer());
 		}
-		if (flag)
+		if (shouldLookAtAlly)
 		{
 			this.m_owningBrainAI.m_body.m_bodySockets.ForceBodyLook(this.m_allyTarget);
 		}
@@ -185,17 +182,16 @@ internal class MentalStateFollow : MentalState
 		BodyComponent currentShieldingTarget = this.m_shieldAllySubProcess.GetCurrentShieldingTarget();
 		if (!this.m_followAlly)
 		{
-			Vector3 a;
-			Quaternion b;
-			this.m_owningBrainAI.GetHomeLocationAndRotation(out a, out b);
-			Vector3 vector = this.m_owningBrainAI.transform.position - a;
-			vector.y = 0f;
-			float sqrMagnitude = vector.sqrMagnitude;
+			Vector3 homeLocation;
+			Quaternion homeRotation;
+			this.m_owningBrainAI.GetHomeLocationAndRotation(out homeLocation, out homeRotation);
+			Vector3 homeToSelf = this.m_owningBrainAI.transform.position - homeLocation;
+			homeToSelf.y = 0f;
 			// 4 is the squared flat distance, so within 2 units of home the character takes the
 			// home rotation.
-			if (sqrMagnitude < 4f)
+			if (homeToSelf.sqrMagnitude < 4f)
 			{
-				result = b;
+				result = homeRotation;
 			}
 			else
 			{
@@ -212,11 +208,10 @@ internal class MentalStateFollow : MentalState
 		}
 		else
 		{
-			GameObject gameObject;
+			GameObject trackedFormationTarget;
 			// Lock onto the ally only if the tracker allows it, the player is not riding, and the
 			// ally is visible, the character is in formation, or it cannot navigate anyway.
-			bool flag = null != this.m_allyTarget && this.m_trackMovingTargetSubProcess.AllowTargetLockOn(this.m_allyTarget.GetColliderCenter()) && !this.m_owningBrainAI.m_body.IsBeingRiddenLikeAPonyByThePlayer() && (this.m_owningBrainAI.CanSeeCurrentTarget() || this.m_owningBrainAI.IsInFormation(out gameObject) || !this.m_owningBrainAI.m_body.CanNavigate());
-			if (flag)
+			if (null != this.m_allyTarget && this.m_trackMovingTargetSubProcess.AllowTargetLockOn(this.m_allyTarget.GetColliderCenter()) && !this.m_owningBrainAI.m_body.IsBeingRiddenLikeAPonyByThePlayer() && (this.m_owningBrainAI.CanSeeCurrentTarget() || this.m_owningBrainAI.IsInFormation(out trackedFormationTarget) || !this.m_owningBrainAI.m_body.CanNavigate()))
 			{
 				result = Quaternion.LookRotation(this.m_allyTarget.GetColliderCenter() - this.m_owningBrainAI.transform.position, this.m_owningBrainAI.transform.up);
 			}
@@ -233,8 +228,8 @@ internal class MentalStateFollow : MentalState
 		Vector3 result;
 		if (!this.m_followAlly)
 		{
-			Quaternion quaternion;
-			this.m_owningBrainAI.GetHomeLocationAndRotation(out result, out quaternion);
+			Quaternion homeRotation;
+			this.m_owningBrainAI.GetHomeLocationAndRotation(out result, out homeRotation);
 		}
 		else if (this.m_allyTarget && !this.m_allyTarget.WasAliveAndWellLastFrame())
 		{
@@ -258,8 +253,7 @@ internal class MentalStateFollow : MentalState
 
 	public override string GetMentalStateDebugInfo()
 	{
-		string result = (!(null != this.m_allyTarget) || !this.m_owningBrainAI.m_body.IsBeingRiddenLikeAPonyByThePlayer()) ? "\tFollowing faithfully\n" : "\tBeing ridden like a pony\n";
-		return result;
+		return (!(null != this.m_allyTarget) || !this.m_owningBrainAI.m_body.IsBeingRiddenLikeAPonyByThePlayer()) ? "\tFollowing faithfully\n" : "\tBeing ridden like a pony\n";
 	}
 
 	/// <summary>

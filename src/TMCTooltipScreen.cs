@@ -276,64 +276,64 @@ internal class TMCTooltipScreen : TMCScreen
 		// The tooltip is hidden while modal text is up, and in mindspace while button input is
 		// inhibited.
 		m_shouldDisplay = m_tooltipMsg.Length > 0 && m_textBlendState != TextBlendState.Nothing && !MindSpaceUIManager.IsDisplayingModalText() && (!m_forMindspace || !TMCInputManager.IsButtonInputInhibited());
-		if (m_shouldDisplay && (bool)m_calloutSource && m_calloutSource.activeSelf)
+		if (m_shouldDisplay && m_calloutSource && m_calloutSource.activeSelf)
 		{
-			Vector3 vector = WorldManager.s_worldCamera.WorldToScreenPoint(GetCalloutSourceWorldPosition(m_calloutSource));
+			Vector3 screenPoint = WorldManager.s_worldCamera.WorldToScreenPoint(GetCalloutSourceWorldPosition(m_calloutSource));
 			// A negative z means the target is behind the camera. The tooltip is then hidden
 			// rather than drawing a line to a mirrored point.
-			m_shouldDisplay = vector.z > 0f;
+			m_shouldDisplay = screenPoint.z > 0f;
 			if (m_shouldDisplay)
 			{
 				// Screen space has y pointing up and GUI space has y pointing down, so y is
 				// flipped.
-				m_targetGUIPoint.Set(vector.x, Screen.height - vector.y);
+				m_targetGUIPoint.Set(screenPoint.x, Screen.height - screenPoint.y);
 			}
 		}
 	}
 
 	private Vector3 GetCalloutSourceWorldPosition(GameObject targetedObject)
 	{
-		Vector3 vector;
+		Vector3 worldPosition;
 		// For mindspace buttons the line aims at the top-left corner of the renderer bounds
 		// instead of the centre.
 		if (m_offsetForMindspaceButtons)
 		{
-			vector = targetedObject.transform.position;
-			if ((bool)targetedObject.renderer)
+			worldPosition = targetedObject.transform.position;
+			if (targetedObject.renderer)
 			{
 				Vector3 extents = targetedObject.renderer.bounds.extents;
-				vector -= targetedObject.transform.right * extents.x;
-				vector += targetedObject.transform.up * extents.y;
+				worldPosition -= targetedObject.transform.right * extents.x;
+				worldPosition += targetedObject.transform.up * extents.y;
 			}
 		}
-		else if ((bool)targetedObject.collider)
+		else if (targetedObject.collider)
 		{
-			vector = targetedObject.collider.bounds.center;
+			worldPosition = targetedObject.collider.bounds.center;
 		}
-		else if ((bool)targetedObject.renderer)
+		else if (targetedObject.renderer)
 		{
-			vector = targetedObject.renderer.bounds.center;
+			worldPosition = targetedObject.renderer.bounds.center;
 		}
 		else
 		{
-			BodyComponent component = targetedObject.GetComponent<BodyComponent>();
+			BodyComponent body = targetedObject.GetComponent<BodyComponent>();
 			Renderer renderer = null;
-			if ((bool)component)
+			if (body)
 			{
-				renderer = component.GetEffectiveRenderer();
+				renderer = body.GetEffectiveRenderer();
 			}
-			if ((bool)renderer && renderer.isVisible)
+			if (renderer && renderer.isVisible)
 			{
-				vector = renderer.bounds.center;
+				worldPosition = renderer.bounds.center;
 			}
 			else
 			{
 				// With no usable bounds, the line aims one unit above the object's pivot.
-				vector = targetedObject.transform.position;
-				vector.y += 1f;
+				worldPosition = targetedObject.transform.position;
+				worldPosition.y += 1f;
 			}
 		}
-		return vector;
+		return worldPosition;
 	}
 
 	protected override void OnGUIScreenDerived()
@@ -360,7 +360,7 @@ internal class TMCTooltipScreen : TMCScreen
 			Color color = ((m_pulseTimer > 0f) ? Color.Lerp(m_tooltipColor, m_tooltipPulseColor, m_pulseTimer / m_displayDuration) : m_tooltipColor);
 			GUI.color = Color.Lerp(Color.clear, color, m_textAlpha);
 			GUI.Label(s_scratchRect, m_tooltipMsg, m_tooltipStyle);
-			if ((bool)m_calloutSource && m_calloutSource.activeSelf)
+			if (m_calloutSource && m_calloutSource.activeSelf)
 			{
 				DrawConnectingLines(m_targetGUIPoint, m_textAlpha);
 			}

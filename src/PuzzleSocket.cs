@@ -150,7 +150,7 @@ public class PuzzleSocket : MonoBehaviour
 		// still in its old pose.
 		SolvePuzzle();
 		
-		if ((bool)Key.rigidbody)
+		if (Key.rigidbody)
 		{
 			Key.rigidbody.isKinematic = true;	
 		}
@@ -201,7 +201,7 @@ public class PuzzleSocket : MonoBehaviour
 			yield return null;	
 		}
 		
-		if ((bool)m_KeyBody.rigidbody)
+		if (m_KeyBody.rigidbody)
 		{
 			m_KeyBody.rigidbody.isKinematic = false;	
 		}

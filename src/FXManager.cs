@@ -89,13 +89,13 @@ public class FXManager
 
 	public static GameObject PlayEffect(GameObject effectTarget, GameObject effectPrefab, bool bUseTargetOrientation)
 	{
-		Transform transform = effectTarget.transform;
-		BodyComponent component = effectTarget.GetComponent<BodyComponent>();
-		if (component && null != component.m_BodyCenter)
+		Transform effectParent = effectTarget.transform;
+		BodyComponent body = effectTarget.GetComponent<BodyComponent>();
+		if (body && null != body.m_BodyCenter)
 		{
-			transform = component.m_BodyCenter;
+			effectParent = body.m_BodyCenter;
 		}
-		return FXManager.PlayEffect(transform, effectPrefab, bUseTargetOrientation);
+		return FXManager.PlayEffect(effectParent, effectPrefab, bUseTargetOrientation);
 	}
 
 	/// <summary>
@@ -110,111 +110,111 @@ public class FXManager
 		}
 		Quaternion rotation = (!bUseTargetOrientation) ? effectPrefab.transform.rotation : targetTransform.rotation;
 		QueuedFX queuedFX = new QueuedFX();
-		GameObject gameObject = UnityEngine.Object.Instantiate(effectPrefab, targetTransform.position, rotation) as GameObject;
-		gameObject.transform.position = targetTransform.position;
-		gameObject.transform.rotation = rotation;
-		gameObject.transform.SetParent(targetTransform);
-		queuedFX.m_gameObject = gameObject;
-		ParticleSystem component = gameObject.GetComponent<ParticleSystem>();
-		AudioSource component2 = gameObject.GetComponent<AudioSource>();
-		MeshRenderer component3 = gameObject.GetComponent<MeshRenderer>();
-		AudioCueFX component4 = gameObject.GetComponent<AudioCueFX>();
-		PostAnimationFX component5 = gameObject.GetComponent<PostAnimationFX>();
-		FXBase component6 = gameObject.GetComponent<FXBase>();
-		float num = 0f;
-		GlobalManagers instance = GlobalManagers.GetInstance();
+		GameObject effectObject = UnityEngine.Object.Instantiate(effectPrefab, targetTransform.position, rotation) as GameObject;
+		effectObject.transform.position = targetTransform.position;
+		effectObject.transform.rotation = rotation;
+		effectObject.transform.SetParent(targetTransform);
+		queuedFX.m_gameObject = effectObject;
+		ParticleSystem particles = effectObject.GetComponent<ParticleSystem>();
+		AudioSource audioSource = effectObject.GetComponent<AudioSource>();
+		MeshRenderer meshRenderer = effectObject.GetComponent<MeshRenderer>();
+		AudioCueFX audioCueFX = effectObject.GetComponent<AudioCueFX>();
+		PostAnimationFX screenFX = effectObject.GetComponent<PostAnimationFX>();
+		FXBase fxBase = effectObject.GetComponent<FXBase>();
+		float lifetime = 0f;
+		GlobalManagers globalManagers = GlobalManagers.GetInstance();
 		// While restoring a save or still loading, non-looping particles and sounds are not
 		// started, but the lifetime is still tracked, so cleanup happens as usual.
-		bool flag = instance.m_SaveLoadManager.IsRestoringSceneFromSaveFile() || !instance.IsFinishedLoading();
-		if (component)
+		bool isRestoringOrLoading = globalManagers.m_SaveLoadManager.IsRestoringSceneFromSaveFile() || !globalManagers.IsFinishedLoading();
+		if (particles)
 		{
-			component.enableEmission = true;
-			if (component.loop)
+			particles.enableEmission = true;
+			if (particles.loop)
 			{
-				component.Play();
+				particles.Play();
 				queuedFX.bLooping = true;
 			}
 			else
 			{
-				if (!flag)
+				if (!isRestoringOrLoading)
 				{
-					component.Play();
+					particles.Play();
 				}
-				num = component.startLifetime + component.duration;
+				lifetime = particles.startLifetime + particles.duration;
 			}
 			queuedFX.bParticles = true;
 		}
-		if (component2)
+		if (audioSource)
 		{
-			AudioClip clip = component2.clip;
-			if (component2.loop)
+			AudioClip clip = audioSource.clip;
+			if (audioSource.loop)
 			{
-				component2.Play();
+				audioSource.Play();
 				queuedFX.bLooping = true;
 			}
 			else
 			{
-				if (!flag)
+				if (!isRestoringOrLoading)
 				{
-					component2.PlayOneShot(clip);
+					audioSource.PlayOneShot(clip);
 				}
-				if (component2.clip.length > num)
+				if (audioSource.clip.length > lifetime)
 				{
-					num = component2.clip.length;
+					lifetime = audioSource.clip.length;
 				}
 			}
 		}
-		if (component4)
+		if (audioCueFX)
 		{
-			SECTR_AudioCue audioCue = component4.AudioCue;
+			SECTR_AudioCue audioCue = audioCueFX.AudioCue;
 			if (audioCue.Loops)
 			{
 				queuedFX.bLooping = true;
 				queuedFX.cueInstance = SECTR_AudioSystem.Play(audioCue, targetTransform, Vector3.zero, true);
 			}
-			else if (!flag)
+			else if (!isRestoringOrLoading)
 			{
 				queuedFX.cueInstance = SECTR_AudioSystem.Play(audioCue, targetTransform, Vector3.zero, false);
-				float num2 = audioCue.MaxClipLength();
-				num = ((num2 <= num) ? num : num2);
+				float cueLength = audioCue.MaxClipLength();
+				lifetime = ((cueLength <= lifetime) ? lifetime : cueLength);
 			}
 		}
-		if (component5)
+		if (screenFX)
 		{
-			component5.Play();
-			queuedFX.screenFX = component5;
-			if (component5.bLooping)
+			screenFX.Play();
+			queuedFX.screenFX = screenFX;
+			if (screenFX.bLooping)
 			{
 				queuedFX.bLooping = true;
 			}
-			if (component5.lifetime > num)
+			if (screenFX.lifetime > lifetime)
 			{
-				num = component5.lifetime;
+				lifetime = screenFX.lifetime;
 			}
 		}
 		// Any MeshRenderer makes the effect looping, so it persists until StopEffect is called.
-		if (component3)
+		if (meshRenderer)
 		{
 			queuedFX.bLooping = true;
 			queuedFX.bMeshFX = true;
 		}
-		if (component6)
+		if (fxBase)
 		{
-			component6.PlayFX();
-			queuedFX.bLooping = ((!component6.bLooping) ? queuedFX.bLooping : true);
+			fxBase.PlayFX();
+			queuedFX.bLooping = ((!fxBase.bLooping) ? queuedFX.bLooping : true);
 		}
-		queuedFX.CurLifetime = num;
+		queuedFX.CurLifetime = lifetime;
 		FXManager.m_FXManager.m_ActiveFX[queuedFX.m_gameObject] = queuedFX;
-		return gameObject;
+		return effectObject;
 	}
 
 	public void UpdateFXManager(float fDeltaSeconds)
 	{
-		float num;
-		bool flag = GlobalManagers.GetInstance().m_SaveLoadManager.IsSaveLoadInProgress(out num);
+		float completionRatio;
+		bool saveLoadInProgress = GlobalManagers.GetInstance().m_SaveLoadManager.IsSaveLoadInProgress(out completionRatio);
 		// The black entry effect is swapped for the fade-up only once, on the first update with no
 		// save/load running.
-		if (!this.m_entryEffectPlayed && !flag)
+		if (!this.m_entryEffectPlayed && !saveLoadInProgress)
 		{
 			FXManager.StopEffect(this.m_currentEntryEffect);
 			FXManager.PlayEffect(WorldManager.s_PlayerBody.gameObject, this.m_FadeUpFXPrefab);
@@ -270,7 +270,7 @@ public class FXManager
 			QueuedFX queuedFX;
 			if (FXManager.m_FXManager.m_ActiveFX.TryGetValue(effectToRemove, out queuedFX))
 			{
-				FXBase component = queuedFX.m_gameObject.GetComponent<FXBase>();
+				FXBase fxBase = queuedFX.m_gameObject.GetComponent<FXBase>();
 				// This is called even when no cue was started, so it relies on the default struct
 				// instance tolerating Stop.
 				queuedFX.cueInstance.Stop(true);
@@ -278,14 +278,14 @@ public class FXManager
 				{
 					queuedFX.screenFX.Stop();
 				}
-				if (null == component)
+				if (null == fxBase)
 				{
 					effectToRemove.transform.SetParent(null);
 					UnityEngine.Object.Destroy(effectToRemove);
 				}
 				else
 				{
-					component.StopFX();
+					fxBase.StopFX();
 				}
 			}
 			// Removal runs even for untracked objects; Dictionary.Remove on a missing key is
@@ -300,14 +300,14 @@ public class FXManager
 	/// </summary>
 	public static Material ReplaceSharedMaterial(Material mat)
 	{
-		Material material;
-		if (!FXManager.m_FXManager.m_materialFXReplacements.TryGetValue(mat, out material))
+		Material replacement;
+		if (!FXManager.m_FXManager.m_materialFXReplacements.TryGetValue(mat, out replacement))
 		{
-			material = new Material(mat);
-			material.name = mat.name + "_R";
-			FXManager.m_FXManager.m_materialFXReplacements.Add(mat, material);
+			replacement = new Material(mat);
+			replacement.name = mat.name + "_R";
+			FXManager.m_FXManager.m_materialFXReplacements.Add(mat, replacement);
 		}
-		return material;
+		return replacement;
 	}
 
 	[SerializeField]

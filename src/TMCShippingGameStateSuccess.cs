@@ -17,13 +17,13 @@ public class TMCShippingGameStateSuccess : TMCShippingGameState
 		this.m_owningGame.m_LevelLayoutControl.m_reviewScoreText.text = string.Empty;
 		WorldManager.s_PlayerBody.m_InCutscene = true;
 		UtilityMethods.LockPlayerCursorToMouseLook(false);
-		GlobalManagers instance = GlobalManagers.GetInstance();
-		instance.m_VOManager.MuteNonSequenceBusses(true);
-		instance.m_MindSpaceUIManager.AddMindspaceBlocker(this);
+		GlobalManagers globalManagers = GlobalManagers.GetInstance();
+		globalManagers.m_VOManager.MuteNonSequenceBusses(true);
+		globalManagers.m_MindSpaceUIManager.AddMindspaceBlocker(this);
 		this.m_iterateButtonText.text = UtilityMethods.GetLocalizedString("TRY_AGAIN");
 		this.m_shipItButtonText.text = UtilityMethods.GetLocalizedString("SHIP_IT");
 		this.m_reviewText.text = UtilityMethods.GetLocalizedString("FINAL_REVIEW");
-		TMCNarrativeThreadManager narrativeThreadManager = instance.m_narrativeThreadManager;
+		TMCNarrativeThreadManager narrativeThreadManager = globalManagers.m_narrativeThreadManager;
 		if (!this.m_owningGame.m_codaIsPlayingGame)
 		{
 			narrativeThreadManager.PlayNarrativeAction(this.m_owningGame.m_proSuccessVO, narrativeThreadManager.GetNextUnplayedActionPrefab(this.m_owningGame.m_proSuccessVO), null, null, new TMCNarrativeAction.CompletionDelegate(this.PrepForScore));
@@ -59,53 +59,52 @@ public class TMCShippingGameStateSuccess : TMCShippingGameState
 			}
 			this.m_score = Mathf.Clamp(this.m_score, 0f, 10f);
 			// The clamp keeps the floor in 0..10, so exactly one review case always matches.
-			int num = Mathf.FloorToInt(this.m_score);
-			TMCNarrativeActionVO tmcnarrativeActionVO = null;
-			switch (num)
+			TMCNarrativeActionVO reviewVO = null;
+			switch (Mathf.FloorToInt(this.m_score))
 			{
 			case 0:
-				tmcnarrativeActionVO = this.m_owningGame.m_proReview0;
+				reviewVO = this.m_owningGame.m_proReview0;
 				break;
 			case 1:
-				tmcnarrativeActionVO = this.m_owningGame.m_proReview1;
+				reviewVO = this.m_owningGame.m_proReview1;
 				break;
 			case 2:
-				tmcnarrativeActionVO = this.m_owningGame.m_proReview2;
+				reviewVO = this.m_owningGame.m_proReview2;
 				break;
 			case 3:
-				tmcnarrativeActionVO = this.m_owningGame.m_proReview3;
+				reviewVO = this.m_owningGame.m_proReview3;
 				break;
 			case 4:
-				tmcnarrativeActionVO = this.m_owningGame.m_proReview4;
+				reviewVO = this.m_owningGame.m_proReview4;
 				break;
 			case 5:
-				tmcnarrativeActionVO = this.m_owningGame.m_proReview5;
+				reviewVO = this.m_owningGame.m_proReview5;
 				break;
 			case 6:
-				tmcnarrativeActionVO = this.m_owningGame.m_proReview6;
+				reviewVO = this.m_owningGame.m_proReview6;
 				break;
 			case 7:
-				tmcnarrativeActionVO = this.m_owningGame.m_proReview7;
+				reviewVO = this.m_owningGame.m_proReview7;
 				break;
 			case 8:
-				tmcnarrativeActionVO = this.m_owningGame.m_proReview8;
+				reviewVO = this.m_owningGame.m_proReview8;
 				break;
 			case 9:
-				tmcnarrativeActionVO = this.m_owningGame.m_proReview9;
+				reviewVO = this.m_owningGame.m_proReview9;
 				break;
 			case 10:
-				tmcnarrativeActionVO = this.m_owningGame.m_proReview10;
+				reviewVO = this.m_owningGame.m_proReview10;
 				break;
 			}
 			TMCNarrativeThreadManager narrativeThreadManager = GlobalManagers.GetInstance().m_narrativeThreadManager;
-			narrativeThreadManager.PlayNarrativeAction(this.m_owningGame.m_scriptedReduxThread, tmcnarrativeActionVO, null, null, new TMCNarrativeAction.CompletionDelegate(this.PresentScore));
+			narrativeThreadManager.PlayNarrativeAction(this.m_owningGame.m_scriptedReduxThread, reviewVO, null, null, new TMCNarrativeAction.CompletionDelegate(this.PresentScore));
 		}
 	}
 
 	private void PresentScore(TMCNarrativeAction completedAction)
 	{
-		string localizedString = UtilityMethods.GetLocalizedString("SCORE");
-		this.m_owningGame.m_LevelLayoutControl.m_reviewScoreText.text = localizedString + ": " + this.m_score.ToString() + "/10";
+		string scoreLabel = UtilityMethods.GetLocalizedString("SCORE");
+		this.m_owningGame.m_LevelLayoutControl.m_reviewScoreText.text = scoreLabel + ": " + this.m_score.ToString() + "/10";
 		// Above 9.9 means only a clamped score of 10 for a whole score; 9.95 would also pass.
 		if (this.m_score > 9.9f)
 		{
@@ -119,18 +118,18 @@ public class TMCShippingGameStateSuccess : TMCShippingGameState
 				steamManager.UnlockAchievement(TMCAchievementEnum.TMC_ACHIEVEMENT_PERFECTGAME);
 			}
 		}
-		TMCNarrativeActionVO tmcnarrativeActionVO;
+		TMCNarrativeActionVO shipLineVO;
 		// A score of exactly 5 counts as negative.
 		if (this.m_score <= 5f)
 		{
-			tmcnarrativeActionVO = this.m_owningGame.m_proNegativeShip;
+			shipLineVO = this.m_owningGame.m_proNegativeShip;
 		}
 		else
 		{
-			tmcnarrativeActionVO = this.m_owningGame.m_proPositiveShip;
+			shipLineVO = this.m_owningGame.m_proPositiveShip;
 		}
 		TMCNarrativeThreadManager narrativeThreadManager = GlobalManagers.GetInstance().m_narrativeThreadManager;
-		narrativeThreadManager.PlayNarrativeAction(this.m_owningGame.m_scriptedReduxThread, tmcnarrativeActionVO, null, null, new TMCNarrativeAction.CompletionDelegate(this.OfferShipOption));
+		narrativeThreadManager.PlayNarrativeAction(this.m_owningGame.m_scriptedReduxThread, shipLineVO, null, null, new TMCNarrativeAction.CompletionDelegate(this.OfferShipOption));
 	}
 
 	private void OfferShipOption(TMCNarrativeAction completedAction)
@@ -146,9 +145,9 @@ public class TMCShippingGameStateSuccess : TMCShippingGameState
 
 	public override void OnExitState(FSMStateRequest pendingStateRequest)
 	{
-		GlobalManagers instance = GlobalManagers.GetInstance();
+		GlobalManagers globalManagers = GlobalManagers.GetInstance();
 		this.m_owningGame.m_LevelLayoutControl.m_gameSuccessCanvas.SetActive(false);
-		instance.m_MindSpaceUIManager.RemoveMindspaceBlocker(this);
+		globalManagers.m_MindSpaceUIManager.RemoveMindspaceBlocker(this);
 		this.m_owningGame.SetCurrentUI(null);
 		// The non-coda branch undoes the cutscene lock, cursor release and bus mute done on entry;
 		// coda mode restores its hidden widgets and leaves the playthrough.
@@ -156,7 +155,7 @@ public class TMCShippingGameStateSuccess : TMCShippingGameState
 		{
 			WorldManager.s_PlayerBody.m_InCutscene = false;
 			UtilityMethods.LockPlayerCursorToMouseLook(true);
-			instance.m_VOManager.MuteNonSequenceBusses(false);
+			globalManagers.m_VOManager.MuteNonSequenceBusses(false);
 			return;
 		}
 		this.m_shipItButton.gameObject.SetActive(true);

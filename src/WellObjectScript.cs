@@ -245,7 +245,7 @@ public class WellObjectScript : InteractableObjectScript
         m_bloodShrinkAnimState.time = Mathf.Lerp(1.0f, 0.0f, currentlyDisplayedLife / 150f);
 
         var materials = m_CrackRender.materials;
-        int num = materials.Length;
+        int materialCount = materials.Length;
         Material mat;
         // The crack glow and loop sound show only when the well is active and at least 1 life is
         // displayed.
@@ -264,7 +264,7 @@ public class WellObjectScript : InteractableObjectScript
             }
         }
         
-        for (int i = 0; i < num; i++)
+        for (int i = 0; i < materialCount; i++)
         {
             mat = materials[i];
             if (suppressVis)

@@ -53,19 +53,19 @@ public class TMCTutorial : MC_GUIGenericButtonListenerInterface
 
 	public string GetTutorialText(bool forReference = false)
 	{
-		string text = string.Empty;
+		string rawText = string.Empty;
 		if (forReference && m_altReferenceText.Length > 0)
 		{
 			// Reference text overrides normal text only when the plain version is non-empty. The
 			// gamepad variant applies only when it is filled and mouse and keyboard are not in
 			// use.
-			text = ((m_altReferenceTextGamepad.Length == 0 || TMCInputManager.IsUsingMouseAndKeyboard()) ? m_altReferenceText : m_altReferenceTextGamepad);
+			rawText = ((m_altReferenceTextGamepad.Length == 0 || TMCInputManager.IsUsingMouseAndKeyboard()) ? m_altReferenceText : m_altReferenceTextGamepad);
 		}
 		else
 		{
-			text = ((m_tutorialTextGamepad.Length == 0 || TMCInputManager.IsUsingMouseAndKeyboard()) ? m_tutorialText : m_tutorialTextGamepad);
+			rawText = ((m_tutorialTextGamepad.Length == 0 || TMCInputManager.IsUsingMouseAndKeyboard()) ? m_tutorialText : m_tutorialTextGamepad);
 		}
-		return UtilityMethods.GetOptionallyLocalizedString(text);
+		return UtilityMethods.GetOptionallyLocalizedString(rawText);
 	}
 
 	public bool CheckForPermissionToPresent()
@@ -80,8 +80,8 @@ public class TMCTutorial : MC_GUIGenericButtonListenerInterface
 		{
 			// Measured in real time since startup. For example, with a 30 s threshold it can show
 			// again 31 s after it was last presented.
-			float num = GlobalManagers.s_appRealTimeSinceStartup - m_timeOfLastPresentation;
-			return num > m_reminderThreshold;
+			float secondsSinceLastPresentation = GlobalManagers.s_appRealTimeSinceStartup - m_timeOfLastPresentation;
+			return secondsSinceLastPresentation > m_reminderThreshold;
 		}
 		return false;
 	}
@@ -172,32 +172,32 @@ internal class TMCTutorialTray : MC_GUIGenericButtonListenerInterface
 	{
 		requestingButton.HideButton();
 		Vector3 screenCornerPos = requestingButton.GetScreenCornerPos();
-		Vector3 position = screenCornerPos;
-		position.z -= MindSpaceUIManager.kBoxPadding.x;
-		MindSpaceUIManager.SetRegistrationPos(position, requestingButton.transform.rotation);
+		Vector3 registrationPos = screenCornerPos;
+		registrationPos.z -= MindSpaceUIManager.kBoxPadding.x;
+		MindSpaceUIManager.SetRegistrationPos(registrationPos, requestingButton.transform.rotation);
 		// The waveform is placed 4 units right of and 2 units below the registration point, after
 		// it has been moved to the button corner.
-		Vector3 position2 = MindSpaceUIManager.kMindspaceRegistration.position + MindSpaceUIManager.kMindspaceRegistration.right * 4f + new Vector3(0f, -2f, 0f);
+		Vector3 waveformPos = MindSpaceUIManager.kMindspaceRegistration.position + MindSpaceUIManager.kMindspaceRegistration.right * 4f + new Vector3(0f, -2f, 0f);
 		MindSpaceUIManager.SetWaveformPositionAndRotation(MindSpaceUIManager.kMindspaceRegistration);
-		MindSpaceUIManager.s_waveformObject.transform.position = position2;
-		GameObject parent = MC_GUIText.SpawnGUIText(m_trayTitle, MindSpaceUIManager.kMindspaceRegistration, MindSpaceUIManager.s_HeroGUIColor, MindSpaceUIManager.kStandardButtonSize, TextAnchor.MiddleLeft, TextAlignment.Left);
+		MindSpaceUIManager.s_waveformObject.transform.position = waveformPos;
+		GameObject trayTitleObject = MC_GUIText.SpawnGUIText(m_trayTitle, MindSpaceUIManager.kMindspaceRegistration, MindSpaceUIManager.s_HeroGUIColor, MindSpaceUIManager.kStandardButtonSize, TextAnchor.MiddleLeft, TextAlignment.Left);
 		MindSpaceUIManager.LineReturn(0.3f, screenCornerPos);
-		MC_GUIScrollableTray mC_GUIScrollableTray = MC_GUIScrollableTray.SpawnScrollableTray(parent.transform, screenCornerPos);
+		MC_GUIScrollableTray tray = MC_GUIScrollableTray.SpawnScrollableTray(trayTitleObject.transform, screenCornerPos);
 		m_managedTutorialsIterator = m_managedTutorials.GetEnumerator();
 		while (m_managedTutorialsIterator.MoveNext())
 		{
-			TMCTutorial current = m_managedTutorialsIterator.Current;
+			TMCTutorial tutorial = m_managedTutorialsIterator.Current;
 			// Tutorials that have not been presented are left out of the tray.
-			if (!current.m_hasBeenPresented)
+			if (!tutorial.m_hasBeenPresented)
 			{
 				continue;
 			}
-			string tutorialTitle = current.GetTutorialTitle();
-			string tutorialText = current.GetTutorialText(true);
-			MC_GUIButton_Generic button = MC_GUIButton_Generic.SpawnGenericButton(current, tutorialTitle, tutorialText, MindSpaceUIManager.kMindspaceRegistration, null, MindSpaceUIManager.kTrayTextSize, false);
-			mC_GUIScrollableTray.AddButton(button);
+			string tutorialTitle = tutorial.GetTutorialTitle();
+			string tutorialText = tutorial.GetTutorialText(true);
+			MC_GUIButton_Generic button = MC_GUIButton_Generic.SpawnGenericButton(tutorial, tutorialTitle, tutorialText, MindSpaceUIManager.kMindspaceRegistration, null, MindSpaceUIManager.kTrayTextSize, false);
+			tray.AddButton(button);
 		}
-		mC_GUIScrollableTray.SetupTray(MindSpaceUIManager.kTrayBoxLineWidth, MindSpaceUIManager.kBoxPadding, MC_GUIButton.s_associatedBackButton, MC_GUIButton.s_associatedBackButton);
+		tray.SetupTray(MindSpaceUIManager.kTrayBoxLineWidth, MindSpaceUIManager.kBoxPadding, MC_GUIButton.s_associatedBackButton, MC_GUIButton.s_associatedBackButton);
 	}
 
 	public void OnMindspaceGenericButtonFlyOut(MC_GUIButton_Generic requestingButton)

@@ -20,16 +20,16 @@ public class TMCShippingGameStateSpectating : TMCShippingGameState
 	/// </summary>
 	public override void OnEnterState(FSMStateRequest stateRequest, IFSMStateInterface previousState)
 	{
-		Transform transform = UtilityMethods.FindInChildren(this.m_cancelSpectatorModeButton.transform, "Text");
+		Transform cancelButtonLabel = UtilityMethods.FindInChildren(this.m_cancelSpectatorModeButton.transform, "Text");
 		if (this.m_owningGame.m_codaIsPlayingGame)
 		{
-			transform.GetComponent<Text>().text = UtilityMethods.GetLocalizedString("EXIT");
+			cancelButtonLabel.GetComponent<Text>().text = UtilityMethods.GetLocalizedString("EXIT");
 			this.m_minMaxScreenButton.gameObject.SetActive(false);
 			this.m_owningGame.m_pacingUI.gameObject.SetActive(false);
 		}
 		else
 		{
-			transform.GetComponent<Text>().text = TMCStrings.REDUX_RETURNTOEDIT;
+			cancelButtonLabel.GetComponent<Text>().text = TMCStrings.REDUX_RETURNTOEDIT;
 		}
 		this.m_healthText.text = UtilityMethods.GetLocalizedString("SPECTATING_HEALTH");
 		this.m_boredText.text = UtilityMethods.GetLocalizedString("SPECTATING_BORED");
@@ -51,9 +51,9 @@ public class TMCShippingGameStateSpectating : TMCShippingGameState
 		this.m_owningGame.StartProPlaythrough();
 		WorldManager.s_PlayerBody.m_InCutscene = false;
 		UtilityMethods.LockPlayerCursorToMouseLook(true);
-		GlobalManagers instance = GlobalManagers.GetInstance();
-		instance.m_VOManager.StopMusic();
-		instance.m_MindSpaceUIManager.AddMindspaceBlocker(this);
+		GlobalManagers globalManagers = GlobalManagers.GetInstance();
+		globalManagers.m_VOManager.StopMusic();
+		globalManagers.m_MindSpaceUIManager.AddMindspaceBlocker(this);
 		this.m_spectateTime = 0f;
 		// Unparent, then match the hero's pose and reparent, so the listener sits exactly on the
 		// hero and follows it.
@@ -77,8 +77,7 @@ public class TMCShippingGameStateSpectating : TMCShippingGameState
 		{
 			return;
 		}
-		bool flag = this.m_owningGame.m_demoHero.WasAliveAndWellLastFrame();
-		if (flag)
+		if (this.m_owningGame.m_demoHero.WasAliveAndWellLastFrame())
 		{
 			// The sword stays drawn only while the brain reports combat.
 			this.m_owningGame.m_demoHero.GetAnimDriver().SetSwordSheathed(!this.m_owningGame.m_demoHero.GetBrain().IsInCombat());
@@ -86,20 +85,20 @@ public class TMCShippingGameStateSpectating : TMCShippingGameState
 		}
 		this.m_heroDied = true;
 		TMCNarrativeThread touringDeathVO = (!this.m_owningGame.m_codaIsPlayingGame) ? this.m_deathVO : this.m_codaDeathVO;
-		GlobalManagers instance = GlobalManagers.GetInstance();
-		instance.m_VOManager.StopMusic();
-		TMCNarrativeAction nextUnplayedActionPrefab = instance.m_narrativeThreadManager.GetNextUnplayedActionPrefab(touringDeathVO);
+		GlobalManagers globalManagers = GlobalManagers.GetInstance();
+		globalManagers.m_VOManager.StopMusic();
+		TMCNarrativeAction nextUnplayedActionPrefab = globalManagers.m_narrativeThreadManager.GetNextUnplayedActionPrefab(touringDeathVO);
 		// The death VO plays at most once per entry; later ticks only count the delay down.
 		if (nextUnplayedActionPrefab != null && !this.m_playedDeathVO)
 		{
 			this.m_playedDeathVO = true;
-			instance.m_narrativeThreadManager.PlayNarrativeAction(touringDeathVO, nextUnplayedActionPrefab, null, null, null);
+			globalManagers.m_narrativeThreadManager.PlayNarrativeAction(touringDeathVO, nextUnplayedActionPrefab, null, null, null);
 			if (this.m_owningGame.m_codaIsPlayingGame)
 			{
-				TMCNarrativeActionVO tmcnarrativeActionVO = nextUnplayedActionPrefab as TMCNarrativeActionVO;
+				TMCNarrativeActionVO deathLineVO = nextUnplayedActionPrefab as TMCNarrativeActionVO;
 				// This assumes the coda death thread's next action is a TMCNarrativeActionVO; any
 				// other type makes the cast null and this line throws.
-				this.m_deathDelayTimer = tmcnarrativeActionVO.m_audioCue.MaxClipLength();
+				this.m_deathDelayTimer = deathLineVO.m_audioCue.MaxClipLength();
 			}
 		}
 		// Counting only starts once the hero has died, so a 3-second default gives about 3 seconds
@@ -136,11 +135,11 @@ public class TMCShippingGameStateSpectating : TMCShippingGameState
 		this.m_owningGame.m_LevelLayoutControl.SetControlsUIActive(true);
 		this.m_owningGame.m_startMarker.SetActive(true);
 		this.m_owningGame.m_endMarker.SetActive(true);
-		GlobalManagers instance = GlobalManagers.GetInstance();
+		GlobalManagers globalManagers = GlobalManagers.GetInstance();
 		// The hero is reset to full health, a fresh brain, a sheathed sword and the start
 		// transform, so the next spectate starts clean.
-		instance.m_NPCManager.DestroyStrayReduxCreatures(this.m_owningGame.m_demoHero);
-		instance.m_MindSpaceUIManager.RemoveMindspaceBlocker(this);
+		globalManagers.m_NPCManager.DestroyStrayReduxCreatures(this.m_owningGame.m_demoHero);
+		globalManagers.m_MindSpaceUIManager.RemoveMindspaceBlocker(this);
 		this.m_owningGame.m_demoHero.CancelAbilityUsage();
 		this.m_owningGame.m_demoHero.SetCurrentHealth(this.m_owningGame.m_demoHero.GetMaxHealth());
 		this.m_owningGame.m_demoHero.GetBrain().ResetBrain(true);

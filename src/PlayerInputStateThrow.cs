@@ -34,8 +34,7 @@ public class PlayerInputStateThrow : PlayerInputState
 	{
 		// Finished as soon as nothing is carried or the throw input is released, whichever comes
 		// first.
-		bool flag = null != m_owningPlayerBrain.m_playerBody.GetCarriedCreature() && TMCInputManager.IsAttemptingThrow();
-		return !flag;
+		return !(null != m_owningPlayerBrain.m_playerBody.GetCarriedCreature() && TMCInputManager.IsAttemptingThrow());
 	}
 
 	public override string GetPlayerInputStateDebugInfo()

@@ -218,8 +218,7 @@ public abstract class PlaceableLevelObject : MonoBehaviour, SaveLoadComponentInt
 
 	public string CreateSaveTag(string savedInstanceID, string propertyName)
 	{
-		string str = savedInstanceID + '.' + propertyName;
-		return str;
+		return savedInstanceID + '.' + propertyName;
 	}
 
 	public void SaveComponent(ES2Writer activeWriter, string savedInstanceID)

@@ -275,8 +275,7 @@ public class LevelTile : MonoBehaviour, SaveLoadComponentInterface
 	
 	public string CreateSaveTag(string savedInstanceID, string propertyName)
 	{
-		string str = savedInstanceID + '.' + propertyName;
-		return str;
+		return savedInstanceID + '.' + propertyName;
 	}
 
 	public void SaveComponent(ES2Writer activeWriter, string savedInstanceID)

@@ -1653,14 +1653,14 @@ public static class UtilityMethods
 	//---------------------------------------------------------------------------
 	public static Transform FindInChildren(this Transform parent, string name) 
 	{		
-		int num = parent.childCount;
+		int childCount = parent.childCount;
 		
-		if(num == 0)
+		if(childCount == 0)
 		{
 			return null; 
 		}
 		
-		for(int i = 0; i < num; i++) 
+		for(int i = 0; i < childCount; i++) 
 		{
 			Transform child = parent.GetChild(i);
 			
@@ -1672,7 +1672,7 @@ public static class UtilityMethods
 		
 		// The search is breadth-first by level: direct children are checked by name before any
 		// recursion, so the shallowest match wins over an earlier deep one.
-		for(int i = 0; i < num; i++) 
+		for(int i = 0; i < childCount; i++) 
 		{
 			Transform child = parent.GetChild(i);
 			Transform recurse = FindInChildren(child, name);

@@ -198,10 +198,9 @@ public class LevelTile : MonoBehaviour, SaveLoadComponentInterface
 			connection.rotation
 			);
 		endcap.ShowTile();
-		// The variable is true when the endcap does not collide with geometry, despite its name;
-		// only then is the regular endcap kept.
-		bool hasIntersection = !activeLM.TileCollidesWithGeo(endcap, true, connection);
-		if(hasIntersection)
+		// Only an endcap that does not collide with geometry is kept as the regular endcap.
+		bool endcapFits = !activeLM.TileCollidesWithGeo(endcap, true, connection);
+		if(endcapFits)
 		{
             LevelTile clone = endcap.PlaceTile();
             clone.ShowTile();

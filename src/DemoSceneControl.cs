@@ -555,17 +555,17 @@ public class DemoSceneControl : MonoBehaviour , TMCBodyEventListener{
     public BodyComponentNPC GetMostInterestingGuardForMazeToStareAt() {
         m_guardsIterator = m_demoGuards.GetEnumerator();
         float bestDist = float.PositiveInfinity;
-        bool failedEligibilityCheck;
+        bool isWorthStaringAt;
         BodyComponentNPC mostInteresting = null;
         while ( m_guardsIterator.MoveNext() ) {
             BodyComponentNPC candidate = m_guardsIterator.Current;
 
-            failedEligibilityCheck = !candidate.WasAliveAndWellLastFrame();
-            failedEligibilityCheck = failedEligibilityCheck || candidate.IsE4GuardWeird();
-            failedEligibilityCheck = failedEligibilityCheck || candidate.GetBrain().IsInCombat();
-            // The guard passes this check only if it is dead, weird or in combat; calm guards are
-            // skipped. This is the reverse of what the flag name suggests.
-            if( !failedEligibilityCheck ) {
+            isWorthStaringAt = !candidate.WasAliveAndWellLastFrame();
+            isWorthStaringAt = isWorthStaringAt || candidate.IsE4GuardWeird();
+            isWorthStaringAt = isWorthStaringAt || candidate.GetBrain().IsInCombat();
+            // Only a guard that is dead, weird or in combat is worth staring at; calm guards are
+            // skipped.
+            if( !isWorthStaringAt ) {
                 continue;
             }
             

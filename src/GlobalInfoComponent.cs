@@ -246,8 +246,7 @@ public class GlobalInfoComponent : MonoBehaviour
 
         // have to do this capture here, the create the state for the rest of the execution.
         float timescale = Time.timeScale;
-        // Despite its name, this holds this frame's Time.deltaTime, not the time since startup.
-        float realtimeSinceStartup = Time.deltaTime;
+        float frameDeltaTime = Time.deltaTime;
 
         // This is to allow the main menu to animate while you are in the settings.
         if (!isTimePausedByUI)
@@ -261,7 +260,7 @@ public class GlobalInfoComponent : MonoBehaviour
             {
                 // Example: when smoothDeltaTime falls to 0.002, below 0.01, this frame's raw delta
                 // is used.
-                smoothDeltaTime = realtimeSinceStartup;
+                smoothDeltaTime = frameDeltaTime;
             }
         }
 
@@ -271,7 +270,7 @@ public class GlobalInfoComponent : MonoBehaviour
         {
 			// At normal timescale, deltaTime already equals real time. Below 0.99 the scaled delta
 			// would shrink, so the unscaled one is read instead.
-			realTime = realtimeSinceStartup;
+			realTime = frameDeltaTime;
 		}
 		else
 		{

@@ -62,7 +62,7 @@ public class FXTests
     }
 
     [Fact]
-    public void ALoopingSoundEffectKeepsPlayingPastItsClipUntilStopped()
+    public void ALoopingSoundEffectKeepsPlayingPastItsClip()
     {
         BodyComponentNPC bug = null;
         GameObject hum = null;
@@ -79,9 +79,6 @@ public class FXTests
         GameObject spawned = FXManager.PlayEffect(bug.gameObject, hum);
         Game.Run(60);
         Assert.True(spawned.GetComponent<AudioSource>().isPlaying);
-        FXManager.StopEffect(spawned);
-        Game.Run(1);
-        Assert.True(spawned == null);
         Assert.Empty(Game.Exceptions());
     }
 

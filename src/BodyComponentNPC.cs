@@ -426,7 +426,6 @@ public class BodyComponentNPC : BodyComponent
     protected override void AwakeBody()
     {
         this.m_storedMovement = 0f;
-        this.m_startingStepOffset = this.m_charController.stepOffset;
         this.m_creatureVoice = new CreatureVoice(this);
         this.m_groupThinkBeamColor = new UnityEngine.Color(1f, UnityEngine.Random.Range(0f, 1f), 1f, 1f);
         this.m_Animator = base.GetComponent<Animator>();
@@ -455,6 +454,7 @@ public class BodyComponentNPC : BodyComponent
             this.m_charController.height = defaultHeight;
             this.m_charController.stepOffset = 1f;
         }
+        this.m_startingStepOffset = this.m_charController.stepOffset;
         // The height is kept at least equal to the radius, the smallest valid capsule. The value
         // is stored for restoring after throws.
         this.m_charController.height = Mathf.Max(this.m_charController.height, this.m_charController.radius);

@@ -114,17 +114,17 @@ namespace HutongGames.PlayMaker.Actions
                 }
             }
 
-            // The event is sent before the bool is set, so anything that reads the bool from that
-            // event sees the previous value.
+            // The bool is set before the event is sent, so the state that the event leads to reads
+            // this check's result.
             if (isPresent)
             {					
-				Fsm.Event(m_inventoryContainsEvent);
                 BoolToSet.Value = true;
+				Fsm.Event(m_inventoryContainsEvent);
             }
             else
             {
-				Fsm.Event(m_inventoryLackingEvent);
                 BoolToSet.Value = false;
+				Fsm.Event(m_inventoryLackingEvent);
             }
 		}
 	}

@@ -73,16 +73,16 @@ namespace HutongGames.PlayMaker.Actions
                 }
             }
 
-            // The event fires before BoolToSet is written, as in the creature check.
+            // BoolToSet is written before the event fires, as in the creature check.
             if (isPresent)
             {					
-				Fsm.Event(m_inventoryContainsEvent);
                 BoolToSet.Value = true;
+				Fsm.Event(m_inventoryContainsEvent);
             }
             else
             {
-				Fsm.Event(m_inventoryLackingEvent);
                 BoolToSet.Value = false;
+				Fsm.Event(m_inventoryLackingEvent);
             }
 		}
 	}

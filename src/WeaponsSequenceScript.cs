@@ -80,6 +80,7 @@ public class WeaponsSequenceScript : CustomTriggerScript, SaveLoadComponentInter
 	{
 		float curTime = 0.0f;
 		Notify notifyToRemove = null;
+		List<Notify> notifiesToRemove = new List<Notify>();
 		while(curTime < sceneLength)
 		{
 			if(GlobalManagers.s_isAppExecutionPaused)
@@ -93,6 +94,11 @@ public class WeaponsSequenceScript : CustomTriggerScript, SaveLoadComponentInter
 				m_NotifiesIterator = m_Notifies.GetEnumerator();
 				while (m_NotifiesIterator.MoveNext())
 				{
+					if (notifyToRemove != null)
+					{
+						notifiesToRemove.Add(notifyToRemove);
+						notifyToRemove = null;
+					}
 					Notify notifyIter = m_NotifiesIterator.Current;
 					if (curTime >= notifyIter.time) 
 					{
@@ -160,9 +166,6 @@ public class WeaponsSequenceScript : CustomTriggerScript, SaveLoadComponentInter
 																				}
 																				m_MomScript.ResumeAnim();
 																				GlobalManagers.GetInstance().m_VOManager.MuteNonSequenceBusses(false);
-																				// StartTime does not set notifyToRemove, so it only
-																				// leaves the list when another due cue is removed in
-																				// the same pass; until then it re-runs every frame.
 																				m_NoisePlaying.Stop(true);	
 																				numberOfThings = particles.Length;
 																				for (count = 0; count < numberOfThings; count++) 
@@ -175,6 +178,7 @@ public class WeaponsSequenceScript : CustomTriggerScript, SaveLoadComponentInter
 																					flickers[count].enabled = true;
 																				}
 																				Shader.SetGlobalFloat("_SpeedOverride", 1.0f);
+																				notifyToRemove = notifyIter;
 																				break;
 							case "GetSword": 									m_MomScript.SpeechFinished = true;
 																				m_Sword.transform.position = m_Grip.position;
@@ -188,13 +192,18 @@ public class WeaponsSequenceScript : CustomTriggerScript, SaveLoadComponentInter
 						}
 					}
 				}
-				// Removal happens after the enumeration ends because changing the list inside
-				// MoveNext would throw.
+				// Every fired cue is removed after the enumeration ends because changing the list
+				// inside MoveNext would throw.
 				if (notifyToRemove != null)
 				{
-					m_Notifies.Remove(notifyToRemove);
+					notifiesToRemove.Add(notifyToRemove);
 					notifyToRemove = null;
 				}
+				for (int r = 0; r < notifiesToRemove.Count; ++r)
+				{
+					m_Notifies.Remove(notifiesToRemove[r]);
+				}
+				notifiesToRemove.Clear();
 			}
 			curTime += UtilityMethods.GetSafeDeltaScaledTime();
 			

@@ -66,15 +66,11 @@ public class ZapWall : DamageVolume {
 
     public void EnableZapWall(GameObject disruptor)
     {
-        // An unknown disruptor skips the count check and can start the cooldown while others are
-        // still registered.
-        if (m_currentDisruptors.Contains(disruptor))
+        // The wall stays off while any other disruptor is still registered.
+        m_currentDisruptors.Remove(disruptor);
+        if (m_currentDisruptors.Count > 0)
         {
-            m_currentDisruptors.Remove(disruptor);
-            if (m_currentDisruptors.Count > 0)
-            {
-                return;
-            }
+            return;
         }
         
         switch (m_zapWallState)

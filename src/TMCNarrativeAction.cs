@@ -84,6 +84,10 @@ public abstract class TMCNarrativeAction : ScriptableObject, MC_GUIGenericButton
 			// let derived classes that override cleanup do so
 		    EndNarrativeActionDerived();
 		
+			// finished clean up, before the callback, so a callback that starts this action again
+			// starts a new run that stays in progress
+		    m_isInProgress = false;
+
             if (null != m_completionDelegate)
             {
                 // The delegate is cleared before it is called, so a callback that starts this
@@ -92,9 +96,6 @@ public abstract class TMCNarrativeAction : ScriptableObject, MC_GUIGenericButton
                 m_completionDelegate = null;
                 callback(m_actionPrefab);
             }
-            
-			// finished clean up
-		    m_isInProgress = false;
 		}
 
 		#region MemberVariables

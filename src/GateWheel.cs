@@ -35,6 +35,16 @@ public class GateWheel : MonoBehaviour, TMCComponentInterface, SaveLoadComponent
 		m_gateStartPos = m_Gate.position;
 		GlobalManagers.GetInstance().m_WorldManager.RegisterFrobbable(this);
 	}
+
+	void OnDestroy()
+	{
+		// The world manager is not reached during shutdown, as it may already be destroyed.
+		if (GlobalManagers.AreShuttingDown())
+		{
+			return;
+		}
+		GlobalManagers.GetInstance().m_WorldManager.UnRegisterFrobbable(this);
+	}
 	
 	// Update is called once per frame
 	void Update ()

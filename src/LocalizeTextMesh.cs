@@ -12,10 +12,18 @@ public class LocalizeTextMesh : MonoBehaviour
         m_textMesh.text = UtilityMethods.GetLocalizedString(m_localiseString);
 
         GlobalManagers l_managers = GlobalManagers.GetInstance();
-        // No unregister is shown, so the delegate stays held by the events manager after this
-        // object is gone.
         l_managers.m_eventsManager.RegisterDelegateLocalizationChanged(SetLocalizedText);         
 	}
+
+    void OnDestroy()
+    {
+        // The events manager is not reached during shutdown, as it may already be destroyed.
+        if (GlobalManagers.AreShuttingDown())
+        {
+            return;
+        }
+        GlobalManagers.GetInstance().m_eventsManager.UnregisterDelegateLocalizationChanged(SetLocalizedText);
+    }
 
     private void SetLocalizedText()
     {

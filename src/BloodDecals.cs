@@ -50,8 +50,8 @@ public class BloodDecals : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Scatters up to NumSplats decals around a hit. Each decal starts hidden, and its renderer is
-	/// handed to BP so it can be shown later.
+	/// Scatters up to NumSplats decals around a hit, all in one pooled decal instance. Its renderer
+	/// starts hidden and is handed to BP so it can be shown later.
 	/// </summary>
 	public void SpawnSplats(	Vector3 HitPos,
 								Vector3 HitNorm,
@@ -95,6 +95,7 @@ public class BloodDecals : MonoBehaviour
 			}
 		}
 		
+		DS_Decals DDS = null;
 		for( int i = 0; i < NumSplats; i++)
 		{
 			RaycastHit hit;
@@ -115,14 +116,17 @@ public class BloodDecals : MonoBehaviour
 						m_DecalsInstances.RemoveAt(0);
 					}
 
-					m_decalInstance = GlobalManagers.GetInstance().m_LifePoolManager.m_DecalPool.Get();
-					m_decalInstance.transform.parent = Myparent;
-					DS_Decals DDS = m_decalInstance.GetComponentInChildren<DS_Decals>();
 					if(DecalHolder.m_DecalsMesh == null )
 					{
 						continue;
 					}
-					DecalHolder.m_DecalsMesh.Initialize(DDS);
+					if( DDS == null )
+					{
+						m_decalInstance = GlobalManagers.GetInstance().m_LifePoolManager.m_DecalPool.Get();
+						m_decalInstance.transform.parent = Myparent;
+						DDS = m_decalInstance.GetComponentInChildren<DS_Decals>();
+						DecalHolder.m_DecalsMesh.Initialize(DDS);
+					}
 					NextUVRectangleIndex(DDS);
 
 					// Gives the projector a forward axis perpendicular to the normal. The cross

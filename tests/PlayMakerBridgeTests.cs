@@ -231,4 +231,38 @@ public class PlayMakerBridgeTests
         Assert.Equal("Goal", fsm.ActiveStateName);
         Assert.Equal(string.Empty, WorldManager.m_CurrentGoalText);
     }
+
+    /// <summary>A state's action that notes the bool as its state is entered, as a bool test does.</summary>
+    class NoteBool : FsmStateAction
+    {
+        public FsmBool Bool;
+        public bool Seen;
+        public override void OnEnter() { Seen = Bool.Value; }
+    }
+
+    [Fact]
+    public void TheStateACheckLeadsToReadsThatChecksResult()
+    {
+        PlayMakerFSM fsm = null;
+        FsmBool armed = new FsmBool(), hasMap = new FsmBool();
+        NoteBool armedSeen = new NoteBool { Bool = armed }, mapSeen = new NoteBool { Bool = hasMap };
+        Game.Boot("2-OverWorld", frames: 10, content: () =>
+        {
+            CreatureScene.Floor();
+            GameObject bug = CreatureScene.Creature("Bug", new Vector3(5f, 0f, 5f)).gameObject;
+            fsm = Fsm(new GameObject("Director"),
+                State("Check", Do(new TMCCheckCreatureBehaviors { Creature = bug, m_InventoryType = PlaymakerInventoryType.Action, m_inventoryPrefab = new FsmGameObject(),
+                    BoolToSet = armed, m_inventoryContainsEvent = new FsmEvent("HAS"), m_inventoryLackingEvent = new FsmEvent("LACKS") }), "HAS>Armed"),
+                // The OverWorld gives the player the map.
+                State("Armed", Do(armedSeen, new TMCCheckPlayerAbilities { abilityToCheck = PlayerAbilitiesEnum.PlayerHasMap, BoolToSet = hasMap,
+                    m_inventoryContainsEvent = new FsmEvent("MAP"), m_inventoryLackingEvent = new FsmEvent("NOMAP") }), "MAP>Map"),
+                State("Map", Do(mapSeen)));
+        });
+        Game.Run(3);
+
+        Assert.True(Game.Exceptions().Count == 0, LogText());
+        Assert.Equal("Map", fsm.ActiveStateName);
+        Assert.True(armedSeen.Seen);
+        Assert.True(mapSeen.Seen);
+    }
 }

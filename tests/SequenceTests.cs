@@ -258,4 +258,39 @@ public class SequenceTests
         Assert.True((bool)GameScenes.GetField(trap, "m_hasBeenTriggered"));
         Assert.Empty(Game.Exceptions());
     }
+
+    /// <summary>Cues due together all fire once, and StartTime does not run again to undo a later StopTime.</summary>
+    [Fact]
+    public void WeaponsSequenceFiresEachCueOnceSoStopTimeHoldsAfterStartTime()
+    {
+        WeaponsSequenceScript weapons = null;
+        AudioSource audio = null;
+        Game.Boot("2-OverWorld", frames: 10, content: () =>
+        {
+            weapons = new GameObject("WeaponsSequence").AddComponent<WeaponsSequenceScript>();
+            GameScenes.FillArt(weapons);
+            weapons.sceneLength = 5f;
+            weapons.m_Sword = new GameObject("Sword");
+            Animation mother = new GameObject("Mother").AddComponent<Animation>();
+            mother.AddClip(new AnimationClip { length = 1f }, "Die");
+            mother.AddClip(new AnimationClip { length = 1f }, "EndingLoop");
+            weapons.m_MomScript = mother.gameObject.AddComponent<OpeningMotherSequence>();
+            weapons.m_MomScript.MotherAnimation = mother;
+            audio = new GameObject("Hum").AddComponent<AudioSource>();
+            weapons.audios = new[] { audio };
+            weapons.m_Notifies.Add(new Notify { time = 0f, name = "LoseSword" });
+            weapons.m_Notifies.Add(new Notify { time = 0f, name = "LoseSword" });
+            weapons.m_Notifies.Add(new Notify { time = 0f, name = "StartTime" });
+            weapons.m_Notifies.Add(new Notify { time = 0.5f, name = "StopTime" });
+        });
+
+        weapons.Trigger();
+        Assert.False(weapons.m_Sword.activeSelf);
+        weapons.m_Sword.SetActive(true);
+        Game.Run(5);
+        Assert.True(weapons.m_Sword.activeSelf);
+        Game.Run(60);
+        Assert.False(audio.enabled);
+        Assert.Empty(Game.Exceptions());
+    }
 }

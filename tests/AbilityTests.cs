@@ -120,4 +120,62 @@ public class AbilityTests
         Assert.True(plain.GetCurrentHealth() < 90);
         Assert.Empty(Game.Exceptions());
     }
+
+    /// <summary>A creature holding the field disruptor both as its own and as an acquired special lets go of the wall twice on leaving.</summary>
+    [Fact]
+    public void ZapWallStaysOffWhileAnyDisruptorIsStillInRange()
+    {
+        ZapWall wall = null;
+        BodyComponentNPC twice = null;
+        AIScene.Boot(() =>
+        {
+            wall = Zapper("ZapWall", AIScene.At(-6, 0));
+            SpecialDataFieldDisruptor field = AIScene.Data<SpecialDataFieldDisruptor>();
+            field.m_lightingRodLinePrefab = GameScenes.Prefab<LineRenderer>("LightningRod");
+            GroupIDCreature id = AIScene.Group("Grey");
+            twice = AIScene.Creature("Twice", AIScene.At(-6, 3), id, AIScene.Data<MovementDataGround>(), AIScene.Data<ActionDataMelee>(), health: 100,
+                specials: new SpecialData[] { field }, configure: b => GameScenes.SetField(b, "m_intrinsicSpecialData", new List<SpecialData> { field }));
+            AIScene.Creature("Disruptor", AIScene.At(-6, -3), id, AIScene.Data<MovementDataGround>(), AIScene.Data<ActionDataMelee>(), health: 100,
+                specials: new SpecialData[] { field });
+        });
+        Assert.False(wall.m_volumeActive);
+
+        // One walks out of the 10 m; the other still stands by the wall past the 2-2.5 s cooldown.
+        twice.transform.position = AIScene.At(10, 3);
+        Game.Run(200);
+        Assert.False(wall.m_volumeActive);
+        Assert.False(wall.renderer.enabled);
+        Assert.Empty(Game.Exceptions());
+    }
+
+    /// <summary>A creature body placed with only a collider gets a tiny character controller in its place.</summary>
+    [Fact]
+    public void CreatureWithoutCharacterControllerAwakesWithATinyOneWhereItsColliderWas()
+    {
+        BodyComponentNPC body = null;
+        AIScene.Boot(() =>
+        {
+            GameObject go = GameScenes.Placeholder(new GameObject("Boxed"));
+            go.SetActive(false);
+            go.transform.position = AIScene.At(0, 0);
+            BoxCollider box = go.AddComponent<BoxCollider>();
+            box.center = new Vector3(0f, 0.75f, 0f);
+            box.size = new Vector3(0.8f, 1.5f, 0.8f);
+            BehaviorComCreature behavior = go.AddComponent<BehaviorComCreature>();
+            behavior.m_selfIDCreature = AIScene.Group("Grey");
+            behavior.m_movementData = AIScene.Data<MovementDataGround>();
+            behavior.m_actionData = AIScene.Data<ActionDataMelee>();
+            body = go.AddComponent<BodyComponentNPC>();
+            GameScenes.FillArt(body);
+            GameScenes.FillArt(go.AddComponent<BrainComponentAI>());
+            go.SetActive(true);
+        });
+
+        CharacterController controller = body.GetComponent<CharacterController>();
+        Assert.NotNull(controller);
+        Assert.Equal(0.05f, controller.radius);
+        Assert.Equal(new Vector3(0f, 0.75f, 0f), controller.center);
+        Assert.Null(body.GetComponent<BoxCollider>());
+        Assert.Empty(Game.Exceptions());
+    }
 }

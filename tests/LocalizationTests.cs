@@ -77,4 +77,24 @@ public class LocalizationTests
         Assert.Equal("French", LocalizationManager.CurrentLanguage);
         Assert.Equal(1, changes);
     }
+
+    /// <summary>A destroyed localized sign no longer follows language changes.</summary>
+    [Fact]
+    public void ADestroyedLocalizedSignIsNotRewrittenWhenTheLanguageChanges()
+    {
+        TextMesh sign = null;
+        ScreenTests.BootInWorld(() =>
+        {
+            Terms("SIGN_EXIT", "Exit", "Sortie");
+            LocalizeTextMesh localize = new GameObject("Sign").AddComponent<LocalizeTextMesh>();
+            localize.m_textMesh = sign = localize.gameObject.AddComponent<TextMesh>();
+            localize.m_localiseString = "SIGN_EXIT";
+        });
+        Assert.Equal("Exit", sign.text);
+        Object.Destroy(sign.gameObject);
+        Game.Run(1);
+
+        Assert.True(Game.Managers.SetLocalizedLanguage(SupportedLanguage.French));
+        Assert.Equal("Exit", sign.text);
+    }
 }

@@ -236,4 +236,35 @@ public class NarrativeTests
         Assert.Equal("TMCReadableTextScreen", ScreenTests.Top("main").GetType().Name);
         Assert.True(Game.Exceptions().Count == 0, string.Join("\n", Game.Log));
     }
+
+    /// <summary>A line whose completion callback plays it again plays a second time, and its first presentation gives one inventory notice.</summary>
+    [Fact]
+    public void ALineReplayedByItsCompletionCallbackPlaysAgainWithOneInventoryNotice()
+    {
+        TMCNarrativeThread thread = null;
+        SECTR_AudioCue cue = null;
+        ScreenTests.BootInWorld(() =>
+        {
+            LocalizationTests.Terms("ADDEDTOINVENTORY", "Added", "Ajout");
+            cue = Cue("Again", 0.5f, "VO");
+            TMCNarrativeActionVO line = Line("Again", cue);
+            GameScenes.SetField(line, "m_onlyPresentOnce", false);
+            GameScenes.SetField(line, "m_displayedLabel", "Again");
+            thread = Thread("Repeats", line);
+        });
+        TMCNarrativeThreadManager narrative = Game.Managers.m_narrativeThreadManager;
+        object info = GameScenes.GetField(GameScenes.GetField(ScreenTests.Screens, "m_outsideHUDScreen"), "m_infoScreen");
+        int ends = 0;
+
+        narrative.PlayNarrativeAction(thread, thread.m_actionSequence[0], null, null, a => { ends++; narrative.PlayNarrativeAction(thread, a); });
+        Game.RunUntil(() => ends == 1, 60);
+        Game.Run(2);
+        Assert.True(Sounding(cue));
+        Game.Run(40);
+        Assert.Equal("Added: Again\n", GameScenes.GetField(info, "m_displayedText"));
+        Game.RunUntil(() => !Sounding(cue), 60);
+        Game.Run(2);
+        Assert.Equal(1, ends);
+        Assert.True(Game.Exceptions().Count == 0, string.Join("\n", Game.Log));
+    }
 }

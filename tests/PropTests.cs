@@ -366,4 +366,23 @@ public class PropTests
         Assert.False(sender.m_canBeTriggered);
         Assert.Empty(Game.Exceptions());
     }
+
+    /// <summary>A destroyed gate wheel is no longer the player's frob target.</summary>
+    [Fact]
+    public void ADestroyedGateWheelIsNoLongerOfferedToThePlayerToFrob()
+    {
+        GateWheel wheel = null;
+        Boot(() =>
+        {
+            wheel = Button<GateWheel>("GateWheel");
+            wheel.m_Gate = Block("Gate", new Vector3(10f, 0f, 0f));
+            wheel.m_GateTarget = Block("GateTarget", new Vector3(10f, 4f, 0f));
+        });
+        Assert.Same(wheel, WorldManager.s_PlayerBrain.GetFrobTarget());
+
+        Object.Destroy(wheel.gameObject);
+        Game.Run(3);
+        Assert.Null(WorldManager.s_PlayerBrain.GetFrobTarget());
+        Assert.Empty(Game.Exceptions());
+    }
 }

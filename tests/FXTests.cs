@@ -292,4 +292,35 @@ public class FXTests
         Game.RunUntil(() => !far.m_creatureLOD.IsDormant(), 30);
         Assert.Empty(Game.Exceptions());
     }
+
+    /// <summary>Splats spread by placed blood share one pooled decal, which is shown; none stays hidden.</summary>
+    [Fact]
+    public void SpreadSplatsPutsAllItsSplatsInOneShownPooledDecal()
+    {
+        GameObject rug = null;
+        Game.Boot("2-OverWorld", frames: 20, content: () =>
+        {
+            CreatureScene.Floor();
+            rug = GameScenes.Placeholder(new GameObject("Rug"));
+            rug.transform.position = new Vector3(10f, 0.1f, 10f);
+            rug.transform.localScale = new Vector3(20f, 0.2f, 20f);
+            rug.AddComponent<BoxCollider>();
+            // A modelled rug: its mesh has normals and UVs, which the splats copy.
+            Mesh mesh = rug.GetComponent<MeshFilter>().sharedMesh;
+            mesh.RecalculateNormals();
+            mesh.uv = new Vector2[8];
+        });
+        LifePoolManager lifePool = Game.Managers.m_LifePoolManager;
+        TrapObject trap = lifePool.AddTrap(WorldManager.s_PlayerObject.GetComponent<PlayerObjectScript>(), new Vector3(10f, 0.2f, 10f), Vector3.up, Vector3.up, 1f, 10);
+        BloodPlaced blood = trap.m_GridObject.GetComponent<BloodPlaced>();
+        int pooled = lifePool.m_DecalPool.Count;
+
+        blood.SpreadSplats(rug.collider, new Vector3(10f, 0.2f, 10f), Vector3.up);
+        Assert.Equal(pooled - 1, lifePool.m_DecalPool.Count);
+        foreach (DS_Decals decals in trap.m_GridObject.GetComponentsInChildren<DS_Decals>())
+        {
+            Assert.True(decals.DecalsMeshRenderers[0].MeshRenderer.enabled);
+        }
+        Assert.Empty(Game.Exceptions());
+    }
 }
